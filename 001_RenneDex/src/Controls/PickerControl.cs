@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace RenneDex.Controls
+{
+    public class PickerControl : Picker
+    {
+        public PickerControl()
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using Xamarin.Forms;
+
+namespace RenneDex.Controls
+{
+    public enum Progress { Previous, Current, Future }
+}

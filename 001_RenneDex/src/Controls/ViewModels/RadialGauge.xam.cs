@@ -1,0 +1,4 @@
+namespace RenneDex.Controls.ViewModels
+{
+    public enum SvgDataType { SvgImage, SvgPath }
+}

@@ -1,0 +1,76 @@
+#pragma warning disable
+using System.Collections.Generic;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using RenneDex.Controls;
+using RenneDex.DataAccess.Models;
+
+namespace RenneDex
+{
+	public partial class DataTemplatesResourceDictionary : global::Xamarin.Forms.ResourceDictionary
+	{
+		private static object FindResource(object[] parentValues, string key)
+		{
+			object value;
+			foreach (var parent in parentValues)
+			{
+				if (parent is ResourceDictionary dictionary && dictionary.TryGetValue(key, out value))
+					return value;
+				if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out value))
+					return value;
+			}
+			if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+				return value;
+			throw new KeyNotFoundException($"StaticResource not found for key {key}");
+		}
+
+		private sealed partial class DataTemplatesResourceDictionaryTypedMaker0
+		{
+			internal object LoadDataTemplate()
+			{
+				var markdownBody = new DefaultBranelinLabel();
+				var templatContent = new ContentView();
+				NameScope.SetNameScope(templatContent, new NameScope());
+				templatContent.Style = (Style)FindResource(parentValues, "BodyComponentStyle");
+				markdownBody.SetBinding(Label.TextProperty, new Binding(nameof(LocalizedTextComponent.Text), converter: (IValueConverter)FindResource(parentValues, "StringToMarkdownConverter")));
+				markdownBody.Style = (Style)FindResource(parentValues, "H3RegularStyle");
+				markdownBody.SetValue(DefaultBranelinLabel.AutoSizeTextProperty, false);
+				templatContent.Content = markdownBody;
+				return templatContent;
+			}
+		}
+
+		private sealed class DataTemplatesResourceDictionaryTypedMaker1
+		{
+			internal object[] parentValues;
+			internal DataTemplatesResourceDictionary root;
+
+			public DataTemplatesResourceDictionaryTypedMaker1()
+			{
+			}
+
+			internal object LoadDataTemplate()
+			{
+				var markdownBody = new DefaultBranelinLabel();
+				var templatContent = new ContentView();
+				NameScope.SetNameScope(templatContent, new NameScope());
+				templatContent.Style = (Style)FindResource(parentValues, "BodyComponentStyle");
+				markdownBody.SetBinding(Label.TextProperty, new Binding(nameof(LocalizedTextComponent.Text), converter: (IValueConverter)FindResource(parentValues, "StringToMarkdownConverter")));
+				markdownBody.Style = (Style)FindResource(parentValues, "H4RegularStyle");
+				markdownBody.SetValue(DefaultBranelinLabel.AutoSizeTextProperty, false);
+				templatContent.Content = markdownBody;
+				return templatContent;
+			}
+		}
+
+		private sealed partial class DataTemplatesResourceDictionaryTypedMaker2
+		{
+			internal object[] parentValues;
+			internal DataTemplatesResourceDictionary root;
+
+			public DataTemplatesResourceDictionaryTypedMaker2()
+			{
+			}
+		}
+	}
+}

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using Xamarin.Forms;
+
+namespace RenneDex
+{
+    public partial class DataTemplatesResourceDictionary : Xamarin.Forms.ResourceDictionary
+    {
+		private sealed partial class H1HeaderTemplate
+		{
+			internal object LoadDataTemplate()
+			{
+				return CreateHeaderView(parentValues, "H1BoldStyle");
+			}
+		}
+
+		private sealed class H2HeaderTemplate
+		{
+			internal object[] parentValues;
+
+			internal DataTemplatesResourceDictionary root;
+
+			public H2HeaderTemplate()
+			{
+			}
+
+			internal object LoadDataTemplate()
+			{
+				return CreateHeaderView(parentValues, "H2BoldStyle");
+			}
+		}
+
+		private sealed partial class ComponentTemplate
+		{
+			internal object[] parentValues;
+
+			internal DataTemplatesResourceDictionary root;
+
+			public ComponentTemplate()
+			{
+			}
+		}
+
+		private static ContentView CreateHeaderView(object[] parents, string labelStyleKey)
+		{
+			ContentView contentView = new ContentView();
+			contentView.Style = (Style)FindStaticResource(parents, "BodyHeaderComponentStyle");
+
+			Controls.DefaultBranelinLabel defaultBranelinLabel = new Controls.DefaultBranelinLabel();
+			IValueConverter converter = (IValueConverter)FindStaticResource(parents, "StringToMarkdownConverter");
+			defaultBranelinLabel.SetBinding(Label.TextProperty, new Binding("Text", converter: converter));
+			defaultBranelinLabel.Style = (Style)FindStaticResource(parents, labelStyleKey);
+			defaultBranelinLabel.SetValue(Controls.DefaultBranelinLabel.AutoSizeTextProperty, false);
+
+			contentView.Content = defaultBranelinLabel;
+			return contentView;
+		}
+
+		private static object FindStaticResource(object[] parents, string key)
+		{
+			if (parents != null)
+			{
+				foreach (object parent in parents)
+				{
+					if (parent is Xamarin.Forms.ResourceDictionary dictionary && dictionary.TryGetValue(key, out object value))
+					{
+						return value;
+					}
+				}
+			}
+
+			if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out object appValue))
+			{
+				return appValue;
+			}
+
+			throw new KeyNotFoundException("StaticResource not found for key " + key);
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace RenneDex.DeviceInterface
+{
+    public interface IDeviceSound
+    {
+        void PlaySound(string sound);
+        void StopSound();
+    }
+}

@@ -1,0 +1,7 @@
+namespace RenneDex.DeviceInterface
+{
+    public interface IQuitService
+    {
+        void QuitApp();
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace RenneDex.DeviceInterface
+{
+    public interface ISoundService
+    {
+        void PlaySound(string sound, EventHandler donePlaying = null);
+        void StopSound();
+    }
+}

@@ -1,0 +1,25 @@
+using Newtonsoft.Json;
+
+
+namespace RenneDex.Models.BranelinAPI
+{
+	[JsonObject]
+	public class AccessToken
+	{
+		[JsonProperty("access_token")]
+		public string? Accesstoken { get; set; }
+
+		[JsonProperty("token")]
+		public string? Token { get; set; }
+		
+		[JsonProperty("refresh_token")]
+		public string? RefreshToken { get; set; }
+
+		[JsonProperty("expires_in")]
+		public int? ExpiresIn { get; set; }
+
+		public int? StatusCode { get; set; }
+
+		public string? ExceptionMessage { get; set; }
+	}
+}

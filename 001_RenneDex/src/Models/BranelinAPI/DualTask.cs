@@ -1,0 +1,101 @@
+using System;
+
+using Newtonsoft.Json;
+
+namespace RenneDex.Models.BranelinAPI
+{
+    [JsonObject("dualTasks")]
+    public class DualTask
+    {
+        [JsonProperty("name")]
+        public string Name
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("dualTaskCode")]
+        public string DualTaskCode
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("challengeLevel1")]
+        public long? ChallengeLevel1
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("challengeLevel2")]
+        public long? ChallengeLevel2
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("challengeLevel3")]
+        public long? ChallengeLevel3
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("type")]
+        public string Type
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("challengeLevelText")]
+        public string ChallengeLevelText
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("favorite")]
+        public bool? Favorite 
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("category")]
+        public string Category 
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("promoted")]
+        public bool? Promoted 
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("enabled")]
+        public bool? Enabled 
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("highScore")]
+        public int? HighScore 
+        {
+            get;
+            set;
+        }
+
+        [JsonProperty("lifetimeScore")]
+        public int? LifetimeScore 
+        {
+            get;
+            set;
+        }
+    }
+}

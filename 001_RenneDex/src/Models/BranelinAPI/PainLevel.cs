@@ -1,0 +1,10 @@
+namespace RenneDex.Models.BranelinAPI
+{
+    public enum PainLevel
+    {
+        None,
+        Mild,
+        Moderate,
+        Severe
+    }
+}

@@ -1,0 +1,11 @@
+using SQLite;
+
+namespace RenneDex.Models.DB
+{
+    [Table("Version")]
+    public class VersionTable
+    {
+        [Column("version")]
+        public int Version { get; set; }
+    }
+}

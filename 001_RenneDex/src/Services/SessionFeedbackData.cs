@@ -1,0 +1,9 @@
+using RenneDex.Models.BranelinAPI;
+
+namespace RenneDex.Services
+{
+    public static class SessionFeedbackData
+    {
+        public static SessionFeedback SessionFeedback { get; set; }
+    }
+}

@@ -1,0 +1,142 @@
+using RenneDex.Controls;
+using RenneDex.DeviceInterface;
+using RenneDex.Models.BranelinAPI;
+using RenneDex.BranelinShared;
+using RenneDex.Services;
+using RenneDex.StateMachine.Training.Onboarding;
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Xamarin.Forms;
+
+namespace RenneDex.ViewModels.Training.Onboarding
+{
+    public class Day1InstructionsViewModel : ViewModel, IDisposable
+    {
+        #region Fields
+        private readonly TrainingIntroStateMachine _trainingIntroStateMachine;
+
+        private Exercise _exercise;
+        private string _instructionSvg;
+        #endregion
+
+        #region Events
+
+        #endregion
+
+        #region Bindable Properties
+        public Grid InstructionsLayout { get; set; }
+
+        #endregion
+
+        #region Constructors
+        public Day1InstructionsViewModel(BranelinCloudAPI branelinCloudApi, TrainingIntroStateMachine trainingIntroStateMachine) : base(branelinCloudApi)
+        {
+            _trainingIntroStateMachine = trainingIntroStateMachine;
+        }
+        #endregion
+
+        #region Methods
+
+        public async Task InitializeAsync(Exercise exercise)
+        {
+            Exercise = exercise;
+
+            InstructionSvg = await SVGServices.LoadFromResourceAsync("RenneDex.Graphics.PaperEdit.svg").ConfigureAwait(true);
+
+            string exerciseInstructions;
+            var dualTaskCode = exercise.DualTasks[0].DualTaskCode;
+            if (string.Equals(dualTaskCode, CognitiveTypeOddManOut, StringComparison.OrdinalIgnoreCase))
+            {
+                exerciseInstructions = Strings.AppResources.Onboarding_BrainGamePreview_Instruction_OddManOut;
+            }
+            else if (string.Equals(dualTaskCode, CognitiveTypeMatch, StringComparison.OrdinalIgnoreCase))
+            {
+                exerciseInstructions = Strings.AppResources.Onboarding_BrainGamePreview_Instruction_MatchingPairs;
+            }
+            else if (string.Equals(dualTaskCode, CognitiveTypeMath, StringComparison.OrdinalIgnoreCase))
+            {
+                exerciseInstructions = Strings.AppResources.Onboarding_BrainGamePreview_Instruction_Math;
+            }
+            else
+            {
+                exerciseInstructions = string.Empty;
+            }
+
+            var hints = exerciseInstructions.Split('|');
+
+            var resourceLoaded = Application.Current.Resources.TryGetValue("OnboardingDualTaskPreviewInstruction", out var resource);
+
+            if (resourceLoaded)
+            {
+                var instructionStyle = (Style)resource;
+
+                for (int i = 0; i < hints.Length; i++)
+                {
+                    var bulletLabel = new DefaultBranelinLabel
+                    {
+                        Style = instructionStyle,
+                        HorizontalOptions = LayoutOptions.Fill,
+                        HorizontalTextAlignment = TextAlignment.End,
+                        VerticalOptions = LayoutOptions.Fill,
+                        Text = $"{i+1}."
+                    };
+                    Grid.SetColumn(bulletLabel, 0);
+                    Grid.SetRow(bulletLabel, i);
+
+                    var instructionLabel = new DefaultBranelinLabel
+                    {
+                        Style = instructionStyle,
+                        HorizontalOptions = LayoutOptions.Fill,
+                        Text = hints[i]
+                    };
+                    Grid.SetColumn(instructionLabel, 1);
+                    Grid.SetRow(instructionLabel, i);
+
+                    InstructionsLayout.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                    InstructionsLayout.Children.Add(bulletLabel);
+                    InstructionsLayout.Children.Add(instructionLabel);
+                }
+            }
+
+            DependencyService.Get<ICleverTapService>().TrackEvent("Viewed Day 1 Game Instruction");
+        }
+
+        private async Task ContinueAsync()
+        {
+            DependencyService.Get<ICleverTapService>().TrackEvent("Tapped Day 1 Game Instruction Continue");
+            await _trainingIntroStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState, Exercise).ConfigureAwait(true);
+        }
+
+        #endregion
+
+        #region Binding Properties
+        public Exercise Exercise
+        {
+            get => _exercise;
+            private set => Set(ref _exercise, value);
+        }
+
+        public string InstructionSvg
+        {
+            get => _instructionSvg;
+            private set => Set(ref _instructionSvg, value);
+        }
+
+        public ICommand ContinueButtonCommand 
+            => new Command(async () => await ContinueAsync());
+        #endregion
+
+        #region IDisposable Support
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,16 @@
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using RenneDex.ViewModels;
+
+namespace RenneDex.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BalanceAssessmentView : ContentPage
+    {
+        public BalanceAssessmentView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using RenneDex.ViewModels.Bladder;
+using RenneDex.Resx;
+using Xamarin.Forms.Xaml;
+using Xamarin.Forms;
+
+namespace RenneDex.Views.Bladder
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [XamlFilePath("Views/Bladder/BladderAssessmentView.xaml")]
+    public partial class BladderAssessmentView : ContentPage
+    {
+    }
+}

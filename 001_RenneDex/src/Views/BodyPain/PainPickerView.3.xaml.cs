@@ -1,0 +1,18 @@
+using Xamarin.CommunityToolkit.ObjectModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using RenneDex.ViewModels;
+using Xamarin.Forms.Internals;
+
+namespace RenneDex.Views.BodyPain
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PainPickerView : ContentPage
+    {
+        public PainPickerView()
+        {
+            InitializeComponent();
+        }
+    }
+}

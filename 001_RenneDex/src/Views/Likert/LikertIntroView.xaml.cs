@@ -1,0 +1,20 @@
+using RenneDex.Controls;
+using RenneDex.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace RenneDex.Views.Likert
+{
+    [XamlFilePath("Views/Training/Likert/LikertIntroView.xaml")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LikertIntroView : ContentPage
+    {
+        public LikertIntroView()
+        {
+            InitializeComponent();
+            var viewModel = AutoFacResolver.Resolve<LikertViewModel>();
+            viewModel.SVGControl = svg;
+            BindingContext = viewModel;
+        }
+    }
+}

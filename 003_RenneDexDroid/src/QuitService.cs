@@ -1,0 +1,12 @@
+using RenneDex.DeviceInterface;
+
+namespace RenneDex.Droid
+{
+    public class QuitService : IQuitService
+    {
+        public void QuitApp()
+        {
+            MainActivity.ActivityContext.FinishAndRemoveTask();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Newtonsoft.Json;
+
+namespace RenneDex.DataAccess.Models
+{
+    [JsonObject("account")]
+    public class Account
+    {
+        [JsonProperty("userName")]
+        public string Username { get; set; }
+
+        [JsonProperty("email")]
+        public string Email { get; set; }
+
+        [JsonProperty("phoneNumber")]
+        public string Phone { get; set; }
+    }
+}
