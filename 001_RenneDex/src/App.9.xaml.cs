@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Appccelerate.StateMachine.AsyncMachines;
 using AppFramework.Services;
 using AppFramework.Services.BranelinCloudAPI;
 using RenneDex.AppTracking;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Appccelerate.StateMachine;
-using Appccelerate.StateMachine.AsyncMachines;
 using DevExpress.XamarinForms.Editors;
 using Flurl.Http;
 using RenneDex.AppTracking;

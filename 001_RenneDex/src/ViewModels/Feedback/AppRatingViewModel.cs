@@ -12,7 +12,6 @@ using System.Linq;
 using RenneDex.Models;
 using System.Threading.Tasks;
 using Appccelerate.StateMachine;
-using Appccelerate.StateMachine.Machine;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Essentials;

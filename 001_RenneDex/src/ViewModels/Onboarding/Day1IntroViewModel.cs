@@ -11,7 +11,6 @@
 using System;
 using System.Collections.Generic;
 using Appccelerate.StateMachine;
-using Appccelerate.StateMachine.Machine;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using Xamarin.Essentials;

@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Appccelerate.StateMachine.AsyncMachines;
 using RenneDex.Controls;
 using RenneDex.DataAccess.Models.Eligibility;
 using RenneDex.DataAccess.Services;

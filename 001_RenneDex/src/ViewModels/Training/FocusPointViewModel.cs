@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Appccelerate.StateMachine;
-using Appccelerate.StateMachine.Machine;
 using RenneDex.AppTracking;
 using RenneDex.Controls;
 using RenneDex.DataAccess.Enums;
