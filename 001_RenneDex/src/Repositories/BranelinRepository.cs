@@ -14,6 +14,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
+using Preferences = RenneDex.Models.DB.Preferences;
 using Xamarin.Forms;
 
 namespace RenneDex.Repositories

@@ -22,6 +22,7 @@ namespace RenneDex.ViewModels
     using Plugin.LocalNotifications;
     using Xamarin.Forms;
     using Xamarin.Essentials;
+    using Preferences = RenneDex.Models.DB.Preferences;
     using AppTracking;
     using static RenneDex.Services.FeatureFlagsStore;
     using DeviceInterface;
