@@ -19,7 +19,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RenneDex
 {
-    [XamlFilePath("App.xaml")]
     public partial class App : Application
     {
         public static string RudderStackTestWriteKey = "YOUR_RUDDERSTACK_TEST_WRITE_KEY";

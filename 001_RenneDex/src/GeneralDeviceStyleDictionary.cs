@@ -10,7 +10,6 @@ namespace RenneDex
     //https://docs.microsoft.com/en-us/xamarin/xamarin-forms/xaml/resource-dictionaries
     //https://docs.microsoft.com/en-us/xamarin/xamarin-forms/xaml/xaml-compilation?tabs=vswin
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("GeneralDeviceStyle.xaml")]
     public partial class GeneralDeviceStyleDictionary : ResourceDictionary
     {
         /// <summary>

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 namespace RenneDex
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePathAttribute("HDDeviceStyle.xaml")]
     public partial class HDDeviceStyleDictionary : global::Xamarin.Forms.ResourceDictionary
     {
         public HDDeviceStyleDictionary()

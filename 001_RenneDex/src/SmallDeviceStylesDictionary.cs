@@ -6,7 +6,7 @@ using Xamarin.Forms.Xaml;
 
 namespace RenneDex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile), XamlFilePath("SmallDeviceStyles.xaml")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SmallDeviceStylesDictionary : ResourceDictionary
     {
         /// <summary>

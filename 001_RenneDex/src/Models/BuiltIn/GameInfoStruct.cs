@@ -1,3 +1,5 @@
+using Xamarin.Forms;
+
 namespace RenneDex.Models.BuiltIn
 {
     public struct GameInfoStruct
@@ -7,5 +9,10 @@ namespace RenneDex.Models.BuiltIn
         public string HighScore { get; set; }
         public int Count { get; set; }
         public bool New { get; set; }
+        public string DifficultyTitle { get; set; }
+        public string HighScoreTitle { get; set; }
+        public string NewOrLocked { get; set; }
+        public Style NewOrLockedStyle { get; set; }
+        public Color NewOrLockedBorder { get; set; }
     }
 }
