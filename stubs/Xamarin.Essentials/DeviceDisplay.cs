@@ -1,11 +1,11 @@
 // Stand-in for Xamarin.Essentials.DeviceDisplay and DisplayInfo: the phone's screen, a 1080 x 2340 pixel
-// portrait display at density 2.75 (about 393 x 851 device-independent units); KeepScreenOn is kept
-// for the host to show.
+// portrait display at density 2.625 (about 411 x 891 device-independent units, the size the Forms
+// platform lays pages out at); KeepScreenOn is kept for the host to show.
 namespace Xamarin.Essentials
 {
     public static class DeviceDisplay
     {
-        public static DisplayInfo MainDisplayInfo { get; } = new DisplayInfo(1080, 2340, 2.75);
+        public static DisplayInfo MainDisplayInfo { get; } = new DisplayInfo(1080, 2340, 2.625);
 
         public static bool KeepScreenOn { get; set; }
     }
