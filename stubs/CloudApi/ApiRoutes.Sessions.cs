@@ -15,6 +15,9 @@ namespace RenneDex.CloudApi
 {
     public partial class ApiRoutes
     {
+        /// <summary>The code the app posts its rating question under.</summary>
+        private const string NpsSurveyCode = "MES_NPS_01";
+
         /// <summary>Today's open session of the program, else a new one on the plan due now.</summary>
         private SessionRecord CurrentSession(UserRecord user, string program)
         {
@@ -64,9 +67,11 @@ namespace RenneDex.CloudApi
             return session;
         }
 
-        private (SessionRecord Record, IResult Error) SessionFor(UserRecord user, Guid? sessionId)
+        /// <summary>The session a post belongs to: by its id, else by its plan part (bladder posts carry only that).</summary>
+        private (SessionRecord Record, IResult Error) SessionFor(UserRecord user, Guid? sessionId, Guid? planPartId = null)
         {
-            var record = user.Sessions.FirstOrDefault(s => s.Session.SessionId == sessionId);
+            var record = user.Sessions.FirstOrDefault(s => s.Session.SessionId == sessionId)
+                         ?? user.Sessions.FirstOrDefault(s => planPartId != Guid.Empty && s.Session.PlanParts.Any(p => p.Id == planPartId));
             if (record == null)
             {
                 return (null, Results.NotFound());
@@ -103,11 +108,13 @@ namespace RenneDex.CloudApi
             Func<HttpContext, UserRecord, Task<IResult>> postExercise = async (context, user) =>
             {
                 var exercise = await Body<BranelinSessionExercise>(context);
-                var (record, error) = SessionFor(user, exercise?.BranelinSessionId);
+                var (record, error) = SessionFor(user, exercise?.BranelinSessionId, exercise?.BranelinSessionPlanPartId);
                 if (error != null)
                 {
                     return error;
                 }
+
+                exercise.BranelinSessionId = record.Session.SessionId;
 
                 var best = user.Sessions.SelectMany(s => s.Session.Exercises).Where(e => e.CognitiveCode != null && e.CognitiveCode == exercise.CognitiveCode)
                                .Select(e => e.GameScore ?? 0).DefaultIfEmpty(-1).Max();
@@ -142,7 +149,7 @@ namespace RenneDex.CloudApi
             Me(app, "POST", "Me/BranelinSessions/CheckIn", async (context, user) =>
             {
                 var checkIn = await Body<BranelinSessionCheckIn>(context);
-                var (record, error) = SessionFor(user, checkIn?.BranelinSessionId);
+                var (record, error) = SessionFor(user, checkIn?.BranelinSessionId, checkIn?.BranelinSessionPlanPartId);
                 if (error != null)
                 {
                     return error;
@@ -156,7 +163,7 @@ namespace RenneDex.CloudApi
                 return Json(PartResponse(blurb, SessionDoneBlurb(user, record)));
             });
 
-            // A survey may stand outside a session (the app-rating question).
+            // A survey outside the plan (the app-rating question) may come with no session or a closed one.
             Me(app, "POST", "Me/BranelinSessions/Survey", async (context, user) =>
             {
                 var survey = await Body<BranelinSessionSurvey>(context);
@@ -166,10 +173,10 @@ namespace RenneDex.CloudApi
                 }
 
                 SessionRecord record = null;
-                if (survey.BranelinSessionId != null)
+                if (survey.BranelinSessionPlanPartId is { } part && part != Guid.Empty)
                 {
                     IResult error;
-                    (record, error) = SessionFor(user, survey.BranelinSessionId);
+                    (record, error) = SessionFor(user, survey.BranelinSessionId, part);
                     if (error != null)
                     {
                         return error;
@@ -202,7 +209,7 @@ namespace RenneDex.CloudApi
                 return Json(new BranelinSessionFeedbackResponse
                 {
                     BlurbModels = blurbs.Where(b => b != null).ToList(),
-                    IsPostFeedBackNPSRequestEnabled = record.Program == BalanceProgram && withFeedback == 3 && !user.Surveys.Any(s => s.SurveyCode == "NPS")
+                    IsPostFeedBackNPSRequestEnabled = record.Program == BalanceProgram && withFeedback == 3 && !user.Surveys.Any(s => s.SurveyCode == NpsSurveyCode)
                 });
             };
             Me(app, "POST", "Me/BranelinSessions/SessionFeedback", postFeedback);
