@@ -62,14 +62,12 @@ namespace RenneDex.CloudApi
             session ??= OpenSessionToday(user, program);
             var code = session?.Session.TrainingLevelCode ?? LevelCodeOf(user, program);
             var level = Clone(LevelsOf(program).First(l => l.TrainingLevelCode == code));
-            if (session != null)
+            level.Exercises = level.Exercises.Where(e => session?.Session.PlanParts.Any(p => p.ActivityCode == e.ExerciseCode) ?? IsDue(user, e.ExerciseCode))
+                                   .OrderBy(e => e.SortIndex).ToList();
+            // The app walks a plan by sort index from 0 (its current exercise is the one whose index it counts to).
+            for (var i = 0; i < level.Exercises.Count; i++)
             {
-                var planned = session.Session.PlanParts.Select(p => p.ActivityCode).ToList();
-                level.Exercises = level.Exercises.Where(e => planned.Contains(e.ExerciseCode)).ToList();
-            }
-            else
-            {
-                level.Exercises = level.Exercises.Where(e => IsDue(user, e.ExerciseCode)).ToList();
+                level.Exercises[i].SortIndex = i;
             }
 
             foreach (var exercise in level.Exercises)
