@@ -8,6 +8,8 @@ using NotificationResult = RenneDex.DeviceInterface.INotificationPermissionServi
 using Android.Graphics.Drawables;
 using Android.App;
 
+[assembly: Xamarin.Forms.Dependency(typeof(RenneDex.Droid.NotificationPermissionService))]
+
 namespace RenneDex.Droid
 {
     public class NotificationPermissionService : INotificationPermissionService

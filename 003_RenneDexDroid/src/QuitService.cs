@@ -1,5 +1,7 @@
 using RenneDex.DeviceInterface;
 
+[assembly: Xamarin.Forms.Dependency(typeof(RenneDex.Droid.QuitService))]
+
 namespace RenneDex.Droid
 {
     public class QuitService : IQuitService

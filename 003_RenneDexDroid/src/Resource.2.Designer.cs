@@ -3,7 +3,6 @@ namespace RenneDex.Droid
     /// <summary>
     /// Auto-generated resources
     /// </summary>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.1.111")]
     public partial class Resource
     {
         /// <summary>

@@ -5,6 +5,38 @@ namespace RenneDex.Droid {
     
     public partial class Resource {
         
+        public partial class Layout {
+            
+            // aapt resource value: 0x7f0c0000
+            public const int Tabbar = 2131492864;
+            
+            // aapt resource value: 0x7f0c0001
+            public const int Toolbar = 2131492865;
+            
+            static Layout() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Layout() {
+            }
+        }
+        
+        public partial class Mipmap {
+            
+            // aapt resource value: 0x7f0e0000
+            public const int down_arrow_24_idle_15_7_dp = 2131623936;
+            
+            // aapt resource value: 0x7f0e0001
+            public const int icon = 2131623937;
+            
+            static Mipmap() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Mipmap() {
+            }
+        }
+        
         public partial class Styleable {
             
             private Styleable() {

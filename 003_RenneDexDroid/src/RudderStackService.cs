@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 
 #pragma warning disable 1998
 
+[assembly: Xamarin.Forms.Dependency(typeof(RenneDex.Droid.RudderStackService))]
+
 namespace RenneDex.Droid
 {
     public class RudderStackService : IRudderStackService

@@ -4,6 +4,8 @@ using RenneDex.DeviceInterface;
 using System;
 using System.IO;
 
+[assembly: Xamarin.Forms.Dependency(typeof(RenneDex.Droid.SoundPlayer))]
+
 namespace RenneDex.Droid
 {
     public class SoundPlayer : IDeviceSound

@@ -4,7 +4,9 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-namespace RenneDex.Droid
+[assembly: Xamarin.Forms.Dependency(typeof(RenneDex.Droid.Services.StatusBar))]
+
+namespace RenneDex.Droid.Services
 {
     public class StatusBar : IStatusBar
     {

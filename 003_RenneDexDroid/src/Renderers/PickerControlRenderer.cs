@@ -2,6 +2,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Content.Res;
 
+[assembly: ExportRenderer(typeof(RenneDex.Controls.PickerControl), typeof(RenneDex.Droid.Renderers.PickerControlRenderer))]
+
 namespace RenneDex.Droid.Renderers
 {
     public class PickerControlRenderer : PickerRenderer

@@ -9,6 +9,8 @@ using Android.OS;
 using AndroidX.Core.App;
 using Android.App;
 
+[assembly: Xamarin.Forms.Dependency(typeof(RenneDex.Droid.Services.CleverTapService))]
+
 namespace RenneDex.Droid.Services
 {
     public class CleverTapService : ICleverTapService

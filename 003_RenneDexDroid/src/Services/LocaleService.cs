@@ -6,6 +6,8 @@ using Java.Text;
 using Java.Util;
 using RenneDex.DeviceInterface;
 
+[assembly: Xamarin.Forms.Dependency(typeof(RenneDex.Droid.Services.LocaleService))]
+
 namespace RenneDex.Droid.Services
 {
     public class LocaleService : ILocaleService
