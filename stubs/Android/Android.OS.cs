@@ -150,11 +150,27 @@ namespace Android.OS
             return task.Result;
         }
 
-        /// <summary>Lets time pass on the phone's clock and runs what falls due on the loop.</summary>
+        /// <summary>Lets time pass on the phone's clock, running on the loop what falls due, in time order.</summary>
         public int Advance(TimeSpan time)
         {
-            SystemClock.Advance(time);
-            return Pump();
+            var end = SystemClock.UptimeMillis() + (long)time.TotalMilliseconds;
+            var ran = Pump();
+            while (true)
+            {
+                long next;
+                lock (queue)
+                {
+                    next = queue.Count == 0 ? long.MaxValue : queue.Min(m => m.due);
+                }
+                var now = SystemClock.UptimeMillis();
+                if (next > end)
+                {
+                    SystemClock.Advance(TimeSpan.FromMilliseconds(Math.Max(0, end - now)));
+                    return ran + Pump();
+                }
+                SystemClock.Advance(TimeSpan.FromMilliseconds(Math.Max(0, next - now)));
+                ran += Pump();
+            }
         }
 
         private sealed class LooperSynchronizationContext : SynchronizationContext

@@ -123,6 +123,11 @@ namespace Xamarin.Forms.Platform.Android
         public static List<Uri> OpenedUris { get; } = new List<Uri>();
         public static bool QuitRequested { get; internal set; }
 
+        private static readonly HeadlessPlatform NativeViews = new HeadlessPlatform();
+
+        /// <summary>Puts the app on the screen: its main page, or the modal page on top, fills the screen, and inside
+        /// it the current page of each navigation, tab and flyout page; each page appears and disappears as it is
+        /// shown and left. Every view added is given its native side, so it measures and lays out.</summary>
         internal static void Show(Xamarin.Forms.Application application)
         {
             Page shown = null;
@@ -130,9 +135,10 @@ namespace Xamarin.Forms.Platform.Android
             {
                 shown?.SendDisappearing();
                 shown = application.MainPage;
-                LayOut(shown);
+                Attach(shown, FullScreen);
                 shown?.SendAppearing();
             }
+            application.DescendantAdded += (s, e) => Enable(e.Element);
             application.PropertyChanged += (s, e) =>
             {
                 if (e.PropertyName == nameof(Xamarin.Forms.Application.MainPage))
@@ -140,13 +146,60 @@ namespace Xamarin.Forms.Platform.Android
                     ShowMainPage();
                 }
             };
-            application.ModalPushed += (s, e) => { LayOut(e.Modal); e.Modal.SendAppearing(); };
+            application.ModalPushed += (s, e) => { Attach(e.Modal, FullScreen); e.Modal.SendAppearing(); };
             application.ModalPopped += (s, e) => e.Modal.SendDisappearing();
             ShowMainPage();
         }
 
-        private static void LayOut(Page page)
-            => page?.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+        private static Rectangle FullScreen => new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
+
+        private static void Enable(Element element)
+        {
+            if (element is VisualElement view)
+            {
+                view.Platform = NativeViews;
+                view.IsPlatformEnabled = true;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                Enable(child);
+            }
+        }
+
+        private static void Attach(Page page, Rectangle bounds)
+        {
+            if (page == null)
+            {
+                return;
+            }
+            Enable(page);
+            page.Layout(bounds);
+            string child = page is NavigationPage || page is TabbedPage || page is CarouselPage ? "CurrentPage" : page is FlyoutPage ? "Detail" : null;
+            if (child == null)
+            {
+                return;
+            }
+            Page Current() => page is FlyoutPage flyout ? flyout.Detail : (Page)page.GetType().GetProperty(child).GetValue(page);
+            Rectangle Inner() => page is NavigationPage && NavigationPage.GetHasNavigationBar(Current())
+                ? new Rectangle(bounds.X, bounds.Y + 56, bounds.Width, bounds.Height - 56)
+                : bounds;
+            page.PropertyChanging += (s, e) =>
+            {
+                if (e.PropertyName == child)
+                {
+                    Current()?.SendDisappearing();
+                }
+            };
+            page.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == child)
+                {
+                    Attach(Current(), Inner());
+                    Current()?.SendAppearing();
+                }
+            };
+            Attach(Current(), Inner());
+        }
 
         /// <summary>Creates the native view for an element, through the renderer registered for its type.</summary>
         public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, global::Android.Content.Context context)
@@ -156,6 +209,12 @@ namespace Xamarin.Forms.Platform.Android
             renderer.SetElement(element);
             return renderer;
         }
+    }
+
+    internal sealed class HeadlessPlatform : IPlatform
+    {
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
+            => Device.PlatformServices.GetNativeSize(view, widthConstraint, heightConstraint);
     }
 
     public interface IVisualElementRenderer : IRegisterable
@@ -246,11 +305,14 @@ namespace Xamarin.Forms.Platform.Android
         protected override void EnableTimer()
         {
             enabled = true;
+            var last = SystemClock.UptimeMillis();
             void Tick()
             {
                 if (enabled)
                 {
-                    SendSignals();
+                    var now = SystemClock.UptimeMillis();
+                    SendSignals((int)(now - last));
+                    last = now;
                     Looper.MainLooper.Post(Tick, 16);
                 }
             }
