@@ -115,14 +115,18 @@ namespace Android.App
         public static Application Instance => instance ??= new Application();
         public static Context Context => Instance;
 
-        /// <summary>Starts a fresh phone with the app installed (tests): nothing posted, scheduled or granted.</summary>
-        public static Application Reset(string assetsFolder = null)
+        /// <summary>The setting naming the app's data folder on this machine (shared with the Essentials stand-in).</summary>
+        public const string DataFolderSetting = "RENNEDEX_DATA_DIR";
+
+        /// <summary>Starts a fresh phone with the app installed (tests): nothing posted, scheduled or granted; the app's
+        /// files in the data folder given, when one is.</summary>
+        public static Application Reset(string dataFolder = null)
         {
-            instance = new Application();
-            if (assetsFolder != null)
+            if (dataFolder != null)
             {
-                instance.AppAssets.Root = assetsFolder;
+                Environment.SetEnvironmentVariable(DataFolderSetting, dataFolder);
             }
+            instance = new Application();
             return instance;
         }
 
@@ -133,6 +137,14 @@ namespace Android.App
             Services[JobSchedulerService] = JobScheduler;
             Services[PowerService] = PowerManager;
             Services[AccessibilityService] = AccessibilityManager;
+
+            // The app's files (Environment.SpecialFolder.ApplicationData) live in its data folder.
+            var dataFolder = Environment.GetEnvironmentVariable(DataFolderSetting);
+            if (!string.IsNullOrEmpty(dataFolder))
+            {
+                Directory.CreateDirectory(dataFolder);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", dataFolder);
+            }
         }
 
         public Configuration Configuration { get; } = new Configuration();
