@@ -59,6 +59,20 @@ namespace RenneDex.Tests.Droid
         }
 
         [Fact]
+        public void GameSoundPlaysFromTheAppsSoundAssets()
+        {
+            StartForms();
+            Android.Media.MediaPlayer.Played.Clear();
+
+            var sound = DependencyService.Get<IDeviceSound>(DependencyFetchTarget.NewInstance);
+            sound.PlaySound("Ding.mp3");
+            sound.PlaySound("NoSuchSound.mp3");
+
+            var played = Assert.Single(Android.Media.MediaPlayer.Played);
+            Assert.EndsWith("Assets/Sounds/Ding.mp3", played);
+        }
+
+        [Fact]
         public void PickerControlGetsTheAppsRendererWithItsArrow()
         {
             var activity = StartForms();
