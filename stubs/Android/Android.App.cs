@@ -173,7 +173,41 @@ namespace Android.App
         public Func<string, bool> UserGrants { get; set; } = permission => true;
         public List<string[]> PermissionRequests { get; } = new List<string[]>();
 
-        public override void StartActivity(Intent intent) => StartedActivities.Add(intent);
+        /// <summary>The OS starts the activity later, on the main loop.</summary>
+        public override void StartActivity(Intent intent)
+        {
+            StartedActivities.Add(intent);
+            Looper.MainLooper.Post(() => Open(intent));
+        }
+
+        /// <summary>Starts the app's activity that the intent names or whose intent filter takes it (an intent for
+        /// another app, such as a web page, is only recorded). A single-top activity already in front gets the
+        /// intent as a new one; an activity that keeps no history is finished when another comes in front.</summary>
+        private void Open(Intent intent)
+        {
+            var type = intent.Component ?? ComponentTypes().FirstOrDefault(t =>
+                typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Takes(intent)));
+            if (type == null)
+            {
+                return;
+            }
+            var current = CurrentActivity;
+            if (current != null && current.GetType() == type
+                && (type.GetCustomAttribute<ActivityAttribute>()?.LaunchMode == LaunchMode.SingleTop || intent.Flags.HasFlag(ActivityFlags.SingleTop)))
+            {
+                current.DeliverNewIntent(intent);
+                return;
+            }
+            if (current != null)
+            {
+                current.Pause();
+                if (current.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true)
+                {
+                    current.Finish();
+                }
+            }
+            Activity.Launch(type, intent);
+        }
 
         internal void OnActivityFinished(Activity activity)
         {
@@ -258,6 +292,15 @@ namespace Android.App
         public string DataHost { get; set; }
         public string DataPathPrefix { get; set; }
         public bool AutoVerify { get; set; }
+
+        internal bool Takes(Intent intent)
+        {
+            var data = intent.Data;
+            return Actions.Contains(intent.Action)
+                && (DataScheme == null || data?.Scheme == DataScheme)
+                && (DataHost == null || (data != null && (DataHost.StartsWith("*.") ? data.Host.EndsWith(DataHost.Substring(1)) : data.Host == DataHost)))
+                && (DataPathPrefix == null || data?.Path.StartsWith(DataPathPrefix) == true);
+        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
