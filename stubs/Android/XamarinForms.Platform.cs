@@ -41,6 +41,7 @@ namespace Xamarin.Forms
             if (!registered)
             {
                 registered = true;
+                LoadAppAssemblies(activity.GetType().Assembly, new HashSet<string>());
                 DependencyService.Register<ISystemResourcesProvider, HeadlessSystemResourcesProvider>();
                 Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
                 MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Forms), Page.AlertSignalName, (page, args) => Platform.Android.Platform.Alerts.Add(args));
@@ -48,6 +49,21 @@ namespace Xamarin.Forms
                 MessagingCenter.Subscribe<Page, PromptArguments>(typeof(Forms), Page.PromptSignalName, (page, args) => Platform.Android.Platform.Prompts.Add(args));
             }
             IsInitialized = true;
+        }
+
+        // As on the phone, all the app's assemblies are loaded when it starts, so Forms finds their registrations.
+        private static void LoadAppAssemblies(Assembly assembly, HashSet<string> seen)
+        {
+            foreach (var name in assembly.GetReferencedAssemblies().Where(n => !n.Name.StartsWith("System") && !n.Name.StartsWith("Microsoft") && seen.Add(n.Name)))
+            {
+                try
+                {
+                    LoadAppAssemblies(Assembly.Load(name), seen);
+                }
+                catch (IOException)
+                {
+                }
+            }
         }
     }
 
