@@ -60,7 +60,6 @@ using System.Runtime.ExceptionServices;
 using RenneDex.Views.Bladder;
 using RenneDex.ViewModels.Bladder;
 using RenneDex.StateMachine.Bladder;
-using Markdown.Xaml.Parsers;
 
 namespace RenneDex {
     public partial class App : Application {

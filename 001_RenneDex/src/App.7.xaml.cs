@@ -36,7 +36,6 @@ using Microsoft.AppCenter.Crashes;
 using RenneDex.Extensions;
 using RenneDex.Models.DTO;
 using RenneDex.Services.BranelinCloudAPI;
-using XF.MarkdownRenderer.Services;
 using RenneDex.Utilities;
 using RenneDex.Models.Local;
 using RenneDex.BranelinShared.Balance;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Appccelerate.StateMachine.AsyncMachines;
-using AppFramework.Services;
-using AppFramework.Services.BranelinCloudAPI;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess;
 using RenneDex.DataAccess.Models;
@@ -13,8 +11,6 @@ using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Utilities;
 using RenneDex.ViewModels;
-using Rudder.MAUI.BuilderOptions;
-using Rudder.MAUI.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -16,7 +16,6 @@ using Appccelerate.StateMachine;
 using HtmlAgilityPack;
 using Markdig;
 using Markdig.Renderers;
-using MicroMvvm;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Services;
 using RenneDex.Services;

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using RenneDex.Extensions;
 using static RenneDex.ViewModels.Bladder.CustomIrritantTestLessonStepViewModel;
-using XF.Extensions;
 
 namespace RenneDex.Views.Bladder
 {

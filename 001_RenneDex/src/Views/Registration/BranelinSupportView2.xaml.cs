@@ -1,7 +1,5 @@
 using RenneDex.Services;
 using RenneDex.ViewModels.Registration;
-using Rg.Plugins.Popup.Events;
-using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
