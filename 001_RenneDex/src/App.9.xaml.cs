@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppFramework.Services;
-using AppFramework.Services.BranelinCloudAPI;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess;
 using RenneDex.DataAccess.Models;
@@ -12,8 +10,6 @@ using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Utilities;
 using RenneDex.ViewModels;
-using Rudder.MAUI.BuilderOptions;
-using Rudder.MAUI.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
