@@ -8,20 +8,9 @@ using RenneDex.AppTracking.AppCenter;
 
 using RenneDex.Views;
 using RenneDex.Models;
-using RenneDex.Services.Transactions;
 using RenneDex.Services;
-using RenneDex.TestProvider;
-using RenneDex.Subviews;
-using RenneDex.AppInsightsReport;
-using RenneDex.Analytics;
-using RenneDex.Business.Transactions;
-using RenneDex.Business;
-using RenneDex.Business.Transactions.Requests;
-using RenneDex.DataAccess.DataStore;
 using AppTrackingBase = RenneDex.AppTracking.AppTracking;
 using Xamarin.CommunityToolkit.UI.Views;
-using RenneDex.AccessControl;
-using RenneDex.DataAccess.DataStore.UserDataStore;
 using RenneDex.ViewModels;
 using Xamarin.Forms.Internals;
 

@@ -14,7 +14,6 @@ using RenneDex.Models;
 using RenneDex.StateMachine.SessionFeedback;
 using Appccelerate.StateMachine;
 using RenneDex.DataAccess.Models;
-using RenneDex.Constants;
 using RenneDex.Utilities;
 using RenneDex.StateMachine.Feedback;
 using RenneDex.BranelinShared;

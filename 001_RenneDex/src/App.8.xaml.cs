@@ -19,7 +19,6 @@ using RenneDex.ViewModels.Feedback;
 using RenneDex.ViewModels.Registration;
 using RenneDex.Views;
 using RenneDex.Views.BodyPain;
-using RenneDex.Views.Bladder.Training.Onboarding;
 using RenneDex.Views.Feedback;
 using RenneDex.Views.Menu;
 using RenneDex.Views.Onboarding;
@@ -30,7 +29,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using RenneDex.Views.Games;
 using Xamarin.Forms;
 
 

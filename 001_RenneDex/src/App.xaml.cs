@@ -6,15 +6,12 @@ using DevExpress.XamarinForms.Editors;
 using Flurl.Http;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess.Models;
-using RenneDex.DataAccess.Models.Checkins;
 using RenneDex.DataAccess.Services;
 using RenneDex.Extensions;
-using RenneDex.Helpers;
 using RenneDex.Models;
 using RenneDex.Repositories;
 using RenneDex.Services;
 using RenneDex.StateMachine;
-using RenneDex.Themes;
 using RenneDex.ViewModels;
 using RenneDex.ViewModels.Menu;
 using RenneDex.ViewModels.Registration;
@@ -184,7 +181,10 @@ namespace RenneDex
 
         #endregion
 
-        public string AnonymousId => TrackHelpers.GetAnonymousUserId();
+        // Set once by the constructor from the event service's anonymous id (the install's id).
+        public string AnonymousId { get; }
+
+        public string GetDeviceId => AnonymousId;
 
         public Guid AnonymousUserCentId { get; }
     }

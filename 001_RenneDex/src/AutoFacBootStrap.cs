@@ -9,6 +9,7 @@ using Xamarin.Forms;
 using RenneDex.ViewModels;
 using RenneDex.AppTracking;
 using RenneDex.Directors.Training;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex
 {

@@ -55,7 +55,8 @@ namespace RenneDex.BranelinShared
             IntroToBranelin,
             LaunchpadSettings,
             BalanceTrainingSettings,
-            BladderTrainingSettings
+            BladderTrainingSettings,
+            Invalid
         }
     }
 }

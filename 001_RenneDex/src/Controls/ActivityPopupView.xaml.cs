@@ -65,10 +65,10 @@ namespace RenneDex.Controls
                 TextFrame.Opacity = 0.9;
             }
         }
-        public void SetText(bool showBackSplash = false, bool opaqueBackground = false)
+        public void SetText(bool showBackSplash = false, bool opaqueBackground = false, string message = null)
         {
             _showBackSplash = showBackSplash;      
-            this.ActivityLabel.Text = Strings.AppResources.LoadingScreenText;
+            this.ActivityLabel.Text = message ?? Strings.AppResources.LoadingScreenText;
             _opaqueBackground = opaqueBackground;
         }
 

@@ -3,7 +3,6 @@ using RenneDex.Models;
 using RenneDex.Models.DB;
 using RenneDex.Models.BranelinAPI;
 using RenneDex.Services;
-using RenneDex.Services.Model;
 using RenneDex.Strings;
 using Newtonsoft.Json;
 using SQLite;
@@ -570,6 +569,28 @@ namespace RenneDex.Repositories
                 return;
             await CreateConnection();
             await this._connection.InsertOrReplaceAsync(branelinAnimation);
+        }
+
+        public async Task<List<BranelinAnimations>> GetAllAnimationsAsync()
+        {
+            await CreateConnection();
+            return await _connection.Table<BranelinAnimations>().ToListAsync();
+        }
+
+        /// <summary>
+        /// Stores the given animations over the ones kept; returns how many were stored.
+        /// </summary>
+        public async Task<int> UpdateAllAnimationsAsync(IList<BranelinAnimations> animations)
+        {
+            if (animations is null || animations.Count == 0)
+                return 0;
+            await CreateConnection();
+            int count = 0;
+            foreach (var animation in animations)
+            {
+                count += await this._connection.InsertOrReplaceAsync(animation);
+            }
+            return count;
         }
 
         public async Task<BranelinAnimations> GetAnimationAsync(string id)

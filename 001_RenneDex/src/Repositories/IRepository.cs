@@ -27,5 +27,8 @@ namespace RenneDex.Repositories
         Task<Dictionary<DualTasksWithContent, List<CognitiveTriviaItemModel>>> GetDualTaskInfo(string dualTaskCode);
 
         Task InsertDualTaskInfo(DualTasksWithContent dualTasks, List<CognitiveTriviaItemModel> cognitive);
+
+        Task<List<BranelinAnimations>> GetAllAnimationsAsync();
+        Task<int> UpdateAllAnimationsAsync(IList<BranelinAnimations> animations);
     }
 }

@@ -54,5 +54,11 @@ namespace RenneDex.Services
         {
             _rudderStackService.SetCurrentUser(userId);
         }
+
+        // Errors are not analytics events: they go to the debug (crash) service.
+        public void TrackError(Exception ex, Dictionary<string, string> properties)
+        {
+            AutoFacResolver.Resolve<IDebugService>().TrackError(ex, properties);
+        }
     }
 }

@@ -65,6 +65,37 @@ namespace RenneDex.Services
             Grey = 1,
             Black = 2,
             Error = 3,
+            // The app may run as it is.
+            OK = White,
+        }
+
+        /// <summary>
+        /// What the sign-in screens do with an e-mail address, read from the eligibility check.
+        /// </summary>
+        public enum UserLookupResult
+        {
+            NewUser,
+            ReturningUser,
+            UnenrolledUser,
+            EnrolledUser,
+        }
+
+        public static UserLookupResult ToUserLookupResult(EligibilityCheckResponse response)
+        {
+            switch (response?.MatchType)
+            {
+                case UserEligibilityMatchType.Normal:
+                    return UserLookupResult.ReturningUser;
+                case UserEligibilityMatchType.Confirmed:
+                case UserEligibilityMatchType.Preliminary:
+                case UserEligibilityMatchType.Multiple:
+                    return UserLookupResult.EnrolledUser;
+                case UserEligibilityMatchType.None:
+                case UserEligibilityMatchType.Mismatch:
+                    return UserLookupResult.UnenrolledUser;
+                default:
+                    return UserLookupResult.NewUser;
+            }
         }
 
         public enum Gender
@@ -73,6 +104,10 @@ namespace RenneDex.Services
             Female = 1,
             Male = 2,
             GenderDiverse = 3,
+            Rather_not_say = 4,
+            // Not yet chosen: the same as Undefined.
+            Unspecified = Undefined,
+            Undeclared = Undefined,
         }
     }
 }

@@ -15,9 +15,7 @@ using RenneDex.AppTracking;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Models.FeatureHighlight;
 using RenneDex.DataAccess.Services;
-using RenneDex.DataAccess.Serializing;
 using RenneDex.Models.BranelinAPI;
-using RenneDex.Services.Logging;
 using RenneDex.Services.Polly;
 
 namespace RenneDex.Services
@@ -89,6 +87,41 @@ namespace RenneDex.Services
                     var errors = new Dictionary<string, string>()
                     {
                         { "HttpService", "In App Checkpoint" }
+                    };
+                    _debugService.TrackError(ex, errors);
+                }
+            }
+        }
+
+        /// <summary>
+        /// As PostInAppCheckpointAsync, for a user who has no account yet: the install's id stands
+        /// for the user.
+        /// </summary>
+        public async Task PostInAppAnonymousCheckpointAsync(string deviceId, string checkpoint, string note = null)
+        {
+            if (!string.IsNullOrEmpty(deviceId) && !string.IsNullOrEmpty(checkpoint))
+            {
+                var url = new Url(ApiServerUrl).AppendPathSegments("EligibilityFlow", "Anonymous", deviceId, "Checkpoint");
+                try
+                {
+                    var request = new
+                    {
+                        checkpoint,
+                        note = note ?? string.Empty
+                    };
+
+                    _request.Url = url;
+                    await _request
+                        .WithHeader("Accept", "application/json")
+                        .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
+                        .PostJsonAsync(request)
+                        .ConfigureAwait(true);
+                }
+                catch (Exception ex)
+                {
+                    var errors = new Dictionary<string, string>()
+                    {
+                        { "HttpService", "In App Anonymous Checkpoint" }
                     };
                     _debugService.TrackError(ex, errors);
                 }

@@ -380,6 +380,49 @@ namespace RenneDex.Services
             return string.Empty;
         }
 
+        /// <summary>
+        /// Sends the id and version of each animation kept on the phone; the server answers with
+        /// the animations that have a newer version.
+        /// </summary>
+        public async Task<List<RenneDex.Models.DB.BranelinAnimations>> RequestAnimationUpdatesAsync(IList<RenneDex.Models.DB.BranelinAnimations> animations)
+        {
+            var updates = new List<RenneDex.Models.DB.BranelinAnimations>();
+            if (animations == null || animations.Count == 0)
+            {
+                return updates;
+            }
+
+            Url url = new Url(ApiServerUrl).AppendPathSegments("ExerciseMedia", "Updates");
+
+            try
+            {
+                var request = new List<object>();
+                foreach (var animation in animations)
+                {
+                    request.Add(new { id = animation.Id, svgVersion = animation.SvgVersion });
+                }
+
+                return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
+                    async context =>
+                    {
+                        _request.Url = url;
+
+                        return await _request.WithHeader("Accept", "application/json")
+                            .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
+                            .WithOAuthBearerToken(_dataCache.Token)
+                            .PostJsonAsync(request)
+                            .ReceiveJson<List<RenneDex.Models.DB.BranelinAnimations>>() ?? updates;
+                    }, new Context().AddEventService(_debugService).AddDataCache(_dataCache));
+            }
+            catch (Exception ex)
+            {
+                _debugService.TrackError(ex,
+                    new Dictionary<string, string> { { "HttpService", "RequestAnimationUpdates" }, { "USERID", _dataCache.Me?.Id } });
+            }
+
+            return updates;
+        }
+
         #endregion Exercise
 
         #region LaunchInfo

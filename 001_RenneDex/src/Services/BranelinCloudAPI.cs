@@ -11,7 +11,6 @@ using RenneDex.AppTracking;
 using RenneDex.DataAccess.Enums;
 using RenneDex.DataAccess.Services;
 using RenneDex.Models.BranelinAPI;
-using RenneDex.Services.AppTracking;
 using RenneDex.Services.Polly;
 using RenneDex.Strings;
 using Polly;

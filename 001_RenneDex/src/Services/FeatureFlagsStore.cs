@@ -20,6 +20,10 @@ namespace RenneDex.Services
         private const string GameScarcity = "Experiment.GameScarcity.2023Q4";
         private const string TestReminder = "QA.TestReminder";
         private const string RudderStackToAppCenterEnabled = "App.RudderStackEventToAppCenter";
+        private const string NewOnboarding = "Onboarding.NewOnboarding";
+        private const string ShowAdditionalSTEADIQuestions = "STEADI.ShowAdditionalQuestions";
+        private const string SkipAdditionalSTEADIQuestions = "STEADI.SkipAdditionalQuestions";
+        private const string NewCategoryExperience = "Training.NewCategoryExperience";
 
         #endregion
 
@@ -90,5 +94,18 @@ namespace RenneDex.Services
 
         public static bool IsRudderToAppCenterEnabled
             => FeatureFlags.TryGetValue(RudderStackToAppCenterEnabled, out var flag) && flag;
+
+        // Methods rather than properties: the state machines take them as transition guards.
+        public static bool IsNewOnboarding()
+            => FeatureFlags.TryGetValue(NewOnboarding, out var flag) && flag;
+
+        public static bool IsShowAdditionalSTEADIQuestions()
+            => FeatureFlags.TryGetValue(ShowAdditionalSTEADIQuestions, out var flag) && flag;
+
+        public static bool IsSkipAdditionalSTEADIQuestions()
+            => FeatureFlags.TryGetValue(SkipAdditionalSTEADIQuestions, out var flag) && flag;
+
+        public static bool IsNewCategoryExperience()
+            => FeatureFlags.TryGetValue(NewCategoryExperience, out var flag) && flag;
     }
 }

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Flurl;
 using Flurl.Http;
 using Microsoft.AppCenter;
-using RenneDex.Creators;
 using RenneDex.DataAccess.Enums;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Models.BranelinSession;

@@ -19,13 +19,18 @@ namespace RenneDex.Services
         private ActivityPopupView activityPopupView;
         private Page _rootPopupView;
 
-        public async Task ShowActivityPopup(bool showBackSplash = false, bool opaqueBackground = false)
+        public Task ShowActivityPopup(bool showBackSplash = false, bool opaqueBackground = false)
+        {
+            return ShowActivityPopup(null, showBackSplash, opaqueBackground);
+        }
+
+        public async Task ShowActivityPopup(string message, bool showBackSplash = false, bool opaqueBackground = false)
         {
             if (activityPopupView == null)
             {
                 activityPopupView = new ActivityPopupView(showBackSplash);
             }
-            activityPopupView.SetText(showBackSplash, opaqueBackground);
+            activityPopupView.SetText(showBackSplash, opaqueBackground, message);
 
             if (PopupNavigation.Instance.PopupStack.Count <= 0)
             {
@@ -53,7 +58,7 @@ namespace RenneDex.Services
             }
         }
 
-        public async Task<bool> DisplayMessage(string title, string errorMessage, string okButton, string cancelButton, bool fullScreen = false)
+        public async Task<bool> DisplayMessage(string title, string errorMessage, string okButton = null, string cancelButton = null, bool fullScreen = false)
         {
             var dialog = AutoFacResolver.Resolve<DialogControl>();
             dialog.Init(title, Color.Black, Color.White, errorMessage, okButton, cancelButton, false, null, null, fullScreen);

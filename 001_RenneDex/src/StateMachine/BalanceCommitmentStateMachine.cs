@@ -2,12 +2,8 @@ using System;
 using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;
 using RenneDex.BranelinShared;
-using RenneDex.BranelinShared.NTAStateEnums;
-using RenneDex.BranelinShared.NTAStateEnums.NTAEvents;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
-using RenneDex.Services.EventArgs;
-using RenneDex.StateMachine.BalanceCommitment;
-using RenneDex.StateMachine.BalanceCommitment.BalanceCommitmentEvents;
 using RenneDex.ViewModels.Menu;
 using Xamarin.Forms;
 

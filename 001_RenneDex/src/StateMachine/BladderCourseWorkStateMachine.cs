@@ -3,10 +3,8 @@ using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;
 using RenneDex.DataAccess.Enums;
 using RenneDex.DataAccess.Models;
-using RenneDex.ExtensionMethods;
 using RenneDex.BranelinShared;
-using RenneDex.BranelinShared.NTAStateEnums;
-using RenneDex.BranelinShared.NTAStateEnums.NTAEvents;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 using Xamarin.Forms;
 

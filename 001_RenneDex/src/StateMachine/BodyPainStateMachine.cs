@@ -2,7 +2,7 @@ using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;
 using System;
 using RenneDex.Services;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 
 namespace RenneDex.StateMachine
 {

@@ -4,8 +4,7 @@ using Appccelerate.StateMachine.AsyncMachine;
 using RenneDex.DataAccess.Models;
 using RenneDex.Models.BuiltIn;
 using RenneDex.BranelinShared;
-using RenneDex.BranelinShared.NTAStateEnums;
-using RenneDex.BranelinShared.PandSEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 
 namespace RenneDex.StateMachine

@@ -2,8 +2,6 @@ using System;
 using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;
 using RenneDex.DataAccess.Services;
-using RenneDex.Models.Models;
-using RenneDex.Models.Parameters;
 using RenneDex.BranelinShared;
 using RenneDex.Services;
 using RenneDex.StateMachine.Registration;

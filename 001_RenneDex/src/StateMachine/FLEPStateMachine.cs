@@ -1,7 +1,7 @@
 using System;
 using Appccelerate.StateMachine;
 using RenneDex.BranelinShared;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 using AsyncMachine = Appccelerate.StateMachine.AsyncMachine;
 

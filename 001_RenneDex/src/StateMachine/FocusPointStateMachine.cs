@@ -2,7 +2,7 @@ using System;
 using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;
 using RenneDex.Models.BuiltIn;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 
 namespace RenneDex.StateMachine

@@ -1,10 +1,8 @@
 using System;
 using RenneDex.BranelinShared;
 using RenneDex.Services;
-using RenneDex.Models.Parameters;
 using Appccelerate.StateMachine;
 using RenneDex.Models;
-using RenneDex.Models.Models;
 using RenneDex.DataAccess.Services;
 using Xamarin.CommunityToolkit.Extensions;
 using Appccelerate.StateMachine.AsyncMachine;

@@ -3,9 +3,7 @@ using Appccelerate.StateMachine.AsyncMachine;
 using Appccelerate.StateMachine;
 using RenneDex.BranelinShared;
 using RenneDex.Services;
-using RenneDex.View.MainMenu;
 using static RenneDex.StateMachine.MainMenuStateMachine;
-using RenneDex.Pages.MainMenu;
 
 namespace RenneDex.StateMachine
 {

@@ -1,7 +1,7 @@
 using System;
 
 using Appccelerate.StateMachine.AsyncMachine;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 
 namespace RenneDex.StateMachine

@@ -1,9 +1,8 @@
 using System;
 using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;
-using RenneDex.Constants;
 using RenneDex.Models.BuiltIn;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 using RenneDex.ViewModels;
 

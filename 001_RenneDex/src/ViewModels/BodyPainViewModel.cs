@@ -7,7 +7,7 @@ using System.Windows.Input;
 using RenneDex.Controls;
 using RenneDex.Controls.ViewModels;
 using RenneDex.Services;
-using RenneDex.Services.SessionFeedbackData;
+using static RenneDex.Services.SessionFeedbackData;
 using RenneDex.Strings;
 using RenneDex.StateMachine;
 using RenneDex.BranelinShared;

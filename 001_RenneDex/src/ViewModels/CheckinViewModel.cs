@@ -28,6 +28,8 @@ using XDevice = Xamarin.Forms.Device;
 using RenneDex.Services;
 using static RenneDex.ViewModels.Training.TrainingCognitiveViewModel;
 using static RenneDex.Enumerations;
+using RenneDex.DeviceInterface;
+using RenneDex.ViewModels.Training;
 
 namespace RenneDex.ViewModels
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using RenneDex.Services;
 using RenneDex.StateMachine;
-using RenneDex.StateMachine.Internal;
 using RenneDex.BranelinShared;
 using Xamarin.Forms;
 

@@ -9,7 +9,6 @@ using Appccelerate.StateMachine;
 using RenneDex.Controls;
 using RenneDex.Models.BranelinAPI;
 using RenneDex.BranelinShared;
-using RenneDex.Models.StateMachine;
 using RenneDex.Services;
 using RenneDex.Repositories;
 using RenneDex.StateMachine;

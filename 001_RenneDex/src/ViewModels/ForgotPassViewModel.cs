@@ -8,7 +8,6 @@
  */
 using System;
 using RenneDex.StateMachine;
-using RenneDex.Steps;
 using RenneDex.Controls;
 using RenneDex.Strings;
 using RenneDex.Repositories;

@@ -564,7 +564,7 @@ namespace RenneDex.ViewModels
         /// </summary>
         public async Task<(SessionStatus status, List<BlurbModel> blurbModels)> GetCurrentSessionStatus()
         {
-            BranelinSession.BranelinSessionStatus status = await _sessionService.GetSessionStatus(_dataCache.Token);
+            DataAccess.Models.BranelinSession.BranelinSessionStatus status = await _sessionService.GetSessionStatus(_dataCache.Token);
             SessionStatus sessionStatus = SessionStatus.NoTraining;
             // This branch is tested first, so 0 performed yields NoTraining or
             // FirstTrainingInProgress even when the allowed maximum is 0.

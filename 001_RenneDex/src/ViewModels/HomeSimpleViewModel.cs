@@ -6,7 +6,6 @@ using Forms9Patch;
 using RenneDex.AppTracking;
 using RenneDex.Services;
 using RenneDex.StateMachine;
-using RenneDex.StateMachine.Internal;
 using RenneDex.Strings;
 using RenneDex.BranelinShared;
 using Xamarin.Forms;

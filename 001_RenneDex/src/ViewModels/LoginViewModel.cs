@@ -156,7 +156,7 @@ namespace RenneDex.ViewModels
                     var enabled = await settingsRepository.IsFeatureNameEnabled("InAppReg").ConfigureAwait(true);
                     if (enabled)
                     {
-                        var userStatus = await _cloudApi.LookupUserStatusAsync(Username).ConfigureAwait(true);
+                        var userStatus = BranelinCloudAPI.ToUserLookupResult(await _cloudApi.LookupUserStatusAsync(Username).ConfigureAwait(true));
                         if (userStatus != BranelinCloudAPI.UserLookupResult.ReturningUser)
                         {
                             DataService.ActivateUsername = Username;

@@ -23,6 +23,7 @@ using Appccelerate.StateMachine;
 using RenneDex.AppTracking;
 using Xamarin.CommunityToolkit.ObjectModel;
 using static RenneDex.BranelinShared.NTAStateEnums;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels
 {

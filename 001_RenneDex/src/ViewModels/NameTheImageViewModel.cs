@@ -16,7 +16,6 @@ using Xamarin.Forms;
 using Xamarin.CommunityToolkit.ObjectModel;
 using System.Threading;
 using Xamarin.Essentials;
-using RenneDex.Enums;
 using RenneDex.Models.CognitiveChallenges;
 using RenneDex.Services;
 using RenneDex.Controls.ViewModels;
@@ -34,6 +33,7 @@ using RenneDex.Models.DB;
 using RenneDex.DataAccess.Enums;
 using RenneDex.ViewModels.Training;
 using RenneDex.Repositories;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels
 {

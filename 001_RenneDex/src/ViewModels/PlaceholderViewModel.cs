@@ -12,6 +12,7 @@ using Xamarin.CommunityToolkit.ObjectModel;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Models.BranelinSession;
 using RenneDex.BranelinShared;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels
 {

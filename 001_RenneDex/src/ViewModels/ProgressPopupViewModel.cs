@@ -20,6 +20,7 @@ using RenneDex.Strings;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels
 {

@@ -17,7 +17,6 @@ using RenneDex.Strings;
 using RenneDex.Models.BranelinAPI;
 using RenneDex.Repositories;
 using RenneDex.AppTracking;
-using RenneDex.Helpers;
 
 namespace RenneDex.ViewModels
 {

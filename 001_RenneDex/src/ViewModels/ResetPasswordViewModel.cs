@@ -41,7 +41,7 @@ namespace RenneDex.ViewModels
             if (!result1.IsValid || !result2.IsValid || password1 != password2)
             {
                 await _popupService.DisplayMessage(Strings.AppResources.LoginView_ErrorLoginTitle, Strings.AppResources.ResetPassword_ErrorLoginMessage,
-                                                           cancel: Strings.AppResources.ResetPassword_ErrorLoginCancelButton);
+                                                           cancelButton: Strings.AppResources.ResetPassword_ErrorLoginCancelButton);
                 return;
             }
 
@@ -83,7 +83,7 @@ namespace RenneDex.ViewModels
                 var error = result.Item2;
                 // An empty or whitespace server message falls back to the generic error text.
                 await _popupService.DisplayMessage(Strings.AppResources.LoginView_ErrorLoginTitle, string.IsNullOrWhiteSpace(error.Message) ? Strings.AppResources.GenericServerError : error.Message,
-                                                           cancel: Strings.AppResources.ResetPassword_ErrorLoginCancelButton);
+                                                           cancelButton: Strings.AppResources.ResetPassword_ErrorLoginCancelButton);
             }
         });
         #endregion

@@ -31,6 +31,7 @@ using RenneDex.Strings;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels
 {

@@ -43,6 +43,7 @@ using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Timer = System.Threading.Timer;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels
 {

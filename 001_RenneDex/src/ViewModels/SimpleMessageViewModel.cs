@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 using RenneDex.BranelinShared;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Strings;
 using Xamarin.CommunityToolkit.ObjectModel;
 

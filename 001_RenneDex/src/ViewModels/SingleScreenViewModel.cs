@@ -26,6 +26,7 @@ using RenneDex.Strings;
 using RenneDex.ViewModels.Training;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels
 {

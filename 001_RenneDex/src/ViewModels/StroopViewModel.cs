@@ -35,6 +35,7 @@ using RenneDex.BranelinShared;
 using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.ViewModels.Training;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels
 {

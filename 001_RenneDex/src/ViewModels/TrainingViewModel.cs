@@ -15,7 +15,6 @@ using RenneDex.Strings;
 using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Repositories;
-using RenneDex.Controls.BranelinStrokeShapeView;
 using RenneDex.AppTracking;
 using System.Collections.Generic;
 using RenneDex.DeviceInterface;
@@ -173,7 +172,7 @@ namespace RenneDex.ViewModels
             exerciseCount = DataService.Me?.RtTrainingLevel?.Exercises?.Count ?? 0;
 			ExerciseList = new List<PickerListItem>();
 
-			if (FeatureFlagsStore.IsAppLoggingVerbose())
+			if (FeatureFlagsStore.IsAppLoggingVerbose)
 			{
 				if (DataService.CurrentExercise?.DualTasks is not null)
 				{

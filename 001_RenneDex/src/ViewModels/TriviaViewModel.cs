@@ -36,6 +36,7 @@ using RenneDex.StateMachine;
 using RenneDex.Strings;
 using RenneDex.Controls;
 using RenneDex.ViewModels.Training;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels
 {

@@ -41,6 +41,10 @@ namespace RenneDex.ViewModels
 		protected System.Threading.Timer TotalTimer { get; set; }
 		protected List<string> DualTaskCodeWithOptions { get; } = new List<string>(){ "game_simon", "game_dots", "game_digit" };
 
+		// The shared services, for the view models that use them without injecting them.
+		protected IPopupService PopupServices => AutoFacResolver.Resolve<IPopupService>();
+		protected BranelinCloudAPI _cloudApi => AutoFacResolver.Resolve<BranelinCloudAPI>();
+
 		/// <summary>
 		/// Always raises the event, even when the new value equals the old one; CallerMemberName
 		/// supplies the calling property's name.

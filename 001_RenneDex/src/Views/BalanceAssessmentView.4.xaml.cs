@@ -1,6 +1,5 @@
 using RenneDex.Controls;
 using RenneDex.Extensions;
-using RenneDex.Resources;
 using RenneDex.ViewModels;
 using System;
 using Xamarin.CommunityToolkit.UI.Views;

@@ -1,7 +1,6 @@
 using RenneDex.Controls.ViewModels;
 using RenneDex.Services;
 using RenneDex.Strings;
-using RenneDex.UI;
 using RenneDex.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

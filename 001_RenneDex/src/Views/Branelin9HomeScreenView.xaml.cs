@@ -3,7 +3,6 @@ using RenneDex.DeviceInterface;
 using RenneDex.Services;
 using RenneDex.ViewModels;
 using RenneDex.Views.Menu;
-using RenneDex.CommonUI;
 using RenneDex.Models.BranelinAPI;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

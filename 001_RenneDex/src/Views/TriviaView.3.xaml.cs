@@ -2,7 +2,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using RenneDex.AppResources;
 using RenneDex.ViewModels;
 
 namespace RenneDex.Views

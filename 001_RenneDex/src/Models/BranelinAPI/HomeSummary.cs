@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
-using RenneDex.Serialization;
 
 namespace RenneDex.Models.BranelinAPI
 {

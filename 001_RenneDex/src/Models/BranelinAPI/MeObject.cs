@@ -1,7 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using RenneDex.FormEntryValidators;
-using RenneDex.Serialization;
 using RenneDex.Strings;
 using RenneDex.ViewModels;
 

@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using RenneDex.Services.BranelinCloudAPI;
+using static RenneDex.Services.BranelinCloudAPI;
 using System;
 using System.Collections.Generic;
 

@@ -4,7 +4,7 @@ using Appccelerate.StateMachine.AsyncMachine;
 using RenneDex.DataAccess.Enums;
 using RenneDex.Models.BuiltIn;
 using RenneDex.BranelinShared;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 using Xamarin.Forms;
 

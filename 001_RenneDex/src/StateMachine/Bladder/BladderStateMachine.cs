@@ -2,7 +2,7 @@ using System;
 using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;
 using RenneDex.BranelinShared;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 
 namespace RenneDex.StateMachine.Bladder

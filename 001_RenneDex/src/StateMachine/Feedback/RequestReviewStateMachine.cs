@@ -1,6 +1,6 @@
 using System;
 using RenneDex.BranelinShared;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;

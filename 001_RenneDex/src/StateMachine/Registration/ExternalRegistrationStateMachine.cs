@@ -2,8 +2,6 @@ using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;
 using RenneDex.StateMachine;
 using RenneDex.BranelinShared;
-using RenneDex.BranelinShared.Controllers;
-using RenneDex.BranelinShared.User;
 using RenneDex.Services;
 using System;
 

@@ -4,8 +4,6 @@ using Appccelerate.StateMachine.AsyncMachine;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Services;
 using RenneDex.Services;
-using RenneDex.StateMachine.Login;
-using RenneDex.StateMachine.Reminders;
 using RenneDex.ViewModels;
 
 namespace RenneDex.StateMachine.Registration

@@ -13,7 +13,6 @@ using RenneDex.DataAccess.Enums;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Models.Bladder;
 using RenneDex.DataAccess.Services;
-using RenneDex.Helpers;
 using RenneDex.BranelinShared;
 using RenneDex.Services;
 using RenneDex.StateMachine;
@@ -538,7 +537,7 @@ namespace RenneDex.ViewModels.Bladder
             {
                 await _popupService.HideActivityPopup();
                 await _popupService.DisplayMessage(AppResources.LoginView_ErrorAPITitle, AppResources.LoginView_ErrorAPIBody,
-                    cancelButtonText: AppResources.LoginView_ErrorLoginCancelButton);
+                    cancelButton: AppResources.LoginView_ErrorLoginCancelButton);
 
                 _dataCache.CurrentProgram = BranelinProgram.None;
                 await AutoFacResolver.Resolve<BranelinStateMachine>().Branelin.Fire(NTAStateEnums.StateEvent.ReLogin);

@@ -1,5 +1,4 @@
 using FluentValidation.Validators;
-using RenneDex.DataAccess.Helpers;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Models.Bladder;
 using RenneDex.DataAccess.Services;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using RenneDex.Annotations;
 using RenneDex.AppTracking;
-using RenneDex.ContentManagement;
 using RenneDex.DataAccess.Enums;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Services;

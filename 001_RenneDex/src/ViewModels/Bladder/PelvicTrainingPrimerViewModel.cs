@@ -6,6 +6,7 @@ using RenneDex.StateMachine;
 using RenneDex.StateMachine.Bladder;
 using RenneDex.Strings;
 using Xamarin.CommunityToolkit.ObjectModel;
+using RenneDex.BranelinShared;
 
 namespace RenneDex.ViewModels.Bladder
 {

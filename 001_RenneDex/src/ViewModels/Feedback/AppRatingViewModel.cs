@@ -20,11 +20,8 @@ using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.ObjectModel;
 
 using RenneDex.Services;
-using RenneDex.Configuration;
 using RenneDex.Strings;
-using RenneDex.Resx;
 using RenneDex.AppTracking;
-using RenneDex.Validations;
 using RenneDex.Extensions;
 using RenneDex.DataAccess.Services;
 using RenneDex.DataAccess.Models;

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using Xamarin.CommunityToolkit.ObjectModel;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess.Services;
-using RenneDex.DataAccess.Services.Exceptions;
 using RenneDex.BranelinShared;
 using RenneDex.Services;
 using RenneDex.StateMachine.Feedback;

@@ -1,16 +1,13 @@
 using Autofac;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess.Services;
-using RenneDex.Helpers;
 using RenneDex.Models;
 using RenneDex.Models.DB;
 using RenneDex.Models.BranelinAPI;
-using RenneDex.Models.BranelinSign;
 using RenneDex.Repositories;
 using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Strings;
-using RenneDex.Views.DailyCheckIn;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

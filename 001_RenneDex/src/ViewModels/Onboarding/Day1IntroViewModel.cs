@@ -20,12 +20,9 @@ using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.ObjectModel;
 
 using RenneDex.Services;
-using RenneDex.Validations;
-using RenneDex.DataAccess.Repositories;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Services;
 using RenneDex.StateMachine;
-using RenneDex.Resx;
 using RenneDex.Strings;
 using RenneDex.Views.Training.Onboarding;
 using RenneDex.Controls;

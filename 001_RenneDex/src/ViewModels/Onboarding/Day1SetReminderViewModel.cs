@@ -1,6 +1,5 @@
 using RenneDex.Controls;
 using RenneDex.BranelinShared;
-using RenneDex.Resources;
 using RenneDex.Services;
 using RenneDex.StateMachine;
 using Rg.Plugins.Popup.Services;

@@ -8,7 +8,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using RenneDex.AppTracking;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 using RenneDex.StateMachine.Registration;
 using Xamarin.CommunityToolkit.ObjectModel;

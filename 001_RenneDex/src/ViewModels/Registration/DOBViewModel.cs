@@ -21,6 +21,7 @@ using RenneDex.DataAccess.Services;
 using System.Globalization;
 using RenneDex.DataAccess.Models.Eligibility;
 using RenneDex.AppTracking;
+using RenneDex.StateMachine;
 
 namespace RenneDex.ViewModels.Registration
 {

@@ -128,7 +128,7 @@ namespace RenneDex.ViewModels.Registration
             var email = await HttpServiceUtils.CheckAndRemoveBackDoor(email1, _cloudApi).ConfigureAwait(true);
             HttpServiceUtils.GetServer(HttpServiceUtils.APILocation);
 
-            var result = await _cloudApi.LookupUserStatusAsync(email).ConfigureAwait(true);
+            var result = BranelinCloudAPI.ToUserLookupResult(await _cloudApi.LookupUserStatusAsync(email).ConfigureAwait(true));
 
             DataService.Me = new MeObject
             {

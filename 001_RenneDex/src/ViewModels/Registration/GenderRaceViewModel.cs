@@ -2,7 +2,7 @@ using RenneDex.DeviceInterface;
 using RenneDex.Models.BranelinAPI;
 using RenneDex.BranelinShared;
 using RenneDex.Services;
-using RenneDex.Services.BranelinCloudAPI;
+using static RenneDex.Services.BranelinCloudAPI;
 using RenneDex.StateMachine.Registration;
 using RenneDex.Strings;
 using System;

@@ -2,7 +2,7 @@ using FluentValidation.Results;
 using RenneDex.AppTracking;
 using RenneDex.BranelinShared;
 using RenneDex.Services;
-using RenneDex.Services.BranelinCloudAPI;
+using static RenneDex.Services.BranelinCloudAPI;
 using RenneDex.StateMachine.Registration;
 using RenneDex.Strings;
 using System;

@@ -19,7 +19,7 @@ using Markdig.Syntax.Inlines;
 using Microsoft.Extensions.Options;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess.Services;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 using RenneDex.Strings;
 using RenneDex.StateMachine.Registration;

@@ -23,6 +23,7 @@ using RenneDex.StateMachine;
 using RenneDex.Strings;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels.Training
 {

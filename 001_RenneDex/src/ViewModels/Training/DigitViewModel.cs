@@ -21,6 +21,7 @@ using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels.Training
 {
@@ -261,7 +262,7 @@ namespace RenneDex.ViewModels.Training
             _dataCache.CurrentGameScore = CurrentTriviaStats.QuestionsCorrect = _currentScore;
             CurrentTriviaStats.TerminationCode = TerminationCode.ExitSuccess;
 
-            BranelinSession.BranelinSessionExercise postData = CreateSessionExercisePostData(
+            DataAccess.Models.BranelinSession.BranelinSessionExercise postData = CreateSessionExercisePostData(
                 CurrentSecondsLeft,
                 _selectedGame.DualTaskCode,
                 CurrentTriviaStats.TerminationCode

@@ -24,14 +24,13 @@ using RenneDex.DataAccess.Services;
 using RenneDex.Directors.Training;
 using RenneDex.Models.BuiltIn;
 using RenneDex.Repositories;
-using RenneDex.Resources;
 using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.ViewModels;
-using RenneDex.ViewModels.Managers;
 using RenneDex.Views.Training.Common;
 using RenneDex.Utilities;
 using RenneDex.BranelinShared;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels.Training
 {

@@ -13,7 +13,6 @@ using RenneDex.DataAccess.Services;
 using RenneDex.Directors.Training;
 using RenneDex.Models.BuiltIn;
 using RenneDex.Models.DB;
-using RenneDex.MVVM.Models;
 using RenneDex.BranelinShared;
 using RenneDex.Repositories;
 using RenneDex.Services;
@@ -24,6 +23,7 @@ using RenneDex.Views.Training.Common;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels.Training
 {

@@ -11,18 +11,15 @@ using RenneDex.DataAccess.Models.BranelinSession;
 using RenneDex.DataAccess.Models.SteadiPlus;
 using RenneDex.DataAccess.Services;
 using RenneDex.Extensions;
-using RenneDex.Helpers;
-using RenneDex.Helpers.Exceptions;
 using RenneDex.Models.BuiltIn;
 using RenneDex.Models.DB;
 using RenneDex.BranelinShared;
-using RenneDex.BranelinShared.Analytics;
-using RenneDex.BranelinShared.StateMachine;
 using RenneDex.Repositories;
 using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Views.Training.Common;
 using Xamarin.Forms;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels.Training
 {

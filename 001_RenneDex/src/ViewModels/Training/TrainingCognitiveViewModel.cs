@@ -10,6 +10,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels.Training
 {

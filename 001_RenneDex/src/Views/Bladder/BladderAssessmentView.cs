@@ -1,5 +1,4 @@
 using RenneDex.ViewModels.Bladder;
-using RenneDex.Resx;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 

@@ -1,5 +1,4 @@
 using RenneDex.ViewModels.Bladder;
-using RenneDex.ViewModels.Lesson;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

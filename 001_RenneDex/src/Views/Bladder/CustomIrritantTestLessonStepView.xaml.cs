@@ -1,4 +1,3 @@
-using RenneDex.Helpers;
 using RenneDex.ViewModels.Bladder;
 using System;
 using System.Threading.Tasks;

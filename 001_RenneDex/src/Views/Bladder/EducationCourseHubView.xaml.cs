@@ -5,7 +5,6 @@ using RenneDex.ViewModels.Bladder;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
-using RenneDex.Resources.Styles;
 using System.Threading.Tasks;
 using System;
 using RenneDex.DeviceInterface;

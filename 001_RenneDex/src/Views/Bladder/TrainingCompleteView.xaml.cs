@@ -2,7 +2,6 @@
  * Sets up the training-complete page: it stores the app, loads the XAML layout, binds the page to
  * the given view model, then has the app set the page title.
  */
-using RenneDex.Utils;
 using RenneDex.Controls.ViewModels;
 using RenneDex.ViewModels.Bladder;
 

@@ -6,7 +6,6 @@ using System;
 using System.Timers;
 using RenneDex.ViewModels;
 using Xamarin.Forms;
-using RenneDex.Utils;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Shapes;
 using RenneDex.Controls;

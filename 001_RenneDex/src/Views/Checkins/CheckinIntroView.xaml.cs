@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using RenneDex.Controls;
-using RenneDex.DataAccess.Views;
 using RenneDex.DataAccess.Services;
 using RenneDex.ViewModels;
 

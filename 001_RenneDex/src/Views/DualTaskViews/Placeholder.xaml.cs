@@ -1,5 +1,4 @@
 using RenneDex.ViewModels;
-using RenneDex.DataAccess.Core;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -5,6 +5,7 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using RenneDex.ViewModels.IntroToBranelinViewModels;
 
 namespace RenneDex.Views.Onboarding
 {

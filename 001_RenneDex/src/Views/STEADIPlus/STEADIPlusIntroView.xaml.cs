@@ -1,5 +1,4 @@
 using RenneDex.DataAccess.Services;
-using RenneDex.DataAccess.Utilities;
 using RenneDex.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

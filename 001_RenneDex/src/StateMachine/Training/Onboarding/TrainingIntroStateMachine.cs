@@ -4,7 +4,7 @@ using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;
 
 using RenneDex.Models.BranelinAPI;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
 
 namespace RenneDex.StateMachine.Training.Onboarding

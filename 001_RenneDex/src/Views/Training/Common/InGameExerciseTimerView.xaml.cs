@@ -12,6 +12,7 @@ using System;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using RenneDex.DeviceInterface;
 
 
 namespace RenneDex.Views.Training.Common
