@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Appccelerate.StateMachine.AsyncMachines;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess;
 using RenneDex.DataAccess.Models;
