@@ -35,19 +35,5 @@ namespace RenneDex
                 return checkbox;
             });
         }
-
-        public enum Resolution
-        {
-            Small,
-            HD,
-            Large,
-        }
-
-        public enum Ratio
-        {
-            FourByThree,
-            SixteenByNine,
-            Other,
-        }
     }
 }

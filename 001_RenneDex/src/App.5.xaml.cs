@@ -75,7 +75,7 @@ namespace RenneDex
 
         private async void BladderHomeScreenStateMachineOnOnHowItWorksState(object sender, EventArgs e)
         {
-            var view = AutoFacResolver.Resolve<HowItWorksView>();
+            var view = AutoFacResolver.Resolve<Views.Bladder.HowItWorksView>();
             await view.ViewModel.Init().ConfigureAwait(true);
 
             EnableBackButton(view, view.ViewModel);

@@ -234,7 +234,7 @@ namespace RenneDex
 
         private async void CheckinStateMachine_OnGetReadyCountdownState(object sender, EventArgs e)
         {
-            if (checkinViewModel.ExerciseType == ExerciseType.SitToStand)
+            if (checkinViewModel.ExerciseType == CheckinViewModel.CheckinType.StandUp)
             {
                 var progress = AutoFacResolver.Resolve<ProgressPopup>();
 
@@ -255,7 +255,7 @@ namespace RenneDex
             {
                 view = AutoFacResolver.Resolve<CheckinExerciseView>();
 
-                if (checkinViewModel.ExerciseType == ExerciseType.SitToStand)
+                if (checkinViewModel.ExerciseType == CheckinViewModel.CheckinType.StandUp)
                 {
                     checkinViewModel.FileToLoad = "ME_001_X";
                     checkinViewModel.PNGControl = ((CheckinExerciseView)view).PNGControl;

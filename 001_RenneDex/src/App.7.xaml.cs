@@ -28,7 +28,6 @@ using RenneDex.Utilities;
 using System.Collections.Generic;
 using RenneDex.Models.BranelinAPI;
 using RenneDex.AppTracking;
-using BalanceLeaderboardView = RenneDex.Views.NewUX.BalanceLeaderboardView;
 
 namespace RenneDex
 {

@@ -81,7 +81,7 @@ namespace RenneDex
         private LaunchpadView _launchpadView;
         private IntroToBranelinView _introToBranelinView;
         private RenneDex.Views.GenericViews.GenericVideoView _howItWorksView;
-        private HowItWorksView _howItWorksTextView;
+        private Views.Onboarding.HowItWorksView _howItWorksTextView;
         private RegistrationLongFormView _longFormView;
         private MainMenuView mainMenuView;
         private MainMenuViewModel mainMenuViewModel;

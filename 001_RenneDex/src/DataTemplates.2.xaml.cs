@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RenneDex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DataTemplatesResourceDictionary : ResourceDictionary
     {
         void __InitComponentRuntime()

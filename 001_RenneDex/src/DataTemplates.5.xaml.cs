@@ -9,21 +9,6 @@ namespace RenneDex
 {
 	public partial class DataTemplatesResourceDictionary : global::Xamarin.Forms.ResourceDictionary
 	{
-		private static object FindResource(object[] parentValues, string key)
-		{
-			object value;
-			foreach (var parent in parentValues)
-			{
-				if (parent is ResourceDictionary dictionary && dictionary.TryGetValue(key, out value))
-					return value;
-				if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out value))
-					return value;
-			}
-			if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
-				return value;
-			throw new KeyNotFoundException($"StaticResource not found for key {key}");
-		}
-
 		private sealed partial class DataTemplatesResourceDictionaryTypedMaker0
 		{
 			internal object LoadDataTemplate()

@@ -51,20 +51,5 @@ namespace RenneDex
 				Content = row
 			};
 		}
-
-		private object FindResource(string key)
-		{
-			if (TryGetValue(key, out var value))
-			{
-				return value;
-			}
-
-			if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-			{
-				return value;
-			}
-
-			throw new KeyNotFoundException("StaticResource not found for key " + key);
-		}
 	}
 }

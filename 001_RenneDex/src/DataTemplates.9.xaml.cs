@@ -54,26 +54,5 @@ namespace RenneDex
 			contentView.Content = defaultBranelinLabel;
 			return contentView;
 		}
-
-		private static object FindStaticResource(object[] parents, string key)
-		{
-			if (parents != null)
-			{
-				foreach (object parent in parents)
-				{
-					if (parent is Xamarin.Forms.ResourceDictionary dictionary && dictionary.TryGetValue(key, out object value))
-					{
-						return value;
-					}
-				}
-			}
-
-			if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out object appValue))
-			{
-				return appValue;
-			}
-
-			throw new KeyNotFoundException("StaticResource not found for key " + key);
-		}
 	}
 }

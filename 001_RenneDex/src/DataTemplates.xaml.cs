@@ -3,8 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace RenneDex {
-	[XamlFilePath("DataTemplates.xaml")]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class DataTemplatesResourceDictionary : ResourceDictionary {
 		private void InitializeComponent() {
 			Add("BodyTextTemplate", new DataTemplate(LoadBodyTextTemplate));

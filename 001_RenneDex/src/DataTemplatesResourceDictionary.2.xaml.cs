@@ -31,20 +31,5 @@ namespace RenneDex
             container.Content = label;
             return container;
         }
-
-        private object FindTemplateResource(string key)
-        {
-            object value;
-            if (TryGetValue(key, out value))
-            {
-                return value;
-            }
-            if (Application.Current != null && Application.Current.Resources != null
-                && Application.Current.Resources.TryGetValue(key, out value))
-            {
-                return value;
-            }
-            throw new KeyNotFoundException("StaticResource not found for key " + key);
-        }
     }
 }

@@ -31,14 +31,5 @@ namespace RenneDex
             contentView.Content = label;
             return contentView;
         }
-
-        object FindResource(string key)
-        {
-            if (TryGetValue(key, out var value))
-                return value;
-            if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            throw new KeyNotFoundException($"StaticResource not found for key {key}");
-        }
     }
 }

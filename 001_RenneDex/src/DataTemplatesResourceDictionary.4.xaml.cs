@@ -14,14 +14,8 @@ using Xamarin.Forms.Xaml;
 
 namespace RenneDex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DataTemplatesResourceDictionary : Xamarin.Forms.ResourceDictionary
     {
-        public DataTemplatesResourceDictionary()
-        {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(DataTemplatesResourceDictionary));
-        }
-
         /// <summary>
         /// A null dictionary goes straight to the application fallback. A key found in neither
         /// place throws KeyNotFoundException instead of returning null, so a missing style or
@@ -107,9 +101,6 @@ namespace RenneDex
 
         private sealed partial class NextComponentTemplate
         {
-            internal object[] parentValues;
-            internal DataTemplatesResourceDictionary root;
-
             public NextComponentTemplate()
             {
             }

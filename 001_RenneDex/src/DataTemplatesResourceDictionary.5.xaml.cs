@@ -54,20 +54,5 @@ namespace RenneDex
             content.Content = layout;
             return content;
         }
-
-        private object FindStaticResource(string key)
-        {
-            if (TryGetValue(key, out var value))
-            {
-                return value;
-            }
-            // If there is no current application or it has no resources, this lookup is skipped.
-            if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-            {
-                return value;
-            }
-            // A missing key stops the template from being built.
-            throw new KeyNotFoundException($"StaticResource not found for key {key}");
-        }
     }
 }

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 namespace RenneDex
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("DataTemplates.xaml")]
     public partial class DataTemplatesResourceDictionary : ResourceDictionary
     {
         public DataTemplatesResourceDictionary()

@@ -3,18 +3,6 @@ using System.Linq;
 namespace RenneDex
 {
     public partial class DataTemplatesResourceDictionary : global::Xamarin.Forms.ResourceDictionary {
-        private static object FindStaticResource(object[] parentValues, string key) {
-            foreach (var parent in parentValues) {
-                var resources = parent as global::Xamarin.Forms.ResourceDictionary ?? (parent as global::Xamarin.Forms.VisualElement)?.Resources;
-                if (resources != null && resources.TryGetValue(key, out var value))
-                    return value;
-            }
-            var applicationResources = global::Xamarin.Forms.Application.Current?.Resources;
-            if (applicationResources != null && applicationResources.TryGetValue(key, out var applicationValue))
-                return applicationValue;
-            throw new global::System.Collections.Generic.KeyNotFoundException("StaticResource not found for key " + key);
-        }
-
         private sealed partial class NumberedListComponentTemplate {
             internal object LoadDataTemplate() {
                 var itemTemplate = new global::Xamarin.Forms.DataTemplate();
@@ -58,11 +46,6 @@ namespace RenneDex
                     return itemView;
                 }
             }
-        }
-
-        private sealed partial class NextComponentTemplate {
-            internal object[] parentValues;
-            internal DataTemplatesResourceDictionary root;
         }
     }
 }

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RenneDex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HDDeviceStyleDictionary : ResourceDictionary
     {
 

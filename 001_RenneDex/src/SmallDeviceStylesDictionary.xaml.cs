@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RenneDex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SmallDeviceStylesDictionary : ResourceDictionary
 	{
 		/// <summary>

@@ -19,7 +19,6 @@ using RenneDex.Strings;
 using Polly;
 using Polly.Wrap;
 using IFlurlRequest = Flurl.Http.IFlurlRequest;
-using ITokenCache = RenneDex.DataAccess.Services.ITokenCache;
 
 namespace RenneDex.Services
 {

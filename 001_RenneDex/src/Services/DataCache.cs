@@ -205,7 +205,7 @@ namespace RenneDex.Services
 
         public List<DualTask> DualTasksPlayedThisSession { get; } = new();
 
-        public List<(Guid id, string sourceType)> DualTaskListToDelete { get; set; }
+        public List<(Guid id, string dualTaskCode)> DualTaskListToDelete { get; set; }
 
         public bool LanguageRefresh { get; set; }
 

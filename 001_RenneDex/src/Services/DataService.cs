@@ -6,6 +6,10 @@ using RenneDex.StateMachine;
 using RenneDex.Models.BranelinAPI;
 using RenneDex.ViewModels;
 using Xamarin.Essentials;
+using RenneDex.DataAccess.Models;
+using RenneDex.DataAccess.Models.Eligibility;
+using RenneDex.DataAccess.Models.SteadiPlus;
+using RenneDex.DataAccess.Enums;
 
 namespace RenneDex.Services
 {

@@ -1,3 +1,4 @@
+using System;
 using RenneDex.DeviceInterface;
 using Xamarin.Forms;
 
@@ -16,7 +17,7 @@ namespace RenneDex.Services
             PlaySound(soundFileName);
         }
 
-        public void PlaySound(string filename)
+        public void PlaySound(string filename, EventHandler donePlaying = null)
         {
             var player = GetPlayerInstance();
 

@@ -47,7 +47,9 @@ namespace RenneDex.StateMachine
             SkipChallenge,
             CheckInPrimer,
             CourseComplete,
-            RedoCourse
+            RedoCourse,
+            // The course's lessons: the overview of them.
+            Lessons = LessonsOverview
         }
 
         #endregion

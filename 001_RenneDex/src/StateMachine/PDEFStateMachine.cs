@@ -3,7 +3,6 @@ namespace RenneDex.StateMachine
     using System;
 
     using RenneDex.DataAccess.Services;
-    using RenneDex.DomainModels.Models;
     using RenneDex.Services;
     using RenneDex.StateMachine.Feedback;
     using RenneDex.StateMachine.SessionFeedback;
@@ -50,7 +49,8 @@ namespace RenneDex.StateMachine
         {
             POnly,
             PDEF,
-            EHPDEF
+            EHPDEF,
+            Breathing
         }
 
         // ***** Public Events ****************************************************************************************

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using RenneDex.BranelinShared;
 using RenneDex.StateMachine;
-using static RenneDex.StateMachine.AutoFacResolver;
+using static RenneDex.AutoFacResolver;
 using static RenneDex.BranelinShared.NTAStateEnums;
 
 namespace RenneDex.ViewModels

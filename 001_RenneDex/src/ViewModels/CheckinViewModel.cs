@@ -27,7 +27,6 @@ using RenneDex.Strings;
 using XDevice = Xamarin.Forms.Device;
 using RenneDex.Services;
 using static RenneDex.ViewModels.Training.TrainingCognitiveViewModel;
-using static RenneDex.Enumerations;
 using RenneDex.DeviceInterface;
 using RenneDex.ViewModels.Training;
 

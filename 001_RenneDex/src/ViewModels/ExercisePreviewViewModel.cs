@@ -19,6 +19,7 @@ using System.Text;
 using RenneDex.Strings;
 
 using Xamarin.Forms;
+using RenneDex.DataAccess.Models;
 
 namespace RenneDex.ViewModels
 {

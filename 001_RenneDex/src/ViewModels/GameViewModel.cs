@@ -13,6 +13,7 @@ using Xamarin.Forms;
 using RenneDex.Services;
 using RenneDex.DeviceInterface;
 using RenneDex.Strings;
+using RenneDex.DataAccess.Models;
 
 namespace RenneDex.ViewModels
 {
@@ -86,7 +87,7 @@ namespace RenneDex.ViewModels
             if (selectedItem.Enabled == true)
             {
                 DataService.IsSurpriseMe = false;
-                DataService.HasDemoMode = !string.IsNullOrEmpty(DualTaskCodeTutorial.Find(
+                DataService.HasDemoMode = !string.IsNullOrEmpty(DualTaskCodeWithOptions.Find(
                      (string x) => x.StartsWith(selectedItem.DualTaskCode, StringComparison.OrdinalIgnoreCase)));
                 DataService.CurrentDualTask = selectedItem;
                 await categoryStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);

@@ -13,6 +13,7 @@ using RenneDex.Views.Training.Onboarding;
 using Plugin.LocalNotifications;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
+using RenneDex.DataAccess.Models;
 
 namespace RenneDex.ViewModels
 {

@@ -3,7 +3,6 @@ namespace RenneDex.ViewModels
     #region Using Directives
 
     using RenneDex.Extensions;
-    using RenneDex.Branelin;
     using RenneDex.BranelinShared;
     using RenneDex.Models;
     using RenneDex.Models.DB;

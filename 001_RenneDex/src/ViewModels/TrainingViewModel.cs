@@ -19,6 +19,8 @@ using RenneDex.AppTracking;
 using System.Collections.Generic;
 using RenneDex.DeviceInterface;
 using Markdig;
+using RenneDex.DataAccess.Models;
+using RenneDex.DataAccess.Enums;
 
 namespace RenneDex.ViewModels
 {
@@ -45,7 +47,7 @@ namespace RenneDex.ViewModels
                                             DataService.IsSurpriseMe = true;
                                             RandomTraining();
 
-                                            DataService.HasDemoMode = !string.IsNullOrEmpty(DualTaskCodeTutorial.Find(x => x.StartsWith(selectedItem.DualTaskCode, StringComparison.OrdinalIgnoreCase)));
+                                            DataService.HasDemoMode = !string.IsNullOrEmpty(DualTaskCodeWithOptions.Find(x => x.StartsWith(selectedItem.DualTaskCode, StringComparison.OrdinalIgnoreCase)));
 
                                             await trainingStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
                                         });
@@ -54,7 +56,7 @@ namespace RenneDex.ViewModels
         public ICommand NextCommand => new Command(async () =>
                                         {
                                             DataService.IsSurpriseMe = false;
-                                            DataService.HasDemoMode = !string.IsNullOrEmpty(DualTaskCodeTutorial.Find(x => x.StartsWith(selectedItem.DualTaskCode, StringComparison.OrdinalIgnoreCase)));
+                                            DataService.HasDemoMode = !string.IsNullOrEmpty(DualTaskCodeWithOptions.Find(x => x.StartsWith(selectedItem.DualTaskCode, StringComparison.OrdinalIgnoreCase)));
 
                                             await trainingStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
                                         });
@@ -360,7 +362,7 @@ namespace RenneDex.ViewModels
 
         private async void StateMachine_OnCelebrationState(object sender, EventArgs e)
         {
-            if (DataService.TerminationCode == TermReason.Finished)
+            if (DataService.TerminationCode == TerminationCode.Finished)
             {
                 //Calculate the blurb
                 int tmpProgress;

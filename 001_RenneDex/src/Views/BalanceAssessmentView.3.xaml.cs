@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RenneDex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BalanceAssessmentView : ContentPage
     {
         private static readonly IValueConverter PhaseConverter = new ViewPhaseMatchConverter();

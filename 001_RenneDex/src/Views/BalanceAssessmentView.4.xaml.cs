@@ -10,7 +10,6 @@ using RadioButton = RenneDex.Controls.RadioButton;
 
 namespace RenneDex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BalanceAssessmentView : ContentPage
     {
         public BalanceAssessmentView()

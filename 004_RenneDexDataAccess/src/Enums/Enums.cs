@@ -9,12 +9,16 @@ namespace RenneDex.DataAccess.Enums
         StoppedEarly,
         Incomplete,
         ManuallyClosed,
+        Completed = TrainingComplete,
+        Quit = StoppedEarly,
     }
 
     public enum FeedbackMode
     {
         PostTraining,
-        Interim
+        Interim,
+        PhysicalSubjectiveRateOfDifficulty,
+        Daily,
     }
 
     public enum TerminationCode
@@ -23,6 +27,41 @@ namespace RenneDex.DataAccess.Enums
         UserAbort,
         Movement,
         Skip,
+        // An exercise that did not run to its end.
+        Error,
+        ExerciseFailed,
+        GameResult,
+
+        // The names the games and check-ins give each way of ending.
+        Completed = Done,
+        Complete = Done,
+        GameCompleted = Done,
+        UserCompleted = Done,
+        Success = Done,
+        ExitSuccess = Done,
+        Normal = Done,
+        Finished = Done,
+        ExerciseOver = Done,
+        TimeLimit = Done,
+        Timeout = Done,
+        TimerReachedZero = Done,
+        QuestionsExhausted = Done,
+        Aborted = UserAbort,
+        Stop = UserAbort,
+        Stopped = UserAbort,
+        GameStopped = UserAbort,
+        StopTapped = UserAbort,
+        ExitUserStopped = UserAbort,
+        EndedByUser = UserAbort,
+        UserExit = UserAbort,
+        Quit = UserAbort,
+        ManualTermination = UserAbort,
+        MotionDetected = Movement,
+        AbortedMotionDetected = Movement,
+        AbortedMovement = Movement,
+        EarlyCompleteByMovement = Movement,
+        Skipped = Skip,
+        SkippedCheckin = Skip,
     }
 
     public enum UserDifficulty
@@ -30,6 +69,8 @@ namespace RenneDex.DataAccess.Enums
         TooEasy = 0,
         JustRight = 5,
         TooHard = 10,
+        Easy = TooEasy,
+        Hard = TooHard,
     }
 
     public enum CommitmentStatus
@@ -37,6 +78,11 @@ namespace RenneDex.DataAccess.Enums
         UnderAchieving,
         Good,
         OverAchieving,
+        NoTransaction,
+        Unknown,
+        Under = UnderAchieving,
+        Commited = Good,
+        Over = OverAchieving,
     }
 
     public enum CheckInResponse
@@ -51,6 +97,8 @@ namespace RenneDex.DataAccess.Enums
     {
         TalkToDoctor = 1,
         TalkToDoctorFeatured = 2,
+        PhysicianLetter = 3,
+        DrKhannDiary = 4,
     }
 
     public enum BranelinProgram
@@ -58,6 +106,15 @@ namespace RenneDex.DataAccess.Enums
         None = 0,
         Balance = 1,
         Bladder = 2,
+        OAB = 3,
+        MBT = 4,
+        Trainer = 5,
+        BedwettingTraining = 6,
+        PelvicDynamicExcursionFirm = 7,
+        NO_Program = None,
+        Unknown = None,
+        PT = Balance,
+        UI = Bladder,
     }
 
     [JsonConverter(typeof(StringEnumConverter))]
@@ -104,6 +161,36 @@ namespace RenneDex.DataAccess.Enums
 
         BigBoldUnderlined = 140,
 
+        // The names the screens give the same styles
+        BodyText = Body,
+        HeadlineText = Headline,
+        FootnoteText = Footnote,
+        BodyCenteredText = BodyCentered,
+        BodyTextBold = BodyBold,
+        HeadlineTextBold = HeadlineBold,
+        FootnoteTextBold = FootnoteBold,
+        BodyCenteredTextBold = BodyBoldCentered,
+        BigBold_Underlined = BigBoldUnderlined,
+
+        // Screen-specific styles
+        Normal = 200,
+        Large = 201,
+        LargeBlack = 202,
+        LargestBold = 203,
+        DefaultBold = 204,
+        SubHeader = 205,
+        RegularLightGray = 206,
+        Tip = 207,
+        Caption = 208,
+        BodyLarge = 209,
+        BodyHighlight = 210,
+        BodyHighlightDark = 211,
+        B_LessonDefault = 212,
+        H_CourseWorkResource = 213,
+        H_CourseWorkResourceSubhead = 214,
+        B_CourseWorkResource = 215,
+        HydrationCourseCompletedHeading = 216,
+
         // Special case
         InfoBlock = 1000,
         WarningBlock = 1001,
@@ -114,6 +201,7 @@ namespace RenneDex.DataAccess.Enums
     {
         Standard,
         Custom,
+        Static,
     }
 
     [JsonConverter(typeof(StringEnumConverter))]
@@ -122,7 +210,9 @@ namespace RenneDex.DataAccess.Enums
         All = 0,
         Female = 1,
         Male = 2,
-        GenderDiverse = 3
+        GenderDiverse = 3,
+        Any = All,
+        Common = All,
     }
 
     [JsonConverter(typeof(StringEnumConverter))]
@@ -130,7 +220,8 @@ namespace RenneDex.DataAccess.Enums
     {
         InitialAssessment = 0,
         FollowUpAssessment = 1,
-        HomeEducation = 2
+        HomeEducation = 2,
+        FollowupAssessment = FollowUpAssessment,
     }
 
     [JsonConverter(typeof(StringEnumConverter))]
@@ -138,7 +229,8 @@ namespace RenneDex.DataAccess.Enums
     {
         Boolean,
         MultipleChoice,
-        MultipleSelect
+        MultipleSelect,
+        RadioQuestion = MultipleChoice,
     }
 
     public enum TrainingSetupMobilityLevel
@@ -147,7 +239,10 @@ namespace RenneDex.DataAccess.Enums
         Low,
         Light,
         Moderate,
-        Vigorous
+        Vigorous,
+        Mid = Light,
+        High = Moderate,
+        Active = Vigorous,
     }
 
     public enum TrainingSetupChairStandup
@@ -155,13 +250,29 @@ namespace RenneDex.DataAccess.Enums
         None,
         PushToStand,
         HelpToStand,
-        AbleToStand
+        AbleToStand,
+        Unknown = None,
+        UnableToComplete = HelpToStand,
+        Four = PushToStand,
+        Seven = AbleToStand,
     }
 
     public enum TrainingSetupGameStyle
     {
         None,
         OwnPace,
-        Compete
+        Compete,
+        Medium,
+        Custom,
+        Testing,
+        Quiz,
+        TriviaGame,
+        Digit4,
+        FourQuadrant,
+        FixedSpeedReactionTime,
+        TD,
+        Easy = OwnPace,
+        Challenging = Compete,
+        Hard = Compete,
     }
 }

@@ -68,6 +68,8 @@ namespace RenneDex.DataAccess.Models
         /// </summary>
         [JsonProperty("dailyReminderTime")]
         public int? DailyReminderTime { get; set; }
+        [JsonProperty("dailyReminder")]
+        public bool? DailyReminder { get; set; }
         /// <summary>
         /// Ethinicty - Race is american/indian, etc.
         /// </summary>

@@ -10,6 +10,9 @@ namespace RenneDex.DataAccess.Models
         [JsonProperty("rtTrainingLevelId")]
         public Guid RtTrainingLevelId { get; set; }
 
+        [JsonProperty("tierColor")]
+        public long TierColor { get; set; }
+
         [JsonProperty("trainingLevelCode")]
         public string TrainingLevelCode { get; set; }
         [JsonProperty("displayName")]

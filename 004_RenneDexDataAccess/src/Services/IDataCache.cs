@@ -114,7 +114,7 @@ namespace RenneDex.DataAccess.Services
 
         string TrainingLevel { get; set; }
 
-        List<(Guid Id, string Name)> DualTaskListToDelete { get; set; }
+        List<(Guid id, string dualTaskCode)> DualTaskListToDelete { get; set; }
 
         bool LanguageRefresh { get; set; }
 
@@ -134,14 +134,19 @@ namespace RenneDex.DataAccess.Services
         {
             Undefined,
             EducationTab,
-            TrainingTab
+            TrainingTab,
+            None = Undefined,
+            Education = EducationTab,
+            Training = TrainingTab,
         }
 
         public enum BalanceTabSelection
         {
             Undefined,
             TrainingTab,
-            ProgressTab
+            ProgressTab,
+            Training = TrainingTab,
+            Progress = ProgressTab,
         }
 
         

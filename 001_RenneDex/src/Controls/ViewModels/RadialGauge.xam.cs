@@ -1,4 +1,4 @@
 namespace RenneDex.Controls.ViewModels
 {
-    public enum SvgDataType { SvgImage, SvgPath }
+    public enum SvgDataType { SvgImage, SvgPath, SvgFile = SvgImage }
 }

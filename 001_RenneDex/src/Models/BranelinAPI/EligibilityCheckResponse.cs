@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using RenneDex.DataAccess.Models.Eligibility;
 using System;
 using System.Collections.Generic;
+using RenneDex.DataAccess.Models;
 
 
 namespace RenneDex.Models.BranelinAPI

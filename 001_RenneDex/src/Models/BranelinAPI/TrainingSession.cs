@@ -5,6 +5,8 @@ using Newtonsoft.Json;
 
 using RenneDex.ViewModels;
 
+using RenneDex.DataAccess.Enums;
+
 namespace RenneDex.Models.BranelinAPI
 {
 	public class TrainingSession

@@ -20,7 +20,8 @@ namespace RenneDex.Models.BranelinAPI
         Unknown,
         Subscribed,
         Unsubscribed,
-        OptedIn
+        OptedIn,
+        None = Unknown
     }
 
 

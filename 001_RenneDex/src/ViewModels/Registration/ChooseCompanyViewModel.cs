@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using RenneDex.DataAccess.Models;
+using RenneDex.DataAccess.Models.Eligibility;
 
 namespace RenneDex.ViewModels.Registration
 {

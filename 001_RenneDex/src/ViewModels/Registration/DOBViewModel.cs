@@ -22,6 +22,7 @@ using System.Globalization;
 using RenneDex.DataAccess.Models.Eligibility;
 using RenneDex.AppTracking;
 using RenneDex.StateMachine;
+using RenneDex.DataAccess.Models;
 
 namespace RenneDex.ViewModels.Registration
 {

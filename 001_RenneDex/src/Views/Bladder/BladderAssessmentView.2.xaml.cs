@@ -1,9 +1,7 @@
 namespace RenneDex.Views.Bladder
 {
     using RenneDex.DataAccess.Enums;
-    using RenneDex.Model;
     using RenneDex.Services;
-    using RenneDex.Services.Themes;
     using RenneDex.ViewModels;
     using RenneDex.ViewModels.Bladder;
     using Xamarin.CommunityToolkit.Extensions;

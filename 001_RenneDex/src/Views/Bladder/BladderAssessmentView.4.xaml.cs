@@ -6,8 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RenneDex.Views.Bladder
 {
-	[XamlFilePath("Views/Bladder/BladderAssessmentView.xaml")]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BladderAssessmentView : ContentPage
 	{
 		public BladderAssessmentView()

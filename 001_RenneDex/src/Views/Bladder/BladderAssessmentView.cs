@@ -4,7 +4,6 @@ using Xamarin.Forms;
 
 namespace RenneDex.Views.Bladder
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Views/Bladder/BladderAssessmentView.xaml")]
     public partial class BladderAssessmentView : ContentPage
     {

@@ -7,7 +7,6 @@ using Xamarin.Forms.Internals;
 
 namespace RenneDex.Views.BodyPain
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PainPickerView : ContentPage
     {
         public PainPickerView()

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace RenneDex.Views.Likert
 {
-    [XamlFilePath("Views/Training/Likert/LikertIntroView.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LikertIntroView : ContentPage
     {

@@ -6,6 +6,8 @@ using RenneDex.ViewModels.Registration;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using RadioButton = RenneDex.Controls.RadioButton;
+using RenneDex.DataAccess.Models;
+using RenneDex.DataAccess.Models.Eligibility;
 
 namespace RenneDex.Views.Registration
 {

@@ -6,7 +6,6 @@ namespace RenneDex.Views.Registration
     /// <summary>
     /// SelectRegionView
     /// </summary>
-    [XamlFilePath("Views/Registration/SelectRegionView.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelectRegionView
     {

@@ -7,7 +7,6 @@ using RenneDex.Strings;
 
 namespace RenneDex.Views.TabbedContent
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BladderEducationTabView : ContentView
     {
         private void InitializeComponent()

@@ -9,14 +9,8 @@ using Dxc = DevExpress.XamarinForms.Charts;
 
 namespace RenneDex.Views.TabbedContent
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProgressView : ContentView
     {
-        public ProgressView()
-        {
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             SetValue(NavigationPage.HasNavigationBarProperty, false);

@@ -6,6 +6,7 @@ using Appccelerate.StateMachine.AsyncMachine;
 using RenneDex.Models.BranelinAPI;
 using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
+using RenneDex.DataAccess.Models;
 
 namespace RenneDex.StateMachine.Training.Onboarding
 {

@@ -10,6 +10,8 @@ using RenneDex.Strings;
 using RenneDex.Models.BranelinAPI;
 using System.Threading.Tasks;
 using System.Net.Http;
+using RenneDex.DataAccess.Models;
+using RenneDex.DataAccess.Enums;
 
 namespace RenneDex.ViewModels.Training.Onboarding
 {

@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using RenneDex.DataAccess.Models;
 
 namespace RenneDex.Views.Training.Onboarding
 {
