@@ -5,19 +5,15 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Appccelerate.StateMachine;
-using RenneDex.Content;
 using RenneDex.Controls.ViewModels;
 using RenneDex.DataAccess.Enums;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Models.BranelinSession;
 using RenneDex.DataAccess.Services;
-using RenneDex.DataAccess.Utilities;
 using RenneDex.Models;
 using RenneDex.Models.BuiltIn;
 using RenneDex.BranelinShared;
-using RenneDex.Resources;
 using RenneDex.Services;
-using RenneDex.Services.DataSync;
 using RenneDex.StateMachine;
 using RenneDex.StateMachine.Bladder;
 using RenneDex.Strings;
@@ -79,7 +75,7 @@ namespace RenneDex
 
         private async void BladderHomeScreenStateMachineOnOnHowItWorksState(object sender, EventArgs e)
         {
-            var view = AutoFacResolver.Resolve<HowItWorksView>();
+            var view = AutoFacResolver.Resolve<Views.Bladder.HowItWorksView>();
             await view.ViewModel.Init().ConfigureAwait(true);
 
             EnableBackButton(view, view.ViewModel);

@@ -4,8 +4,6 @@ using System.Linq;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess;
 using RenneDex.DataAccess.Models;
-using RenneDex.Pages;
-using RenneDex.ResourceProvider;
 using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Utilities;

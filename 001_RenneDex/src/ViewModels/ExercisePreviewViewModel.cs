@@ -9,7 +9,6 @@ using Appccelerate.StateMachine;
 using RenneDex.Controls;
 using RenneDex.Models.BranelinAPI;
 using RenneDex.BranelinShared;
-using RenneDex.Models.StateMachine;
 using RenneDex.Services;
 using RenneDex.Repositories;
 using RenneDex.StateMachine;
@@ -20,6 +19,7 @@ using System.Text;
 using RenneDex.Strings;
 
 using Xamarin.Forms;
+using RenneDex.DataAccess.Models;
 
 namespace RenneDex.ViewModels
 {

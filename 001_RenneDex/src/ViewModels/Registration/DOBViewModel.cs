@@ -21,6 +21,8 @@ using RenneDex.DataAccess.Services;
 using System.Globalization;
 using RenneDex.DataAccess.Models.Eligibility;
 using RenneDex.AppTracking;
+using RenneDex.StateMachine;
+using RenneDex.DataAccess.Models;
 
 namespace RenneDex.ViewModels.Registration
 {
