@@ -1,19 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppFramework.Services;
-using AppFramework.Services.BranelinCloudAPI;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess;
 using RenneDex.DataAccess.Models;
-using RenneDex.Pages;
-using RenneDex.ResourceProvider;
 using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Utilities;
 using RenneDex.ViewModels;
-using Rudder.MAUI.BuilderOptions;
-using Rudder.MAUI.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -15,11 +15,12 @@ using RenneDex.Strings;
 using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Repositories;
-using RenneDex.Controls.BranelinStrokeShapeView;
 using RenneDex.AppTracking;
 using System.Collections.Generic;
 using RenneDex.DeviceInterface;
 using Markdig;
+using RenneDex.DataAccess.Models;
+using RenneDex.DataAccess.Enums;
 
 namespace RenneDex.ViewModels
 {
@@ -46,7 +47,7 @@ namespace RenneDex.ViewModels
                                             DataService.IsSurpriseMe = true;
                                             RandomTraining();
 
-                                            DataService.HasDemoMode = !string.IsNullOrEmpty(DualTaskCodeTutorial.Find(x => x.StartsWith(selectedItem.DualTaskCode, StringComparison.OrdinalIgnoreCase)));
+                                            DataService.HasDemoMode = !string.IsNullOrEmpty(DualTaskCodeWithOptions.Find(x => x.StartsWith(selectedItem.DualTaskCode, StringComparison.OrdinalIgnoreCase)));
 
                                             await trainingStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
                                         });
@@ -55,7 +56,7 @@ namespace RenneDex.ViewModels
         public ICommand NextCommand => new Command(async () =>
                                         {
                                             DataService.IsSurpriseMe = false;
-                                            DataService.HasDemoMode = !string.IsNullOrEmpty(DualTaskCodeTutorial.Find(x => x.StartsWith(selectedItem.DualTaskCode, StringComparison.OrdinalIgnoreCase)));
+                                            DataService.HasDemoMode = !string.IsNullOrEmpty(DualTaskCodeWithOptions.Find(x => x.StartsWith(selectedItem.DualTaskCode, StringComparison.OrdinalIgnoreCase)));
 
                                             await trainingStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
                                         });
@@ -173,7 +174,7 @@ namespace RenneDex.ViewModels
             exerciseCount = DataService.Me?.RtTrainingLevel?.Exercises?.Count ?? 0;
 			ExerciseList = new List<PickerListItem>();
 
-			if (FeatureFlagsStore.IsAppLoggingVerbose())
+			if (FeatureFlagsStore.IsAppLoggingVerbose)
 			{
 				if (DataService.CurrentExercise?.DualTasks is not null)
 				{
@@ -361,7 +362,7 @@ namespace RenneDex.ViewModels
 
         private async void StateMachine_OnCelebrationState(object sender, EventArgs e)
         {
-            if (DataService.TerminationCode == TermReason.Finished)
+            if (DataService.TerminationCode == TerminationCode.Finished)
             {
                 //Calculate the blurb
                 int tmpProgress;

@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using RenneDex.DataAccess.Models;
+using RenneDex.DataAccess.Models.Eligibility;
 
 namespace RenneDex.ViewModels.Registration
 {
@@ -128,7 +130,7 @@ namespace RenneDex.ViewModels.Registration
             var email = await HttpServiceUtils.CheckAndRemoveBackDoor(email1, _cloudApi).ConfigureAwait(true);
             HttpServiceUtils.GetServer(HttpServiceUtils.APILocation);
 
-            var result = await _cloudApi.LookupUserStatusAsync(email).ConfigureAwait(true);
+            var result = BranelinCloudAPI.ToUserLookupResult(await _cloudApi.LookupUserStatusAsync(email).ConfigureAwait(true));
 
             DataService.Me = new MeObject
             {
