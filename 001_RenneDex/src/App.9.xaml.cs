@@ -20,7 +20,7 @@ namespace RenneDex
         public static string RudderStackProdWriteKey = "YOUR_RUDDERSTACK_PROD_WRITE_KEY";
         public static string RudderStackDataPlaneUrl = "https://dataplane.example";
 
-        private async void StartBladderCourseWork(bool redoCourse)
+        private async void BladderCourseWorkStateMachine_OnCourseEntryState(object sender, bool redoCourse)
         {
             if (_dataCache.CurrentEducationCourse == null)
             {
