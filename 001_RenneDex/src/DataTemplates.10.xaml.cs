@@ -75,13 +75,13 @@ namespace RenneDex
             }
         }
 
-        private sealed partial class ji
+        private sealed partial class jg
         {
             internal object[] parentValues;
 
             internal DataTemplatesResourceDictionary root;
 
-            public ji()
+            public jg()
             {
             }
         }

@@ -182,7 +182,7 @@ namespace RenneDex {
 			}
 		}
 
-		private sealed partial class jq {
+		private sealed partial class jo {
 			/// <summary>
 			/// The same two fields the template loaders carry: the ancestor chain for resource
 			/// lookups and the owning dictionary.
@@ -190,7 +190,7 @@ namespace RenneDex {
 			internal object[] parentValues;
 			internal DataTemplatesResourceDictionary root;
 
-			public jq() {
+			public jo() {
 			}
 		}
 	}

@@ -74,7 +74,7 @@ namespace RenneDex
 			{
 				foreach (var parent in parentValues)
 				{
-					if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var providerValue))
+					if (parent is VisualElement element && element.Resources.TryGetValue(key, out var providerValue))
 					{
 						return providerValue;
 					}

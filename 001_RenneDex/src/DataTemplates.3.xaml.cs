@@ -14,7 +14,7 @@ namespace RenneDex
                     return value;
                 }
 
-                if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out value))
+                if (parent is VisualElement element && element.Resources.TryGetValue(key, out value))
                 {
                     return value;
                 }
@@ -60,7 +60,7 @@ namespace RenneDex
             }
         }
 
-        private sealed partial class NextComponentTemplate
+        private sealed partial class HeadlineTextTemplate
         {
             internal object[] parentValues;
             internal DataTemplatesResourceDictionary root;

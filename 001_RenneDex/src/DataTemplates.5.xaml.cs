@@ -48,12 +48,12 @@ namespace RenneDex
 			}
 		}
 
-		private sealed partial class DataTemplatesResourceDictionaryTypedMaker2
+		private sealed partial class DataTemplatesResourceDictionaryTypedMaker0
 		{
 			internal object[] parentValues;
 			internal DataTemplatesResourceDictionary root;
 
-			public DataTemplatesResourceDictionaryTypedMaker2()
+			public DataTemplatesResourceDictionaryTypedMaker0()
 			{
 			}
 		}

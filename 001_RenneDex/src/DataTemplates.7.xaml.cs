@@ -56,7 +56,7 @@ namespace RenneDex {
             }
         }
 
-        private sealed partial class it {
+        private sealed partial class iq {
             internal object[] parentValues;
             internal DataTemplatesResourceDictionary root;
         }

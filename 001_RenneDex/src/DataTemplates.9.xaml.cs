@@ -29,13 +29,13 @@ namespace RenneDex
 			}
 		}
 
-		private sealed partial class ComponentTemplate
+		private sealed partial class H1HeaderTemplate
 		{
 			internal object[] parentValues;
 
 			internal DataTemplatesResourceDictionary root;
 
-			public ComponentTemplate()
+			public H1HeaderTemplate()
 			{
 			}
 		}

@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace RenneDex {
 	public partial class DataTemplatesResourceDictionary : ResourceDictionary {
-		private void InitializeComponent() {
+		private void LoadTemplates() {
 			Add("BodyTextTemplate", new DataTemplate(LoadBodyTextTemplate));
 			Add("BodyCenteredTextTemplate", new DataTemplate(LoadBodyCenteredTextTemplate));
 			Add("HeadlineTextTemplate", new DataTemplate(LoadHeadlineTextTemplate));

@@ -221,10 +221,10 @@ namespace RenneDex {
                 return BodyHeaderComponentTemplateBold;
             }
         }
-        private sealed partial class ComponentTemplateLoader {
+        private sealed partial class BodyHeaderTemplateLoader {
             internal object[] parentValues;
             internal global::RenneDex.DataTemplatesResourceDictionary root;
-            public ComponentTemplateLoader() {
+            public BodyHeaderTemplateLoader() {
             }
         }
     }

@@ -68,7 +68,7 @@ namespace RenneDex {
             }
         }
 
-        private sealed partial class FollowingTemplate {
+        private sealed partial class NumberedListTemplate {
             internal object[] parentValues;
             internal DataTemplatesResourceDictionary root;
         }

@@ -13,6 +13,8 @@ namespace RenneDex
         {
             // Fills the dictionary from the XAML; without this call it stays empty.
             InitializeComponent();
+            LoadTemplates();
+            AddTextControlTemplateSelector();
         }
     }
 }
