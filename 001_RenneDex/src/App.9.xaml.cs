@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Appccelerate.StateMachine.AsyncMachines;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess;
 using RenneDex.DataAccess.Models;
-using RenneDex.Pages;
-using RenneDex.ResourceProvider;
 using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Utilities;

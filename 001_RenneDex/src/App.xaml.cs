@@ -1,20 +1,16 @@
 using System;
 using System.Threading.Tasks;
 using Appccelerate.StateMachine;
-using Appccelerate.StateMachine.AsyncMachines;
 using DevExpress.XamarinForms.Editors;
 using Flurl.Http;
 using RenneDex.AppTracking;
 using RenneDex.DataAccess.Models;
-using RenneDex.DataAccess.Models.Checkins;
 using RenneDex.DataAccess.Services;
 using RenneDex.Extensions;
-using RenneDex.Helpers;
 using RenneDex.Models;
 using RenneDex.Repositories;
 using RenneDex.Services;
 using RenneDex.StateMachine;
-using RenneDex.Themes;
 using RenneDex.ViewModels;
 using RenneDex.ViewModels.Menu;
 using RenneDex.ViewModels.Registration;
@@ -85,7 +81,7 @@ namespace RenneDex
         private LaunchpadView _launchpadView;
         private IntroToBranelinView _introToBranelinView;
         private RenneDex.Views.GenericViews.GenericVideoView _howItWorksView;
-        private HowItWorksView _howItWorksTextView;
+        private Views.Onboarding.HowItWorksView _howItWorksTextView;
         private RegistrationLongFormView _longFormView;
         private MainMenuView mainMenuView;
         private MainMenuViewModel mainMenuViewModel;
@@ -184,7 +180,10 @@ namespace RenneDex
 
         #endregion
 
-        public string AnonymousId => TrackHelpers.GetAnonymousUserId();
+        // Set once by the constructor from the event service's anonymous id (the install's id).
+        public string AnonymousId { get; }
+
+        public string GetDeviceId => AnonymousId;
 
         public Guid AnonymousUserCentId { get; }
     }

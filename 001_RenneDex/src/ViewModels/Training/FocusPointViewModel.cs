@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Appccelerate.StateMachine;
-using Appccelerate.StateMachine.Machine;
 using RenneDex.AppTracking;
 using RenneDex.Controls;
 using RenneDex.DataAccess.Enums;
@@ -13,7 +12,6 @@ using RenneDex.DataAccess.Services;
 using RenneDex.Directors.Training;
 using RenneDex.Models.BuiltIn;
 using RenneDex.Models.DB;
-using RenneDex.MVVM.Models;
 using RenneDex.BranelinShared;
 using RenneDex.Repositories;
 using RenneDex.Services;
@@ -24,6 +22,7 @@ using RenneDex.Views.Training.Common;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using RenneDex.DeviceInterface;
 
 namespace RenneDex.ViewModels.Training
 {
