@@ -272,7 +272,7 @@ namespace RenneDex.Droid
                     RenneDex.Services.HttpServiceUtils.CurrentApiServer = (RenneDex.Services.HttpServiceUtils.ApiTarget)savedInstanceState.GetInt("currentApiServer");
                     var tokenExpires = savedInstanceState.GetString("TokenExpires");
 
-                    if (DateTime.TryParse(tokenExpires, out DateTime tokenDateTime))
+                    if (DateTime.TryParse(tokenExpires, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime tokenDateTime))
                     {
                         cache.TokenExpires = tokenDateTime;
                         if (DateTime.Now.CompareTo(tokenDateTime.AddHours(12)) < 0)
