@@ -3,7 +3,6 @@ namespace RenneDex.ViewModels
     #region Using Directives
 
     using RenneDex.Extensions;
-    using RenneDex.Branelin;
     using RenneDex.BranelinShared;
     using RenneDex.Models;
     using RenneDex.Models.DB;
@@ -157,7 +156,7 @@ namespace RenneDex.ViewModels
                     var enabled = await settingsRepository.IsFeatureNameEnabled("InAppReg").ConfigureAwait(true);
                     if (enabled)
                     {
-                        var userStatus = await _cloudApi.LookupUserStatusAsync(Username).ConfigureAwait(true);
+                        var userStatus = BranelinCloudAPI.ToUserLookupResult(await _cloudApi.LookupUserStatusAsync(Username).ConfigureAwait(true));
                         if (userStatus != BranelinCloudAPI.UserLookupResult.ReturningUser)
                         {
                             DataService.ActivateUsername = Username;

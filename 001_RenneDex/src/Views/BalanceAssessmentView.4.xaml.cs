@@ -1,6 +1,5 @@
 using RenneDex.Controls;
 using RenneDex.Extensions;
-using RenneDex.Resources;
 using RenneDex.ViewModels;
 using System;
 using Xamarin.CommunityToolkit.UI.Views;
@@ -11,7 +10,6 @@ using RadioButton = RenneDex.Controls.RadioButton;
 
 namespace RenneDex.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BalanceAssessmentView : ContentPage
     {
         public BalanceAssessmentView()

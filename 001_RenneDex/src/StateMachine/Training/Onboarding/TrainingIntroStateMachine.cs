@@ -4,8 +4,9 @@ using Appccelerate.StateMachine;
 using Appccelerate.StateMachine.AsyncMachine;
 
 using RenneDex.Models.BranelinAPI;
-using RenneDex.BranelinShared.NTAStateEnums;
+using static RenneDex.BranelinShared.NTAStateEnums;
 using RenneDex.Services;
+using RenneDex.DataAccess.Models;
 
 namespace RenneDex.StateMachine.Training.Onboarding
 {
