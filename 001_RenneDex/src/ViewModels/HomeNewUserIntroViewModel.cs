@@ -10,7 +10,6 @@ using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Strings;
 using RenneDex.Views.Training.Onboarding;
-using Plugin.LocalNotifications;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using RenneDex.DataAccess.Models;
@@ -299,7 +298,7 @@ namespace RenneDex.ViewModels
                                                 selectedDate).ConfigureAwait(true);
                 await BranelinUtils.UpdateAndSetRemindersFromBackEndAsync
                                   (_repository,
-                                   CrossLocalNotifications.Current,
+                                   DependencyService.Get<ILocalNotifications>(),
                                    _cloudApi).ConfigureAwait(true);
 
                 //Tracking

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.LocalNotifications;
 
 using RenneDex.Services;
 using RenneDex.ViewModels;
