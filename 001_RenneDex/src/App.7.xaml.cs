@@ -23,7 +23,6 @@ using RenneDex.Views.Registration;
 using Microsoft.AppCenter.Crashes;
 using RenneDex.Extensions;
 using static RenneDex.Services.BranelinCloudAPI;
-using XF.MarkdownRenderer.Services;
 using RenneDex.Utilities;
 using System.Collections.Generic;
 using RenneDex.Models.BranelinAPI;

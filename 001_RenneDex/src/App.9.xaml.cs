@@ -8,8 +8,6 @@ using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Utilities;
 using RenneDex.ViewModels;
-using Rudder.MAUI.BuilderOptions;
-using Rudder.MAUI.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
