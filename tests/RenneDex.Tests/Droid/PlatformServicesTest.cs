@@ -64,12 +64,11 @@ namespace RenneDex.Tests.Droid
             StartForms();
             Android.Media.MediaPlayer.Played.Clear();
 
-            var sound = DependencyService.Get<IDeviceSound>(DependencyFetchTarget.NewInstance);
-            sound.PlaySound("Ding.mp3");
-            sound.PlaySound("NoSuchSound.mp3");
+            RenneDex.Services.SoundServices.PlayQuizCorrect();
+            DependencyService.Get<ISoundService>().PlaySound("NoSuchSound.mp3");
 
             var played = Assert.Single(Android.Media.MediaPlayer.Played);
-            Assert.EndsWith("Assets/Sounds/Ding.mp3", played);
+            Assert.EndsWith("Assets/Sounds/QZ_correct.mp4", played);
         }
 
         [Fact]
