@@ -74,7 +74,7 @@ namespace Appccelerate.StateMachine.AsyncMachine.Events
 
 namespace Appccelerate.StateMachine.AsyncMachine.States
 {
-    public class StateDefinition<TState, TEvent> : IHierarchySyntax
+    internal class StateDefinition<TState, TEvent> : IHierarchySyntax
     {
         private readonly Dictionary<TEvent, List<TransitionDefinition<TState, TEvent>>> transitions = new Dictionary<TEvent, List<TransitionDefinition<TState, TEvent>>>();
 
@@ -83,7 +83,7 @@ namespace Appccelerate.StateMachine.AsyncMachine.States
             Id = id;
         }
 
-        public TState Id { get; }
+        internal TState Id { get; }
 
         // Sub-states would be re-entered according to it; no state of the app has sub-states.
         internal HistoryType HistoryType { get; private set; }
