@@ -1,9 +1,12 @@
 // Stand-in for Plugin.LocalNotifications (CrossLocalNotifications.Current): the phone's notification service.
-// Each notification shown or scheduled is kept by id until cancelled, where the host and tests can read it.
+// As the plugin does on a phone, Current is the platform's implementation: the one the Android head registers with
+// Forms' DependencyService. Where no platform registered one, an in-memory one keeps each notification shown or
+// scheduled by id until cancelled, where tests can read it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Plugin.LocalNotifications.Abstractions;
+using Xamarin.Forms;
 
 namespace Plugin.LocalNotifications.Abstractions
 {
@@ -64,8 +67,21 @@ namespace Plugin.LocalNotifications
 
     public static class CrossLocalNotifications
     {
-        static readonly Lazy<ILocalNotifications> implementation = new Lazy<ILocalNotifications>(() => new LocalNotificationsImplementation());
+        static readonly Lazy<ILocalNotifications> inMemory = new Lazy<ILocalNotifications>(() => new LocalNotificationsImplementation());
 
-        public static ILocalNotifications Current => implementation.Value;
+        public static ILocalNotifications Current => Platform() ?? inMemory.Value;
+
+        static ILocalNotifications Platform()
+        {
+            try
+            {
+                return DependencyService.Get<ILocalNotifications>();
+            }
+            catch (InvalidOperationException)
+            {
+                // Forms has no platform yet (Forms.Init not called).
+                return null;
+            }
+        }
     }
 }
