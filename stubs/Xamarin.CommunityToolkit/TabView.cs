@@ -48,23 +48,35 @@ namespace Xamarin.CommunityToolkit.UI.Views
         public static readonly BindableProperty TextProperty =
             BindableProperty.Create(nameof(Text), typeof(string), typeof(TabViewItem), string.Empty);
 
-        public static readonly BindableProperty TextColorProperty =
-            BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(TabViewItem), Color.Default);
+        public static readonly BindableProperty TextColorProperty = Styled(nameof(TextColor), typeof(Color), Color.Default);
 
-        public static readonly BindableProperty TextColorSelectedProperty =
-            BindableProperty.Create(nameof(TextColorSelected), typeof(Color), typeof(TabViewItem), Color.Default);
+        public static readonly BindableProperty TextColorSelectedProperty = Styled(nameof(TextColorSelected), typeof(Color), Color.Default);
+
+        public static readonly BindableProperty FontFamilyProperty = Styled(nameof(FontFamily), typeof(string), null);
+
+        public static readonly BindableProperty FontFamilySelectedProperty = Styled(nameof(FontFamilySelected), typeof(string), null);
+
+        public static readonly BindableProperty FontAttributesProperty = Styled(nameof(FontAttributes), typeof(FontAttributes), FontAttributes.None);
+
+        public static readonly BindableProperty FontAttributesSelectedProperty = Styled(nameof(FontAttributesSelected), typeof(FontAttributes), FontAttributes.None);
 
         public static readonly BindableProperty FontSizeProperty =
             BindableProperty.Create(nameof(FontSize), typeof(double), typeof(TabViewItem), 14d);
 
-        public static readonly BindableProperty FontAttributesProperty =
-            BindableProperty.Create(nameof(FontAttributes), typeof(FontAttributes), typeof(TabViewItem), FontAttributes.None);
-
         public static readonly BindableProperty ContentProperty =
             BindableProperty.Create(nameof(Content), typeof(View), typeof(TabViewItem));
 
-        public static readonly BindableProperty IsSelectedProperty =
-            BindableProperty.Create(nameof(IsSelected), typeof(bool), typeof(TabViewItem), false);
+        public static readonly BindableProperty IsSelectedProperty = Styled(nameof(IsSelected), typeof(bool), false);
+
+        // What the tab shows now: the selected or the plain look (the item template binds these).
+        public static readonly BindableProperty CurrentTextColorProperty =
+            BindableProperty.Create(nameof(CurrentTextColor), typeof(Color), typeof(TabViewItem), Color.Default);
+
+        public static readonly BindableProperty CurrentFontFamilyProperty =
+            BindableProperty.Create(nameof(CurrentFontFamily), typeof(string), typeof(TabViewItem));
+
+        public static readonly BindableProperty CurrentFontAttributesProperty =
+            BindableProperty.Create(nameof(CurrentFontAttributes), typeof(FontAttributes), typeof(TabViewItem), FontAttributes.None);
 
         static readonly ControlTemplate DefaultTemplate = new ControlTemplate(() =>
         {
@@ -99,16 +111,34 @@ namespace Xamarin.CommunityToolkit.UI.Views
             set => SetValue(TextColorSelectedProperty, value);
         }
 
-        public double FontSize
+        public string FontFamily
         {
-            get => (double)GetValue(FontSizeProperty);
-            set => SetValue(FontSizeProperty, value);
+            get => (string)GetValue(FontFamilyProperty);
+            set => SetValue(FontFamilyProperty, value);
+        }
+
+        public string FontFamilySelected
+        {
+            get => (string)GetValue(FontFamilySelectedProperty);
+            set => SetValue(FontFamilySelectedProperty, value);
         }
 
         public FontAttributes FontAttributes
         {
             get => (FontAttributes)GetValue(FontAttributesProperty);
             set => SetValue(FontAttributesProperty, value);
+        }
+
+        public FontAttributes FontAttributesSelected
+        {
+            get => (FontAttributes)GetValue(FontAttributesSelectedProperty);
+            set => SetValue(FontAttributesSelectedProperty, value);
+        }
+
+        public double FontSize
+        {
+            get => (double)GetValue(FontSizeProperty);
+            set => SetValue(FontSizeProperty, value);
         }
 
         public View Content
@@ -121,6 +151,22 @@ namespace Xamarin.CommunityToolkit.UI.Views
         {
             get => (bool)GetValue(IsSelectedProperty);
             set => SetValue(IsSelectedProperty, value);
+        }
+
+        public Color CurrentTextColor => (Color)GetValue(CurrentTextColorProperty);
+
+        public string CurrentFontFamily => (string)GetValue(CurrentFontFamilyProperty);
+
+        public FontAttributes CurrentFontAttributes => (FontAttributes)GetValue(CurrentFontAttributesProperty);
+
+        static BindableProperty Styled(string name, Type type, object defaultValue) =>
+            BindableProperty.Create(name, type, typeof(TabViewItem), defaultValue, propertyChanged: (b, o, n) => ((TabViewItem)b).UpdateCurrent());
+
+        void UpdateCurrent()
+        {
+            SetValue(CurrentTextColorProperty, IsSelected && !TextColorSelected.IsDefault ? TextColorSelected : TextColor);
+            SetValue(CurrentFontFamilyProperty, IsSelected && FontFamilySelected != null ? FontFamilySelected : FontFamily);
+            SetValue(CurrentFontAttributesProperty, IsSelected ? FontAttributesSelected : FontAttributes);
         }
 
         internal TabView TabView { get; set; }
