@@ -17,6 +17,7 @@ using RenneDex.StateMachine;
 using RenneDex.Strings;
 using Xamarin.Essentials;
 using Preferences = RenneDex.Models.DB.Preferences;
+using ILocalNotifications = Plugin.LocalNotifications.Abstractions.ILocalNotifications;
 
 namespace RenneDex
 {
