@@ -118,6 +118,22 @@ namespace RenneDex.Controls
             }
         }
 
+        public void AddCircleWithText(Layer layer)
+        {
+            viewModel.AddLayer(layer);
+            InvalidateSurface();
+        }
+
+        public void RemoveCircleWithText(string layerId)
+        {
+            viewModel.RemoveLayer(layerId);
+            InvalidateSurface();
+        }
+
+        public void SetSkiaTouch(EventHandler<SKTouchEventArgs> eventHandler) => viewModel.SetSkiaTouch(eventHandler);
+
+        public void RemoveSkiaTouch(EventHandler<SKTouchEventArgs> eventHandler) => viewModel.RemoveSkiaTouch(eventHandler);
+
         public void ClearTouchActions(bool disableAll = false)
         {
             OnTappedEvent = null;

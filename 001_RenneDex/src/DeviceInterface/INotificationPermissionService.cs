@@ -76,7 +76,12 @@ namespace RenneDex.DeviceInterface
             /// <summary>
             /// The reason for permission state is not known.
             /// </summary>
-            Unknown
+            Unknown,
+
+            /// <summary>
+            /// The user has not been asked yet, so the state is not known.
+            /// </summary>
+            NotPrompted = Unknown
         }
     }
 }

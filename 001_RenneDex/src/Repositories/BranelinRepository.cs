@@ -572,6 +572,16 @@ namespace RenneDex.Repositories
             await this._connection.InsertOrReplaceAsync(branelinAnimation);
         }
 
+        /// <summary>
+        /// Whether the feature is switched on and has not expired.
+        /// </summary>
+        public async Task<bool> IsFeatureNameEnabled(string featureName)
+        {
+            await CreateConnection();
+            var feature = await _connection.Table<BranelinFeatures>().Where(x => x.FeatureName == featureName).FirstOrDefaultAsync();
+            return feature != null && feature.Enabled && (feature.ExpireOn == null || feature.ExpireOn > DateTime.Now);
+        }
+
         public async Task<List<BranelinAnimations>> GetAllAnimationsAsync()
         {
             await CreateConnection();

@@ -18,6 +18,7 @@ using RenneDex.Services.Polly;
 using RenneDex.Strings;
 using Polly;
 using Xamarin.Essentials;
+using NullValueHandling = Flurl.NullValueHandling;
 
 namespace RenneDex.Services
 {

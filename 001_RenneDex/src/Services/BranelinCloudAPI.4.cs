@@ -13,6 +13,7 @@ using RenneDex.Extensions;
 using Polly;
 using RenneDex.DataAccess.Services;
 using RenneDex.Services.Polly;
+using NullValueHandling = Flurl.NullValueHandling;
 
 namespace RenneDex.Services
 {

@@ -14,6 +14,7 @@ using Newtonsoft.Json;
 using Polly;
 using BranelinProgram = RenneDex.DataAccess.Enums.BranelinProgram;
 using LaunchInfoModel = RenneDex.DataAccess.Models.LaunchInfoModel;
+using NullValueHandling = Flurl.NullValueHandling;
 
 namespace RenneDex.Services
 {

@@ -20,6 +20,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using SkiaSharp;
 using Microsoft.Extensions.Caching.Memory;
+using NullValueHandling = Flurl.NullValueHandling;
 
 namespace RenneDex.Services
 {

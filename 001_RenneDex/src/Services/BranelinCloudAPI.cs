@@ -14,6 +14,7 @@ using RenneDex.Models.BranelinAPI;
 using RenneDex.Services.Polly;
 using RenneDex.Strings;
 using Polly;
+using NullValueHandling = Flurl.NullValueHandling;
 
 namespace RenneDex.Services
 {
@@ -514,7 +515,7 @@ namespace RenneDex.Services
                 }
                 catch (FlurlHttpException ex)
                 {
-                    var response = await ParseEligibilityError(ex);
+                    var response = await GetEligibilityFromErrorResponse(ex);
                     if (response == null)
                     {
                         var data = new Dictionary<string, string>
@@ -589,7 +590,7 @@ namespace RenneDex.Services
                 }
                 catch (FlurlHttpException ex)
                 {
-                    var response = await ParseEligibilityError(ex);
+                    var response = await GetEligibilityFromErrorResponse(ex);
                     if (response == null)
                     {
                         var data = new Dictionary<string, string>

@@ -17,5 +17,6 @@ namespace RenneDex.Services
         Stop,
         CardFlip,
         Pop,
+        Address,
     }
 }

@@ -35,6 +35,7 @@ namespace RenneDex.Services
 		public static ApiTarget CurrentApiServer { get; set; }
 		public static bool IsTestServer =>
 			CurrentApiServer is ApiTarget.Test or ApiTarget.PreProd or ApiTarget.Local;
+		public static bool IsPreProdServer => CurrentApiServer is ApiTarget.PreProd;
 		public const string LiveAPI = "https://api.balanceapp.example/";
 		public const string TestAPI = "https://api-test.balanceapp.example/";
 		public const string PreProdAPI = "https://api-preprod.balanceapp.example/";
@@ -51,8 +52,16 @@ namespace RenneDex.Services
 			set;
 		}
 
+		// The URL of the API server in use (the one the cloud API calls).
+		public static string APIServerLocation
+		{
+			get => AutoFacResolver.Resolve<BranelinCloudAPI>().ApiServerUrl;
+			set => AutoFacResolver.Resolve<BranelinCloudAPI>().SetApiUrl(value);
+		}
+
 		public static Dictionary<string, string> ServerList { get; } = new Dictionary<string, string>();
 		internal static List<string> UniqueLiveServerNames { get; } = new List<string>();
+		public static List<string> GetUniqueLiveServerNames() => UniqueLiveServerNames;
 
 		public const string Other = "Other";
 

@@ -44,6 +44,7 @@ namespace RenneDex.Services
                     result = "Wrong_Answer.mp3";
                     break;
                 case GameSounds.Ping:
+                case GameSounds.Address:
                     result = "ping.mp4";
                     break;
                 case GameSounds.Tick:

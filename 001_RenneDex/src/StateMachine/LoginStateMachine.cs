@@ -49,6 +49,7 @@ namespace RenneDex.StateMachine
             Done,
             RefreshMe,
             ActivateUser,
+            NewInstall,
         }
 
         public event EventHandler OnInitialState;
@@ -63,6 +64,9 @@ namespace RenneDex.StateMachine
         public event EventHandler OnUpdateStateMachine;
         public event EventHandler OnNextStateMachine;
         public event EventHandler OnDoneState;
+        public event EventHandler OnLocation;
+        public event EventHandler OnCheckins;
+        public event EventHandler OnMicroEval;
 
         public LoginStateMachine(IXamarinFormsDevice xamarin) : base(xamarin)
         {

@@ -14,6 +14,7 @@ using RenneDex.Services;
 using RenneDex.DeviceInterface;
 using RenneDex.Strings;
 using RenneDex.DataAccess.Models;
+using static RenneDex.Utilities.GameUtility;
 
 namespace RenneDex.ViewModels
 {
@@ -109,7 +110,7 @@ namespace RenneDex.ViewModels
         {
             if (stateMachine != null)
             {
-                stateMachine.OnGameViewState += StateMachine_OnOnGameViewState;
+                stateMachine.OnGamePickerState += StateMachine_OnOnGamePickerState;
                 stateMachine.OnTaskSelectedState += StateMachine_OnTaskSelectedState;
                 categoryStateMachine = stateMachine;
             }
@@ -117,7 +118,7 @@ namespace RenneDex.ViewModels
             GameList = new List<GameInfoStruct>();
         }
 
-        private void StateMachine_OnOnGameViewState(object sender, string e)
+        private void StateMachine_OnOnGamePickerState(object sender, string e)
         {
             bool reset = DataService.CurrentExercise?.DualTasks != null && DataService.CurrentExercise?.DualTasks.Count > 0;
             if (Category == AppResources.Category_MyFavorites)
@@ -274,7 +275,7 @@ namespace RenneDex.ViewModels
         {
             if (disposing && categoryStateMachine != null)
             {
-                categoryStateMachine.OnGameViewState -= StateMachine_OnOnGameViewState;
+                categoryStateMachine.OnGamePickerState -= StateMachine_OnOnGamePickerState;
                 categoryStateMachine.OnTaskSelectedState -= StateMachine_OnTaskSelectedState;
             }
         }

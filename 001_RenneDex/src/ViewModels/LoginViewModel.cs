@@ -765,7 +765,7 @@ namespace RenneDex.ViewModels
                 DataService.Password = Password;
                 HttpServiceUtils.APILocation = Location;
                 HttpServiceUtils.APIServerLocation = settings.LocationServer;
-                HttpServiceUtils.IsTestServer = settings.TestServer;
+                HttpServiceUtils.CurrentApiServer = (HttpServiceUtils.ApiTarget)settings.TargetServer;
 
                 if (!DataService.LoggedOut)
                 {

@@ -30,7 +30,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static RenneDex.StateMachine.PDEFStateMachine;
 using DataCacheModel = RenneDex.DataAccess.Models.BranelinSession.BranelinSessionPainFeedback;
-using BranelinPainLevel = RenneDex.DataAccess.Models.BranelinSession.PainLevel;
+using BranelinPainLevel = RenneDex.Models.BranelinAPI.PainLevel;
 using SessionFeedbackModel = RenneDex.DataAccess.Models.BranelinSession.BranelinSessionFeedback;
 using Strings = RenneDex.Strings.AppResources;
 using RenneDex.Controls;

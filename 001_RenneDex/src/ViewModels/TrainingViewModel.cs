@@ -21,6 +21,7 @@ using RenneDex.DeviceInterface;
 using Markdig;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Enums;
+using static RenneDex.Utilities.GameUtility;
 
 namespace RenneDex.ViewModels
 {
@@ -456,6 +457,21 @@ namespace RenneDex.ViewModels
 
             tmplist.Sort();
             ExerciseList = await AddAnyTrophies(tmplist).ConfigureAwait(true);
+        }
+
+        // The dual-task codes this screen can start a game for (those its picker dispatches on).
+        private List<string> ValidGameList { get; } = new List<string>();
+
+        private void InitGameList()
+        {
+            ValidGameList.Clear();
+            ValidGameList.AddRange(new[]
+            {
+                FourQTQualifier, ThreeQTQualifier, CognitiveTypeMath, CognitiveTypeOddManOut, CognitiveTypeStroop1,
+                SingleScreenQualifier, CognitiveTypeShapesBasic, CognitiveTypeShapesAnimals, CognitiveTypeShapesOlympics,
+                CognitiveTypeSites, CognitiveTypeAnimals, CognitiveTypeOlympics, CognitiveTypeSimon,
+                CognitiveTypeShapesOddManOut, CognitiveTypeMatch
+            });
         }
 
         private bool ValidGame(string dualTaskCode)

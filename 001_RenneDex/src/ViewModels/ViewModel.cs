@@ -25,6 +25,7 @@ namespace RenneDex.ViewModels
 	{
 		public const string PhysicalCheckIn = "ME_";
 		public const string PhysicalCheckInStandUp = "ME_001_X";
+		public const string PhysicalCheckInTandemStand = "ME_002_X";
 		public const string SurveyCheckIn = "MES";
 		public const string StaticExercise = "STAB";
 

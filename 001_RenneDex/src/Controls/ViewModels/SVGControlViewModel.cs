@@ -99,6 +99,20 @@ namespace RenneDex.Controls.ViewModels
         /// Neither the cursor nor the canvas is touched here, so the new data appears on the next
         /// paint.
         /// </summary>
+        // Circles with a label drawn over the picture (the pain points of the body picker), by id.
+        private readonly List<Layer> _layers = new List<Layer>();
+
+        public void AddLayer(Layer layer)
+        {
+            RemoveLayer(layer.LayerId);
+            _layers.Add(layer);
+        }
+
+        public void RemoveLayer(string layerId)
+        {
+            _layers.RemoveAll(l => l.LayerId == layerId);
+        }
+
         public void SetSvg(Tuple<List<string>, string> tuple, SvgDataType dataType, Color colorToUse, bool adulterated = true)
         {
             if (tuple == null)
@@ -427,6 +441,45 @@ namespace RenneDex.Controls.ViewModels
                 CanvasSize = (SKRect)_canvas.DeviceClipBounds;
             }
             paint.Dispose();
+            DrawLayers();
+        }
+
+        /// <summary>
+        /// Each layer's position, radius and text size are fractions of the canvas width and
+        /// height; the text stands to the left or the right of its circle.
+        /// </summary>
+        void DrawLayers()
+        {
+            if (_layers.Count == 0)
+            {
+                return;
+            }
+
+            _canvas.ResetMatrix();
+            float width = _info.Width;
+            float height = _info.Height;
+            foreach (var layer in _layers)
+            {
+                float x = layer.XPct * width;
+                float y = layer.YPct * height;
+                float radius = layer.CircleRadiusPct * width;
+                using (var circlePaint = new SKPaint { Style = SKPaintStyle.Fill, IsAntialias = true, Color = layer.Color })
+                {
+                    _canvas.DrawCircle(x, y, radius, circlePaint);
+                }
+
+                if (string.IsNullOrEmpty(layer.Text))
+                {
+                    continue;
+                }
+
+                using (var textPaint = new SKPaint { IsAntialias = true, Color = layer.TextColor, TextSize = layer.TextFontSizePct * width })
+                {
+                    float textWidth = textPaint.MeasureText(layer.Text);
+                    float textX = layer.IsTextLeft ? x - radius * 1.5f - textWidth : x + radius * 1.5f;
+                    _canvas.DrawText(layer.Text, textX, y + textPaint.TextSize / 3, textPaint);
+                }
+            }
         }
 
         /// <summary>

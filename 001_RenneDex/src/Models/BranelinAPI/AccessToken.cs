@@ -1,3 +1,4 @@
+using System;
 using Newtonsoft.Json;
 
 
@@ -17,6 +18,12 @@ namespace RenneDex.Models.BranelinAPI
 
 		[JsonProperty("expires_in")]
 		public int? ExpiresIn { get; set; }
+
+		private readonly DateTime _received = DateTime.UtcNow;
+
+		// When the token expires (UTC): ExpiresIn seconds after it was received.
+		[JsonIgnore]
+		public DateTime ExpiresGMT => _received.AddSeconds(ExpiresIn ?? 0);
 
 		public int? StatusCode { get; set; }
 

@@ -314,6 +314,9 @@ namespace RenneDex.StateMachine.Registration
         public event AsyncEventHandler OnGeneralInfoViewState;
         public event AsyncEventHandler OnPrivacyPolicyViewState;
         public event AsyncEventHandler OnAgreementLinksViewState;
+        public event EventHandler OnNewUserEmailState;
+        public event EventHandler OnNewUserReferralState;
+        public event EventHandler OnNewUserLocationState;
 
         public enum NewRegistrationState
         {
@@ -352,7 +355,12 @@ namespace RenneDex.StateMachine.Registration
             StreamLineFailedEvent,
             RequiredPrivacyPolicyStateEvent,
             AgreementLinksStateEvent,
-            GetInfoFromQuickRegister
+            GetInfoFromQuickRegister,
+            TandCEvent,
+            ZipNotFoundEvent,
+            Zip1PrgFoundEvent,
+            ZipNPrgFoundEvent,
+            CompanyCodeRequiredEvent
         }
     }
 }

@@ -133,7 +133,7 @@ namespace RenneDex.ViewModels.Registration
                         settings.Token = DataService.Token;
                         settings.Location = HttpServiceUtils.APILocation;
                         settings.LocationServer = HttpServiceUtils.APIServerLocation;
-                        settings.TestServer = HttpServiceUtils.IsTestServer;
+                        settings.TargetServer = (int)HttpServiceUtils.CurrentApiServer;
                         await this.settingsRepository.InsertSettingsAsync(settings).ConfigureAwait(true);
 
                         DataService.LoggedOut = false;

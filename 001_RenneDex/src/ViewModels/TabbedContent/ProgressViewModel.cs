@@ -140,6 +140,38 @@ namespace RenneDex.ViewModels.TabbedContent
                 await _popupService.HideActivityPopup();
             }
         }
+
+        /// <summary>
+        /// Fills the chart with the user's sit-to-stand check-in results, oldest first, with the
+        /// first and best results and the target zone.
+        /// </summary>
+        private async Task GetPersonalSitToStandResultsAsync()
+        {
+            var progress = await _cloudApi.GetMeMicroEvalProgress(_dataCache.Token, PhysicalCheckInStandUp);
+            var results = progress?.EvalResults?.OrderBy(r => r.TestTime).ToList();
+
+            SitToStandData.Clear();
+            IsDataAvailable = results?.Count > 0;
+            if (IsDataAvailable)
+            {
+                foreach (var result in results)
+                {
+                    SitToStandData.Add(new LineDataItem(result.TestTime.ToLocalTime(), result.Result));
+                }
+
+                FirstSession = progress.FirstResult ?? results[0].Result;
+                PersonalRecord = progress.MaxResult ?? results.Max(r => r.Result);
+                MinimumSitToStandDate = results[0].TestTime.ToLocalTime().Date;
+                MaximumSitToStandDate = results[results.Count - 1].TestTime.ToLocalTime().Date.AddDays(1);
+                MinSitToStandRangeValue = progress.TargetZoneMinimum ?? 0;
+                MaxSitToStandRangeValue = progress.TargetZoneMaximum ?? 0;
+                MinSitToStandValue = 0;
+                MaxSitToStandValue = Math.Max(PersonalRecord, MaxSitToStandRangeValue) + 2;
+                AxisXFormat = "MMM d";
+            }
+
+            Loading = false;
+        }
     }
 
     public class LineDataItem

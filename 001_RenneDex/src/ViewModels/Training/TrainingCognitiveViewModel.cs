@@ -340,7 +340,8 @@ namespace RenneDex.ViewModels.Training
             Correct,
             Wrong,
             MoreWrong,
-            MostWrong
+            MostWrong,
+            Right = Correct
         }
     }
 }

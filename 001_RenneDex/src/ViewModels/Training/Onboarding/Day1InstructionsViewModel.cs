@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using RenneDex.DataAccess.Models;
+using static RenneDex.Utilities.GameUtility;
 
 namespace RenneDex.ViewModels.Training.Onboarding
 {
