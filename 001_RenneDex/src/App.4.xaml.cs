@@ -307,6 +307,9 @@ namespace RenneDex {
             GlobalDictionary.MergedDictionaries.Add (DataTemplatesResourceDictionary.SharedInstance);
         }
 
+        // The application's resource dictionary, which the device styles are merged into.
+        private ResourceDictionary GlobalDictionary => Resources;
+
         public enum Resolution {
             Small,
             HD,

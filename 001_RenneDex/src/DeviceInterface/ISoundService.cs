@@ -6,5 +6,6 @@ namespace RenneDex.DeviceInterface
     {
         void PlaySound(string sound, EventHandler donePlaying = null);
         void StopSound();
+        void PlayGameSound(RenneDex.Services.GameSounds sound);
     }
 }

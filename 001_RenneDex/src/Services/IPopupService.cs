@@ -15,8 +15,8 @@ namespace RenneDex.Services
     /// </summary>
     public interface IPopupService
     {
-        Task ShowActivityPopup(bool showBackSplash = false, bool opaqueBackground = false);
-        Task ShowActivityPopup(string message, bool showBackSplash = false, bool opaqueBackground = false);
+        Task ShowActivityPopup(bool showBackSplash = false, bool opaqueBackground = false, bool forceOverride = false);
+        Task ShowActivityPopup(string message, bool showBackSplash = false, bool opaqueBackground = false, bool forceOverride = false);
         Task HideActivityPopup();
         Task<bool> DisplayMessage(string title, string errorMessage, string okButton = null, string cancelButton = null, bool fullScreen = false);
         Task<bool> DisplaySmallMessage(string message, string okButton, string cancelButton, string title = null);

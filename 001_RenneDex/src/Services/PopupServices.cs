@@ -19,12 +19,13 @@ namespace RenneDex.Services
         private ActivityPopupView activityPopupView;
         private Page _rootPopupView;
 
-        public Task ShowActivityPopup(bool showBackSplash = false, bool opaqueBackground = false)
+        public Task ShowActivityPopup(bool showBackSplash = false, bool opaqueBackground = false, bool forceOverride = false)
         {
-            return ShowActivityPopup(null, showBackSplash, opaqueBackground);
+            return ShowActivityPopup(null, showBackSplash, opaqueBackground, forceOverride);
         }
 
-        public async Task ShowActivityPopup(string message, bool showBackSplash = false, bool opaqueBackground = false)
+        // forceOverride shows it over other popups too.
+        public async Task ShowActivityPopup(string message, bool showBackSplash = false, bool opaqueBackground = false, bool forceOverride = false)
         {
             if (activityPopupView == null)
             {
@@ -32,7 +33,8 @@ namespace RenneDex.Services
             }
             activityPopupView.SetText(showBackSplash, opaqueBackground, message);
 
-            if (PopupNavigation.Instance.PopupStack.Count <= 0)
+            if (PopupNavigation.Instance.PopupStack.Count <= 0
+                || (forceOverride && !PopupNavigation.Instance.PopupStack.Contains(activityPopupView)))
             {
                 await PopupNavigation.Instance.PushAsync(activityPopupView, true).ConfigureAwait(true);
             }

@@ -17,6 +17,9 @@ namespace RenneDex.ViewModels
 {
     public class BodyPainViewModel : ViewModel, IDisposable
     {
+        // The feedback being filled in (SessionFeedbackData's), not the namespace of the same name.
+        private static Models.BranelinAPI.SessionFeedback SessionFeedback => SessionFeedbackData.SessionFeedback;
+
         bool initialized = false;
         readonly BodyPainStateMachine bodyPainStateMachine;
         BodyPainStateMachine.BodyPainState currentState = BodyPainStateMachine.BodyPainState.BodyPainFrontState;

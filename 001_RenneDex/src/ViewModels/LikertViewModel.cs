@@ -27,6 +27,7 @@ using RenneDex.ViewModels.Training;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using RenneDex.DeviceInterface;
+using static RenneDex.BranelinShared.NTAStateEnums;
 
 namespace RenneDex.ViewModels
 {

@@ -7,6 +7,7 @@ namespace RenneDex.ViewModels
     using RenneDex.Models;
     using RenneDex.Models.DB;
     using RenneDex.Models.BranelinAPI;
+    using RenneDex.DataAccess.Models;
     using RenneDex.Repositories;
     using RenneDex.Services;
     using RenneDex.Services.Validators;
@@ -410,7 +411,7 @@ namespace RenneDex.ViewModels
                 Location = HttpServiceUtils.APILocation,
                 LocationServer = HttpServiceUtils.APIServerLocation,
                 Token = DataService.Token,
-                TestServer = HttpServiceUtils.IsTestServer
+                TargetServer = (int)HttpServiceUtils.CurrentApiServer
             }).ConfigureAwait(true);
 
             var result = await _cloudApi.GetFeatureFlagsAsync(DataService.Token).ConfigureAwait(true);

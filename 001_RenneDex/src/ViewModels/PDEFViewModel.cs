@@ -32,11 +32,13 @@ using static RenneDex.StateMachine.PDEFStateMachine;
 using DataCacheModel = RenneDex.DataAccess.Models.BranelinSession.BranelinSessionPainFeedback;
 using BranelinPainLevel = RenneDex.Models.BranelinAPI.PainLevel;
 using SessionFeedbackModel = RenneDex.DataAccess.Models.BranelinSession.BranelinSessionFeedback;
-using Strings = RenneDex.Strings.AppResources;
 using RenneDex.Controls;
 
 namespace RenneDex.ViewModels
 {
+    // Inside the namespace, so that it is found before the namespace RenneDex.Strings.
+    using Strings = RenneDex.Strings.AppResources;
+
     /// <summary>
     /// One instance drives one feedback run. The view must assign QuestionScrollView before any
     /// state event arrives, because every question handler that is not skipping scrolls and
@@ -106,7 +108,7 @@ namespace RenneDex.ViewModels
                 // event is therefore tracked only when the user rates the exercises too easy.
                 if (_button2Answer == ButtonAnswer.Easy)
                     _eventService.TrackEvent("app_link_tapped",
-                        new() {
+                        new Dictionary<string, object> {
                             { "screen", "PDEFView" },
                             { "type", "button" },
                             { "purpose", "Today's exercises were too easy." },
@@ -124,7 +126,7 @@ namespace RenneDex.ViewModels
             {
                 if (_button3Answer == ButtonAnswer.Hard)
                     _eventService.TrackEvent("app_link_tapped",
-                        new() {
+                        new Dictionary<string, object> {
                             { "screen", "PDEFView" },
                             { "type", "button" },
                             { "purpose", "Today's exercises were too hard." },
@@ -142,7 +144,7 @@ namespace RenneDex.ViewModels
             {
                 if (_button4Answer == ButtonAnswer.JustRight)
                     _eventService.TrackEvent("app_link_tapped",
-                        new() {
+                        new Dictionary<string, object> {
                             { "screen", "PDEFView" },
                             { "type", "button" },
                             { "purpose", "Today's exercises were just right." },
@@ -356,7 +358,7 @@ namespace RenneDex.ViewModels
             _isInSubStateMachine = false;
             // Replaces the shared feedback object, so answers from an earlier run cannot leak into
             // this post.
-            SessionFeedbackData.SessionFeedback = new SessionFeedback();
+            SessionFeedbackData.SessionFeedback = new Models.BranelinAPI.SessionFeedback();
 
             // The pain question expects the primary style on button 4, so it is set here as well
             // as in the pain handler.

@@ -44,7 +44,17 @@ namespace RenneDex.ViewModels
 
 		// The shared services, for the view models that use them without injecting them.
 		protected IPopupService PopupServices => AutoFacResolver.Resolve<IPopupService>();
-		protected BranelinCloudAPI _cloudApi => AutoFacResolver.Resolve<BranelinCloudAPI>();
+		private readonly BranelinCloudAPI cloudApi;
+		protected BranelinCloudAPI _cloudApi => cloudApi ?? AutoFacResolver.Resolve<BranelinCloudAPI>();
+
+		protected ViewModel()
+		{
+		}
+
+		protected ViewModel(BranelinCloudAPI branelinCloudApi)
+		{
+			cloudApi = branelinCloudApi;
+		}
 
 		/// <summary>
 		/// Always raises the event, even when the new value equals the old one; CallerMemberName

@@ -32,7 +32,8 @@ namespace RenneDex.DataAccess.Enums
         ExerciseFailed,
         GameResult,
 
-        // The names the games and check-ins give each way of ending.
+        // The names the games and check-ins give each way of ending (None: not set, the default).
+        None = Done,
         Completed = Done,
         Complete = Done,
         GameCompleted = Done,

@@ -6,12 +6,7 @@ namespace RenneDex.Models.BuiltIn
     {
         public string CategoryOrGameName { get; set; }
         public string Difficulty { get; set; }
-        public string DifficultyTitle { get; set; }
         public string HighScore { get; set; }
-        public string HighScoreTitle { get; set; }
-        public string NewOrLocked { get; set; }
-        public Xamarin.Forms.Style NewOrLockedStyle { get; set; }
-        public Xamarin.Forms.Color NewOrLockedBorder { get; set; }
         public int Count { get; set; }
         public bool New { get; set; }
         public string DifficultyTitle { get; set; }

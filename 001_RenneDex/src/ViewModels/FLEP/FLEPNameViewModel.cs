@@ -82,7 +82,7 @@ namespace RenneDex.ViewModels.FLEP
 																	  DataService.Me.Account.Email,
 																	  DataService.Me.Account.Phone,
 																	  DataService.Password,
-																	  (BranelinCloudAPI.Gender)(DataService.Me.Gender ?? BranelinCloudAPI.Gender.Undeclared),
+																	  (BranelinCloudAPI.Gender)(DataService.Me.Gender ?? (int)BranelinCloudAPI.Gender.Undeclared),
 																	  DataService.Token).ConfigureAwait(true);
 				if(response.Item1)
 				{
@@ -93,7 +93,7 @@ namespace RenneDex.ViewModels.FLEP
 						Password = DataService.Password,
 						Location = HttpServiceUtils.APILocation,
 						LocationServer = HttpServiceUtils.APIServerLocation,
-						TestServer = HttpServiceUtils.IsTestServer
+						TargetServer = (int)HttpServiceUtils.CurrentApiServer
 					}).ConfigureAwait(true);
 
 					await flepStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState);

@@ -60,7 +60,7 @@ namespace RenneDex.ViewModels.Onboarding
         private async void ExecuteContinueCommand()
         {
             await _popupService.ShowActivityPopup(false, false);
-            SessionFeedbackData.SessionFeedback = new SessionFeedback();
+            SessionFeedbackData.SessionFeedback = new Models.BranelinAPI.SessionFeedback();
             if (_dataCache.Me != null)
                 SessionFeedbackData.SessionFeedback.UserId = new Guid(_dataCache.Me.Id);
             SessionFeedbackData.SessionFeedback.FeedbackTime = DateTime.Now;
