@@ -25,6 +25,7 @@ namespace RenneDex.ViewModels
 	{
 		public const string PhysicalCheckIn = "ME_";
 		public const string PhysicalCheckInStandUp = "ME_001_X";
+		public const string PhysicalCheckInTandemStand = "ME_002_X";
 		public const string SurveyCheckIn = "MES";
 		public const string StaticExercise = "STAB";
 
@@ -43,7 +44,17 @@ namespace RenneDex.ViewModels
 
 		// The shared services, for the view models that use them without injecting them.
 		protected IPopupService PopupServices => AutoFacResolver.Resolve<IPopupService>();
-		protected BranelinCloudAPI _cloudApi => AutoFacResolver.Resolve<BranelinCloudAPI>();
+		private readonly BranelinCloudAPI cloudApi;
+		protected BranelinCloudAPI _cloudApi => cloudApi ?? AutoFacResolver.Resolve<BranelinCloudAPI>();
+
+		protected ViewModel()
+		{
+		}
+
+		protected ViewModel(BranelinCloudAPI branelinCloudApi)
+		{
+			cloudApi = branelinCloudApi;
+		}
 
 		/// <summary>
 		/// Always raises the event, even when the new value equals the old one; CallerMemberName
