@@ -5,6 +5,7 @@ namespace RenneDex.Views
 	using RenneDex.Strings;
 	using RenneDex.Services;
 	using RenneDex.Controls;
+	using ProgressBar = Xamarin.Forms.ProgressBar;
 	public partial class BalanceAssessmentView:ContentPage
 	{
 		private void InitializeComponent()
