@@ -65,7 +65,7 @@ namespace RenneDex
 				RelativeLayout.SetHeightConstraint(backButton, Constraint.RelativeToParent(parent => parent.Height));
 				backButton.IsVisible = false;
 				backButton.Margin = new Thickness(0.0, 20.0);
-				backButtonLayout.Children.Add(backButton);
+				((System.Collections.Generic.ICollection<View>)backButtonLayout.Children).Add(backButton);
 				header.Children.Add(backButtonLayout);
 
 				Grid.SetColumn(pageTitleStack, 1);

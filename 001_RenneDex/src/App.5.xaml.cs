@@ -23,6 +23,7 @@ using RenneDex.Views;
 using RenneDex.Views.Bladder;
 using RenneDex.Views.Feedback;
 using RenneDex.Views.GenericViews;
+using GenericWebView = RenneDex.Views.GenericViews.GenericWebView;
 using RenneDex.Views.Onboarding;
 using RenneDex.Views.Training;
 using Rg.Plugins.Popup.Pages;

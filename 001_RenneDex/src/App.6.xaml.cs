@@ -184,7 +184,7 @@ namespace RenneDex
                 view = AutoFacResolver.Resolve<ExerciseNewPreviewView>();
                 vm = (ExerciseNewPreviewViewModel)view.BindingContext;
 
-                _ = vm.SetStateMachineStates(((CheckinsStateMachine)sender).SubMachineStates);
+                vm.SetStateMachineStates(((CheckinsStateMachine)sender).SubMachineStates);
 
                 await MainPage.Navigation.PushAsync(view).ConfigureAwait(true);
 

@@ -74,15 +74,15 @@ namespace RenneDex
         private async Task MainMenuStateMachine_OnMainMenuViewState(object sender, EventArgs e)
         {
             await GoToMainMenu();
-            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, style: "HeaderBold");
-            SetPageTitle(mainMenuView, AppResources.MainMenu_Profile, fontData: "BoldFont");
+            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, pageTitleFamily: "HeaderBold");
+            SetPageTitle(mainMenuView, AppResources.MainMenu_Profile, fontFamily: "BoldFont");
         }
 
         private async Task MainMenuStateMachine_OnLaunchpadSettingsViewState(object sender, EventArgs e)
         {
             await GoToMainMenu();
-            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, style: "HeaderBold");
-            SetPageTitle(mainMenuView, AppResources.MainMenu_Profile, fontData: "BoldFont");
+            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, pageTitleFamily: "HeaderBold");
+            SetPageTitle(mainMenuView, AppResources.MainMenu_Profile, fontFamily: "BoldFont");
         }
 
         private async Task MainMenuStateMachine_OnBalanceTrainingSettingsViewState(object sender, EventArgs e)
@@ -94,15 +94,15 @@ namespace RenneDex
             balanceMenuViewModel = (BalanceMenuViewModel)balanceMenuView.BindingContext;
 
             await GoToBalanceMenu();
-            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, style: "HeaderBold");
-            SetPageTitle(balanceMenuView, AppResources.MainMenu_BalanceSettings, fontData: "BoldFont");
+            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, pageTitleFamily: "HeaderBold");
+            SetPageTitle(balanceMenuView, AppResources.MainMenu_BalanceSettings, fontFamily: "BoldFont");
         }
 
         private async Task MainMenuStateMachine_OnBladderProgramSettingsViewState(object sender, EventArgs e)
         {
             await GoToMainMenu();
-            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, style: "HeaderBold");
-            SetPageTitle(mainMenuView, AppResources.MainMenu_BladderSettings, fontData: "BoldFont");
+            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, pageTitleFamily: "HeaderBold");
+            SetPageTitle(mainMenuView, AppResources.MainMenu_BladderSettings, fontFamily: "BoldFont");
         }
 
         private async void MainMenuStateMachine_OnBackClicked(object sender, EventArgs e)
@@ -124,8 +124,8 @@ namespace RenneDex
                 await PopToPage(settingsLanguageView);
             }
 
-            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, style: "HeaderBold");
-            SetPageTitle(settingsLanguageView, AppResources.Language, fontData: "BoldFont");
+            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, pageTitleFamily: "HeaderBold");
+            SetPageTitle(settingsLanguageView, AppResources.Language, fontFamily: "BoldFont");
             EnableBackButton(settingsLanguageView, settingsLanguageViewModel.OnBackClicked);
             settingsLanguageViewModel.SetPageTitle = SetLanguagePageTitle;
         }
@@ -143,8 +143,8 @@ namespace RenneDex
                 await PopToPage(settingsAccountDeletionView).ConfigureAwait(true);
             }
 
-            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, style: "HeaderBold");
-            SetPageTitle(settingsAccountDeletionView, AppResources.Settings_AccountTitle, fontData: "BoldFont");
+            SetTopHeaderColor(balanceMenuView, Color.Transparent, Color.Black, Color.Black, pageTitleFamily: "HeaderBold");
+            SetPageTitle(settingsAccountDeletionView, AppResources.Settings_AccountTitle, fontFamily: "BoldFont");
             DisableBackButton(settingsAccountDeletionView);
         }
 

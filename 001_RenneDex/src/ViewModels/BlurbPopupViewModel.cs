@@ -23,6 +23,7 @@ using RenneDex.Strings;
 using RenneDex.StateMachine;
 using RenneDex.Views;
 using RenneDex.Views.GenericViews;
+using GenericWebView = RenneDex.Views.GenericViews.GenericWebView;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Grid = Xamarin.Forms.Grid;
