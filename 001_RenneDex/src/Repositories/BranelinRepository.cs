@@ -496,7 +496,7 @@ namespace RenneDex.Repositories
             return listToDelete;
         }
 
-        public async Task<List<CognitiveSVGs>> GetCognitiveSVGs(string category, bool translate = false)
+        public async Task<List<CognitiveSVGs>> GetCognitiveSVGs(string category = null, bool translate = false)
         {
             await CreateConnection();
             if (!string.IsNullOrEmpty(category))

@@ -484,6 +484,9 @@ namespace RenneDex.Services
             }
         }
 
+        public Task SetUserSettings(string token, string appVersion, DateTime? reminderTime) =>
+            SetUserSettings(token, new UserSettings { AppVersion = appVersion, ReminderTime = reminderTime });
+
         public async Task SetUserSettings(string token, UserSettings settings)
         {
             var programId = CurrentProgramId();

@@ -277,7 +277,7 @@ namespace RenneDex.Services
             return response;
         }
 
-        public async Task<Dictionary<String, Boolean>?> GetSystemFeatureFlags()
+        public async Task<Dictionary<String, Boolean>?> GetSystemFeatureFlags(string deviceId = null)
         {
             var anonymousId = Preferences.Get("AnonymousId", null);
 
@@ -296,7 +296,7 @@ namespace RenneDex.Services
                 return response;
             }
 
-            Url url = new Url(ApiServerUrl).AppendPathSegments("System", "FeatureFlags", anonymousId);
+            Url url = new Url(ApiServerUrl).AppendPathSegments("System", "FeatureFlags", deviceId ?? anonymousId);
 
             try
             {

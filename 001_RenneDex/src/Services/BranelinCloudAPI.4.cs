@@ -118,7 +118,7 @@ namespace RenneDex.Services
             }
         }
 
-        public async Task<Tuple<bool, ErrorMessage>> UpdateMeAsync(MeObject me, string token, DateTime? DOB = null)
+        public async Task<Tuple<bool, ErrorMessage>> UpdateMeAsync(MeObject me, string token, DateTime? DOB = null, bool? dailyReminder = null, int? dailyReminderTime = null)
         {
             if (me != null && !string.IsNullOrEmpty(token))
             {
@@ -141,7 +141,9 @@ namespace RenneDex.Services
                                 NeedsSteadiAssessment = me.NeedsSteadiAssessment,
                                 TrainingDaysCount = me.TrainingDaysCount,
                                 DeviceDetails = me.DeviceDetails.Truncate(5000),
-                                DateOfBirth = newDOB
+                                DateOfBirth = newDOB,
+                                DailyReminder = dailyReminder,
+                                DailyReminderTime = dailyReminderTime
                             };
 
                             _request.Url = url;

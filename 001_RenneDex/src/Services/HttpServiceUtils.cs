@@ -507,7 +507,7 @@ namespace RenneDex.Services
 
 		public static async Task CloseCurrentSession(IBranelinSessionService sessionService)
 		{
-			await sessionService.CloseBranelinSessionAsync(DataCache.Token);
+			await sessionService.CloseBranelinSessionAsync(DataCache.Token, ClosureDisposition.Completed);
 			DataCache.Me.RtTrainingLevel = null;
 			DataCache.BranelinSessionId = Guid.Empty;
 			DataCache.BranelinSessionPlanParts = null;

@@ -117,12 +117,9 @@ namespace RenneDex.ViewModels
             LaunchBalanceCommand = new AsyncCommand(async () =>
             {
                 await popupService.ShowActivityPopup(
-                    isTransparent: false,
-                    cancelable: false);
+                    opaqueBackground: true);
                 await HttpServiceUtils.GetMe(
-                    _dataCache.Token,
-                    isRegistering: false,
-                    forceUpdate: true);
+                    _dataCache.Token);
                 await popupService.HideActivityPopup();
 
                 _dataCache.CurrentProgram = BranelinProgram.Balance;

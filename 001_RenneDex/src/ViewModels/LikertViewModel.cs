@@ -389,7 +389,7 @@ namespace RenneDex.ViewModels
         {
             // The activity popup stays up from here until the post and the session bookkeeping are
             // done.
-            await _popupService.ShowActivityPopup(showDelayed: false, overlayMask: false);
+            await _popupService.ShowActivityPopup();
             BranelinSessionSurvey branelinSessionSurvey = new BranelinSessionSurvey()
             {
                 BranelinSessionId = _dataCache.BranelinSessionId,

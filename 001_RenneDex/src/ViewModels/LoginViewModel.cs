@@ -8,6 +8,7 @@ namespace RenneDex.ViewModels
     using RenneDex.Models.DB;
     using RenneDex.Models.BranelinAPI;
     using RenneDex.DataAccess.Models;
+    using RenneDex.DataAccess.Services;
     using RenneDex.Repositories;
     using RenneDex.Services;
     using RenneDex.Services.Validators;
@@ -582,7 +583,7 @@ namespace RenneDex.ViewModels
                     {
                         await loginStateMachine.SubMachineStates.Fire(LoginStateMachine.LoginStateEvent.Done).ConfigureAwait(true);
                         DataService.HaveNewStateMachine = true;
-                        AutoFacResolver.Resolve<BranelinStateMachine>().UpdateStateMachine(builderSM);
+                        AutoFacResolver.Resolve<BranelinStateMachine>().UpdateStateMachine(builderSM, AutoFacResolver.Resolve<IDataCache>());
                         return;
                     }
                  }
@@ -598,7 +599,7 @@ namespace RenneDex.ViewModels
                 if (DataService.Me?.LatestTraining != null && !DataService.EducationShown)
                 {
                     Application.Current.MainPage = new NavigationPage(new BlankBackgroundView());
-                    var showed = await ShowEduContent(loginStateMachine.SubMachineStates, NTAStateEnums.StateEvent.NextState);
+                    var showed = await ShowEduContent(_cloudApi, PopupServices, loginStateMachine.SubMachineStates, NTAStateEnums.StateEvent.NextState);
                     if (!showed)
                     {
                         await loginStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
@@ -822,7 +823,7 @@ namespace RenneDex.ViewModels
 
             if (!String.IsNullOrEmpty(pin))
             {
-                var response = await _cloudApi.GetApiTokenWithPinAsync(pin, isTest).ConfigureAwait(true);
+                var response = await HttpServiceUtils.GetApiTokenWithPinAsync(pin, isTest, _cloudApi).ConfigureAwait(true);
                 if (response != null)
                 {
                     Username = String.Empty;
@@ -845,7 +846,7 @@ namespace RenneDex.ViewModels
             
             if (String.IsNullOrEmpty(tokenFromPin))
             {
-                var response = await _cloudApi.GetApiTokenAsync(Username, Password, HttpServiceUtils.APILocation).ConfigureAwait(true);
+                var response = await _cloudApi.GetApiTokenAsync(Username, Password).ConfigureAwait(true);
 
                 if (response != null)
                 {

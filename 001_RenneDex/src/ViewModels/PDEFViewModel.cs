@@ -810,7 +810,7 @@ namespace RenneDex.ViewModels
 
                 // The show and close data are passed only when they have entries, otherwise null.
                 await _popupService.ShowPopupBlurb(blurbs, _dataCache.UpcomingBlurbDefaultIcon, null,
-                    NTAStateEnums.StateEvent.NextState, 0, BlurbsComplete, TextAlignment.Center, ct_show_data: _dataCache.UpcomingBlurbCtShowData?.Count > 0 ? _dataCache.UpcomingBlurbCtShowData : null, ct_close_data: _dataCache.UpcomingBlurbCtCloseData?.Count>0?_dataCache.UpcomingBlurbCtCloseData:null);
+                    NTAStateEnums.StateEvent.NextState, 0, BlurbsComplete, TextAlignment.Center, onShowEventData: _dataCache.UpcomingBlurbCtShowData?.Count > 0 ? _dataCache.UpcomingBlurbCtShowData : null, onCloseEventData: _dataCache.UpcomingBlurbCtCloseData?.Count>0?_dataCache.UpcomingBlurbCtCloseData:null);
 
                 // The cache is cleared only when keepBlurbs is the boolean false. A true value or
                 // any non-boolean value keeps the blurbs cached.

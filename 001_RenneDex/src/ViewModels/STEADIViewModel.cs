@@ -628,7 +628,7 @@ namespace RenneDex.ViewModels
             cleverTap.TrackEvent("STEADI Done", cleverTapInfo);
 
             PopupServices.HideActivityPopup();
-            await ProcessCloudResult(steadiResults, steadiStateMachine.SubMachineStates).ConfigureAwait(true);
+            await ProcessCloudResult(PopupServices, steadiResults, steadiStateMachine.SubMachineStates).ConfigureAwait(true);
         }
         #endregion
 

@@ -396,7 +396,7 @@ namespace RenneDex.ViewModels
                     Text = text
                 };
 
-                await PopupServices.ShowPopupBlurb(new List<BlurbModel> { blurbModel }, blurb, trainingStateMachine.SubMachineStates, NTAStateEnums.StateEvent.NextState, 0, null, TextAlignment.Center, showTranslate: true).ConfigureAwait(true);
+                await PopupServices.ShowPopupBlurb(new List<BlurbModel> { blurbModel }, blurb, trainingStateMachine.SubMachineStates, NTAStateEnums.StateEvent.NextState, 0, null, TextAlignment.Center).ConfigureAwait(true);
             }
             else
             {
@@ -411,7 +411,7 @@ namespace RenneDex.ViewModels
             bool bProceed = true;
             if (DataService.CloudResults != null)
             {
-                bProceed = await ProcessCloudResult(DataService.CloudResults).ConfigureAwait(true);
+                bProceed = await ProcessCloudResult(PopupServices, DataService.CloudResults).ConfigureAwait(true);
             }
 
             if (bProceed)

@@ -36,6 +36,9 @@ namespace RenneDex.Models.BranelinAPI
 		public string MatchTypeText => MatchType?.ToString();
 
 		public UserEligibilityErrorModel Error { get; set; }
+
+		[JsonProperty("apiRejectionReason")]
+		public ApiRejectionReason ApiRejectionReason { get; set; }
 	}
 
 	public class UserEligibilityErrorModel

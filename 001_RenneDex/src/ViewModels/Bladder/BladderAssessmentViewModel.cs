@@ -338,7 +338,7 @@ namespace RenneDex.ViewModels.Bladder
                 else
                 {
                     // Save the assessment.
-                    await _popupService.ShowActivityPopup(forceOverride: false, startFromScratch: false);
+                    await _popupService.ShowActivityPopup(forceOverride: false);
 
                     UserBladderAssessment result = new UserBladderAssessment
                     {
@@ -482,7 +482,7 @@ namespace RenneDex.ViewModels.Bladder
                 _dataCache.BladderLaunchScreens = null;
                 await AutoFacResolver.Resolve<BranelinStateMachine>().Branelin.Fire(NTAStateEnums.StateEvent.Launchpad);
             });
-            await _popupService.ShowActivityPopup(forceOverride: false, startFromScratch: false);
+            await _popupService.ShowActivityPopup(forceOverride: false);
 
             // Load all the information from the API, and transition to the first question
 

@@ -234,7 +234,7 @@ namespace RenneDex.ViewModels.Registration
 
             if (!string.IsNullOrEmpty(pin))
             {
-                AccessToken token = await _cloudApi.GetApiTokenWithPinAsync(pin, isTest).ConfigureAwait(true);
+                AccessToken token = await HttpServiceUtils.GetApiTokenWithPinAsync(pin, isTest, _cloudApi).ConfigureAwait(true);
                 if (token != null)
                 {
                     if (await HttpServiceUtils.GetMe(token.Accesstoken ?? token.Token).ConfigureAwait(true))

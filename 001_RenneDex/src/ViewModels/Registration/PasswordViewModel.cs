@@ -110,7 +110,7 @@ namespace RenneDex.ViewModels.Registration
                         password2).ConfigureAwait(true);
 
                     // retrieve me with new token
-                    DataService.Me = await _cloudApi.GetMeAsync(DataService.Token, new Dictionary<string, string>()).ConfigureAwait(true);
+                    DataService.Me = await _cloudApi.GetMeAsync(DataService.Token).ConfigureAwait(true);
                     if (DataService.Me is null)
                     {
                         PopupServices.HideActivityPopup();
@@ -137,7 +137,7 @@ namespace RenneDex.ViewModels.Registration
                         await this.settingsRepository.InsertSettingsAsync(settings).ConfigureAwait(true);
 
                         DataService.LoggedOut = false;
-                        await _cloudApi.PostInAppCheckpointAsync(DataService.Me?.Id, "RenneDex Password", deviceId, "RenneDex DeviceId to UserId mapping").ConfigureAwait(true);
+                        await _cloudApi.PostInAppCheckpointAsync(DataService.Me?.Id, "RenneDex Password", deviceId).ConfigureAwait(true);
 
                         DependencyService.Get<ICleverTapService>().TrackEvent("User Enrolled (Password Set)", "DeviceId", deviceId);
 

@@ -51,12 +51,9 @@ namespace RenneDex.ViewModels.Registration
 
             // Check if User is Eligible
             var response = await _cloudApi.LookupUserVerifiedAsync(_dataCache.RegisteringUsername,
-                                                 lookupFirstName: null,
-                                                 lookupLastName: null,
-                                                 lookupDOB: DobPicker.ViewModel.EnteredDate,
-                                                 lookupBlock: null,
-                                                 lookupHouseName: null,
-                                                 lookupStreet: null);
+                                                 firstName: null,
+                                                 lastName: null,
+                                                 dob: DobPicker.ViewModel.EnteredDate);
 
             if (!string.IsNullOrEmpty(response?.Reference))
             {

@@ -191,7 +191,7 @@ namespace RenneDex.ViewModels.Registration
         {
             ExecutingCommand = true;
 
-            await _popupService.ShowActivityPopup(shouldShowCancel: false, shouldAllowBackButton: false);
+            await _popupService.ShowActivityPopup();
 
             _newRegStateMachine.PreviousState = NewRegistrationStateMachine.NewRegistrationState.LongFormState;
 

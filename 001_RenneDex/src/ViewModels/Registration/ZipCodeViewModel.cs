@@ -36,7 +36,7 @@ namespace RenneDex.ViewModels.Registration
 			executeNext = false;
 			(NextButtonCommand as Command).ChangeCanExecute();
 
-			PopupServices.ShowActivityPopup(Strings.AppResources.ZipCode_Confirming, isLoadingDialog: true);
+			PopupServices.ShowActivityPopup(Strings.AppResources.ZipCode_Confirming);
             var deviceid = AutoFacResolver.Resolve<App>().GetDeviceId;
 			await _cloudApi.PostInAppAnonymousCheckpointAsync(deviceid, "RenneDex Next Button", null);
 

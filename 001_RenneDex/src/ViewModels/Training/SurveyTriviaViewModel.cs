@@ -369,7 +369,7 @@ namespace RenneDex.ViewModels.Training
                 });
             }
 
-            var exerciseData = CreateSessionExercisePostData(_secondsRemaining, _dualTaskCode);
+            var exerciseData = CreateSessionExercisePostData(_secondsRemaining, _dualTaskCode, CurrentTriviaStats.TerminationCode);
 
             await _cloudApi.PostExerciseAsync(_dataCache.Token, exerciseData);
             _cloudApi.PostBrainGameAnswersAsync(_dataCache.Token, exerciseData.BranelinSessionPlanPartId, triviaData);

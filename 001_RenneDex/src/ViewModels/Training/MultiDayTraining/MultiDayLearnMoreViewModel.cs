@@ -58,7 +58,7 @@ namespace RenneDex.ViewModels.Training.MultiDayTraining
             // if we don't have a microeval cached or a training level, we need to ensure we query for it
             if (_dataCache.Me?.RtTrainingLevel == null || _dataCache.BranelinSessionId == default)
             {
-                await _popupService.ShowActivityPopup(showBusyIndicator: false);
+                await _popupService.ShowActivityPopup();
 
                 await HttpServiceUtils.GetMe(_dataCache.Token);
 
