@@ -80,9 +80,6 @@ namespace RenneDex.ViewModels
 			StopGame?.Invoke(this, null);
 		}
 
-		protected Task<bool> ShowEduContent(IAsyncStateMachine<IComparable, IComparable> subMachine, IComparable eventToFire)
-			=> ShowEduContent(_cloudApi, PopupServices, subMachine, eventToFire);
-
 		/// <summary>
 		/// Returns true only when at least one blurb came back. The view model behind Day1IntroView
 		/// receives the machine and event so it can advance the flow itself, and the cache records
@@ -105,9 +102,6 @@ namespace RenneDex.ViewModels
 
 			return false;
 		}
-
-		protected Task<bool> ProcessCloudResult(Tuple<DataAccess.Models.TrainingSessionResponseModel, DataAccess.Models.ErrorMessage> cloudResult, IAsyncStateMachine<IComparable, IComparable> subMachineStates = null)
-			=> ProcessCloudResult(PopupServices, cloudResult, subMachineStates);
 
 		/// <summary>
 		/// Returns true for a null result or a result without an error. It returns false when Item2
