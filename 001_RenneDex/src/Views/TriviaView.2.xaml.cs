@@ -9,6 +9,13 @@ namespace RenneDex.Views
 {
     public partial class TriviaView : ContentPage
     {
+        private Grid MainGrid, TimerGrid, FourQTview, FourQtQuestionGrid, ThreeQTview, ThreeQtQuestionGrid;
+        private SVGControl ExerciseSvg;
+        private Image Thumbnail;
+        private DefaultBranelinLabel Timer;
+        private BoxView Progress;
+        private DefaultBranelinButton FourQtButton1, FourQtButton2, FourQtButton3, FourQtButton4, ThreeQtButton1, ThreeQtButton2, ThreeQtButton3, ThreeQtButton4;
+
         private void InitializeComponent()
         {
             var rootGrid = new Grid();
