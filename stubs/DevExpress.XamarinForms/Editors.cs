@@ -1,5 +1,7 @@
 // Stand-in for DevExpress.XamarinForms.Editors: ComboBoxEdit (a picker of items shown through DisplayMember, with
-// item templates and a label) and Initializer.Init, under the editors' XAML namespace.
+// item templates and a label), CheckEdit (a labelled box checked or not by a tap) and Initializer.Init, under the
+// editors' XAML namespace.
+using System;
 using Xamarin.Forms;
 
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/xamarin/2014/forms/editors", "DevExpress.XamarinForms.Editors")]
@@ -77,6 +79,36 @@ namespace DevExpress.XamarinForms.Editors
         {
             get => (Color)GetValue(LabelColorProperty);
             set => SetValue(LabelColorProperty, value);
+        }
+    }
+
+    public class CheckEdit : ContentView
+    {
+        public static readonly BindableProperty IsCheckedProperty =
+            BindableProperty.Create(nameof(IsChecked), typeof(bool?), typeof(CheckEdit), false, BindingMode.TwoWay,
+                propertyChanged: (b, o, n) => ((CheckEdit)b).OnIsCheckedChanged());
+
+        private readonly Label _box = new Label { Text = "\u2610" };
+        private readonly Label _label = new Label { VerticalTextAlignment = TextAlignment.Center };
+
+        public CheckEdit()
+        {
+            Content = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { _box, _label } };
+            GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => IsChecked = IsChecked != true) });
+        }
+
+        public event EventHandler CheckedChanged;
+
+        public bool? IsChecked { get => (bool?)GetValue(IsCheckedProperty); set => SetValue(IsCheckedProperty, value); }
+
+        public string Label { get => _label.Text; set => _label.Text = value; }
+
+        public double LabelFontSize { get => _label.FontSize; set => _label.FontSize = value; }
+
+        private void OnIsCheckedChanged()
+        {
+            _box.Text = IsChecked == true ? "\u2611" : "\u2610";
+            CheckedChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }
