@@ -8,6 +8,10 @@ namespace RenneDex.Views
 	using ProgressBar = Xamarin.Forms.ProgressBar;
 	public partial class BalanceAssessmentView:ContentPage
 	{
+		private SVGControl ChecklistSvgControl, InfoIcon;
+		private BranelinScrollView MainScrollView;
+		private DatePicker ScoreDatePicker;
+
 		private void InitializeComponent()
 		{
 			var appResources = Application.Current.Resources;
@@ -186,13 +190,7 @@ namespace RenneDex.Views
 			answersLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("CurrentQuestion.HasMultiAnswers"));
 			answersLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("CurrentQuestion.MultiAnswers"));
 
-			var answerTemplate = new DataTemplate();
-			var answerTemplateLoader = new jx
-			{
-				parentValues = new object[] { answerTemplate, answersLayout, questionStack, MainScrollView, assessmentGrid, rootGrid, this },
-				root = this
-			};
-			((Xamarin.Forms.Internals.IDataTemplate)answerTemplate).LoadTemplate = answerTemplateLoader.LoadDataTemplate;
+			var answerTemplate = AnswerItemTemplate;
 			BindableLayout.SetItemTemplate(answersLayout, answerTemplate);
 			questionStack.Children.Add(answersLayout);
 

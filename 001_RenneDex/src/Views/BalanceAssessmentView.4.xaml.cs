@@ -54,7 +54,7 @@ namespace RenneDex.Views
             radioButton.SetBinding(VisualElement.IsEnabledProperty,
                 new Binding("IsSelected", converter: (IValueConverter)FindResource("BoolInverterConverter")));
             radioButton.SetValue(VisualElement.WidthRequestProperty, 1920d);
-            radioButton.SetValue(Layout.PaddingProperty, new Thickness(0, 10, 0, 10));
+            radioButton.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0, 10, 0, 10));
             layout.Children.Add(radioButton);
 
             var subCaption = new DefaultBranelinLabel();

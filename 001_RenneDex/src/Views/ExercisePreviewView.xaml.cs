@@ -58,7 +58,7 @@ namespace RenneDex.Views
                 BindingContext = viewModel;
             }
 
-            if (SVGControl != null) SVGControl.OnTappedEvent += SVGControl_OnTappedEvent;
+            if (SVGControl != null) SVGControl.AssignOnTappedHandler((s, e) => SVGControl_OnTappedEvent(s, new TouchActionEventArgs(0, TouchActionType.Released, false)));
 
             mainMenuBackDoor = 0;
         }
@@ -66,7 +66,7 @@ namespace RenneDex.Views
         protected override void OnDisappearing()
         {
             viewModel.Dispose();
-            if (SVGControl != null) SVGControl.OnTappedEvent -= SVGControl_OnTappedEvent;
+            if (SVGControl != null) SVGControl.RemoveOnTappedHandler();
             base.OnDisappearing();
         }
 

@@ -67,7 +67,7 @@ namespace RenneDex.Views
 
         private void SetPageTitle(string title)
         {
-            _app.SetPageTitle(this, title, null, SVGDataType.SVGImage);
+            _app.SetPageTitle(this, title, null, SvgDataType.SvgImage);
         }
     }
 }

@@ -41,6 +41,8 @@ namespace RenneDex.ViewModels.Menu
 			}
 		}
 
+		public void Dispose() { }
+
 		public void GetRemindersToggleTitle()
 		{
 			switch (_dataCache.CurrentProgram)

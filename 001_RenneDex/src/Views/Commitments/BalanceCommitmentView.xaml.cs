@@ -19,7 +19,7 @@ namespace RenneDex.Views.Commitments
 
             BindingContext = ViewModel = viewModel;
 
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 		}
 
         protected async override void OnAppearing()

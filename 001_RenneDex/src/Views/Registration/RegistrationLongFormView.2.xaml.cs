@@ -13,6 +13,9 @@ namespace RenneDex.Views.Registration
 {
     public partial class RegistrationLongFormView : ContentPage
     {
+        private Entry ZipCodeEntry;
+        private DatePicker DateOfBirthPicker;
+
         private void InitializeComponent()
         {
             var invalidColorConverter = new BoolToInvalidColorConverter();

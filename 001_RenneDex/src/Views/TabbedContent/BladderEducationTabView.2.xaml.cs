@@ -100,7 +100,7 @@ namespace RenneDex.Views.TabbedContent
             contentStack.Children.Add(coursesLabel);
 
             var currentCourseCard = new EducationCardView();
-            currentCourseCard.SetValue(Layout.PaddingProperty, new Thickness(2, 0, 2, -5));
+            currentCourseCard.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(2, 0, 2, -5));
             currentCourseCard.SetBinding(VisualElement.IsVisibleProperty, "CurrentCourseVisible");
             currentCourseCard.SetBinding(EducationCardView.StateTextProperty, "CurrentCourseState");
             currentCourseCard.SetBinding(EducationCardView.TitleTextProperty, "CurrentCourseTitle");
@@ -111,7 +111,7 @@ namespace RenneDex.Views.TabbedContent
             contentStack.Children.Add(currentCourseCard);
 
             var nextCourseCard = new EducationCardView();
-            nextCourseCard.SetValue(Layout.PaddingProperty, new Thickness(2, 0, 2, 0));
+            nextCourseCard.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(2, 0, 2, 0));
             nextCourseCard.SetBinding(VisualElement.IsVisibleProperty, "NextCourseVisible");
             nextCourseCard.SetBinding(EducationCardView.StateTextProperty, "NextCourseState");
             nextCourseCard.SetBinding(EducationCardView.TitleTextProperty, "NextCourseTitle");

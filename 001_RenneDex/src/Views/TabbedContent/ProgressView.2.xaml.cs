@@ -11,6 +11,10 @@ namespace RenneDex.Views.TabbedContent
 {
     public partial class ProgressView : ContentView
     {
+        private SVGControl InfoIcon, EmptyIcon;
+        private Dxc.NumericAxisY AxisY;
+        private DefaultBranelinLabel HeadlineText, DescriptionText;
+
         private void InitializeComponent()
         {
             SetValue(NavigationPage.HasNavigationBarProperty, false);
