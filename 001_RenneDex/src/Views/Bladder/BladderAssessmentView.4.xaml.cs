@@ -8,6 +8,10 @@ namespace RenneDex.Views.Bladder
 {
 	public partial class BladderAssessmentView : ContentPage
 	{
+		private BranelinScrollView AssessmentScrollView;
+
+		private void InitializeComponent() => Content = AssessmentScrollView = new BranelinScrollView();
+
 		public BladderAssessmentView()
 		{
 			InitializeComponent();
@@ -16,7 +20,7 @@ namespace RenneDex.Views.Bladder
 		// Card shown for each BladderAssessmentAnswerViewModel.
 		private View CreateAnswerView()
 		{
-			var assessment = FindByName<object>("BladderAssessment");
+			var assessment = FindByName("BladderAssessment");
 
 			var genderRadioButton = new RenneDex.Controls.RadioButton
 			{

@@ -29,7 +29,7 @@ namespace RenneDex.Views.Bladder
 					converter: (IValueConverter)FindTemplateResource("BoolInverterConverter")));
 
 				radioButton.WidthRequest = 1920d;
-				radioButton.SetValue(Layout.PaddingProperty, new Thickness(0d, 10d, 0d, 10d));
+				radioButton.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0d, 10d, 0d, 10d));
 
 				var visibilityBinding = new MultiBinding
 				{

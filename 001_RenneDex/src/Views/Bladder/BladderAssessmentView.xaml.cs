@@ -91,7 +91,7 @@ namespace RenneDex.Views.Bladder
                 _app.DisableMenuButton(this);
         }
 
-        public System.Windows.Input.ICommand TapCommand => new Command<RadioButton>(radioButton =>
+        public System.Windows.Input.ICommand TapCommand => new Command<RenneDex.Controls.RadioButton>(radioButton =>
         {
             radioButton.IsChecked = true;
         });

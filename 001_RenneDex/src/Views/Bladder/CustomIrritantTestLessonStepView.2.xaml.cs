@@ -14,6 +14,13 @@ namespace RenneDex.Views.Bladder
 {
     public partial class CustomIrritantTestLessonStepView : BaseStepView
     {
+        private CustomIrritantTestLessonStepView BladderIrritantCustomLessonTestKnowledge;
+        private BranelinScrollView ScrollView;
+        private RadioButton Coffee, Tea, Alcohol, Soda, CarbonatedBeverages, ArtificialSweeteners, AllOfTheAbove;
+        private Frame Card;
+        private SVGControl CorrectIcon, IncorrectIcon;
+        private BoxView ScrollToHere;
+
         private void InitializeComponent()
         {
             var rootGrid = new Grid();
@@ -66,21 +73,21 @@ namespace RenneDex.Views.Bladder
 
             var answerBackgroundConverter = new BoolToColorConverter
             {
-                TrueColor = (Color?)LookupStaticResource("BranelinPlumP50"),
+                TrueColor = (Color)LookupStaticResource("BranelinPlumP50"),
                 FalseColor = (Color)LookupStaticResource("view_background")
             };
             Resources.Add("BoolToAnswerBackgroundColorConverter", answerBackgroundConverter);
 
             var infoBackgroundConverter = new BoolToColorConverter
             {
-                TrueColor = (Color?)LookupStaticResource("BranelinMossM50"),
+                TrueColor = (Color)LookupStaticResource("BranelinMossM50"),
                 FalseColor = (Color)LookupStaticResource("SystemDangerD50")
             };
             Resources.Add("BoolToInfoBackgroundColorConverter", infoBackgroundConverter);
 
             var infoBorderConverter = new BoolToColorConverter
             {
-                TrueColor = (Color?)LookupStaticResource("BranelinMossM300"),
+                TrueColor = (Color)LookupStaticResource("BranelinMossM300"),
                 FalseColor = (Color)LookupStaticResource("SystemDangerD100")
             };
             Resources.Add("BoolToInfoBorderColorConverter", infoBorderConverter);
@@ -233,7 +240,7 @@ namespace RenneDex.Views.Bladder
             answer.LabelStyle = (Style)LookupApplicationResource(answer, "GenderRadioText");
             answer.SetBinding(VisualElement.BackgroundColorProperty, new Binding(selectedPath, converter: backgroundConverter));
             answer.SetValue(VisualElement.WidthRequestProperty, 1920d);
-            answer.SetValue(Layout.PaddingProperty, new Thickness(0, 10));
+            answer.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0, 10));
             parent.Children.Add(answer);
         }
 

@@ -7,7 +7,7 @@ namespace RenneDex.Views.Bladder
 {
     public partial class CustomIrritantTestLessonStepView : BaseStepView
     {
-        public CustomIrritantTestLessonStepView()
+        public CustomIrritantTestLessonStepView() : base(null)
         {
             InitializeComponent();
             BindViewModel();

@@ -24,7 +24,7 @@ namespace RenneDex.Views.Bladder
             // Gives the XAML's Next button its NextCommand.
             BindingContext = viewModel;
 
-            _app.SetPageTitle(this, AppResources.Bladder_PelvicTraining, svgDataType: SvgDataType.SvgImage, boldFontKey: "BoldFont");
+            _app.SetPageTitle(this, AppResources.Bladder_PelvicTraining, svgDataType: SvgDataType.SvgImage, fontFamily: "BoldFont");
 		}
     }
 }
