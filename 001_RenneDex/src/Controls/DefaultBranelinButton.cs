@@ -17,6 +17,11 @@ namespace RenneDex.Controls
         public static readonly BindableProperty BranelinTextColorProperty = CreateColor(nameof(BranelinTextColor));
         public static readonly BindableProperty BranelinDisabledTextColorProperty = CreateColor(nameof(BranelinDisabledTextColor));
         public static readonly BindableProperty BranelinBorderColorProperty = CreateColor(nameof(BranelinBorderColor));
+        public static readonly BindableProperty BranelinDisabledBorderColorProperty = CreateColor(nameof(BranelinDisabledBorderColor));
+        // The border width on Android, the only platform the app ships for: the border width there.
+        public static readonly BindableProperty BranelinAndroidBorderWidthProperty =
+            BindableProperty.Create(nameof(BranelinAndroidBorderWidth), typeof(double), typeof(DefaultBranelinButton), -1d,
+                propertyChanged: (b, o, n) => ((DefaultBranelinButton)b).UpdateColors());
 
         public static readonly BindableProperty BranelinBorderWidthProperty =
             BindableProperty.Create(nameof(BranelinBorderWidth), typeof(double), typeof(DefaultBranelinButton), -1d,
@@ -39,6 +44,8 @@ namespace RenneDex.Controls
         public Color BranelinTextColor { get => (Color)GetValue(BranelinTextColorProperty); set => SetValue(BranelinTextColorProperty, value); }
         public Color BranelinDisabledTextColor { get => (Color)GetValue(BranelinDisabledTextColorProperty); set => SetValue(BranelinDisabledTextColorProperty, value); }
         public Color BranelinBorderColor { get => (Color)GetValue(BranelinBorderColorProperty); set => SetValue(BranelinBorderColorProperty, value); }
+        public Color BranelinDisabledBorderColor { get => (Color)GetValue(BranelinDisabledBorderColorProperty); set => SetValue(BranelinDisabledBorderColorProperty, value); }
+        public double BranelinAndroidBorderWidth { get => (double)GetValue(BranelinAndroidBorderWidthProperty); set => SetValue(BranelinAndroidBorderWidthProperty, value); }
         public double BranelinBorderWidth { get => (double)GetValue(BranelinBorderWidthProperty); set => SetValue(BranelinBorderWidthProperty, value); }
         public bool MultiLine { get => (bool)GetValue(MultiLineProperty); set => SetValue(MultiLineProperty, value); }
 
@@ -63,10 +70,12 @@ namespace RenneDex.Controls
             if (text != Color.Default)
                 TextColor = text;
 
-            if (BranelinBorderColor != Color.Default)
-                BorderColor = BranelinBorderColor;
-            if (BranelinBorderWidth >= 0)
-                BorderWidth = BranelinBorderWidth;
+            var border = !IsEnabled && BranelinDisabledBorderColor != Color.Default ? BranelinDisabledBorderColor : BranelinBorderColor;
+            if (border != Color.Default)
+                BorderColor = border;
+            var width = BranelinAndroidBorderWidth >= 0 ? BranelinAndroidBorderWidth : BranelinBorderWidth;
+            if (width >= 0)
+                BorderWidth = width;
         }
     }
 }

@@ -1914,5 +1914,17 @@ namespace RenneDex.Strings {
                 return ResourceManager.GetString("Yes", resourceCulture);
             }
         }
+            
+        internal static string Category_RecentHeader {
+            get {
+                return ResourceManager.GetString("Category_RecentHeader", resourceCulture);
+            }
+        }
+        
+        internal static string Category_RecentPlay {
+            get {
+                return ResourceManager.GetString("Category_RecentPlay", resourceCulture);
+            }
+        }
     }
 }
