@@ -10,6 +10,7 @@ using RenneDex.Services;
 using RenneDex.StateMachine;
 using RenneDex.Strings;
 using RenneDex.Views.Training.Onboarding;
+using Plugin.LocalNotifications;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using RenneDex.DataAccess.Models;
@@ -298,7 +299,7 @@ namespace RenneDex.ViewModels
                                                 selectedDate).ConfigureAwait(true);
                 await BranelinUtils.UpdateAndSetRemindersFromBackEndAsync
                                   (_repository,
-                                   DependencyService.Get<ILocalNotifications>(),
+                                   CrossLocalNotifications.Current,
                                    _cloudApi).ConfigureAwait(true);
 
                 //Tracking

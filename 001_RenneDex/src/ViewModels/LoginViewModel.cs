@@ -20,13 +20,13 @@ namespace RenneDex.ViewModels
     using System.Collections.ObjectModel;
     using System.Threading.Tasks;
     using System.Windows.Input;
+    using Plugin.LocalNotifications;
     using Xamarin.Forms;
     using Xamarin.Essentials;
     using Preferences = RenneDex.Models.DB.Preferences;
     using AppTracking;
     using static RenneDex.Services.FeatureFlagsStore;
     using DeviceInterface;
-    using RenneDex.DeviceInterface;
     #endregion
 
     public class LoginViewModel : ViewModel, IDisposable
@@ -545,24 +545,24 @@ namespace RenneDex.ViewModels
 
             if (DataService.Me != null)
             {
-                await BranelinUtils.UpdateAndSetRemindersFromBackEndAsync(settingsRepository, DependencyService.Get<ILocalNotifications>(), _cloudApi).ConfigureAwait(true);
+                await BranelinUtils.UpdateAndSetRemindersFromBackEndAsync(settingsRepository, CrossLocalNotifications.Current, _cloudApi).ConfigureAwait(true);
 
                 Preferences preferences = await settingsRepository.GetPreferencesAsync(DataService.Me.Id).ConfigureAwait(true);
                 if (preferences == null)
                 {
                     preferences = await settingsRepository.UpdateDailyReminderTimeAsync(DataService.Me?.Id, "9:00").ConfigureAwait(true);
-                    await BranelinUtils.SetRemindersAsync(settingsRepository, DependencyService.Get<ILocalNotifications>(), _cloudApi).ConfigureAwait(true);
+                    await BranelinUtils.SetRemindersAsync(settingsRepository, CrossLocalNotifications.Current, _cloudApi).ConfigureAwait(true);
                 }
 
                 if (DataService.Me.DailyReminder == false && !String.IsNullOrEmpty(preferences.RemindersSet))
                 {
                     DataService.Me.DailyReminderTime = null;
                     await settingsRepository.UpdateDailyReminderTimeAsync(DataService.Me.Id, null).ConfigureAwait(true);
-                    await BranelinUtils.CancelRemindersAsync(settingsRepository, DependencyService.Get<ILocalNotifications>()).ConfigureAwait(true);
+                    await BranelinUtils.CancelRemindersAsync(settingsRepository, CrossLocalNotifications.Current).ConfigureAwait(true);
                 }
                 else if (DataService.Me.DailyReminder == true)
                 {
-                    await BranelinUtils.DelayReminderAsync(settingsRepository, DependencyService.Get<ILocalNotifications>(), _cloudApi).ConfigureAwait(true);
+                    await BranelinUtils.DelayReminderAsync(settingsRepository, CrossLocalNotifications.Current, _cloudApi).ConfigureAwait(true);
                 }
             }
 

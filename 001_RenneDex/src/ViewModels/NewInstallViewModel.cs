@@ -9,6 +9,7 @@ using RenneDex.Repositories;
 using RenneDex.Strings;
 using System.Windows.Input;
 using RenneDex.DeviceInterface;
+using Plugin.LocalNotifications;
 using System.Globalization;
 using RenneDex.BranelinShared;
 using System.Threading.Tasks;
@@ -76,7 +77,7 @@ namespace RenneDex.ViewModels
 
         private async void StateMachine_OnTestSound(object sender, EventArgs e)
         {
-            await BranelinUtils.UpdateAndSetRemindersFromBackEndAsync(branelinRepository, DependencyService.Get<ILocalNotifications>(), _cloudApi).ConfigureAwait(true);
+            await BranelinUtils.UpdateAndSetRemindersFromBackEndAsync(branelinRepository, CrossLocalNotifications.Current, _cloudApi).ConfigureAwait(true);
             // set the settings to display for the timer the minute, and other settings that need to be changed.
             var prefs = await branelinRepository.GetPreferencesAsync(DataService.Me?.Id).ConfigureAwait(true);
             if(prefs != null)
@@ -137,7 +138,7 @@ namespace RenneDex.ViewModels
             await _cloudApi.SetUserSettings(DataService.Token, ReflectionStuff.SoftwareVersion(), myNewSetting);
 
             // Update the reminders from the backend and process the reminders
-            await BranelinUtils.UpdateAndSetRemindersFromBackEndAsync(branelinRepository, DependencyService.Get<ILocalNotifications>(), _cloudApi).ConfigureAwait(true);
+            await BranelinUtils.UpdateAndSetRemindersFromBackEndAsync(branelinRepository, CrossLocalNotifications.Current, _cloudApi).ConfigureAwait(true);
 
             // we should be good to change the machine to the next state now
             await newInstallStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
