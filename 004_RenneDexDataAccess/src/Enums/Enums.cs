@@ -191,6 +191,8 @@ namespace RenneDex.DataAccess.Enums
         H_CourseWorkResourceSubhead = 214,
         B_CourseWorkResource = 215,
         HydrationCourseCompletedHeading = 216,
+        CustomSize = 217,
+        @base = 218,
 
         // Special case
         InfoBlock = 1000,
