@@ -1,5 +1,8 @@
+using System;
+using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
+using RenneDex.CloudApi;
 using Xunit;
 
 namespace RenneDex.Tests.Droid
@@ -23,5 +26,15 @@ namespace RenneDex.Tests.Droid
             app.NotificationManager.CreateNotificationChannel(new NotificationChannel("Branelin", "Branelin Training", NotificationImportance.High));
             return app;
         }
+
+        // The API stand-in, started once for the test run on a free port, and the phone's network pointed at it.
+        private static readonly Lazy<CloudApiServer> server = new Lazy<CloudApiServer>(() =>
+        {
+            var started = Task.Run(() => CloudApiServer.StartAsync(0)).GetAwaiter().GetResult();
+            FlurlLoopback.Redirect(started.Port);
+            return started;
+        });
+
+        public static CloudApiServer Api => server.Value;
     }
 }
