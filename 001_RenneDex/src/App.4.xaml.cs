@@ -305,6 +305,7 @@ namespace RenneDex {
             }
 
             GlobalDictionary.MergedDictionaries.Add (DataTemplatesResourceDictionary.SharedInstance);
+            GlobalDictionary.Add ("TabItemTemplate", CreateTabItemTemplate());
         }
 
         // The application's resource dictionary, which the device styles are merged into.

@@ -62,7 +62,7 @@ namespace RenneDex.Controls
         #endregion
 
         #region Events
-        private event EventHandler<TouchCompletedEventArgs> OnTappedEvent;
+        public event EventHandler<TouchCompletedEventArgs> OnTappedEvent;
         public event EventHandler<TouchInteractionStatusChangedEventArgs> OnTapStatusEvent;
         #endregion
 
