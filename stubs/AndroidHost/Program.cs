@@ -1,38 +1,76 @@
+// The phone host's program (no phone here): starts the app as the phone would and lets a user, or a script on
+// standard input, use it one command a line; after each command it prints the screen.
 using System;
-using System.Linq;
-using System.Threading.Tasks;
-using Android.App;
-using Android.Content;
-using Android.OS;
-using RenneDex.CloudApi;
-using RenneDex.Droid;
-using Xamarin.Forms;
+using System.Globalization;
 
 namespace RenneDex.AndroidHost
 {
     public static class Program
     {
-        public static void Main(string[] args)
+        private const string Help = @"commands (one a line):
+  tap <text>                   tap the button, tab, list item or tappable text that reads it
+  type <field> = <text>        type into the entry with that placeholder or after that label
+  pick <field> = <option>      choose an option of a picker
+  answer <button>              answer the open alert, action sheet or prompt
+  back                         the back button
+  open <uri>                   follow a link to the app (deep link)
+  wait <minutes>               let time pass: timers, jobs and due alarms run
+  reboot                       restart the phone (boot broadcast)
+  notification [id]            tap a posted notification
+  screen                       print the screen again
+  quit                         end (so does the end of input)";
+
+        public static int Main(string[] args)
         {
-            var server = Task.Run(() => CloudApiServer.StartAsync(CloudApiServer.PortFromSetting())).GetAwaiter().GetResult();
-            FlurlLoopback.Redirect(server.Port);
-            var activity = Activity.Launch<MainActivity>(new Intent(Intent.ActionMain));
-            for (int i = 0; i < 60; i++) { Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(100)); System.Threading.Thread.Sleep(30); }
-            var app = Xamarin.Forms.Application.Current;
-            foreach (var p in app.MainPage.Navigation.NavigationStack) Console.WriteLine("stack: " + p);
-            foreach (var p in app.MainPage.Navigation.ModalStack) Console.WriteLine("modal: " + p);
-            foreach (var p in Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack) Console.WriteLine("popup: " + p + "\n" + Describe(p));
-            foreach (var a in Xamarin.Forms.Platform.Android.Platform.Alerts) Console.WriteLine("alert: " + a.Title + " " + a.Message);
-            var top = app.MainPage.Navigation.NavigationStack.LastOrDefault();
-            if (top != null) Console.WriteLine(Describe(top));
-            Environment.Exit(0);
+            var deepLink = args.Length > 0 ? args[0] : null;
+            var session = PhoneSession.Start(deepLink: deepLink);
+            Console.WriteLine($"API stand-in on {PhoneSession.Server.BaseAddress}; data folder {Environment.GetEnvironmentVariable(Android.App.Application.DataFolderSetting) ?? "(default)"}");
+            Console.WriteLine(Help);
+            Console.WriteLine(session.Screen());
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                Console.WriteLine($"> {line}");
+                var space = line.IndexOf(' ');
+                var command = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
+                var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+                var (field, value) = Split(rest);
+                try
+                {
+                    switch (command)
+                    {
+                        case "tap": session.Tap(rest); break;
+                        case "type": session.Type(field, value); break;
+                        case "pick": session.Pick(field, value); break;
+                        case "answer": session.Answer(rest); break;
+                        case "back": session.Back(); break;
+                        case "open": session.OpenLink(rest); break;
+                        case "wait": session.Wait(TimeSpan.FromMinutes(double.Parse(rest, CultureInfo.InvariantCulture))); break;
+                        case "reboot": session.Reboot(); break;
+                        case "notification": session.TapNotification(rest.Length == 0 ? (int?)null : int.Parse(rest)); break;
+                        case "screen": break;
+                        case "quit": return 0;
+                        default: Console.WriteLine(Help); continue;
+                    }
+                }
+                catch (Exception e) when (e is InvalidOperationException || e is FormatException)
+                {
+                    Console.WriteLine($"?? {e.Message}");
+                }
+                Console.WriteLine(session.Screen());
+            }
+            return 0;
         }
 
-        static string Describe(Element e, int depth = 0)
+        private static (string, string) Split(string rest)
         {
-            var s = new string(' ', depth * 2) + e.GetType().Name + (e is Label l ? " '" + l.Text + "'" : e is Button b ? " [" + b.Text + "]" : e is Page p ? " title=" + p.Title : "") + "\n";
-            foreach (var c in ((IElementController)e).LogicalChildren) s += Describe(c, depth + 1);
-            return s;
+            var equals = rest.IndexOf('=');
+            return equals < 0 ? (rest, "") : (rest.Substring(0, equals).Trim(), rest.Substring(equals + 1).Trim());
         }
     }
 }

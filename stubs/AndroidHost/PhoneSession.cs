@@ -1,0 +1,251 @@
+// Part of the phone host (no phone here): plays the phone and its user around the app. It starts the API stand-in
+// and points the phone's network at it, launches MainActivity as Android does, pumps Forms' main loop, and turns a
+// user's actions (tap, type, pick, answer, back, deep link, reboot, time passing, notification tap) into what the
+// phone would deliver to the app. No app logic lives here.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using RenneDex.CloudApi;
+using RenneDex.Droid;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using FormsPlatform = Xamarin.Forms.Platform.Android.Platform;
+
+namespace RenneDex.AndroidHost
+{
+    public sealed class PhoneSession
+    {
+        private static CloudApiServer server;
+        private readonly List<string> osLog = new List<string>();
+        private int launcherSeen, emailSeen, shareSeen, urisSeen;
+        private readonly HashSet<int> notificationsSeen = new HashSet<int>();
+        private readonly HashSet<long> alarmsSeen = new HashSet<long>();
+
+        private PhoneSession() { }
+
+        public static CloudApiServer Server => server;
+
+        /// <summary>Starts the API stand-in (once per process) on 127.0.0.1, points the phone's network at it, and
+        /// launches the app as the OS does, with a deep link when one is given.</summary>
+        public static PhoneSession Start(int? port = null, string deepLink = null)
+        {
+            if (server == null)
+            {
+                server = Task.Run(() => CloudApiServer.StartAsync(port ?? CloudApiServer.PortFromSetting())).GetAwaiter().GetResult();
+                FlurlLoopback.Redirect(server.Port);
+            }
+            var session = new PhoneSession();
+            var intent = deepLink == null ? new Intent(Intent.ActionMain) : new Intent(Intent.ActionView, Android.Net.Uri.Parse(deepLink));
+            Activity.Launch<MainActivity>(intent);
+            session.Settle();
+            return session;
+        }
+
+        public static Android.App.Application Phone => Android.App.Application.Instance;
+
+        /// <summary>Runs the main loop until the screen stops changing (or a time limit passes).</summary>
+        public void Settle(TimeSpan? limit = null)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            string last = null;
+            var quiet = 0;
+            while (clock.Elapsed < (limit ?? TimeSpan.FromSeconds(20)))
+            {
+                var ran = Looper.MainLooper.Pump();
+                string now;
+                try
+                {
+                    now = ScreenReader.Print(ScreenReader.Read());
+                }
+                catch (Exception e)
+                {
+                    now = e.Message;
+                }
+                quiet = ran == 0 && now == last ? quiet + 1 : 0;
+                last = now;
+                if (quiet >= 8)
+                {
+                    return;
+                }
+                Thread.Sleep(60);
+            }
+        }
+
+        /// <summary>The screen as text: the page in front and its visible elements, open alerts and action sheets, and
+        /// what the app asked the phone for since the last look.</summary>
+        public string Screen()
+        {
+            var lines = new List<string> { ScreenReader.Print(ScreenReader.Read()) };
+            foreach (var alert in FormsPlatform.Alerts)
+            {
+                lines.Add($"!! alert: {alert.Title} | {alert.Message} | [{alert.Accept}]" + (alert.Cancel == null ? "" : $" [{alert.Cancel}]"));
+            }
+            foreach (var sheet in FormsPlatform.ActionSheets)
+            {
+                lines.Add($"!! choose: {sheet.Title} | " + string.Join(" ", sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }).Where(b => b != null).Select(b => $"[{b}]")));
+            }
+            foreach (var prompt in FormsPlatform.Prompts)
+            {
+                lines.Add($"!! prompt: {prompt.Title} | {prompt.Message} | [{prompt.Accept}] [{prompt.Cancel}]");
+            }
+            CollectOsRequests();
+            lines.AddRange(osLog.Select(l => "os: " + l));
+            osLog.Clear();
+            return string.Join(Environment.NewLine, lines);
+        }
+
+        private void CollectOsRequests()
+        {
+            foreach (var uri in Xamarin.Essentials.Launcher.Opened.Skip(launcherSeen)) { osLog.Add($"opened {uri}"); launcherSeen++; }
+            foreach (var uri in FormsPlatform.OpenedUris.Skip(urisSeen)) { osLog.Add($"opened {uri}"); urisSeen++; }
+            foreach (var mail in Xamarin.Essentials.Email.Composed.Skip(emailSeen)) { osLog.Add($"e-mail to {string.Join(",", mail.To ?? new List<string>())}: {mail.Subject}"); emailSeen++; }
+            foreach (var shared in Xamarin.Essentials.Share.Requests.Skip(shareSeen)) { osLog.Add($"shared {shared.Title}: {shared.Text}"); shareSeen++; }
+            foreach (var notification in Phone.NotificationManager.Posted.Where(n => notificationsSeen.Add(n.Id)))
+            {
+                osLog.Add($"notification {notification.Id} posted: {notification}");
+            }
+            foreach (var alarm in Phone.AlarmManager.Pending.Where(a => alarmsSeen.Add(a.TriggerAtMillis)))
+            {
+                osLog.Add($"alarm set for {alarm.When.ToLocalTime():yyyy-MM-dd HH:mm}");
+            }
+        }
+
+        private List<ScreenItem> Items() => ScreenReader.Read();
+
+        private ScreenItem Require(string text, Func<ScreenItem, bool> where = null)
+            => ScreenReader.Find(Items(), text, where) ?? throw new InvalidOperationException($"Nothing on the screen reads \"{text}\".");
+
+        /// <summary>Taps the element that shows the text: a button, a tab, a list item, or whatever a tap gesture sits on.</summary>
+        public void Tap(string text)
+        {
+            var item = Require(text, i => i.TapAction != null || ScreenReader.TapOf(i.Element) != null);
+            (item.TapAction ?? ScreenReader.TapOf(item.Element))();
+            Settle();
+        }
+
+        /// <summary>Types into the entry whose placeholder is the text, or the first entry after a label that reads it.</summary>
+        public void Type(string field, string text)
+        {
+            var items = Items();
+            var target = ScreenReader.Find(items, field, i => i.Element is InputView)?.Element as InputView;
+            if (target == null)
+            {
+                var label = ScreenReader.Find(items, field) ?? throw new InvalidOperationException($"No field \"{field}\" on the screen.");
+                target = items.Skip(items.IndexOf(label)).Select(i => i.Element).OfType<InputView>().FirstOrDefault()
+                    ?? throw new InvalidOperationException($"No entry after \"{field}\".");
+            }
+            target.Focus();
+            target.Text = text;
+            (target as Entry)?.SendCompleted();
+            target.Unfocus();
+            Settle();
+        }
+
+        /// <summary>Picks an option in the picker with that title or after that label.</summary>
+        public void Pick(string field, string option)
+        {
+            var items = Items();
+            var picker = ScreenReader.Find(items, field, i => i.Element is Picker)?.Element as Picker;
+            if (picker == null)
+            {
+                var label = ScreenReader.Find(items, field) ?? throw new InvalidOperationException($"No picker \"{field}\" on the screen.");
+                picker = items.Skip(items.IndexOf(label)).Select(i => i.Element).OfType<Picker>().FirstOrDefault()
+                    ?? throw new InvalidOperationException($"No picker after \"{field}\".");
+            }
+            var options = picker.Items.ToArray();
+            var index = Array.FindIndex(options, o => string.Equals(o, option, StringComparison.OrdinalIgnoreCase));
+            picker.SelectedIndex = index >= 0 ? index : Array.FindIndex(options, o => o.IndexOf(option, StringComparison.OrdinalIgnoreCase) >= 0);
+            Settle();
+        }
+
+        /// <summary>Answers the open alert, action sheet or prompt with the button that reads the text (a prompt's
+        /// answer is its text when no button reads it).</summary>
+        public void Answer(string text)
+        {
+            bool Is(string button) => string.Equals(button, text, StringComparison.OrdinalIgnoreCase);
+            var alert = FormsPlatform.Alerts.LastOrDefault();
+            var sheet = FormsPlatform.ActionSheets.LastOrDefault();
+            var prompt = FormsPlatform.Prompts.LastOrDefault();
+            if (alert != null && (Is(alert.Accept) || Is(alert.Cancel)))
+            {
+                FormsPlatform.Alerts.Remove(alert);
+                alert.SetResult(Is(alert.Accept));
+            }
+            else if (sheet != null)
+            {
+                FormsPlatform.ActionSheets.Remove(sheet);
+                sheet.SetResult(sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }).FirstOrDefault(Is) ?? sheet.Cancel);
+            }
+            else if (prompt != null)
+            {
+                FormsPlatform.Prompts.Remove(prompt);
+                prompt.SetResult(Is(prompt.Cancel) ? null : text);
+            }
+            else
+            {
+                throw new InvalidOperationException($"No alert offers \"{text}\".");
+            }
+            Settle();
+        }
+
+        /// <summary>The back button: an open popup takes it first, then the activity.</summary>
+        public void Back()
+        {
+            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+            if (popup != null)
+            {
+                if (!popup.SendBackButtonPressed())
+                {
+                    PopupNavigation.Instance.PopAsync();
+                }
+            }
+            else
+            {
+                Phone.CurrentActivity?.PressBack();
+            }
+            Settle();
+        }
+
+        /// <summary>Opens a link as the phone does when the user follows it to the app.</summary>
+        public void OpenLink(string uri)
+        {
+            Phone.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(uri)));
+            Settle();
+        }
+
+        /// <summary>Restarts the phone (boot broadcast) and runs the jobs it schedules.</summary>
+        public void Reboot()
+        {
+            Phone.Reboot();
+            Looper.MainLooper.RunUntil(Phone.JobScheduler.RunJobsAsync());
+            Settle();
+        }
+
+        /// <summary>Lets time pass on the phone's clock: timers run, due jobs run, due alarms fire.</summary>
+        public void Wait(TimeSpan time)
+        {
+            Looper.MainLooper.Advance(time);
+            Looper.MainLooper.RunUntil(Phone.JobScheduler.RunJobsAsync());
+            Phone.AlarmManager.DeliverDue();
+            Settle();
+        }
+
+        /// <summary>The user taps a posted notification (the newest when no id is given).</summary>
+        public void TapNotification(int? id = null)
+        {
+            var notification = id == null ? Phone.NotificationManager.Posted.LastOrDefault() : Phone.NotificationManager.Posted.FirstOrDefault(n => n.Id == id);
+            if (notification == null)
+            {
+                throw new InvalidOperationException("No notification is posted.");
+            }
+            Phone.NotificationManager.Tap(notification.Id);
+            Settle();
+        }
+    }
+}
