@@ -35,16 +35,23 @@ namespace RenneDex.AndroidHost
         /// launches the app as the OS does, with a deep link when one is given.</summary>
         public static PhoneSession Start(int? port = null, string deepLink = null)
         {
-            if (server == null)
-            {
-                server = Task.Run(() => CloudApiServer.StartAsync(port ?? CloudApiServer.PortFromSetting())).GetAwaiter().GetResult();
-                FlurlLoopback.Redirect(server.Port);
-            }
+            StartServer(port ?? CloudApiServer.PortFromSetting());
             var session = new PhoneSession();
             var intent = deepLink == null ? new Intent(Intent.ActionMain) : new Intent(Intent.ActionView, Android.Net.Uri.Parse(deepLink));
-            Activity.Launch<MainActivity>(intent);
+            Android.App.Activity.Launch<MainActivity>(intent);
             session.Settle();
             return session;
+        }
+
+        /// <summary>Starts the API stand-in once per process (port 0: a free one) and points Flurl at it.</summary>
+        public static CloudApiServer StartServer(int port)
+        {
+            if (server == null)
+            {
+                server = Task.Run(() => CloudApiServer.StartAsync(port)).GetAwaiter().GetResult();
+                FlurlLoopback.Redirect(server.Port);
+            }
+            return server;
         }
 
         public static Android.App.Application Phone => Android.App.Application.Instance;

@@ -1,7 +1,8 @@
 using System;
-using System.Threading.Tasks;
+using System.IO;
 using Android.App;
 using Android.OS;
+using RenneDex.AndroidHost;
 using RenneDex.CloudApi;
 using Xunit;
 
@@ -17,24 +18,17 @@ namespace RenneDex.Tests.Droid
     public static class Phone
     {
         // A freshly set-up Android 13 phone on which the app was started once before: its channel exists and the
-        // user allowed notifications.
+        // user allowed notifications. Its data folder is a new one.
         public static Application Fresh()
         {
             Build.VERSION.SdkInt = BuildVersionCodes.Tiramisu;
-            var app = Application.Reset();
+            var app = Application.Reset(Path.Combine(Path.GetTempPath(), "RenneDex.Tests", Guid.NewGuid().ToString("N")));
             app.GrantedPermissions.Add(Android.Manifest.Permission.PostNotifications);
             app.NotificationManager.CreateNotificationChannel(new NotificationChannel("Branelin", "Branelin Training", NotificationImportance.High));
             return app;
         }
 
-        // The API stand-in, started once for the test run on a free port, and the phone's network pointed at it.
-        private static readonly Lazy<CloudApiServer> server = new Lazy<CloudApiServer>(() =>
-        {
-            var started = Task.Run(() => CloudApiServer.StartAsync(0)).GetAwaiter().GetResult();
-            FlurlLoopback.Redirect(started.Port);
-            return started;
-        });
-
-        public static CloudApiServer Api => server.Value;
+        // The API stand-in, started once for the test run on a free port, with the phone's network pointed at it.
+        public static CloudApiServer Api => PhoneSession.StartServer(0);
     }
 }

@@ -1,10 +1,4 @@
-using System;
-using System.Linq;
-using System.Threading;
-using Android.App;
-using Android.Content;
-using Android.OS;
-using RenneDex.Droid;
+using RenneDex.AndroidHost;
 using RenneDex.Views;
 using Xunit;
 
@@ -18,17 +12,12 @@ namespace RenneDex.Tests.Droid
         [Fact]
         public void LauncherShowsTheSignInScreen()
         {
-            _ = Phone.Api;
             Phone.Fresh();
 
-            Activity.Launch<MainActivity>(new Intent(Intent.ActionMain));
-            for (var i = 0; i < 40 && !(Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is WelcomeToBranelinView); i++)
-            {
-                Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(100));
-                Thread.Sleep(25);
-            }
+            var phone = PhoneSession.Start(port: 0);
 
-            Assert.IsType<WelcomeToBranelinView>(Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last());
+            Assert.IsType<WelcomeToBranelinView>(ScreenReader.FrontPage());
+            Assert.Contains("[Login]", phone.Screen());
         }
     }
 }
