@@ -128,6 +128,19 @@ namespace RenneDex.AndroidHost
         private ScreenItem Require(string text, Func<ScreenItem, bool> where = null)
             => ScreenReader.Find(Items(), text, where) ?? throw new InvalidOperationException($"Nothing on the screen reads \"{text}\".");
 
+        /// <summary>The field whose placeholder or title is the text, or the first such field after a label that reads it.</summary>
+        private T Field<T>(string field) where T : Element
+        {
+            var items = Items();
+            if (ScreenReader.Find(items, field, i => i.Element is T)?.Element is T named)
+            {
+                return named;
+            }
+            var label = ScreenReader.Find(items, field) ?? throw new InvalidOperationException($"No field \"{field}\" on the screen.");
+            return items.Skip(items.IndexOf(label)).Select(i => i.Element).OfType<T>().FirstOrDefault()
+                ?? throw new InvalidOperationException($"No field after \"{field}\".");
+        }
+
         /// <summary>Taps the element that shows the text: a button, a tab, a list item, or whatever a tap gesture sits on.</summary>
         public void Tap(string text)
         {
@@ -139,14 +152,7 @@ namespace RenneDex.AndroidHost
         /// <summary>Types into the entry whose placeholder is the text, or the first entry after a label that reads it.</summary>
         public void Type(string field, string text)
         {
-            var items = Items();
-            var target = ScreenReader.Find(items, field, i => i.Element is InputView)?.Element as InputView;
-            if (target == null)
-            {
-                var label = ScreenReader.Find(items, field) ?? throw new InvalidOperationException($"No field \"{field}\" on the screen.");
-                target = items.Skip(items.IndexOf(label)).Select(i => i.Element).OfType<InputView>().FirstOrDefault()
-                    ?? throw new InvalidOperationException($"No entry after \"{field}\".");
-            }
+            var target = Field<InputView>(field);
             target.Focus();
             target.Text = text;
             (target as Entry)?.SendCompleted();
@@ -157,14 +163,7 @@ namespace RenneDex.AndroidHost
         /// <summary>Picks an option in the picker with that title or after that label.</summary>
         public void Pick(string field, string option)
         {
-            var items = Items();
-            var picker = ScreenReader.Find(items, field, i => i.Element is Picker)?.Element as Picker;
-            if (picker == null)
-            {
-                var label = ScreenReader.Find(items, field) ?? throw new InvalidOperationException($"No picker \"{field}\" on the screen.");
-                picker = items.Skip(items.IndexOf(label)).Select(i => i.Element).OfType<Picker>().FirstOrDefault()
-                    ?? throw new InvalidOperationException($"No picker after \"{field}\".");
-            }
+            var picker = Field<Picker>(field);
             var options = picker.Items.ToArray();
             var index = Array.FindIndex(options, o => string.Equals(o, option, StringComparison.OrdinalIgnoreCase));
             picker.SelectedIndex = index >= 0 ? index : Array.FindIndex(options, o => o.IndexOf(option, StringComparison.OrdinalIgnoreCase) >= 0);

@@ -202,14 +202,7 @@ namespace RenneDex.AndroidHost
                     Walk(viewCell.View, depth + 1, items);
                     break;
             }
-            // A row is tapped by any text it shows, unless that text has its own tap.
-            for (var i = start + 1; i < items.Count; i++)
-            {
-                if (items[i].TapAction == null && TapOf(items[i].Element) == null)
-                {
-                    items[i] = new ScreenItem(items[i].Depth, items[i].Line, items[i].Text, items[i].Element, tap);
-                }
-            }
+            TapsGoTo(items, start + 1, tap);
         }
 
         // Headless there is no native list to realise a collection's items, so each item is made from the collection's
@@ -233,13 +226,19 @@ namespace RenneDex.AndroidHost
                 var start = items.Count;
                 items.Add(new ScreenItem(depth, "-", null, view, () => Select(itemsView, data)));
                 Walk(view, depth + 1, items);
-                for (var i = start + 1; i < items.Count; i++)
+                var item = data;
+                TapsGoTo(items, start + 1, () => Select(itemsView, item));
+            }
+        }
+
+        // An item is tapped by any text it shows, unless that text has its own tap.
+        private static void TapsGoTo(List<ScreenItem> items, int start, Action tap)
+        {
+            for (var i = start; i < items.Count; i++)
+            {
+                if (items[i].TapAction == null && TapOf(items[i].Element) == null)
                 {
-                    if (items[i].TapAction == null && TapOf(items[i].Element) == null)
-                    {
-                        var item = data;
-                        items[i] = new ScreenItem(items[i].Depth, items[i].Line, items[i].Text, items[i].Element, () => Select(itemsView, item));
-                    }
+                    items[i] = new ScreenItem(items[i].Depth, items[i].Line, items[i].Text, items[i].Element, tap);
                 }
             }
         }
