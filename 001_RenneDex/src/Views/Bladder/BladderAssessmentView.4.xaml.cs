@@ -8,10 +8,6 @@ namespace RenneDex.Views.Bladder
 {
 	public partial class BladderAssessmentView : ContentPage
 	{
-		private BranelinScrollView AssessmentScrollView;
-
-		private void InitializeComponent() => Content = AssessmentScrollView = new BranelinScrollView();
-
 		public BladderAssessmentView()
 		{
 			InitializeComponent();

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 
 namespace RenneDex.Views.Bladder
 {
-    [XamlFilePath("Views/Bladder/BladderAssessmentView.xaml")]
     public partial class BladderAssessmentView : ContentPage
     {
     }

@@ -25,6 +25,7 @@ namespace RenneDex.Views.Bladder
         public BladderAssessmentView(BladderAssessmentViewModel viewModel, App app, IDataCache dataCache)
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(AnswersLayout, new DataTemplate(CreateAnswerView));
             BindingContext = ViewModel = viewModel;
             _app = app;
             _dataCache = dataCache;

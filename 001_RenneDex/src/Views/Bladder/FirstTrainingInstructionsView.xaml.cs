@@ -32,10 +32,6 @@ namespace RenneDex.Views.Bladder
 
         public FirstTrainingInstructionsViewModel ViewModel { get; }
 
-        private Controls.BranelinScrollView MainScrollView;
-
-        private void InitializeComponent() => Content = MainScrollView = new Controls.BranelinScrollView();
-
         protected override async void OnAppearing()
         {
             base.OnAppearing();
