@@ -2,19 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using Android.App;
-using Android.Content;
 using Android.OS;
+using Microsoft.AppCenter.Crashes;
 using RenneDex.Controls;
 using RenneDex.DataAccess;
+using RenneDex.DataAccess.Enums;
 using RenneDex.DataAccess.Models;
 using RenneDex.DataAccess.Services;
-using RenneDex.Droid;
+using RenneDex.AndroidHost;
+using RenneDex.CloudApi;
 using RenneDex.Models.BranelinAPI;
 using RenneDex.Services;
 using RenneDex.Tests.Droid;
-using RenneDex.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xunit;
@@ -29,21 +28,27 @@ namespace RenneDex.Tests.Pages
         [Fact]
         public void EveryPageLoadsWithItsViewModel()
         {
-            _ = Phone.Api;
             Phone.Fresh();
-            Activity.Launch<MainActivity>(new Intent(Intent.ActionMain));
-            for (var i = 0; i < 40 && !(Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is WelcomeToBranelinView); i++)
-            {
-                Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(100));
-                Thread.Sleep(25);
-            }
+            var phone = PhoneSession.Start(port: 0);
+            PhoneSession.Server.Store.Users.Add(new UserRecord { Id = Guid.NewGuid(), Email = "pages@example.com", Password = "Secret#123", FirstName = "Pat", LastName = "Page", TandCAccepted = true, ContactConfirmed = true });
+            phone.Type("Branelin username", "pages@example.com");
+            phone.Tap("Login");
+            phone.Settle();
+            phone.Type("Password", "Secret#123");
+            phone.Settle();
 
-            // What the callers hand over before they show the data-bound screens: the popup service's showBackSplash,
-            // the course entry's lessons and the feedback flow's answers.
+            // Signed in, then what the callers hand over before they show the data-bound screens: the popup service's showBackSplash,
+            // the launchpad's choice of the bladder program and its launch info, the course entry's lessons and quiz,
+            // and the feedback flow's answers.
             var made = new Dictionary<Type, Func<object>> { [typeof(ActivityPopupView)] = () => new ActivityPopupView(false) };
-            AutoFacResolver.Resolve<IDataCache>().CurrentEducationCourse = new EducationCourseContainer
+            var dataCache = AutoFacResolver.Resolve<IDataCache>();
+            Assert.False(string.IsNullOrEmpty(dataCache.Token));
+            dataCache.CurrentProgram = BranelinProgram.Bladder;
+            dataCache.BladderLaunchInfo = Looper.MainLooper.RunUntil(AutoFacResolver.Resolve<BranelinCloudAPI>().GetBladderLaunchInfoAsync(dataCache.Token));
+            dataCache.CurrentEducationCourse = new EducationCourseContainer
             {
                 Lessons = Array.Empty<UserLesson>(),
+                QuizQuestions = Array.Empty<CourseQuizQuestion>(),
                 UserEducationCourse = new UserEducationCourse(),
             };
             SessionFeedbackData.SessionFeedback = new SessionFeedback();
@@ -58,8 +63,10 @@ namespace RenneDex.Tests.Pages
             {
                 try
                 {
+                    var tracked = Crashes.Errors.Count;
                     _ = made.TryGetValue(screen, out var make) ? make() : resolve.MakeGenericMethod(screen).Invoke(null, null);
                     Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(50));
+                    failures.AddRange(Crashes.Errors.Skip(tracked).Select(e => $"{screen.FullName} (tracked): {e.Error.GetType().Name}: {e.Error.Message}"));
                 }
                 catch (Exception e)
                 {
@@ -68,7 +75,24 @@ namespace RenneDex.Tests.Pages
                     {
                         inner = inner.InnerException;
                     }
-                    failures.Add($"{screen.FullName}: {inner.GetType().Name}: {inner.Message}" + (Environment.GetEnvironmentVariable("PAGES_TRACE") != null ? "\n" + inner.StackTrace : ""));
+                    failures.Add($"{screen.FullName}: {inner.GetType().Name}: {inner.Message}");
+                }
+            }
+
+            // The app's data templates, which the pages' lists and template views inflate for each item.
+            var resources = Xamarin.Forms.Application.Current.Resources;
+            foreach (var dictionary in new[] { resources }.Concat(resources.MergedDictionaries))
+            {
+                foreach (var template in dictionary.Where(r => r.Value is DataTemplate && !(r.Value is DataTemplateSelector)))
+                {
+                    try
+                    {
+                        ((DataTemplate)template.Value).CreateContent();
+                    }
+                    catch (Exception e)
+                    {
+                        failures.Add($"template {template.Key}: {e.GetType().Name}: {e.Message}");
+                    }
                 }
             }
 
