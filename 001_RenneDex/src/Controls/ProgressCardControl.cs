@@ -16,7 +16,7 @@ namespace RenneDex.Controls
         public static readonly BindableProperty ActionHeaderProperty = Create(nameof(ActionHeader), typeof(string), null);
         public static readonly BindableProperty IsActiveProperty = Create(nameof(IsActive), typeof(bool), false);
         public static readonly BindableProperty ProgressPercentProperty = Create(nameof(ProgressPercent), typeof(int), 0);
-        public static readonly BindableProperty ProgressThicknessProperty = Create(nameof(ProgressThickness), typeof(double), 4d);
+        public static readonly BindableProperty ProgressThicknessProperty = Create(nameof(ProgressThickness), typeof(int), 4);
         public static readonly BindableProperty ProgressBackgroundColorProperty = Create(nameof(ProgressBackgroundColor), typeof(Color), Color.LightGray);
         public static readonly BindableProperty ProgressForegroundColorProperty = Create(nameof(ProgressForegroundColor), typeof(Color), Color.Gray);
         public static readonly BindableProperty TappedCommandProperty = Create(nameof(TappedCommand), typeof(ICommand), null);
@@ -49,7 +49,7 @@ namespace RenneDex.Controls
         public string ActionHeader { get => (string)GetValue(ActionHeaderProperty); set => SetValue(ActionHeaderProperty, value); }
         public bool IsActive { get => (bool)GetValue(IsActiveProperty); set => SetValue(IsActiveProperty, value); }
         public int ProgressPercent { get => (int)GetValue(ProgressPercentProperty); set => SetValue(ProgressPercentProperty, value); }
-        public double ProgressThickness { get => (double)GetValue(ProgressThicknessProperty); set => SetValue(ProgressThicknessProperty, value); }
+        public int ProgressThickness { get => (int)GetValue(ProgressThicknessProperty); set => SetValue(ProgressThicknessProperty, value); }
         public Color ProgressBackgroundColor { get => (Color)GetValue(ProgressBackgroundColorProperty); set => SetValue(ProgressBackgroundColorProperty, value); }
         public Color ProgressForegroundColor { get => (Color)GetValue(ProgressForegroundColorProperty); set => SetValue(ProgressForegroundColorProperty, value); }
         public ICommand TappedCommand { get => (ICommand)GetValue(TappedCommandProperty); set => SetValue(TappedCommandProperty, value); }

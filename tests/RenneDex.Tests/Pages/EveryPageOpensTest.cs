@@ -55,7 +55,7 @@ namespace RenneDex.Tests.Pages
 
             var resolve = typeof(AutoFacResolver).GetMethod(nameof(AutoFacResolver.Resolve));
             var screens = typeof(App).Assembly.GetTypes()
-                .Where(t => !t.IsAbstract && !t.IsGenericType && (t.IsSubclassOf(typeof(Page)) || (t.GetCustomAttribute<XamlFilePathAttribute>() != null
+                .Where(t => !t.IsAbstract && !t.IsGenericType && (t.IsSubclassOf(typeof(Page)) || ((t.GetCustomAttribute<XamlFilePathAttribute>() != null || t.IsSubclassOf(typeof(ContentView)))
                     && t.IsSubclassOf(typeof(View)))))
                 .OrderBy(t => t.FullName);
             var failures = new List<string>();
@@ -64,8 +64,9 @@ namespace RenneDex.Tests.Pages
                 try
                 {
                     var tracked = Crashes.Errors.Count;
-                    _ = made.TryGetValue(screen, out var make) ? make() : resolve.MakeGenericMethod(screen).Invoke(null, null);
+                    var view = (Element)(made.TryGetValue(screen, out var make) ? make() : resolve.MakeGenericMethod(screen).Invoke(null, null));
                     Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(50));
+                    Inflate(view, screen.FullName, failures, new HashSet<DataTemplate>());
                     failures.AddRange(Crashes.Errors.Skip(tracked).Select(e => $"{screen.FullName} (tracked): {e.Error.GetType().Name}: {e.Error.Message}"));
                 }
                 catch (Exception e)
@@ -97,6 +98,33 @@ namespace RenneDex.Tests.Pages
             }
 
             Assert.True(failures.Count == 0, $"{failures.Count} screens fail to open:\n" + string.Join("\n", failures));
+        }
+
+        // Inflates the item templates a screen's lists and layouts hold, as they do for each item they show.
+        private static void Inflate(Element element, string screen, List<string> failures, HashSet<DataTemplate> seen)
+        {
+            var templates = element.GetType().GetProperties().Where(p => p.PropertyType == typeof(DataTemplate) && p.GetIndexParameters().Length == 0)
+                .Select(p => (DataTemplate)p.GetValue(element)).Append(BindableLayout.GetItemTemplate(element))
+                .Concat((element as VisualElement)?.Resources?.Values.OfType<DataTemplate>() ?? Enumerable.Empty<DataTemplate>());
+            foreach (var template in templates.Where(t => t != null && !(t is DataTemplateSelector) && seen.Add(t)))
+            {
+                try
+                {
+                    if (template.CreateContent() is Element content)
+                    {
+                        Inflate(content, screen, failures, seen);
+                    }
+                }
+                catch (Exception e)
+                {
+                    failures.Add($"{screen} (item template): {e.GetType().Name}: {e.Message}");
+                }
+            }
+
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+            {
+                Inflate(child, screen, failures, seen);
+            }
         }
     }
 }
