@@ -14,14 +14,18 @@ using RenneDex.CloudApi;
 using RenneDex.Models.BranelinAPI;
 using RenneDex.Services;
 using RenneDex.Tests.Droid;
+using RenneDex.ViewModels.FeatureBlurbs;
+using RenneDex.Views.BodyPain;
+using RenneDex.Views.FeatureBlurbs;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xunit;
 
 namespace RenneDex.Tests.Pages
 {
-    // Once the OS has started the app, every page (and every view with XAML) is made the way the app makes it, through
-    // the container: its XAML loads against the app's resources and its view model is built with the app's services.
+    // Once the OS has started the app and the user has signed in, every page and view is made the way the app makes it,
+    // through the container: its XAML loads against the app's resources, its view model is built with the app's
+    // services, the page appears (loading its data from the API stand-in) and the item templates of its lists inflate.
     [Collection(PhoneCollection.Name)]
     public class EveryPageOpensTest
     {
@@ -40,11 +44,27 @@ namespace RenneDex.Tests.Pages
             // Signed in, then what the callers hand over before they show the data-bound screens: the popup service's showBackSplash,
             // the launchpad's choice of the bladder program and its launch info, the course entry's lessons and quiz,
             // and the feedback flow's answers.
-            var made = new Dictionary<Type, Func<object>> { [typeof(ActivityPopupView)] = () => new ActivityPopupView(false) };
             var dataCache = AutoFacResolver.Resolve<IDataCache>();
             Assert.False(string.IsNullOrEmpty(dataCache.Token));
+            var api = AutoFacResolver.Resolve<BranelinCloudAPI>();
+            var made = new Dictionary<Type, Func<object>>
+            {
+                [typeof(ActivityPopupView)] = () => new ActivityPopupView(false),
+                [typeof(ThankYouView)] = () =>
+                {
+                    var view = AutoFacResolver.Resolve<ThankYouView>();
+                    view.SetList(new Dictionary<string, bool> { ["Lower leg"] = true });
+                    return view;
+                },
+                [typeof(FeatureHighlightsView)] = () =>
+                {
+                    var view = AutoFacResolver.Resolve<FeatureHighlightsView>();
+                    ((FeatureHighlightsViewModel)view.BindingContext).Init(Looper.MainLooper.RunUntil(api.GetFeatureHighlights(dataCache.Token, DateTime.Today.AddYears(-1))), true);
+                    return view;
+                },
+            };
             dataCache.CurrentProgram = BranelinProgram.Bladder;
-            dataCache.BladderLaunchInfo = Looper.MainLooper.RunUntil(AutoFacResolver.Resolve<BranelinCloudAPI>().GetBladderLaunchInfoAsync(dataCache.Token));
+            dataCache.BladderLaunchInfo = Looper.MainLooper.RunUntil(api.GetBladderLaunchInfoAsync(dataCache.Token));
             dataCache.CurrentEducationCourse = new EducationCourseContainer
             {
                 Lessons = Array.Empty<UserLesson>(),
@@ -66,6 +86,12 @@ namespace RenneDex.Tests.Pages
                     var tracked = Crashes.Errors.Count;
                     var view = (Element)(made.TryGetValue(screen, out var make) ? make() : resolve.MakeGenericMethod(screen).Invoke(null, null));
                     Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(50));
+                    if (view is Page page)
+                    {
+                        page.SendAppearing();
+                        Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(200));
+                        page.SendDisappearing();
+                    }
                     Inflate(view, screen.FullName, failures, new HashSet<DataTemplate>());
                     failures.AddRange(Crashes.Errors.Skip(tracked).Select(e => $"{screen.FullName} (tracked): {e.Error.GetType().Name}: {e.Error.Message}"));
                 }
