@@ -14,9 +14,11 @@ using RenneDex.CloudApi;
 using RenneDex.Models.BranelinAPI;
 using RenneDex.Services;
 using RenneDex.Tests.Droid;
+using RenneDex.Views;
 using RenneDex.ViewModels.FeatureBlurbs;
 using RenneDex.Views.BodyPain;
 using RenneDex.Views.FeatureBlurbs;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xunit;
@@ -34,12 +36,21 @@ namespace RenneDex.Tests.Pages
         {
             Phone.Fresh();
             var phone = PhoneSession.Start(port: 0);
+            void SettleUntil(Func<bool> shown)
+            {
+                for (var i = 0; i < 100 && !shown(); i++)
+                {
+                    phone.Settle();
+                }
+            }
+
             PhoneSession.Server.Store.Users.Add(new UserRecord { Id = Guid.NewGuid(), Email = "pages@example.com", Password = "Secret#123", FirstName = "Pat", LastName = "Page", TandCAccepted = true, ContactConfirmed = true });
+            SettleUntil(() => ScreenReader.FrontPage() is WelcomeToBranelinView);
             phone.Type("Branelin username", "pages@example.com");
             phone.Tap("Login");
-            phone.Settle();
+            SettleUntil(() => ScreenReader.Print(ScreenReader.Read()).Contains("Password"));
             phone.Type("Password", "Secret#123");
-            phone.Settle();
+            SettleUntil(() => !(ScreenReader.FrontPage() is WelcomeToBranelinView || ScreenReader.FrontPage() is ActivityPopupView));
 
             // Signed in, then what the callers hand over before they show the data-bound screens: the popup service's showBackSplash,
             // the launchpad's choice of the bladder program and its launch info, the course entry's lessons and quiz,
@@ -121,6 +132,12 @@ namespace RenneDex.Tests.Pages
                         failures.Add($"template {template.Key}: {e.GetType().Name}: {e.Message}");
                     }
                 }
+            }
+
+            // The popups the pages left open go with this phone (the next test's app starts with none).
+            if (PopupNavigation.Instance.PopupStack.Count > 0)
+            {
+                Looper.MainLooper.RunUntil(PopupNavigation.Instance.PopAllAsync(false));
             }
 
             Assert.True(failures.Count == 0, $"{failures.Count} screens fail to open:\n" + string.Join("\n", failures));
