@@ -119,13 +119,14 @@ namespace Android.App
         public const string DataFolderSetting = "RENNEDEX_DATA_DIR";
 
         /// <summary>Starts a fresh phone with the app installed (tests): nothing posted, scheduled or granted; the app's
-        /// files in the data folder given, when one is.</summary>
+        /// files in the data folder given, when one is. The app's process starts anew (Essentials' version tracking).</summary>
         public static Application Reset(string dataFolder = null)
         {
             if (dataFolder != null)
             {
                 Environment.SetEnvironmentVariable(DataFolderSetting, dataFolder);
             }
+            Xamarin.Essentials.VersionTracking.Restart();
             instance = new Application();
             return instance;
         }

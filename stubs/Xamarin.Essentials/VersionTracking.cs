@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Essentials.VersionTracking: the builds launched so far are kept in the data folder
-// (versiontracking.json); the first use in a process compares the current build with them and records it.
+// (versiontracking.json); the first use in a process compares the current build with them and records it. The
+// Android stand-in starts a new process of the app with Restart.
 namespace Xamarin.Essentials
 {
     public static class VersionTracking
@@ -32,6 +33,12 @@ namespace Xamarin.Essentials
         }
 
         public static string CurrentVersion => AppInfo.VersionString;
+
+        internal static void Restart()
+        {
+            lock (Gate)
+                _trackedFolder = null;
+        }
 
         static void Init()
         {

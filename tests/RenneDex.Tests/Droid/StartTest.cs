@@ -1,11 +1,7 @@
-using System;
-using System.Linq;
-using System.Threading;
-using Android.App;
-using Android.Content;
-using Android.OS;
-using RenneDex.Droid;
+using RenneDex.AppTracking;
+using RenneDex.DeviceInterface;
 using RenneDex.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace RenneDex.Tests.Droid
@@ -16,19 +12,23 @@ namespace RenneDex.Tests.Droid
     public class StartTest
     {
         [Fact]
-        public void LauncherShowsTheSignInScreen()
+        public void LauncherShowsTheSignInScreenWithThePlatformServicesRegistered()
         {
             _ = Phone.Api;
-            Phone.Fresh();
+            Phone.Fresh(Phone.NewDataFolder());
 
-            Activity.Launch<MainActivity>(new Intent(Intent.ActionMain));
-            for (var i = 0; i < 40 && !(Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.LastOrDefault() is WelcomeToBranelinView); i++)
+            Phone.Launch<WelcomeToBranelinView>();
+
+            Assert.IsType<WelcomeToBranelinView>(Phone.CurrentPage);
+            // Each service 001 fetches through DependencyService has the head's implementation.
+            var fetched = new[]
             {
-                Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(100));
-                Thread.Sleep(25);
-            }
-
-            Assert.IsType<WelcomeToBranelinView>(Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last());
+                typeof(ICleverTapService), typeof(INotificationPermissionService), typeof(IDebugService), typeof(IDeviceSound),
+                typeof(ILocalNotifications), typeof(Plugin.LocalNotifications.Abstractions.ILocalNotifications), typeof(ILocaleService),
+                typeof(IQuitService), typeof(IRudderStackService), typeof(ISoundService), typeof(IStatusBar)
+            };
+            Assert.All(fetched, type => Assert.NotNull(typeof(DependencyService).GetMethod(nameof(DependencyService.Get))
+                .MakeGenericMethod(type).Invoke(null, new object[] { DependencyFetchTarget.GlobalInstance })));
         }
     }
 }

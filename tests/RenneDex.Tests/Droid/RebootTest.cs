@@ -1,0 +1,41 @@
+using System;
+using System.Linq;
+using Android.OS;
+using RenneDex.Views;
+using Xunit;
+
+namespace RenneDex.Tests.Droid
+{
+    // The reminders the app sets at sign-in (from the user's settings on the server) are alarms the OS forgets on a
+    // reboot: the boot receiver schedules the reschedule job, which sets them again from the app's database and the
+    // server's reminder texts, and the alarm receiver posts the reminder when it is due.
+    [Collection(PhoneCollection.Name)]
+    public class RebootTest
+    {
+        [Fact]
+        public void RemindersSetAtSignInAreSetAgainAfterARebootAndPostedWhenDue()
+        {
+            var email = $"ann.{Guid.NewGuid():N}@example.com";
+            Phone.Register(email, "Secret-123",
+                @"{ ""Reminders"": [ { ""Enabled"": true, ""ReminderTime"": ""09:00:00"", ""ReminderType"": ""BalanceTraining"", ""DaysOfWeek"": [ ""Monday"" ] } ] }");
+            var phone = Phone.Fresh(Phone.NewDataFolder());
+            Phone.Launch<WelcomeToBranelinView>();
+            Phone.SignIn(email, "Secret-123");
+            var set = Assert.Single(phone.AlarmManager.Pending);
+
+            phone.Reboot();
+            Assert.Empty(phone.AlarmManager.Pending);
+            Looper.MainLooper.RunUntil(phone.JobScheduler.RunJobsAsync());
+
+            var again = Assert.Single(phone.AlarmManager.Pending);
+            Assert.Equal((1001, DayOfWeek.Monday, 9), (again.Operation.RequestCode, again.When.LocalDateTime.DayOfWeek, again.When.LocalDateTime.Hour));
+            Assert.Equal(set.When, again.When);
+            Assert.Empty(phone.NotificationManager.Posted);
+
+            phone.AlarmManager.DeliverDue(again.When);
+            var posted = Assert.Single(phone.NotificationManager.Posted);
+            Assert.Equal((1001, "Branelin"), (posted.Id, posted.ChannelId));
+            Assert.Contains(posted.Text, Phone.Api.Store.Seed.DailyReminders.Select(r => (string)r["text"]));
+        }
+    }
+}
