@@ -1,33 +1,15 @@
 using System;
-using System.Linq;
 using Android.OS;
 using RenneDex.Droid.Services;
 using Xunit;
 
 namespace RenneDex.Tests.Droid
 {
-    // Reminders are alarms (request code = reminder id) that reach ScheduledAlarmHandler when due, which posts them.
+    // Reminders are alarms (request code = reminder id) that reach ScheduledAlarmHandler when due, which posts them
+    // (RebootTest follows one from sign-in to the shade); the same id replaces the alarm, and a cancelled one never fires.
     [Collection(PhoneCollection.Name)]
     public class RemindersTest
     {
-        [Fact]
-        public void ScheduledReminderIsPostedWhenItsAlarmIsDue()
-        {
-            var phone = Phone.Fresh();
-            var notifications = new LocalNotificationsImplementation();
-
-            notifications.Show("Branelin", "Time to train", 1001, DateTime.Now.AddHours(1));
-            notifications.Show("Branelin", "Keep it up", 1003, DateTime.Now.AddDays(2));
-
-            Assert.Equal(new[] { 1001, 1003 }, phone.AlarmManager.Pending.Select(a => a.Operation.RequestCode));
-            Assert.Empty(phone.NotificationManager.Posted);
-
-            Assert.Equal(1, phone.AlarmManager.DeliverDue(SystemClock.Now.AddHours(2)));
-
-            var posted = Assert.Single(phone.NotificationManager.Posted);
-            Assert.Equal((1001, "Branelin", "Time to train", "Branelin"), (posted.Id, posted.Title, posted.Text, posted.ChannelId));
-        }
-
         [Fact]
         public void CancelledReminderNeverFiresAndRescheduleReplacesTheAlarm()
         {
