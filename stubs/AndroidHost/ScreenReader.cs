@@ -143,9 +143,9 @@ namespace RenneDex.AndroidHost
                 case TimePicker timePicker:
                     return new ScreenItem(depth, $"<time {timePicker.Time:hh\\:mm}>", null, timePicker);
                 case Switch toggle:
-                    return new ScreenItem(depth, $"<switch {(toggle.IsToggled ? "on" : "off")}>", null, toggle, () => toggle.IsToggled = !toggle.IsToggled);
+                    return new ScreenItem(depth, $"<switch {(toggle.IsToggled ? "on" : "off")}> {LabelBeside(toggle)}", LabelBeside(toggle), toggle, () => toggle.IsToggled = !toggle.IsToggled);
                 case CheckBox check:
-                    return new ScreenItem(depth, $"<check {(check.IsChecked ? "x" : " ")}>", null, check, () => check.IsChecked = !check.IsChecked);
+                    return new ScreenItem(depth, $"<check {(check.IsChecked ? "x" : " ")}> {LabelBeside(check)}", LabelBeside(check), check, () => check.IsChecked = !check.IsChecked);
                 case Slider slider:
                     return new ScreenItem(depth, $"<slider {slider.Value}>", null, slider);
             }
@@ -163,6 +163,19 @@ namespace RenneDex.AndroidHost
                 return new ScreenItem(depth, $"[{shown}]", shown, element);
             }
             return null;
+        }
+
+        /// <summary>The text of the label next to a switch or check box in its layout (the one before it, else after).</summary>
+        private static string LabelBeside(View view)
+        {
+            var siblings = (view.Parent as Layout<View>)?.Children;
+            if (siblings == null)
+            {
+                return null;
+            }
+            var index = siblings.IndexOf(view);
+            var label = siblings.Take(index).OfType<Label>().LastOrDefault() ?? siblings.Skip(index + 1).OfType<Label>().FirstOrDefault();
+            return label?.Text;
         }
 
         private static void WalkList(ListView list, int depth, List<ScreenItem> items)
