@@ -1,19 +1,14 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
-using Android.Content;
 using Android.OS;
 using Newtonsoft.Json.Linq;
+using RenneDex.AndroidHost;
 using RenneDex.CloudApi;
-using RenneDex.Droid;
-using RenneDex.ViewModels;
-using RenneDex.Views;
 using Xunit;
 
 namespace RenneDex.Tests.Droid
@@ -28,62 +23,18 @@ namespace RenneDex.Tests.Droid
     public static class Phone
     {
         // A freshly set-up Android 13 phone on which the app was started once before: its channel exists and the
-        // user allowed notifications. Given a data folder, the app's files and settings live there.
+        // user allowed notifications. Its data folder is a new one, unless one is given (the same phone started again).
         public static Application Fresh(string dataFolder = null)
         {
             Build.VERSION.SdkInt = BuildVersionCodes.Tiramisu;
-            var app = Application.Reset(dataFolder);
+            var app = Application.Reset(dataFolder ?? Path.Combine(Path.GetTempPath(), "RenneDex.Tests", Guid.NewGuid().ToString("N")));
             app.GrantedPermissions.Add(Android.Manifest.Permission.PostNotifications);
             app.NotificationManager.CreateNotificationChannel(new NotificationChannel("Branelin", "Branelin Training", NotificationImportance.High));
             return app;
         }
 
-        // The API stand-in, started once for the test run on a free port, and the phone's network pointed at it.
-        private static readonly Lazy<CloudApiServer> server = new Lazy<CloudApiServer>(() =>
-        {
-            var started = Task.Run(() => CloudApiServer.StartAsync(0)).GetAwaiter().GetResult();
-            FlurlLoopback.Redirect(started.Port);
-            return started;
-        });
-
-        public static CloudApiServer Api => server.Value;
-
-        public static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "RenneDex.Tests", Guid.NewGuid().ToString("N"));
-
-        public static Xamarin.Forms.Page CurrentPage => Xamarin.Forms.Application.Current?.MainPage?.Navigation.NavigationStack.LastOrDefault();
-
-        // Lets the phone run (main loop, timers, the server's answers) until the condition holds or 30 s pass.
-        public static void RunUntil(Func<bool> done)
-        {
-            var limit = System.Diagnostics.Stopwatch.StartNew();
-            while (!done() && limit.Elapsed < TimeSpan.FromSeconds(30))
-            {
-                Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(100));
-                Thread.Sleep(25);
-            }
-        }
-
-        // The OS starts the launcher activity; the app runs until it shows a page of the type given.
-        public static MainActivity Launch<TPage>()
-        {
-            var activity = Activity.Launch<MainActivity>(new Intent(Intent.ActionMain));
-            RunUntil(() => CurrentPage is TPage);
-            return activity;
-        }
-
-        // The user signs in on the sign-in screen (e-mail, Next, password, Next); the app runs its sign-in flow until it
-        // leaves the blank page it shows meanwhile.
-        public static void SignIn(string email, string password)
-        {
-            var welcome = (WelcomeToBranelinViewModel)CurrentPage.BindingContext;
-            RunUntil(() => welcome.Locations.Count > 0);
-            welcome.EmailText = email;
-            welcome.NextCommand.Execute(null);
-            RunUntil(() => welcome.PasswordInputVisible);
-            welcome.PasswordText = password;
-            welcome.NextCommand.Execute(null);
-            RunUntil(() => !(CurrentPage is WelcomeToBranelinView || CurrentPage is BlankBackgroundView));
-        }
+        // The API stand-in, started once for the test run on a free port, with the phone's network pointed at it.
+        public static CloudApiServer Api => PhoneSession.StartServer(0);
 
         // An account on the API stand-in, made through its routes as a company's member makes one (eligibility by
         // company, activation, password), with the user settings given.

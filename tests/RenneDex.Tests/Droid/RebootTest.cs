@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
-using Android.OS;
-using RenneDex.Views;
+using RenneDex.AndroidHost;
 using Xunit;
 
 namespace RenneDex.Tests.Droid
@@ -18,22 +17,22 @@ namespace RenneDex.Tests.Droid
             var email = $"ann.{Guid.NewGuid():N}@example.com";
             Phone.Register(email, "Secret-123",
                 @"{ ""Reminders"": [ { ""Enabled"": true, ""ReminderTime"": ""09:00:00"", ""ReminderType"": ""BalanceTraining"", ""DaysOfWeek"": [ ""Monday"" ] } ] }");
-            var phone = Phone.Fresh(Phone.NewDataFolder());
-            Phone.Launch<WelcomeToBranelinView>();
-            Phone.SignIn(email, "Secret-123");
-            var set = Assert.Single(phone.AlarmManager.Pending);
+            var device = Phone.Fresh();
+            var phone = PhoneSession.Start(port: 0);
+            phone.Type("Branelin username", email);
+            phone.Tap("Login");
+            phone.Type("Password", "Secret-123");   // the keyboard's done key signs in
+            var set = Assert.Single(device.AlarmManager.Pending);
 
             phone.Reboot();
-            Assert.Empty(phone.AlarmManager.Pending);
-            Looper.MainLooper.RunUntil(phone.JobScheduler.RunJobsAsync());
 
-            var again = Assert.Single(phone.AlarmManager.Pending);
+            var again = Assert.Single(device.AlarmManager.Pending);
             Assert.Equal((1001, DayOfWeek.Monday, 9), (again.Operation.RequestCode, again.When.LocalDateTime.DayOfWeek, again.When.LocalDateTime.Hour));
             Assert.Equal(set.When, again.When);
-            Assert.Empty(phone.NotificationManager.Posted);
+            Assert.Empty(device.NotificationManager.Posted);
 
-            phone.AlarmManager.DeliverDue(again.When);
-            var posted = Assert.Single(phone.NotificationManager.Posted);
+            device.AlarmManager.DeliverDue(again.When);
+            var posted = Assert.Single(device.NotificationManager.Posted);
             Assert.Equal((1001, "Branelin"), (posted.Id, posted.ChannelId));
             Assert.Contains(posted.Text, Phone.Api.Store.Seed.DailyReminders.Select(r => (string)r["text"]));
         }

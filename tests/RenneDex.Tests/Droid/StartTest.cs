@@ -1,3 +1,4 @@
+using RenneDex.AndroidHost;
 using RenneDex.AppTracking;
 using RenneDex.DeviceInterface;
 using RenneDex.Views;
@@ -7,20 +8,20 @@ using Xunit;
 namespace RenneDex.Tests.Droid
 {
     // The OS starts the launcher activity: MainActivity builds the container, starts Forms and loads the app, whose
-    // start-up flow checks the app's version with the API and lands on the sign-in screen.
+    // start-up flow checks the app's version with the API and lands on the sign-in screen. Each service 001 fetches
+    // through DependencyService then has the head's implementation.
     [Collection(PhoneCollection.Name)]
     public class StartTest
     {
         [Fact]
         public void LauncherShowsTheSignInScreenWithThePlatformServicesRegistered()
         {
-            _ = Phone.Api;
-            Phone.Fresh(Phone.NewDataFolder());
+            Phone.Fresh();
 
-            Phone.Launch<WelcomeToBranelinView>();
+            var phone = PhoneSession.Start(port: 0);
 
-            Assert.IsType<WelcomeToBranelinView>(Phone.CurrentPage);
-            // Each service 001 fetches through DependencyService has the head's implementation.
+            Assert.IsType<WelcomeToBranelinView>(ScreenReader.FrontPage());
+            Assert.Contains("[Login]", phone.Screen());
             var fetched = new[]
             {
                 typeof(ICleverTapService), typeof(INotificationPermissionService), typeof(IDebugService), typeof(IDeviceSound),

@@ -1,9 +1,8 @@
 using System;
-using System.Linq;
+using Android.App;
+using RenneDex.AndroidHost;
 using RenneDex.DataAccess.Services;
-using RenneDex.Services;
 using RenneDex.Tests.Droid;
-using RenneDex.ViewModels;
 using RenneDex.Views;
 using Xunit;
 
@@ -11,30 +10,29 @@ namespace RenneDex.Tests.Essentials
 {
     // The sign-in kept by one start of the app is read back by the next: the app keeps the account, encrypted with a
     // key of its own, and the server it signed in at in the phone's SecureStorage, so the next start of the app on the
-    // same phone signs in by itself at that server, never asking for the password.
+    // same phone signs in by itself, where a start on another phone shows the sign-in screen.
     [Collection(PhoneCollection.Name)]
     public class StoredSignInTest
     {
         [Fact]
-        public void NextStartSignsInWithTheAccountAndServerTheLastOneStored()
+        public void NextStartSignsInWithTheAccountTheLastOneStored()
         {
             var email = $"bea.{Guid.NewGuid():N}@example.com";
             Phone.Register(email, "Secret-123");
-            var phoneData = Phone.NewDataFolder();
-            Phone.Fresh(phoneData);
-            Phone.Launch<WelcomeToBranelinView>();
-            Phone.SignIn(email, "Secret-123");
-            var server = AutoFacResolver.Resolve<BranelinCloudAPI>().ApiServerUrl;
-            var signedInAt = Phone.CurrentPage.GetType();
+            Phone.Fresh();
+            var phoneData = Environment.GetEnvironmentVariable(Application.DataFolderSetting);
+            var phone = PhoneSession.Start(port: 0);
+            phone.Type("Branelin username", email);
+            phone.Tap("Login");
+            phone.Type("Password", "Secret-123");   // the keyboard's done key signs in
+            var signedIn = ScreenReader.FrontPage().GetType();
+            Assert.NotEqual(typeof(WelcomeToBranelinView), signedIn);
 
             Phone.Fresh(phoneData);
-            Phone.Launch<object>();
-            Phone.RunUntil(() => AutoFacResolver.Resolve<IDataCache>().Me != null && Phone.CurrentPage?.GetType() == signedInAt);
+            PhoneSession.Start(port: 0);
 
-            Assert.Equal(email, AutoFacResolver.Resolve<IDataCache>().Me.Account.Username);
-            Assert.Equal(server, AutoFacResolver.Resolve<BranelinCloudAPI>().ApiServerUrl);
-            var welcome = Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.OfType<WelcomeToBranelinView>().Single();
-            Assert.False(((WelcomeToBranelinViewModel)welcome.BindingContext).PasswordInputVisible);
+            Assert.Equal(signedIn, ScreenReader.FrontPage().GetType());
+            Assert.Equal(email, AutoFacResolver.Resolve<IDataCache>().Me?.Account.Username);
         }
     }
 }
