@@ -56,7 +56,8 @@ namespace RenneDex.AndroidHost
 
         public static Android.App.Application Phone => Android.App.Application.Instance;
 
-        /// <summary>Runs the main loop until the screen stops changing (or a time limit passes).</summary>
+        /// <summary>Runs the main loop until it is idle, no request is on its way and the screen has stopped changing,
+        /// or a time limit passes.</summary>
         public void Settle(TimeSpan? limit = null)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -74,7 +75,7 @@ namespace RenneDex.AndroidHost
                 {
                     now = e.Message;
                 }
-                quiet = ran == 0 && now == last ? quiet + 1 : 0;
+                quiet = FlurlLoopback.InFlight == 0 && ran == 0 && now == last ? quiet + 1 : 0;
                 last = now;
                 if (quiet >= 8)
                 {

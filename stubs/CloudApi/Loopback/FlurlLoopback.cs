@@ -15,6 +15,10 @@ namespace RenneDex.CloudApi
     public static class FlurlLoopback
     {
         private static int _port;
+        private static int _inFlight;
+
+        /// <summary>How many requests are on their way (the host waits for them before it reads the screen).</summary>
+        public static int InFlight => Volatile.Read(ref _inFlight);
 
         /// <summary>The port requests go to; may change between runs (clients already made follow it).</summary>
         public static int Port => Volatile.Read(ref _port);
@@ -34,10 +38,18 @@ namespace RenneDex.CloudApi
 
         private sealed class LoopbackHandler : DelegatingHandler
         {
-            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
                 request.RequestUri = new UriBuilder(request.RequestUri) { Scheme = Uri.UriSchemeHttp, Host = "127.0.0.1", Port = Port }.Uri;
-                return base.SendAsync(request, cancellationToken);
+                Interlocked.Increment(ref _inFlight);
+                try
+                {
+                    return await base.SendAsync(request, cancellationToken);
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref _inFlight);
+                }
             }
         }
     }
