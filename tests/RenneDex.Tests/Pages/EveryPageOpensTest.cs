@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Android.OS;
+using Microsoft.AppCenter.Crashes;
+using RenneDex.Controls;
+using RenneDex.DataAccess;
+using RenneDex.DataAccess.Enums;
+using RenneDex.DataAccess.Models;
+using RenneDex.DataAccess.Services;
+using RenneDex.AndroidHost;
+using RenneDex.CloudApi;
+using RenneDex.Models.BranelinAPI;
+using RenneDex.Services;
+using RenneDex.Tests.Droid;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xunit;
+
+namespace RenneDex.Tests.Pages
+{
+    // Once the OS has started the app, every page (and every view with XAML) is made the way the app makes it, through
+    // the container: its XAML loads against the app's resources and its view model is built with the app's services.
+    [Collection(PhoneCollection.Name)]
+    public class EveryPageOpensTest
+    {
+        [Fact]
+        public void EveryPageLoadsWithItsViewModel()
+        {
+            Phone.Fresh();
+            var phone = PhoneSession.Start(port: 0);
+            PhoneSession.Server.Store.Users.Add(new UserRecord { Id = Guid.NewGuid(), Email = "pages@example.com", Password = "Secret#123", FirstName = "Pat", LastName = "Page", TandCAccepted = true, ContactConfirmed = true });
+            phone.Type("Branelin username", "pages@example.com");
+            phone.Tap("Login");
+            phone.Settle();
+            phone.Type("Password", "Secret#123");
+            phone.Settle();
+
+            // Signed in, then what the callers hand over before they show the data-bound screens: the popup service's showBackSplash,
+            // the launchpad's choice of the bladder program and its launch info, the course entry's lessons and quiz,
+            // and the feedback flow's answers.
+            var made = new Dictionary<Type, Func<object>> { [typeof(ActivityPopupView)] = () => new ActivityPopupView(false) };
+            var dataCache = AutoFacResolver.Resolve<IDataCache>();
+            Assert.False(string.IsNullOrEmpty(dataCache.Token));
+            dataCache.CurrentProgram = BranelinProgram.Bladder;
+            dataCache.BladderLaunchInfo = Looper.MainLooper.RunUntil(AutoFacResolver.Resolve<BranelinCloudAPI>().GetBladderLaunchInfoAsync(dataCache.Token));
+            dataCache.CurrentEducationCourse = new EducationCourseContainer
+            {
+                Lessons = Array.Empty<UserLesson>(),
+                QuizQuestions = Array.Empty<CourseQuizQuestion>(),
+                UserEducationCourse = new UserEducationCourse(),
+            };
+            SessionFeedbackData.SessionFeedback = new SessionFeedback();
+
+            var resolve = typeof(AutoFacResolver).GetMethod(nameof(AutoFacResolver.Resolve));
+            var screens = typeof(App).Assembly.GetTypes()
+                .Where(t => !t.IsAbstract && !t.IsGenericType && (t.IsSubclassOf(typeof(Page)) || ((t.GetCustomAttribute<XamlFilePathAttribute>() != null || t.IsSubclassOf(typeof(ContentView)))
+                    && t.IsSubclassOf(typeof(View)))))
+                .OrderBy(t => t.FullName);
+            var failures = new List<string>();
+            foreach (var screen in screens)
+            {
+                try
+                {
+                    var tracked = Crashes.Errors.Count;
+                    var view = (Element)(made.TryGetValue(screen, out var make) ? make() : resolve.MakeGenericMethod(screen).Invoke(null, null));
+                    Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(50));
+                    Inflate(view, screen.FullName, failures, new HashSet<DataTemplate>());
+                    failures.AddRange(Crashes.Errors.Skip(tracked).Select(e => $"{screen.FullName} (tracked): {e.Error.GetType().Name}: {e.Error.Message}"));
+                }
+                catch (Exception e)
+                {
+                    var inner = e;
+                    while (inner.InnerException != null && (inner is TargetInvocationException || inner is Autofac.Core.DependencyResolutionException))
+                    {
+                        inner = inner.InnerException;
+                    }
+                    failures.Add($"{screen.FullName}: {inner.GetType().Name}: {inner.Message}");
+                }
+            }
+
+            // The app's data templates, which the pages' lists and template views inflate for each item.
+            var resources = Xamarin.Forms.Application.Current.Resources;
+            foreach (var dictionary in new[] { resources }.Concat(resources.MergedDictionaries))
+            {
+                foreach (var template in dictionary.Where(r => r.Value is DataTemplate && !(r.Value is DataTemplateSelector)))
+                {
+                    try
+                    {
+                        ((DataTemplate)template.Value).CreateContent();
+                    }
+                    catch (Exception e)
+                    {
+                        failures.Add($"template {template.Key}: {e.GetType().Name}: {e.Message}");
+                    }
+                }
+            }
+
+            Assert.True(failures.Count == 0, $"{failures.Count} screens fail to open:\n" + string.Join("\n", failures));
+        }
+
+        // Inflates the item templates a screen's lists and layouts hold, as they do for each item they show.
+        private static void Inflate(Element element, string screen, List<string> failures, HashSet<DataTemplate> seen)
+        {
+            var templates = element.GetType().GetProperties().Where(p => p.PropertyType == typeof(DataTemplate) && p.GetIndexParameters().Length == 0)
+                .Select(p => (DataTemplate)p.GetValue(element)).Append(BindableLayout.GetItemTemplate(element))
+                .Concat((element as VisualElement)?.Resources?.Values.OfType<DataTemplate>() ?? Enumerable.Empty<DataTemplate>());
+            foreach (var template in templates.Where(t => t != null && !(t is DataTemplateSelector) && seen.Add(t)))
+            {
+                try
+                {
+                    if (template.CreateContent() is Element content)
+                    {
+                        Inflate(content, screen, failures, seen);
+                    }
+                }
+                catch (Exception e)
+                {
+                    failures.Add($"{screen} (item template): {e.GetType().Name}: {e.Message}");
+                }
+            }
+
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+            {
+                Inflate(child, screen, failures, seen);
+            }
+        }
+    }
+}
