@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
+using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -85,6 +86,17 @@ namespace RenneDex.AndroidHost
             {
                 Walk(page, 1, items);
             }
+            // What a finger can tap but shows no text (pictures, shapes) is found by its number: #1, #2, ...
+            var number = 0;
+            for (var i = 0; i < items.Count; i++)
+            {
+                if (items[i].Text == null && items[i].Element is VisualElement && TapOf(items[i].Element) is Action tap && items[i].TapAction == null
+                    && !(items[i].Element is Switch) && !(items[i].Element is CheckBox))
+                {
+                    var name = $"#{++number}";
+                    items[i] = new ScreenItem(items[i].Depth, $"[{name}] " + items[i].Line, name, items[i].Element, tap);
+                }
+            }
             return items;
         }
 
@@ -158,9 +170,9 @@ namespace RenneDex.AndroidHost
                 var on = (bool)isChecked.GetValue(element);
                 return new ScreenItem(depth, $"<{(on ? "(*)" : "( )")} {shown}>", shown, element, TapOf(element) ?? (() => isChecked.SetValue(element, !on)));
             }
-            if (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && !string.IsNullOrWhiteSpace(shown))
+            if (element is View view && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || view.Effects.OfType<TouchEffect>().Any()))
             {
-                return new ScreenItem(depth, $"[{shown}]", shown, element);
+                return string.IsNullOrWhiteSpace(shown) ? new ScreenItem(depth, "picture", null, element) : new ScreenItem(depth, $"[{shown}]", shown, element);
             }
             return null;
         }
@@ -264,13 +276,18 @@ namespace RenneDex.AndroidHost
             }
         }
 
-        /// <summary>The tap a user's finger makes on the element: the first tap gesture on it or around it.</summary>
+        /// <summary>The tap a user's finger makes on the element: the first touch effect or tap gesture on it or around it.</summary>
         public static Action TapOf(Element element)
         {
             for (var e = element; e != null && !(e is Page); e = e.Parent)
             {
                 if (e is View view)
                 {
+                    var touch = view.Effects.OfType<TouchEffect>().FirstOrDefault();
+                    if (touch != null)
+                    {
+                        return touch.Tap;
+                    }
                     var gesture = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                     if (gesture != null)
                     {
