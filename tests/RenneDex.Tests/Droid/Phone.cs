@@ -1,7 +1,12 @@
 using System;
 using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
+using Newtonsoft.Json.Linq;
 using RenneDex.AndroidHost;
 using RenneDex.CloudApi;
 using Xunit;
@@ -18,11 +23,11 @@ namespace RenneDex.Tests.Droid
     public static class Phone
     {
         // A freshly set-up Android 13 phone on which the app was started once before: its channel exists and the
-        // user allowed notifications. Its data folder is a new one.
-        public static Application Fresh()
+        // user allowed notifications. Its data folder is a new one, unless one is given (the same phone started again).
+        public static Application Fresh(string dataFolder = null)
         {
             Build.VERSION.SdkInt = BuildVersionCodes.Tiramisu;
-            var app = Application.Reset(Path.Combine(Path.GetTempPath(), "RenneDex.Tests", Guid.NewGuid().ToString("N")));
+            var app = Application.Reset(dataFolder ?? Path.Combine(Path.GetTempPath(), "RenneDex.Tests", Guid.NewGuid().ToString("N")));
             app.GrantedPermissions.Add(Android.Manifest.Permission.PostNotifications);
             app.NotificationManager.CreateNotificationChannel(new NotificationChannel("Branelin", "Branelin Training", NotificationImportance.High));
             return app;
@@ -30,5 +35,21 @@ namespace RenneDex.Tests.Droid
 
         // The API stand-in, started once for the test run on a free port, with the phone's network pointed at it.
         public static CloudApiServer Api => PhoneSession.StartServer(0);
+
+        // An account on the API stand-in, made through its routes as a company's member makes one (eligibility by
+        // company, activation, password), with the user settings given.
+        public static void Register(string email, string password, string userSettingsJson = null) => Task.Run(async () =>
+        {
+            using var http = new HttpClient { BaseAddress = new Uri(Api.BaseAddress) };
+            var check = await http.PutAsync($"EligibilityFlow/EligibilityCheck?email={email}&firstName=Ann&lastName=Lee&dateOfBirth=1950-01-01&companyName=northwind-health", null);
+            var reference = (string)JObject.Parse(await check.Content.ReadAsStringAsync())["reference"];
+            var token = (string)JObject.Parse(await http.GetStringAsync($"User/token?pin={reference}"))["access_token"];
+            http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            (await http.PostAsync($"Me?updateUserAccountRequest.password={password}&updateUserAccountRequest.confirmPassword={password}", null)).EnsureSuccessStatusCode();
+            if (userSettingsJson != null)
+            {
+                (await http.PutAsync("Me/Settings", new StringContent(userSettingsJson, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+            }
+        }).GetAwaiter().GetResult();
     }
 }

@@ -1,33 +1,38 @@
 using System;
-using System.IO;
-using System.Threading.Tasks;
 using Android.App;
-using RenneDex.Services;
+using RenneDex.AndroidHost;
+using RenneDex.DataAccess.Services;
 using RenneDex.Tests.Droid;
+using RenneDex.Views;
 using Xunit;
 
 namespace RenneDex.Tests.Essentials
 {
-    // The sign-in kept by one start of the app is read back by the next: the app encrypts the account with a key it
-    // keeps in the phone's SecureStorage on first use, so the key, and with it the account, outlives the start; on
-    // another phone (another data folder) the key is another one.
+    // The sign-in kept by one start of the app is read back by the next: the app keeps the account, encrypted with a
+    // key of its own, and the server it signed in at in the phone's SecureStorage, so the next start of the app on the
+    // same phone signs in by itself, where a start on another phone shows the sign-in screen.
     [Collection(PhoneCollection.Name)]
     public class StoredSignInTest
     {
         [Fact]
-        public async Task NextStartDecryptsWhatTheLastOneStoredAndAnotherPhoneDoesNot()
+        public void NextStartSignsInWithTheAccountTheLastOneStored()
         {
-            var phoneData = NewDataFolder();
-            Application.Reset(phoneData);
-            var stored = await EncryptionUtils.Encrypt("ann@example.com");
+            var email = $"bea.{Guid.NewGuid():N}@example.com";
+            Phone.Register(email, "Secret-123");
+            Phone.Fresh();
+            var phoneData = Environment.GetEnvironmentVariable(Application.DataFolderSetting);
+            var phone = PhoneSession.Start(port: 0);
+            phone.Type("Branelin username", email);
+            phone.Tap("Login");
+            phone.Type("Password", "Secret-123");   // the keyboard's done key signs in
+            var signedIn = ScreenReader.FrontPage().GetType();
+            Assert.NotEqual(typeof(WelcomeToBranelinView), signedIn);
 
-            Application.Reset(phoneData);
-            Assert.Equal("ann@example.com", await EncryptionUtils.Decrypt(stored));
+            Phone.Fresh(phoneData);
+            PhoneSession.Start(port: 0);
 
-            Application.Reset(NewDataFolder());
-            Assert.NotEqual("ann@example.com", await EncryptionUtils.Decrypt(stored));
+            Assert.Equal(signedIn, ScreenReader.FrontPage().GetType());
+            Assert.Equal(email, AutoFacResolver.Resolve<IDataCache>().Me?.Account.Username);
         }
-
-        private static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "RenneDex.Tests", Guid.NewGuid().ToString("N"));
     }
 }

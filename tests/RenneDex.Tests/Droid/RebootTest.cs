@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+using RenneDex.AndroidHost;
+using Xunit;
+
+namespace RenneDex.Tests.Droid
+{
+    // The reminders the app sets at sign-in (from the user's settings on the server) are alarms the OS forgets on a
+    // reboot: the boot receiver schedules the reschedule job, which sets them again from the app's database and the
+    // server's reminder texts, and the alarm receiver posts the reminder when it is due.
+    [Collection(PhoneCollection.Name)]
+    public class RebootTest
+    {
+        [Fact]
+        public void RemindersSetAtSignInAreSetAgainAfterARebootAndPostedWhenDue()
+        {
+            var email = $"ann.{Guid.NewGuid():N}@example.com";
+            Phone.Register(email, "Secret-123",
+                @"{ ""Reminders"": [ { ""Enabled"": true, ""ReminderTime"": ""09:00:00"", ""ReminderType"": ""BalanceTraining"", ""DaysOfWeek"": [ ""Monday"" ] } ] }");
+            var device = Phone.Fresh();
+            var phone = PhoneSession.Start(port: 0);
+            phone.Type("Branelin username", email);
+            phone.Tap("Login");
+            phone.Type("Password", "Secret-123");   // the keyboard's done key signs in
+            var set = Assert.Single(device.AlarmManager.Pending);
+
+            phone.Reboot();
+
+            var again = Assert.Single(device.AlarmManager.Pending);
+            Assert.Equal((1001, DayOfWeek.Monday, 9), (again.Operation.RequestCode, again.When.LocalDateTime.DayOfWeek, again.When.LocalDateTime.Hour));
+            Assert.Equal(set.When, again.When);
+            Assert.Empty(device.NotificationManager.Posted);
+
+            device.AlarmManager.DeliverDue(again.When);
+            var posted = Assert.Single(device.NotificationManager.Posted);
+            Assert.Equal((1001, "Branelin"), (posted.Id, posted.ChannelId));
+            Assert.Contains(posted.Text, Phone.Api.Store.Seed.DailyReminders.Select(r => (string)r["text"]));
+        }
+    }
+}
