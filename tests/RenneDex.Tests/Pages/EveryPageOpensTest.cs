@@ -103,7 +103,7 @@ namespace RenneDex.Tests.Pages
                         Looper.MainLooper.Advance(TimeSpan.FromMilliseconds(200));
                         page.SendDisappearing();
                     }
-                    Inflate(view, screen.FullName, failures, new HashSet<DataTemplate>());
+                    Inflate(view, screen.FullName, failures, new HashSet<ElementTemplate>());
                     failures.AddRange(Crashes.Errors.Skip(tracked).Select(e => $"{screen.FullName} (tracked): {e.Error.GetType().Name}: {e.Error.Message}"));
                 }
                 catch (Exception e)
@@ -143,12 +143,13 @@ namespace RenneDex.Tests.Pages
             Assert.True(failures.Count == 0, $"{failures.Count} screens fail to open:\n" + string.Join("\n", failures));
         }
 
-        // Inflates the item templates a screen's lists and layouts hold, as they do for each item they show.
-        private static void Inflate(Element element, string screen, List<string> failures, HashSet<DataTemplate> seen)
+        // Inflates the templates a screen holds: its lists' and layouts' item templates, as they do for each item they
+        // show, and the control templates its controls and resources hold.
+        private static void Inflate(Element element, string screen, List<string> failures, HashSet<ElementTemplate> seen)
         {
-            var templates = element.GetType().GetProperties().Where(p => p.PropertyType == typeof(DataTemplate) && p.GetIndexParameters().Length == 0)
-                .Select(p => (DataTemplate)p.GetValue(element)).Append(BindableLayout.GetItemTemplate(element))
-                .Concat((element as VisualElement)?.Resources?.Values.OfType<DataTemplate>() ?? Enumerable.Empty<DataTemplate>());
+            var templates = element.GetType().GetProperties().Where(p => typeof(ElementTemplate).IsAssignableFrom(p.PropertyType) && p.GetIndexParameters().Length == 0)
+                .Select(p => (ElementTemplate)p.GetValue(element)).Append(BindableLayout.GetItemTemplate(element))
+                .Concat((element as VisualElement)?.Resources?.Values.OfType<ElementTemplate>() ?? Enumerable.Empty<ElementTemplate>());
             foreach (var template in templates.Where(t => t != null && !(t is DataTemplateSelector) && seen.Add(t)))
             {
                 try
