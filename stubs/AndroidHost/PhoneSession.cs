@@ -36,6 +36,14 @@ namespace RenneDex.AndroidHost
         public static PhoneSession Start(int? port = null, string deepLink = null)
         {
             StartServer(port ?? CloudApiServer.PortFromSetting());
+            // A new start of the app's process: nothing of an earlier one is left open.
+            if (PopupNavigation.Instance.PopupStack.Count > 0)
+            {
+                Looper.MainLooper.RunUntil(PopupNavigation.Instance.PopAllAsync(false));
+            }
+            FormsPlatform.Alerts.Clear();
+            FormsPlatform.ActionSheets.Clear();
+            FormsPlatform.Prompts.Clear();
             var session = new PhoneSession();
             var intent = deepLink == null ? new Intent(Intent.ActionMain) : new Intent(Intent.ActionView, Android.Net.Uri.Parse(deepLink));
             Android.App.Activity.Launch<MainActivity>(intent);
@@ -77,7 +85,8 @@ namespace RenneDex.AndroidHost
                 }
                 quiet = FlurlLoopback.InFlight == 0 && ran == 0 && now == last ? quiet + 1 : 0;
                 last = now;
-                if (quiet >= 8)
+                // A popup in front (a spinner while the app works) is given longer to go.
+                if (quiet >= (PopupNavigation.Instance.PopupStack.Count > 0 ? 25 : 8))
                 {
                     return;
                 }
