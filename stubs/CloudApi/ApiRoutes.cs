@@ -95,17 +95,21 @@ namespace RenneDex.CloudApi
         {
             app.MapPost("token", async (HttpContext context) =>
             {
-                var form = await context.Request.ReadFormAsync();
+                // The client's shared request may still carry "Content-Type: application/json" from an earlier
+                // call over its form body, so the body is read as a form whatever its content type says.
+                using var reader = new System.IO.StreamReader(context.Request.Body);
+                var fields = Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(await reader.ReadToEndAsync());
+                string Form(string name) => fields.TryGetValue(name, out var value) ? value.ToString() : null;
                 UserRecord user = null;
-                if (form["grant_type"] == "password")
+                if (Form("grant_type") == "password")
                 {
-                    user = _store.FindByEmail(form["username"]);
-                    if (user?.Password == null || user.Password != form["password"])
+                    user = _store.FindByEmail(Form("username"));
+                    if (user?.Password == null || user.Password != Form("password"))
                     {
                         user = null;
                     }
                 }
-                else if (form["grant_type"] == "refresh_token" && _store.RefreshTokens.Remove(form["refresh_token"].ToString(), out var id))
+                else if (Form("grant_type") == "refresh_token" && _store.RefreshTokens.Remove(Form("refresh_token") ?? "", out var id))
                 {
                     user = _store.FindById(id);
                 }
