@@ -167,6 +167,15 @@ namespace Xamarin.Forms.Platform.Android
             ShowMainPage();
         }
 
+        // A scroll view scrolls at once where it is asked to, and says it has finished (ScrollToAsync waits for that).
+        private static void ScrollTo(object sender, ScrollToRequestedEventArgs e)
+        {
+            var scroll = (IScrollViewController)sender;
+            var to = e.Mode == ScrollToMode.Element ? scroll.GetScrollPositionForElement((VisualElement)e.Element, e.Position) : new Point(e.ScrollX, e.ScrollY);
+            scroll.SetScrolledPosition(to.X, to.Y);
+            scroll.SendScrollFinished();
+        }
+
         private static Rectangle FullScreen => new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
 
         private static void Enable(Element element)
@@ -175,6 +184,11 @@ namespace Xamarin.Forms.Platform.Android
             {
                 view.Platform = NativeViews;
                 view.IsPlatformEnabled = true;
+            }
+            if (element is ScrollView scroll)
+            {
+                scroll.ScrollToRequested -= ScrollTo;
+                scroll.ScrollToRequested += ScrollTo;
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
@@ -196,7 +210,7 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
             Page Current() => page is FlyoutPage flyout ? flyout.Detail : (Page)page.GetType().GetProperty(child).GetValue(page);
-            Rectangle Inner() => page is NavigationPage && NavigationPage.GetHasNavigationBar(Current())
+            Rectangle Inner() => page is NavigationPage && Current() != null && NavigationPage.GetHasNavigationBar(Current())
                 ? new Rectangle(bounds.X, bounds.Y + 56, bounds.Width, bounds.Height - 56)
                 : bounds;
             page.PropertyChanging += (s, e) =>

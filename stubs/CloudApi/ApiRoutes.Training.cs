@@ -216,6 +216,21 @@ namespace RenneDex.CloudApi
             return days > commitment ? CommitmentStatus.OverAchieving : days == commitment ? CommitmentStatus.Good : CommitmentStatus.UnderAchieving;
         }
 
+        /// <summary>
+        /// The weekly check-up on the commitment: due once a week after a whole week of training with a commitment;
+        /// it proposes a change when last week fell short of it or went past it. Nothing to propose reads
+        /// NoTransaction to the balance home and Good to the bladder home (each skips the check-up on its own value).
+        /// </summary>
+        private CommitmentStatus CommitmentCheckUp(UserRecord user, string program)
+        {
+            var lastWeek = WeekStart(user.Now.Date).AddDays(-7);
+            var started = SessionsOf(user, program).Where(s => s.Session.Exercises.Count > 0).Select(s => (DateTime?)s.Session.CreatedAt.Date).Min();
+            var due = CommitmentOf(user, program) > 0 && started <= lastWeek
+                      && !(user.CommitmentsAnswered.TryGetValue(program, out var answered) && answered.Date >= lastWeek.AddDays(7));
+            var status = due ? CommitmentStatusOf(user, program) : CommitmentStatus.Good;
+            return status == CommitmentStatus.Good && program != BladderProgram ? CommitmentStatus.NoTransaction : status;
+        }
+
         private LaunchInfoModel LaunchInfo(UserRecord user, string program, LaunchInfoModel model)
         {
             var sessions = SessionsOf(user, program).Where(s => s.Session.Exercises.Count > 0).ToList();
@@ -376,7 +391,7 @@ namespace RenneDex.CloudApi
             });
 
             Me(app, "GET", "Me/Commitments/Tally", (context, user) => Json(CommitmentTally(user, Query(context, "programName") ?? BalanceProgram)));
-            Me(app, "GET", "Me/Commitments/Status", (context, user) => Json((int)CommitmentStatusOf(user, Query(context, "programName") ?? BalanceProgram)));
+            Me(app, "GET", "Me/Commitments/Status", (context, user) => Json((int)CommitmentCheckUp(user, Query(context, "programName") ?? BalanceProgram)));
             Me(app, "PUT", "Me/Commitments", (context, user) =>
             {
                 var program = Query(context, "programName") ?? BalanceProgram;
@@ -386,6 +401,7 @@ namespace RenneDex.CloudApi
                 }
 
                 user.Settings[program == BladderProgram ? "BladderTrainingCommitment" : "BalanceTrainingCommitment"] = days;
+                user.CommitmentsAnswered[program] = user.Now;
                 return Results.Ok();
             });
 

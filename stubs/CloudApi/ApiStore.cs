@@ -149,6 +149,8 @@ namespace RenneDex.CloudApi
         public List<SessionRecord> Sessions { get; } = new();
         public List<BranelinSessionCheckIn> CheckIns { get; } = new();
         public List<BranelinSessionSurvey> Surveys { get; } = new();
+        /// <summary>When the user last answered the weekly commitment check-up, by program.</summary>
+        public Dictionary<string, DateTimeOffset> CommitmentsAnswered { get; } = new();
 
         public List<(DateTimeOffset At, UserBladderAssessment Assessment, int Score, bool Initial)> BladderAssessments { get; } = new();
         public Dictionary<Guid, UserEducationCourse> Courses { get; } = new();

@@ -37,8 +37,8 @@ namespace RenneDex.Tests.Droid
         public static CloudApiServer Api => PhoneSession.StartServer(0);
 
         // An account on the API stand-in, made through its routes as a company's member makes one (eligibility by
-        // company, activation, password), with the user settings given.
-        public static void Register(string email, string password, string userSettingsJson = null) => Task.Run(async () =>
+        // company, activation, password), with the user settings given; onboarded: also what the registration forms post (gender, terms accepted).
+        public static void Register(string email, string password, string userSettingsJson = null, bool onboarded = false) => Task.Run(async () =>
         {
             using var http = new HttpClient { BaseAddress = new Uri(Api.BaseAddress) };
             var check = await http.PutAsync($"EligibilityFlow/EligibilityCheck?email={email}&firstName=Ann&lastName=Lee&dateOfBirth=1950-01-01&companyName=northwind-health", null);
@@ -46,6 +46,12 @@ namespace RenneDex.Tests.Droid
             var token = (string)JObject.Parse(await http.GetStringAsync($"User/token?pin={reference}"))["access_token"];
             http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
             (await http.PostAsync($"Me?updateUserAccountRequest.password={password}&updateUserAccountRequest.confirmPassword={password}", null)).EnsureSuccessStatusCode();
+            if (onboarded)
+            {
+                (await http.PostAsync("Me", new StringContent(@"{ ""gender"": 2 }", Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+                (await http.PostAsync("TermsAndConditions/AcceptLatest", null)).EnsureSuccessStatusCode();
+            }
+
             if (userSettingsJson != null)
             {
                 (await http.PutAsync("Me/Settings", new StringContent(userSettingsJson, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
