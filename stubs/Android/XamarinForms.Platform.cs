@@ -167,6 +167,13 @@ namespace Xamarin.Forms.Platform.Android
             ShowMainPage();
         }
 
+        // A view takes or leaves the focus when the app asks (Focused and Unfocused follow), as the phone's view does.
+        private static void FocusChange(object sender, VisualElement.FocusRequestArgs e)
+        {
+            ((IVisualElementController)sender).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+            e.Result = true;
+        }
+
         // A scroll view scrolls at once where it is asked to, and says it has finished (ScrollToAsync waits for that).
         private static void ScrollTo(object sender, ScrollToRequestedEventArgs e)
         {
@@ -184,6 +191,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 view.Platform = NativeViews;
                 view.IsPlatformEnabled = true;
+                view.FocusChangeRequested -= FocusChange;
+                view.FocusChangeRequested += FocusChange;
             }
             if (element is ScrollView scroll)
             {
