@@ -167,6 +167,13 @@ namespace Xamarin.Forms.Platform.Android
             ShowMainPage();
         }
 
+        // A view takes or leaves the focus when the app asks (Focused and Unfocused follow), as the phone's view does.
+        private static void FocusChange(object sender, VisualElement.FocusRequestArgs e)
+        {
+            ((IVisualElementController)sender).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+            e.Result = true;
+        }
+
         private static Rectangle FullScreen => new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
 
         private static void Enable(Element element)
@@ -175,6 +182,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 view.Platform = NativeViews;
                 view.IsPlatformEnabled = true;
+                view.FocusChangeRequested -= FocusChange;
+                view.FocusChangeRequested += FocusChange;
             }
             if (element is IScrollViewController scroller)
             {
