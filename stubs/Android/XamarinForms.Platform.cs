@@ -176,10 +176,24 @@ namespace Xamarin.Forms.Platform.Android
                 view.Platform = NativeViews;
                 view.IsPlatformEnabled = true;
             }
+            if (element is IScrollViewController scroll)
+            {
+                scroll.ScrollToRequested -= ScrollTo;
+                scroll.ScrollToRequested += ScrollTo;
+            }
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
                 Enable(child);
             }
+        }
+
+        /// <summary>A scroll view's native side scrolls at once where it is asked to and says it is done.</summary>
+        private static void ScrollTo(object sender, ScrollToRequestedEventArgs e)
+        {
+            var scroll = (IScrollViewController)sender;
+            var point = e.Mode == ScrollToMode.Element ? scroll.GetScrollPositionForElement((VisualElement)e.Element, e.Position) : new Point(e.ScrollX, e.ScrollY);
+            scroll.SetScrolledPosition(point.X, point.Y);
+            scroll.SendScrollFinished();
         }
 
         private static void Attach(Page page, Rectangle bounds)
@@ -196,7 +210,7 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
             Page Current() => page is FlyoutPage flyout ? flyout.Detail : (Page)page.GetType().GetProperty(child).GetValue(page);
-            Rectangle Inner() => page is NavigationPage && NavigationPage.GetHasNavigationBar(Current())
+            Rectangle Inner() => page is NavigationPage && Current() != null && NavigationPage.GetHasNavigationBar(Current())
                 ? new Rectangle(bounds.X, bounds.Y + 56, bounds.Width, bounds.Height - 56)
                 : bounds;
             page.PropertyChanging += (s, e) =>

@@ -204,7 +204,7 @@ namespace RenneDex.DataAccess.Enums
     {
         Standard,
         Custom,
-        Static,
+        Static = Standard,
     }
 
     [JsonConverter(typeof(StringEnumConverter))]
@@ -233,7 +233,7 @@ namespace RenneDex.DataAccess.Enums
         Boolean,
         MultipleChoice,
         MultipleSelect,
-        RadioQuestion = MultipleChoice,
+        RadioQuestion = Boolean,
     }
 
     public enum TrainingSetupMobilityLevel
