@@ -1,0 +1,176 @@
+using System;
+using System.Linq;
+using System.Threading;
+using RenneDex.AndroidHost;
+using RenneDex.BranelinShared;
+using RenneDex.CloudApi;
+using RenneDex.StateMachine;
+using RenneDex.Tests.Droid;
+using RenneDex.Views;
+using RenneDex.Views.Menu;
+using RenneDex.Views.Training.Onboarding;
+using Xamarin.Forms;
+using Xunit;
+
+namespace RenneDex.Tests.Jobs
+{
+    // Issue 11's jobs run on the app's own screens against the API stand-in: sign-up (pre-registered member and
+    // company paths), sign-in with a wrong then the right password, forgot password, account deletion.
+    [Collection(PhoneCollection.Name)]
+    public class AccountJobsTest
+    {
+        private static PhoneSession NewPhone()
+        {
+            _ = Phone.Api;
+            Phone.Fresh();
+            return PhoneSession.Start(port: 0);
+        }
+
+        private static UserRecord Account(string email, string password)
+        {
+            var user = new UserRecord
+            {
+                Id = Guid.NewGuid(), Email = email, Password = password, FirstName = "Lee", LastName = "Known", Gender = 2,
+                DateOfBirth = new DateTime(1950, 1, 1), CompanyName = "northwind-health", TandCAccepted = true, ContactConfirmed = true
+            };
+            Phone.Api.Store.Users.Add(user);
+            return user;
+        }
+
+        private static void SignIn(PhoneSession phone, string email, string password)
+        {
+            phone.Type("Branelin username", email);
+            phone.Tap("Login");
+            phone.Type("Password", password);
+        }
+
+        // The one entry after the label (the long form's date of birth has no text of its own).
+        private static void PickDate(PhoneSession phone, string label, DateTime date)
+        {
+            var items = ScreenReader.Read();
+            var after = items.Skip(items.IndexOf(ScreenReader.Find(items, label))).Select(i => i.Element);
+            after.OfType<DatePicker>().First().Date = date;
+            phone.Settle();
+        }
+
+        private static void FinishRegistration(PhoneSession phone)
+        {
+            phone.Pick("Registration gender*", "Female");
+            phone.Pick("Registration referral*", "My doctor");
+            phone.Tap("Registration continue");
+            phone.Tap("Registration begin");
+            phone.Tap("Yes");
+            phone.Tap("Save");
+        }
+
+        [Fact]
+        public void PreRegisteredMemberSignsUpAndIsSignedIn()
+        {
+            var phone = NewPhone();
+
+            phone.Type("Branelin username", "pat.member@example.com");
+            phone.Tap("Login");
+            Assert.IsType<RenneDex.Views.Registration.GeneralInfoView>(ScreenReader.FrontPage());
+            FinishRegistration(phone);
+
+            Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+            var user = Phone.Api.Store.FindByEmail("pat.member@example.com");
+            Assert.True(user.TandCAccepted);
+            Assert.Equal(1, user.Gender);
+        }
+
+        [Fact]
+        public void NewUserSignsUpThroughTheirCompany()
+        {
+            var phone = NewPhone();
+
+            phone.Type("Branelin username", "sam.new@example.com");
+            phone.Tap("Login");
+            phone.Tap("Confirm email next");
+            phone.Type("First name 2*", "Sam");
+            phone.Type("Last name 2*", "New");
+            phone.Type("Zip code 2*", "10001");
+            PickDate(phone, "Date of birth*", new DateTime(1960, 3, 2));
+            phone.Tap("Registration continue");
+            phone.Tap("Northwind Health");
+            phone.Tap("Registration continue");
+            FinishRegistration(phone);
+
+            Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+            Assert.Equal("northwind-health", Phone.Api.Store.FindByEmail("sam.new@example.com").CompanyName);
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefusedThenTheRightOneSignsIn()
+        {
+            Account("lee.signin@example.com", "Secret123!");
+            var phone = NewPhone();
+
+            SignIn(phone, "lee.signin@example.com", "wrong-one");
+            Assert.Contains("We could not authenticate", phone.Screen());
+
+            phone.Tap("Cancel");
+            phone.Tap("Login");
+            phone.Type("Password", "Secret123!");
+
+            Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+        }
+
+        [Fact]
+        public void ForgottenPasswordIsResetWithTheMailedCode()
+        {
+            var user = Account("lee.forgot@example.com", "Secret123!");
+            var phone = NewPhone();
+            phone.Type("Branelin username", user.Email);
+            phone.Tap("Login");
+
+            // "Forgot password" is a tappable span of the password screen.
+            var span = ScreenReader.Read().Select(i => i.Element).OfType<Label>().Where(l => l.FormattedText != null)
+                                   .SelectMany(l => l.FormattedText.Spans).First(s => s.Text == "Forgot password");
+            var tap = span.GestureRecognizers.OfType<TapGestureRecognizer>().First();
+            tap.Command.Execute(tap.CommandParameter);
+            phone.Settle();
+            phone.Tap("Request");
+            phone.Type("Forgot pass request", user.Email);
+            phone.Tap("OK");
+            phone.Tap("OK");
+            var code = Phone.Api.Store.SignInCodes.Single(c => c.Value == user.Id).Key;
+            phone.Type("6 digit verification code", code);
+            phone.Type("Your password", "NewSecret9!");
+            phone.Type("Your password, again", "NewSecret9!");
+            phone.Tap("Save password");
+
+            Assert.Equal("NewSecret9!", user.Password);
+            Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+        }
+
+        [Fact]
+        public void AccountIsDeletedFromTheMenu()
+        {
+            var user = Account("lee.delete@example.com", "Secret123!");
+            var phone = NewPhone();
+            SignIn(phone, user.Email, "Secret123!");
+            phone.Tap("Next");
+            phone.Tap("Next");
+            // The feature highlights page hides its busy popup after a real half second.
+            Thread.Sleep(1500);
+            phone.Settle();
+            phone.Tap("Done");
+            phone.Tap("Next");
+            Assert.IsType<LaunchpadView>(ScreenReader.FrontPage());
+
+            // What the launchpad's gear icon does (the host can't tap an icon yet).
+            Looper(AutoFacResolver.Resolve<BranelinStateMachine>().Branelin.Fire(NTAStateEnums.StateEvent.LaunchpadSettings));
+            phone.Settle();
+            phone.Tap("Settings account");
+            phone.Tap("Settings account");
+            phone.Type("DELETE", "DELETE");
+            phone.Tap("Account delete delete");
+
+            Assert.IsType<AccountDeletionConfirmedView>(ScreenReader.FrontPage());
+            Assert.Null(Phone.Api.Store.FindByEmail(user.Email));
+        }
+
+        private static void Looper(System.Threading.Tasks.Task task) => Android.OS.Looper.MainLooper.RunUntil(task);
+    }
+}
