@@ -77,7 +77,7 @@ namespace RenneDex
             else
             {
                 courseEvent = _dataCache.CurrentEducationCourse.Lessons.All(l => l.IsComplete)
-                    ? BladderCourseWorkStateMachine.BladderCourseWorkEvent.Quiz
+                    ? BladderCourseWorkStateMachine.BladderCourseWorkEvent.ActivitiesOverview
                     : BladderCourseWorkStateMachine.BladderCourseWorkEvent.Lessons;
             }
 

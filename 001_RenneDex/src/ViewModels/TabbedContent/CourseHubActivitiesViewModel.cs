@@ -189,7 +189,7 @@ namespace RenneDex.ViewModels.TabbedContent
                 return;
             }
 
-            var bladderCourseWorkEvent = QuizActive ? BladderCourseWorkStateMachine.BladderCourseWorkEvent.Quiz : BladderCourseWorkStateMachine.BladderCourseWorkEvent.QuizPrimer;
+            var bladderCourseWorkEvent = QuizActive ? BladderCourseWorkStateMachine.BladderCourseWorkEvent.QuizPrimer : BladderCourseWorkStateMachine.BladderCourseWorkEvent.QuizRetakePrimer;
             await _bladderCourseWorkStateMachine.SubMachineStates.Fire(bladderCourseWorkEvent);
         }
 

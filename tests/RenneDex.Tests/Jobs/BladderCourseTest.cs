@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using RenneDex.AndroidHost;
+using RenneDex.Tests.Droid;
+using RenneDex.Views.Bladder;
+using Xunit;
+
+namespace RenneDex.Tests.Jobs
+{
+    // The bladder program from the phone: the link to it opens the initial assessment for a new member; its answers
+    // go to the server, which scores them; the bladder home then offers the first course, whose lessons and quiz the
+    // member works through, and the home shows the progress they made.
+    [Collection(PhoneCollection.Name)]
+    public class BladderCourseTest
+    {
+        private const string BladderLink = "https://my.balanceapp.example/InApp/deeplink?id=LaunchBladder";
+
+        [Fact]
+        public void InitialAssessmentIsScoredFromTheAnswersAndOpensTheBladderHome()
+        {
+            var (phone, email) = SignInToBladder();
+
+            TakeInitialAssessment(phone);
+
+            var assessment = Assert.Single(Phone.Api.Store.FindByEmail(email).BladderAssessments);
+            Assert.Equal((true, 1 + 2 + 0 + 1), (assessment.Initial, assessment.Score));   // Sometimes, Often, Never, bothered
+            Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
+            Assert.Contains("Hydration", phone.Screen());
+            Assert.Contains("0% complete", phone.Screen());
+
+            phone.Tap("Education explore tips");
+            Assert.Contains("Keep a bottle handy", phone.Screen());
+        }
+
+        [Fact]
+        public void LessonsAndQuizOfACourseShowAsProgressOnTheBladderHome()
+        {
+            var (phone, email) = SignInToBladder();
+            TakeInitialAssessment(phone);
+
+            phone.Tap("Hydration");
+            phone.Tap("Why water matters");
+            Assert.Contains("Step 1 of 2", phone.Screen());
+            phone.Tap("Continue");
+            phone.Tap("Done");
+            phone.Tap("Timing your drinks");
+            phone.Tap("Continue");
+            phone.Tap("Done");
+            phone.Tap("Activity quiz");
+            phone.Tap("Continue");
+            var answers = new[]
+            {
+                "Six to eight", "Drinking too much", "In the two hours before bed", "Water", "Before late afternoon",
+                "No, a late sign", "A bottle within reach", "Make it dark and strong", "No, it can irritate the bladder", "Evenly through the day"
+            };
+            foreach (var answer in answers)
+            {
+                phone.Tap(answer);
+                phone.Tap("Submit");
+                phone.Tap(answer == answers.Last() ? "Done" : "Next");
+            }
+            Assert.Contains("9/10", phone.Screen());
+            phone.Tap("Done");
+            Assert.IsType<EducationCourseHubView>(ScreenReader.FrontPage());
+
+            // The member opens the program again: two lessons and the quiz are three of the course's four parts.
+            Phone.Fresh(Environment.GetEnvironmentVariable(Android.App.Application.DataFolderSetting));
+            phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
+            Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
+            Assert.Contains("75% complete", phone.Screen());
+        }
+
+        // A member with an account (gender given, terms accepted) signs in on a fresh phone through the link to the
+        // bladder program.
+        private static (PhoneSession, string) SignInToBladder()
+        {
+            var email = $"bo.{Guid.NewGuid():N}@example.com";
+            Phone.Register(email, "Secret-123");
+            Task.Run(async () =>
+            {
+                using var http = new HttpClient { BaseAddress = new Uri(Phone.Api.BaseAddress) };
+                var token = await http.PostAsync("token", new FormUrlEncodedContent(new Dictionary<string, string>
+                {
+                    ["grant_type"] = "password", ["username"] = email, ["password"] = "Secret-123"
+                }));
+                http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)JObject.Parse(await token.Content.ReadAsStringAsync())["access_token"]);
+                (await http.PostAsync("Me", new StringContent(@"{ ""gender"": 1 }", Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+                (await http.PostAsync("TermsAndConditions/AcceptLatest", null)).EnsureSuccessStatusCode();
+            }).GetAwaiter().GetResult();
+            Phone.Fresh();
+            var phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
+            phone.Type("Branelin username", email);
+            phone.Tap("Login");
+            phone.Type("Password", "Secret-123");
+            return (phone, email);
+        }
+
+        private static void TakeInitialAssessment(PhoneSession phone)
+        {
+            Assert.IsType<BladderAssessmentView>(ScreenReader.FrontPage());
+            phone.Tap("Continue");
+            foreach (var answer in new[] { "Female", "Sometimes", "Often", "Never" })
+            {
+                phone.Tap(answer);
+                phone.Tap("Continue");
+            }
+            phone.Tap("No");                  // a yes/no question: no, bladder worries get in the way
+            phone.Tap("Continue");            // the last page of the assessment sends it
+            phone.Tap("Continue");            // and its outro leads to the bladder home
+        }
+    }
+}
