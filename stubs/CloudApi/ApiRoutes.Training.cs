@@ -209,9 +209,16 @@ namespace RenneDex.CloudApi
             return tally;
         }
 
+        /// <summary>Last week's training days against the commitment; nothing to judge (NoTransaction) before a
+        /// commitment is made or before the program's first full week.</summary>
         private CommitmentStatus CommitmentStatusOf(UserRecord user, string program)
         {
-            var commitment = CommitmentOf(user, program) ?? 0;
+            var started = SessionsOf(user, program).Where(s => s.Session.Exercises.Count > 0).Select(s => (DateTime?)s.Session.CreatedAt.Date).Min();
+            if (CommitmentOf(user, program) is not { } commitment || started == null || WeekStart(started.Value) >= WeekStart(user.Now.Date))
+            {
+                return CommitmentStatus.NoTransaction;
+            }
+
             var days = DaysInWeek(user, program, WeekStart(user.Now.Date).AddDays(-7));
             return days > commitment ? CommitmentStatus.OverAchieving : days == commitment ? CommitmentStatus.Good : CommitmentStatus.UnderAchieving;
         }
