@@ -168,6 +168,26 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         // A view takes or leaves the focus when the app asks (Focused and Unfocused follow), as the phone's view does.
+        // A view that is hidden, or sits in what is hidden, loses the focus, as the phone's view does.
+        private static void LoseFocusWhenHidden(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == VisualElement.IsVisibleProperty.PropertyName && sender is VisualElement { IsVisible: false } hidden)
+            {
+                void Unfocus(Element element)
+                {
+                    if (element is VisualElement { IsFocused: true } view)
+                    {
+                        ((IVisualElementController)view).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                    }
+                    foreach (var child in ((IElementController)element).LogicalChildren)
+                    {
+                        Unfocus(child);
+                    }
+                }
+                Unfocus(hidden);
+            }
+        }
+
         private static void FocusChange(object sender, VisualElement.FocusRequestArgs e)
         {
             ((IVisualElementController)sender).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
@@ -184,6 +204,8 @@ namespace Xamarin.Forms.Platform.Android
                 view.IsPlatformEnabled = true;
                 view.FocusChangeRequested -= FocusChange;
                 view.FocusChangeRequested += FocusChange;
+                view.PropertyChanged -= LoseFocusWhenHidden;
+                view.PropertyChanged += LoseFocusWhenHidden;
             }
             if (element is IScrollViewController scroller)
             {

@@ -136,17 +136,30 @@ namespace RenneDex.AndroidHost
         private List<ScreenItem> Items() => ScreenReader.Read();
 
         private ScreenItem Require(string text, Func<ScreenItem, bool> where = null)
-            => ScreenReader.Find(Items(), text, where) ?? throw new InvalidOperationException($"Nothing on the screen reads \"{text}\".");
+            => WaitFor(() => ScreenReader.Find(Items(), text, where)) ?? throw new InvalidOperationException($"Nothing on the screen reads \"{text}\".");
+
+        /// <summary>A user waits a moment for what is still coming onto the screen.</summary>
+        private static T WaitFor<T>(Func<T> look) where T : class
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            T found;
+            while ((found = look()) == null && clock.Elapsed < TimeSpan.FromSeconds(5))
+            {
+                Looper.MainLooper.Pump();
+                Thread.Sleep(50);
+            }
+            return found;
+        }
 
         /// <summary>The field whose placeholder or title is the text, or the first such field after a label that reads it.</summary>
         private T Field<T>(string field) where T : Element
         {
-            var items = Items();
-            if (ScreenReader.Find(items, field, i => i.Element is T)?.Element is T named)
+            var items = WaitFor(() => ScreenReader.Find(Items(), field) == null ? null : Items());
+            if (ScreenReader.Find(items ?? new List<ScreenItem>(), field, i => i.Element is T)?.Element is T named)
             {
                 return named;
             }
-            var label = ScreenReader.Find(items, field) ?? throw new InvalidOperationException($"No field \"{field}\" on the screen.");
+            var label = ScreenReader.Find(items ?? new List<ScreenItem>(), field) ?? throw new InvalidOperationException($"No field \"{field}\" on the screen.");
             return items.Skip(items.IndexOf(label)).Select(i => i.Element).OfType<T>().FirstOrDefault()
                 ?? throw new InvalidOperationException($"No field after \"{field}\".");
         }
@@ -170,9 +183,15 @@ namespace RenneDex.AndroidHost
             Settle();
         }
 
-        /// <summary>Picks an option in the picker with that title or after that label.</summary>
+        /// <summary>Picks an option in the picker with that title or after that label, or a date (yyyy-MM-dd) in a date picker.</summary>
         public void Pick(string field, string option)
         {
+            if (DateTime.TryParseExact(option, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var date))
+            {
+                Field<DatePicker>(field).Date = date;
+                Settle();
+                return;
+            }
             var picker = Field<Picker>(field);
             var options = picker.Items.ToArray();
             var index = Array.FindIndex(options, o => string.Equals(o, option, StringComparison.OrdinalIgnoreCase));
@@ -210,9 +229,17 @@ namespace RenneDex.AndroidHost
             Settle();
         }
 
-        /// <summary>The back button: an open popup takes it first, then the activity.</summary>
+        /// <summary>The back button: an open keyboard takes it first (the entry loses the focus), then an open popup,
+        /// then the activity.</summary>
         public void Back()
         {
+            var focused = Items().Select(i => i.Element).OfType<InputView>().FirstOrDefault(v => v.IsFocused);
+            if (focused != null)
+            {
+                focused.Unfocus();
+                Settle();
+                return;
+            }
             var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
             if (popup != null)
             {

@@ -10,9 +10,9 @@ namespace RenneDex.AndroidHost
         private const string Help = @"commands (one a line):
   tap <text>                   tap the button, tab, list item or tappable text that reads it
   type <field> = <text>        type into the entry with that placeholder or after that label
-  pick <field> = <option>      choose an option of a picker
+  pick <field> = <option>      choose an option of a picker, or a date (yyyy-MM-dd)
   answer <button>              answer the open alert, action sheet or prompt
-  back                         the back button
+  back                         the back button (closes the keyboard first)
   open <uri>                   follow a link to the app (deep link)
   wait <minutes>               let time pass: timers, jobs and due alarms run
   reboot                       restart the phone (boot broadcast)

@@ -111,6 +111,18 @@ namespace RenneDex.AndroidHost
             {
                 items.Add(item);
             }
+            // A text's tappable parts (links in a sentence) are tapped by their own words.
+            if (element is Label { FormattedText: { } formatted } label)
+            {
+                foreach (var span in formatted.Spans)
+                {
+                    var gesture = span.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                    if (gesture != null && !string.IsNullOrWhiteSpace(span.Text))
+                    {
+                        items.Add(new ScreenItem(depth + 1, $"[{span.Text.Trim()}]", span.Text.Trim(), label, () => SendTapped.Invoke(gesture, new object[] { label })));
+                    }
+                }
+            }
             switch (element)
             {
                 case ListView list:
@@ -276,6 +288,9 @@ namespace RenneDex.AndroidHost
             }
         }
 
+        private static readonly System.Reflection.MethodInfo SendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped",
+            System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
         /// <summary>The tap a user's finger makes on the element: the first touch effect or tap gesture on it or around it.</summary>
         public static Action TapOf(Element element)
         {
@@ -291,8 +306,7 @@ namespace RenneDex.AndroidHost
                     var gesture = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                     if (gesture != null)
                     {
-                        var send = typeof(TapGestureRecognizer).GetMethod("SendTapped", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                        return () => send.Invoke(gesture, new object[] { view });
+                        return () => SendTapped.Invoke(gesture, new object[] { view });
                     }
                 }
             }

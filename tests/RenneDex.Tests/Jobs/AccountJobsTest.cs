@@ -44,15 +44,6 @@ namespace RenneDex.Tests.Jobs
             phone.Type("Password", password);
         }
 
-        // The one entry after the label (the long form's date of birth has no text of its own).
-        private static void PickDate(PhoneSession phone, string label, DateTime date)
-        {
-            var items = ScreenReader.Read();
-            var after = items.Skip(items.IndexOf(ScreenReader.Find(items, label))).Select(i => i.Element);
-            after.OfType<DatePicker>().First().Date = date;
-            phone.Settle();
-        }
-
         private static void FinishRegistration(PhoneSession phone)
         {
             phone.Pick("Registration gender*", "Female");
@@ -90,7 +81,7 @@ namespace RenneDex.Tests.Jobs
             phone.Type("First name 2*", "Sam");
             phone.Type("Last name 2*", "New");
             phone.Type("Zip code 2*", "10001");
-            PickDate(phone, "Date of birth*", new DateTime(1960, 3, 2));
+            phone.Pick("Date of birth*", "1960-03-02");
             phone.Tap("Registration continue");
             phone.Tap("Northwind Health");
             phone.Tap("Registration continue");
@@ -124,12 +115,7 @@ namespace RenneDex.Tests.Jobs
             phone.Type("Branelin username", user.Email);
             phone.Tap("Login");
 
-            // "Forgot password" is a tappable span of the password screen.
-            var span = ScreenReader.Read().Select(i => i.Element).OfType<Label>().Where(l => l.FormattedText != null)
-                                   .SelectMany(l => l.FormattedText.Spans).First(s => s.Text == "Forgot password");
-            var tap = span.GestureRecognizers.OfType<TapGestureRecognizer>().First();
-            tap.Command.Execute(tap.CommandParameter);
-            phone.Settle();
+            phone.Tap("Forgot password");
             phone.Tap("Request");
             phone.Type("Forgot pass request", user.Email);
             phone.Tap("OK");
@@ -152,9 +138,6 @@ namespace RenneDex.Tests.Jobs
             SignIn(phone, user.Email, "Secret123!");
             phone.Tap("Next");
             phone.Tap("Next");
-            // The feature highlights page hides its busy popup after a real half second.
-            Thread.Sleep(1500);
-            phone.Settle();
             phone.Tap("Done");
             phone.Tap("Next");
             Assert.IsType<LaunchpadView>(ScreenReader.FrontPage());
