@@ -44,27 +44,7 @@ namespace RenneDex.Tests.Jobs
             var (phone, email) = SignInToBladder();
             TakeInitialAssessment(phone);
 
-            phone.Tap("Hydration");
-            phone.Tap("Why water matters");
-            Assert.Contains("Step 1 of 2", phone.Screen());
-            phone.Tap("Continue");
-            phone.Tap("Done");
-            phone.Tap("Timing your drinks");
-            phone.Tap("Continue");
-            phone.Tap("Done");
-            phone.Tap("Activity quiz");
-            phone.Tap("Continue");
-            var answers = new[]
-            {
-                "Six to eight", "Drinking too much", "In the two hours before bed", "Water", "Before late afternoon",
-                "No, a late sign", "A bottle within reach", "Make it dark and strong", "No, it can irritate the bladder", "Evenly through the day"
-            };
-            foreach (var answer in answers)
-            {
-                phone.Tap(answer);
-                phone.Tap("Submit");
-                phone.Tap(answer == answers.Last() ? "Done" : "Next");
-            }
+            TakeLessonsAndQuiz(phone);
             Assert.Contains("9/10", phone.Screen());
             phone.Tap("Done");
             Assert.IsType<EducationCourseHubView>(ScreenReader.FrontPage());
@@ -74,6 +54,38 @@ namespace RenneDex.Tests.Jobs
             phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
             Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
             Assert.Contains("75% complete", phone.Screen());
+        }
+
+        [Fact]
+        public void ChallengeAndItsCheckInTwoDaysLaterCompleteTheCourse()
+        {
+            var (phone, email) = SignInToBladder();
+            TakeInitialAssessment(phone);
+            TakeLessonsAndQuiz(phone);
+            phone.Tap("Done");
+            phone.Tap("Activity challenge");
+            phone.Tap("Yes");
+            phone.Tap("Continue");
+            phone.Tap("Done");
+            Assert.Contains("Activity challenge post locked", phone.Screen());
+
+            // Two days on (the challenge began 49 hours ago), the member opens the program again and checks in.
+            Phone.Api.Store.FindByEmail(email).Courses.Values.Single().CheckIn.StartedAt -= TimeSpan.FromHours(49);
+            Phone.Fresh(Environment.GetEnvironmentVariable(Android.App.Application.DataFolderSetting));
+            phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
+            phone.Tap("Hydration");
+            phone.Tap("Activity challenge post");
+            phone.Tap("Continue");
+            phone.Tap("Check in better");
+            phone.Tap("Continue");
+            Assert.Contains("Great! Keep drinking steadily", phone.Screen());
+            phone.Tap("Continue");
+
+            Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
+            Assert.Contains("Education all courses complete", phone.Screen());
+            phone.Tap("Education view completed");
+            Assert.IsType<CompletedCoursesView>(ScreenReader.FrontPage());
+            Assert.Contains("Hydration", phone.Screen());
         }
 
         // A member with an account (gender given, terms accepted) signs in on a fresh phone through the link to the
@@ -113,6 +125,32 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("No");                  // a yes/no question: no, bladder worries get in the way
             phone.Tap("Continue");            // the last page of the assessment sends it
             phone.Tap("Continue");            // and its outro leads to the bladder home
+        }
+
+        // The course on the home: its two lessons, step by step, then its quiz, with one answer wrong.
+        private static void TakeLessonsAndQuiz(PhoneSession phone)
+        {
+            phone.Tap("Hydration");
+            phone.Tap("Why water matters");
+            Assert.Contains("Step 1 of 2", phone.Screen());
+            phone.Tap("Continue");
+            phone.Tap("Done");
+            phone.Tap("Timing your drinks");
+            phone.Tap("Continue");
+            phone.Tap("Done");
+            phone.Tap("Activity quiz");
+            phone.Tap("Continue");
+            var answers = new[]
+            {
+                "Six to eight", "Drinking too much", "In the two hours before bed", "Water", "Before late afternoon",
+                "No, a late sign", "A bottle within reach", "Make it dark and strong", "No, it can irritate the bladder", "Evenly through the day"
+            };
+            foreach (var answer in answers)
+            {
+                phone.Tap(answer);
+                phone.Tap("Submit");
+                phone.Tap(answer == answers.Last() ? "Done" : "Next");
+            }
         }
     }
 }
