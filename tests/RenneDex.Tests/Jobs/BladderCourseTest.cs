@@ -15,7 +15,8 @@ namespace RenneDex.Tests.Jobs
 {
     // The bladder program from the phone: the link to it opens the initial assessment for a new member; its answers
     // go to the server, which scores them; the bladder home then offers the first course, whose lessons and quiz the
-    // member works through, and the home shows the progress they made.
+    // member works through, and the home shows the progress they made; the course's challenge and its check-in two days
+    // later complete it; the first pelvic floor session comes after the first-time instructions.
     [Collection(PhoneCollection.Name)]
     public class BladderCourseTest
     {
@@ -86,6 +87,27 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Education view completed");
             Assert.IsType<CompletedCoursesView>(ScreenReader.FrontPage());
             Assert.Contains("Hydration", phone.Screen());
+        }
+
+        [Fact]
+        public void FirstTimeInstructionsComeBeforeTheFirstPelvicFloorSession()
+        {
+            var (phone, _) = SignInToBladder();
+            TakeInitialAssessment(phone);
+            phone.Tap("Training");
+            phone.Tap("Training tab start");
+            Assert.IsType<FirstTrainingInstructionsView>(ScreenReader.FrontPage());
+            for (var step = 0; step < 5; step++)
+            {
+                phone.Tap("Continue");
+            }
+            Assert.Contains("First time instructions step 5", phone.Screen());
+            phone.Tap("Yes");                 // felt the pelvic floor
+            phone.Tap("Continue");
+            Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
+
+            phone.Tap("Training tab start");
+            Assert.IsType<PelvicTrainingPrimerView>(ScreenReader.FrontPage());
         }
 
         // A member with an account (gender given, terms accepted) signs in on a fresh phone through the link to the
