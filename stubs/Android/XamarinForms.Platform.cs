@@ -167,6 +167,13 @@ namespace Xamarin.Forms.Platform.Android
             ShowMainPage();
         }
 
+        // A view takes or leaves the focus when the app asks (Focused and Unfocused follow), as the phone's view does.
+        private static void FocusChange(object sender, VisualElement.FocusRequestArgs e)
+        {
+            ((IVisualElementController)sender).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+            e.Result = true;
+        }
+
         private static Rectangle FullScreen => new Rectangle(Point.Zero, Device.Info.ScaledScreenSize);
 
         private static void Enable(Element element)
@@ -175,11 +182,13 @@ namespace Xamarin.Forms.Platform.Android
             {
                 view.Platform = NativeViews;
                 view.IsPlatformEnabled = true;
+                view.FocusChangeRequested -= FocusChange;
+                view.FocusChangeRequested += FocusChange;
             }
-            if (element is IScrollViewController scroll)
+            if (element is IScrollViewController scroller)
             {
-                scroll.ScrollToRequested -= ScrollTo;
-                scroll.ScrollToRequested += ScrollTo;
+                scroller.ScrollToRequested -= ScrollTo;
+                scroller.ScrollToRequested += ScrollTo;
             }
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
@@ -187,13 +196,13 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        /// <summary>A scroll view's native side scrolls at once where it is asked to and says it is done.</summary>
+        /// <summary>A scroll view scrolls at once where the app asks, and says so (ScrollToAsync returns).</summary>
         private static void ScrollTo(object sender, ScrollToRequestedEventArgs e)
         {
-            var scroll = (IScrollViewController)sender;
-            var point = e.Mode == ScrollToMode.Element ? scroll.GetScrollPositionForElement((VisualElement)e.Element, e.Position) : new Point(e.ScrollX, e.ScrollY);
-            scroll.SetScrolledPosition(point.X, point.Y);
-            scroll.SendScrollFinished();
+            var scroller = (IScrollViewController)sender;
+            var to = e.Mode == ScrollToMode.Element ? scroller.GetScrollPositionForElement((VisualElement)e.Element, e.Position) : new Point(e.ScrollX, e.ScrollY);
+            scroller.SetScrolledPosition(to.X, to.Y);
+            scroller.SendScrollFinished();
         }
 
         private static void Attach(Page page, Rectangle bounds)
