@@ -1,11 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
-using System.Threading.Tasks;
-using Newtonsoft.Json.Linq;
 using RenneDex.AndroidHost;
 using RenneDex.Tests.Droid;
 using RenneDex.Views.Bladder;
@@ -115,18 +109,7 @@ namespace RenneDex.Tests.Jobs
         private static (PhoneSession, string) SignInToBladder()
         {
             var email = $"bo.{Guid.NewGuid():N}@example.com";
-            Phone.Register(email, "Secret-123");
-            Task.Run(async () =>
-            {
-                using var http = new HttpClient { BaseAddress = new Uri(Phone.Api.BaseAddress) };
-                var token = await http.PostAsync("token", new FormUrlEncodedContent(new Dictionary<string, string>
-                {
-                    ["grant_type"] = "password", ["username"] = email, ["password"] = "Secret-123"
-                }));
-                http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)JObject.Parse(await token.Content.ReadAsStringAsync())["access_token"]);
-                (await http.PostAsync("Me", new StringContent(@"{ ""gender"": 1 }", Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
-                (await http.PostAsync("TermsAndConditions/AcceptLatest", null)).EnsureSuccessStatusCode();
-            }).GetAwaiter().GetResult();
+            Phone.Register(email, "Secret-123", onboarded: true);
             Phone.Fresh();
             var phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
             phone.Type("Branelin username", email);
