@@ -1,0 +1,120 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using RenneDex.AndroidHost;
+using RenneDex.DataAccess.Enums;
+using RenneDex.Tests.Droid;
+using RenneDex.Views;
+using RenneDex.Views.DualTaskViews;
+using RenneDex.Views.STEADIPlus;
+using RenneDex.Views.Training;
+using RenneDex.Views.Training.Checkins.SitToStand;
+using RenneDex.Views.Training.Onboarding;
+using Xunit;
+
+namespace RenneDex.Tests.Jobs
+{
+    // Balance training from the phone: a new member takes the balance assessment, commits to a plan and does the first
+    // day's session, a check-in, two games picked by category, a single-screen exercise and a survey, each posted to
+    // the server; the feedback after it closes the session, and the home then shows the day done and the check-in's
+    // record. The exercises run on their own timers, as on a phone.
+    [Collection(PhoneCollection.Name)]
+    public class TrainingSessionTest
+    {
+        [Fact]
+        public void FirstSessionOfSeveralExercisesAndItsFeedbackShowOnTheHome()
+        {
+            var email = $"tr.{Guid.NewGuid():N}@example.com";
+            Phone.Register(email, "Secret-123", onboarded: true);
+            Phone.Fresh();
+            var phone = PhoneSession.Start(port: 0);
+            phone.Type("Branelin username", email);
+            phone.Tap("Login");
+            phone.Type("Password", "Secret-123");
+            foreach (var step in new[] { "Next", "Next", "Done", "Next", "Get started", "Continue" })
+            {
+                phone.Tap(step);
+            }
+            for (var question = 0; question < 11; question++)
+            {
+                phone.Tap("No");
+            }
+            phone.Tap("Q 13 a 1");
+            phone.Tap("Continue");
+            phone.Tap("Next");            // the plan: level 1
+            phone.Tap("Continue");
+            phone.Tap("Save");            // the recommended commitment
+            Assert.IsType<Branelin9HomeScreenView>(ScreenReader.FrontPage());
+
+            phone.Tap("Try a full session");
+            phone.Tap("Next");            // let's begin
+            phone.Tap("Ok");              // the sit-to-stand check-in, for its 30 s
+            phone.Tap("Next");
+            phone.Tap("Start");
+            PlayUntil<SitToStandEntryView>(phone);
+            phone.Type("Entry instructions", "12");
+            phone.Tap("Entry continue");
+            Assert.Contains("12 stands", phone.Screen());
+            phone.Tap("Checkin progress next");
+            phone.Tap("Next");
+
+            Assert.IsType<CategoryView>(ScreenReader.FrontPage());
+            foreach (var (category, game) in new[] { ("Trivia", "Quick math"), ("Images", "Name the animal") })
+            {
+                phone.Tap(category);
+                phone.Tap(game);
+                phone.Tap("Next");
+                PlayUntil<ExerciseCompleteView>(phone);
+                Assert.Contains(game, phone.Screen());
+                phone.Tap("Next exercise");
+            }
+            phone.Tap("Next");            // march in place
+            Assert.IsType<SingleScreenView>(ScreenReader.FrontPage());
+            PlayUntil<STEADIPlusIntroView>(phone);
+            phone.Tap("Next");
+            for (var question = 0; question < 3; question++)
+            {
+                phone.Tap("No");
+            }
+            phone.Tap("Next");
+            phone.Tap("Next");            // well done
+            Assert.IsType<Day1CompleteView>(ScreenReader.FrontPage());
+
+            phone.Tap("Done for today");
+            phone.Tap("Just Right");
+            phone.Tap("None");
+            phone.Tap("Next");
+            phone.Tap("Continue");
+            Assert.IsType<Branelin9HomeScreenView>(ScreenReader.FrontPage());
+            Assert.Contains("Done for today", phone.Screen());
+            phone.Tap("Progress");
+            Assert.Contains("Personal record\n  12", phone.Screen());
+
+            var user = Phone.Api.Store.FindByEmail(email);
+            var session = Assert.Single(user.Sessions.Where(s => s.Program == "Balance")).Session;
+            Assert.Equal(ClosureDisposition.TrainingComplete, session.ClosureDisposition);
+            Assert.Equal(new[] { "mathTrivia_2", "image_nameTheAnimal", "SS_march" }, session.Exercises.Select(e => e.CognitiveCode));
+            Assert.Equal("ME_001_X", Assert.Single(user.CheckIns).CheckInCode);
+            Assert.Single(user.Surveys);
+        }
+
+        // Lets the exercise run on its timer, answering what it asks (the first answer shown), until the page comes.
+        private static void PlayUntil<TPage>(PhoneSession phone)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!(ScreenReader.FrontPage() is TPage) && clock.Elapsed < TimeSpan.FromMinutes(1))
+            {
+                var answer = Regex.Match(phone.Screen(), @"^  \[(?!Stop\])([^#\]]+)\]$", RegexOptions.Multiline);
+                if (answer.Success && phone.Screen().Contains(":0\n"))
+                {
+                    phone.Tap(answer.Groups[1].Value);
+                }
+                Thread.Sleep(500);
+                phone.Wait(TimeSpan.Zero);
+            }
+            Assert.IsType<TPage>(ScreenReader.FrontPage());
+        }
+    }
+}
