@@ -93,7 +93,7 @@ namespace RenneDex.Tests.Jobs
             Assert.Contains("Personal record\n  12", phone.Screen());
 
             var user = Phone.Api.Store.FindByEmail(email);
-            var session = Assert.Single(user.Sessions.Where(s => s.Program == "Balance")).Session;
+            var session = Assert.Single(user.Sessions, s => s.Program == "Balance").Session;
             Assert.Equal(ClosureDisposition.TrainingComplete, session.ClosureDisposition);
             Assert.Equal(new[] { "mathTrivia_2", "image_nameTheAnimal", "SS_march" }, session.Exercises.Select(e => e.CognitiveCode));
             Assert.Equal("ME_001_X", Assert.Single(user.CheckIns).CheckInCode);
