@@ -23,7 +23,7 @@ namespace RenneDex.Tests.Training
         [InlineData(1, 2, true, false, SessionStatus.FirstTrainingCompletedSkipLearnMore)]
         [InlineData(1, 2, false, true, SessionStatus.SecondTrainingInProgress)]
         [InlineData(2, 2, false, false, SessionStatus.AllTrainingCompleted)]
-        public void TodaysSessionsDecideTheStatus(int performed, int allowed, bool skipLearnMore, bool started, SessionStatus expected)
+        public async Task TodaysSessionsDecideTheStatus(int performed, int allowed, bool skipLearnMore, bool started, SessionStatus expected)
         {
             var plan = new RtTrainingLevel { Exercises = new List<Exercise> { new Exercise { ExerciseCode = "BAL_001", IsAttempted = started } } };
             var cache = new DataCache { Me = new MeObject { RtTrainingLevel = plan } };
@@ -33,7 +33,7 @@ namespace RenneDex.Tests.Training
             });
             var home = new HomeScreenViewModel(null, null, cache, null, sessions, null, null);
 
-            Assert.Equal(expected, home.GetCurrentSessionStatus().GetAwaiter().GetResult().status);
+            Assert.Equal(expected, (await home.GetCurrentSessionStatus()).status);
         }
 
         // The server's answer for today's sessions; the home asks nothing else of it here.
