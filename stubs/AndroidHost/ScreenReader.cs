@@ -90,7 +90,7 @@ namespace RenneDex.AndroidHost
             var number = 0;
             for (var i = 0; i < items.Count; i++)
             {
-                if (items[i].Text == null && items[i].Element is VisualElement && TapOf(items[i].Element) is Action tap && items[i].TapAction == null
+                if (items[i].Text == null && items[i].Element is VisualElement && (items[i].TapAction ?? TapOf(items[i].Element)) is Action tap
                     && !(items[i].Element is Switch) && !(items[i].Element is CheckBox))
                 {
                     var name = $"#{++number}";
@@ -151,7 +151,7 @@ namespace RenneDex.AndroidHost
                     var text = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
                     return string.IsNullOrWhiteSpace(text) ? null : new ScreenItem(depth, text.Trim(), text.Trim(), label);
                 case Button button:
-                    return new ScreenItem(depth, $"[{button.Text}]" + (button.IsEnabled ? "" : " (disabled)"), button.Text, button,
+                    return new ScreenItem(depth, $"[{button.Text}]" + (button.IsEnabled ? "" : " (disabled)"), string.IsNullOrEmpty(button.Text) ? null : button.Text, button,
                         () => ((IButtonController)button).SendClicked());
                 case ImageButton imageButton:
                     return new ScreenItem(depth, $"[image {imageButton.AutomationId ?? imageButton.StyleId}]", imageButton.AutomationId ?? imageButton.StyleId, imageButton,

@@ -21,11 +21,11 @@ namespace RenneDex.Controls
         // The border width on Android, the only platform the app ships for: the border width there.
         public static readonly BindableProperty BranelinAndroidBorderWidthProperty =
             BindableProperty.Create(nameof(BranelinAndroidBorderWidth), typeof(double), typeof(DefaultBranelinButton), -1d,
-                propertyChanged: (b, o, n) => ((DefaultBranelinButton)b).UpdateColors());
+                propertyChanged: (b, o, n) => (b as DefaultBranelinButton)?.UpdateColors());
 
         public static readonly BindableProperty BranelinBorderWidthProperty =
             BindableProperty.Create(nameof(BranelinBorderWidth), typeof(double), typeof(DefaultBranelinButton), -1d,
-                propertyChanged: (b, o, n) => ((DefaultBranelinButton)b).UpdateColors());
+                propertyChanged: (b, o, n) => (b as DefaultBranelinButton)?.UpdateColors());
 
         public static readonly BindableProperty MultiLineProperty =
             BindableProperty.Create(nameof(MultiLine), typeof(bool), typeof(DefaultBranelinButton), false);
@@ -58,7 +58,7 @@ namespace RenneDex.Controls
 
         private static BindableProperty CreateColor(string name) =>
             BindableProperty.Create(name, typeof(Color), typeof(DefaultBranelinButton), Color.Default,
-                propertyChanged: (b, o, n) => ((DefaultBranelinButton)b).UpdateColors());
+                propertyChanged: (b, o, n) => (b as DefaultBranelinButton)?.UpdateColors());
 
         private void UpdateColors()
         {

@@ -17,9 +17,9 @@ using Xunit;
 namespace RenneDex.Tests.Jobs
 {
     // Balance training from the phone: a new member takes the balance assessment, commits to a plan and does the first
-    // day's session, a check-in, two games picked by category, a single-screen exercise and a survey, each posted to
-    // the server; the feedback after it closes the session, and the home then shows the day done and the check-in's
-    // record. The exercises run on their own timers, as on a phone.
+    // day's session, a check-in, two games picked by category (a quiz, the digit memory game), a single-screen exercise
+    // and a survey, each posted to the server; the feedback after it closes the session, and the home then shows the
+    // day done and the check-in's record. The exercises run on their own timers, as on a phone.
     [Collection(PhoneCollection.Name)]
     public class TrainingSessionTest
     {
@@ -61,11 +61,15 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Next");
 
             Assert.IsType<CategoryView>(ScreenReader.FrontPage());
-            foreach (var (category, game) in new[] { ("Trivia", "Quick math"), ("Images", "Name the animal") })
+            foreach (var (category, game, start) in new[] { ("Trivia", "Quick math", "Next"), ("Memory", "Digits", "Game start") })
             {
                 phone.Tap(category);
                 phone.Tap(game);
                 phone.Tap("Next");
+                if (start != "Next")
+                {
+                    phone.Tap(start);     // after the game's tutorial
+                }
                 PlayUntil<ExerciseCompleteView>(phone);
                 Assert.Contains(game, phone.Screen());
                 phone.Tap("Next exercise");
@@ -95,21 +99,22 @@ namespace RenneDex.Tests.Jobs
             var user = Phone.Api.Store.FindByEmail(email);
             var session = Assert.Single(user.Sessions, s => s.Program == "Balance").Session;
             Assert.Equal(ClosureDisposition.TrainingComplete, session.ClosureDisposition);
-            Assert.Equal(new[] { "mathTrivia_2", "image_nameTheAnimal", "SS_march" }, session.Exercises.Select(e => e.CognitiveCode));
+            Assert.Equal(new[] { "mathTrivia_2", "game_digit", "SS_march" }, session.Exercises.Select(e => e.CognitiveCode));
             Assert.Equal("ME_001_X", Assert.Single(user.CheckIns).CheckInCode);
             Assert.Single(user.Surveys);
         }
 
-        // Lets the exercise run on its timer, answering what it asks (the first answer shown), until the page comes.
+        // Lets the exercise run on its timer until the page comes; once the time is up, it answers what the game still
+        // asks (the first answer or blank square shown) or goes on.
         private static void PlayUntil<TPage>(PhoneSession phone)
         {
             var clock = Stopwatch.StartNew();
             while (!(ScreenReader.FrontPage() is TPage) && clock.Elapsed < TimeSpan.FromMinutes(1))
             {
-                var answer = Regex.Match(phone.Screen(), @"^  \[(?!Stop\])([^#\]]+)\]$", RegexOptions.Multiline);
+                var answer = Regex.Match(phone.Screen(), @"^  \[(#\d+)\] \[\]$|^  \[(?!Stop\])([^#\]]+)\]$", RegexOptions.Multiline);
                 if (answer.Success && phone.Screen().Contains(":0\n"))
                 {
-                    phone.Tap(answer.Groups[1].Value);
+                    phone.Tap(answer.Groups[1].Success ? answer.Groups[1].Value : answer.Groups[2].Value);
                 }
                 Thread.Sleep(500);
                 phone.Wait(TimeSpan.Zero);
