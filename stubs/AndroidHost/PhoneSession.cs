@@ -154,12 +154,13 @@ namespace RenneDex.AndroidHost
         /// <summary>The field whose placeholder or title is the text, or the first such field after a label that reads it.</summary>
         private T Field<T>(string field) where T : Element
         {
-            var items = WaitFor(() => ScreenReader.Find(Items(), field) == null ? null : Items());
-            if (ScreenReader.Find(items ?? new List<ScreenItem>(), field, i => i.Element is T)?.Element is T named)
+            var items = WaitFor(() => Items() is var all && ScreenReader.Find(all, field) != null ? all : null)
+                        ?? throw new InvalidOperationException($"No field \"{field}\" on the screen.");
+            if (ScreenReader.Find(items, field, i => i.Element is T)?.Element is T named)
             {
                 return named;
             }
-            var label = ScreenReader.Find(items ?? new List<ScreenItem>(), field) ?? throw new InvalidOperationException($"No field \"{field}\" on the screen.");
+            var label = ScreenReader.Find(items, field);
             return items.Skip(items.IndexOf(label)).Select(i => i.Element).OfType<T>().FirstOrDefault()
                 ?? throw new InvalidOperationException($"No field after \"{field}\".");
         }

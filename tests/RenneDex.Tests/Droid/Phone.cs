@@ -33,6 +33,14 @@ namespace RenneDex.Tests.Droid
             return app;
         }
 
+        // The user signs in on the welcome screen: the username, Login, then the password (the keyboard's done key signs in).
+        public static void SignIn(PhoneSession phone, string email, string password)
+        {
+            phone.Type("Branelin username", email);
+            phone.Tap("Login");
+            phone.Type("Password", password);
+        }
+
         // The API stand-in, started once for the test run on a free port, with the phone's network pointed at it.
         public static CloudApiServer Api => PhoneSession.StartServer(0);
 

@@ -37,13 +37,6 @@ namespace RenneDex.Tests.Jobs
             return user;
         }
 
-        private static void SignIn(PhoneSession phone, string email, string password)
-        {
-            phone.Type("Branelin username", email);
-            phone.Tap("Login");
-            phone.Type("Password", password);
-        }
-
         private static void FinishRegistration(PhoneSession phone)
         {
             phone.Pick("Registration gender*", "Female");
@@ -97,7 +90,7 @@ namespace RenneDex.Tests.Jobs
             Account("lee.signin@example.com", "Secret123!");
             var phone = NewPhone();
 
-            SignIn(phone, "lee.signin@example.com", "wrong-one");
+            Phone.SignIn(phone, "lee.signin@example.com", "wrong-one");
             Assert.Contains("We could not authenticate", phone.Screen());
 
             phone.Tap("Cancel");
@@ -135,7 +128,7 @@ namespace RenneDex.Tests.Jobs
         {
             var user = Account("lee.delete@example.com", "Secret123!");
             var phone = NewPhone();
-            SignIn(phone, user.Email, "Secret123!");
+            Phone.SignIn(phone, user.Email, "Secret123!");
             phone.Tap("Next");
             phone.Tap("Next");
             phone.Tap("Done");

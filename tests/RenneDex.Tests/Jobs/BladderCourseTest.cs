@@ -112,9 +112,7 @@ namespace RenneDex.Tests.Jobs
             Phone.Register(email, "Secret-123", onboarded: true);
             Phone.Fresh();
             var phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
-            phone.Type("Branelin username", email);
-            phone.Tap("Login");
-            phone.Type("Password", "Secret-123");
+            Phone.SignIn(phone, email, "Secret-123");
             return (phone, email);
         }
 

@@ -30,9 +30,7 @@ namespace RenneDex.Tests.Jobs
             Phone.Register(email, "Secret-123", onboarded: true);
             Phone.Fresh();
             var phone = PhoneSession.Start(port: 0);
-            phone.Type("Branelin username", email);
-            phone.Tap("Login");
-            phone.Type("Password", "Secret-123");
+            Phone.SignIn(phone, email, "Secret-123");
             foreach (var step in new[] { "Next", "Next", "Done", "Next", "Get started", "Continue" })
             {
                 phone.Tap(step);
@@ -61,17 +59,15 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Next");
 
             Assert.IsType<CategoryView>(ScreenReader.FrontPage());
-            foreach (var (category, game, start) in new[] { ("Trivia", "Quick math", "Next"), ("Memory", "Digits", "Game start") })
+            // category, game, its preview, and the digit game's tutorial
+            foreach (var taps in new[] { new[] { "Trivia", "Quick math", "Next" }, new[] { "Memory", "Digits", "Next", "Game start" } })
             {
-                phone.Tap(category);
-                phone.Tap(game);
-                phone.Tap("Next");
-                if (start != "Next")
+                foreach (var tap in taps)
                 {
-                    phone.Tap(start);     // after the game's tutorial
+                    phone.Tap(tap);
                 }
                 PlayUntil<ExerciseCompleteView>(phone);
-                Assert.Contains(game, phone.Screen());
+                Assert.Contains(taps[1], phone.Screen());
                 phone.Tap("Next exercise");
             }
             phone.Tap("Next");            // march in place
@@ -111,10 +107,11 @@ namespace RenneDex.Tests.Jobs
             var clock = Stopwatch.StartNew();
             while (!(ScreenReader.FrontPage() is TPage) && clock.Elapsed < TimeSpan.FromMinutes(1))
             {
-                var answer = Regex.Match(phone.Screen(), @"^  \[(#\d+)\] \[\]$|^  \[(?!Stop\])([^#\]]+)\]$", RegexOptions.Multiline);
-                if (answer.Success && phone.Screen().Contains(":0\n"))
+                var screen = phone.Screen();
+                var answer = Regex.Match(screen, @"^  \[(?<a>#\d+)\] \[\]$|^  \[(?!Stop\])(?<a>[^#\]]+)\]$", RegexOptions.Multiline);
+                if (answer.Success && screen.Contains(":0\n"))
                 {
-                    phone.Tap(answer.Groups[1].Success ? answer.Groups[1].Value : answer.Groups[2].Value);
+                    phone.Tap(answer.Groups["a"].Value);
                 }
                 Thread.Sleep(500);
                 phone.Wait(TimeSpan.Zero);
