@@ -19,7 +19,7 @@ using FormsPlatform = Xamarin.Forms.Platform.Android.Platform;
 
 namespace RenneDex.AndroidHost
 {
-    public sealed class PhoneSession
+    public sealed partial class PhoneSession
     {
         private static CloudApiServer server;
         private readonly List<string> osLog = new List<string>();
