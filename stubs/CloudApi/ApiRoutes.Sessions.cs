@@ -22,10 +22,14 @@ namespace RenneDex.CloudApi
         private SessionRecord CurrentSession(UserRecord user, string program)
         {
             var open = OpenSessionToday(user, program);
-            if (open != null)
+            if (open != null && (open.Session.TrainingLevelCode == LevelCodeOf(user, program) || open.Answers.Count > 0
+                                 || open.Feedback.Count > 0 || open.Session.PlanParts.Any(p => Attempted(user, open, p))))
             {
                 return open;
             }
+
+            // Nothing posted to it yet: it follows the user's level, set since it opened (by the training set-up).
+            user.Sessions.Remove(open);
 
             // A session left open on an earlier day is closed as incomplete.
             foreach (var stale in SessionsOf(user, program).Where(s => s.Session.ClosureDisposition == null))

@@ -78,6 +78,8 @@ namespace RenneDex.CloudApi
             }
 
             level.DualTasks = level.Exercises.SelectMany(e => e.DualTasks).GroupBy(d => d.DualTaskCode).Select(g => g.First()).ToList();
+            // Completing this plan unlocks the next of its locked games.
+            level.HasDualTaskUnlock = level.DualTasks.Any(d => UnlocksAfter(d.DualTaskCode) == SessionsCompleted(user) + 1);
             level.TriviaGameStates = user.Sessions.SelectMany(s => s.Session.Exercises)
                                          .Where(e => e.TriviaGameState != null)
                                          .GroupBy(e => e.TriviaGameState.Code ?? e.CognitiveCode)
@@ -142,12 +144,21 @@ namespace RenneDex.CloudApi
                 ChallengeLevelText = $"{level1}",
                 Favorite = user.FavoriteGames.Contains(code),
                 Promoted = false,
-                Enabled = (bool?)content["isEnabledAtHome"] ?? true,
+                Enabled = ((bool?)content["isEnabledAtHome"] ?? true) && UnlocksAfter(code) <= SessionsCompleted(user),
                 HighScore = played.Count == 0 ? null : played.Max(e => e.GameScore ?? 0),
                 LifetimeScore = played.Count == 0 ? null : played.Sum(e => e.GameScore ?? 0),
                 New = played.Count == 0
             };
         }
+
+        /// <summary>Under the game scarcity experiment, a game may stay locked until this many sessions were completed.</summary>
+        private int UnlocksAfter(string code) =>
+            Seed.FeatureFlags.GetValueOrDefault("Experiment.GameScarcity.2023Q4")
+                ? (int?)Seed.DualTasks.FirstOrDefault(d => (string)d["code"] == code)?["unlockAfterSessions"] ?? 0
+                : 0;
+
+        private static int SessionsCompleted(UserRecord user) =>
+            SessionsOf(user, BalanceProgram).Count(s => s.Session.ClosureDisposition == ClosureDisposition.TrainingComplete);
 
         private static T Clone<T>(T value) => JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(value));
 

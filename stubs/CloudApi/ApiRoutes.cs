@@ -278,6 +278,11 @@ namespace RenneDex.CloudApi
             }
 
             var member = Seed.Members.FirstOrDefault(m => string.Equals(m.Email, email?.Trim(), StringComparison.OrdinalIgnoreCase));
+            if (member?.Preliminary == true)
+            {
+                return Json(Eligible(null, member.CompanyName, null, UserEligibilityMatch.Preliminary));
+            }
+
             if (member != null)
             {
                 var pending = PendingFor(member.Email, member.FirstName, member.LastName, member.DateOfBirth, member.CompanyName, member.PhoneNumber);
@@ -315,23 +320,34 @@ namespace RenneDex.CloudApi
             }
 
             var company = FindCompany(Query(context, "companyName")) ?? FindCompany(Query(context, "confirmationCode"));
+            var zip = Query(context, "zipCode");
+            var byZip = Seed.Companies.Where(c => zip != null && c.ZipCodes.Contains(zip)).ToList();
+            var serving = company ?? (byZip.Count == 1 ? byZip[0] : null);
+            if (serving?.MinimumAge > AgeOn(dob, DateTime.UtcNow.Date))
+            {
+                return Json(new { userId = (Guid?)null, isEligible = false, matchType = (int)UserEligibilityMatch.None, error = serving.AgeRefusal }, 403);
+            }
+
             if (company != null)
             {
                 var pending = PendingFor(email, firstName, lastName, dob, company.CompanyName, null);
                 return Json(Eligible(pending.UserId, company.CompanyName, pending.Reference, UserEligibilityMatch.Confirmed));
             }
 
-            var zip = Query(context, "zipCode");
-            var byZip = Seed.Companies.Where(c => zip != null && c.ZipCodes.Contains(zip)).ToList();
             if (byZip.Count == 1)
             {
                 return Json(Eligible(null, byZip[0].CompanyName, null, UserEligibilityMatch.None, companies: byZip));
             }
 
-            return Seed.Companies.Count > 0
-                ? Json(Eligible(null, null, null, UserEligibilityMatch.Preliminary, companies: byZip.Count > 1 ? byZip : Seed.Companies))
+            // Companies that enrol by zip code are offered to pick from; the others are reached by name.
+            var offered = byZip.Count > 1 ? byZip : Seed.Companies.Where(c => c.ZipCodes.Count > 0).ToList();
+            return offered.Count > 0
+                ? Json(Eligible(null, null, null, UserEligibilityMatch.Preliminary, companies: offered))
                 : Json(new { userId = (Guid?)null, isEligible = false }, 404);
         }
+
+        private static int AgeOn(DateTime? dob, DateTime day) =>
+            dob == null ? 0 : day.Year - dob.Value.Year - (day < dob.Value.AddYears(day.Year - dob.Value.Year) ? 1 : 0);
 
         private PendingRegistration PendingFor(string email, string firstName, string lastName, DateTime? dob, string companyName, string phone)
         {
@@ -430,9 +446,12 @@ namespace RenneDex.CloudApi
             });
 
             Me(app, "GET", "Me/SubscriptionGroups", (context, user) => Json(user.SubscriptionGroups ?? Seed.SubscriptionGroups));
+            // The groups sent replace those of the same id; the others stay as they were.
             Me(app, "PUT", "Me/SubscriptionGroups", async (context, user) =>
             {
-                user.SubscriptionGroups = await Body<JArray>(context);
+                var sent = (await Body<JArray>(context) ?? new JArray()).OfType<JObject>().ToList();
+                string Id(JToken group) => ((string)((JObject)group).GetValue("Id", StringComparison.OrdinalIgnoreCase))?.ToLowerInvariant();
+                user.SubscriptionGroups = new JArray((user.SubscriptionGroups ?? Seed.SubscriptionGroups).Where(g => sent.All(s => Id(s) != Id(g))).Concat(sent));
                 return Results.Ok();
             });
 
@@ -473,7 +492,17 @@ namespace RenneDex.CloudApi
 
             Me(app, "GET", "Me/Sharing/App", (context, user) => Json(Seed.Sharing));
             Me(app, "GET", "Me/FeatureFlags", (context, user) => Json(Seed.FeatureFlags));
-            Me(app, "GET", "Me/TrainingStateMachine", (context, user) => Json(Seed.StateMachine));
+            // Until the user has trained once, the intro (how it works, then a practice round) follows the balance assessment.
+            Me(app, "GET", "Me/TrainingStateMachine", (context, user) =>
+            {
+                var machine = Clone(Seed.StateMachine);
+                if (!user.TrainingIntroComplete && !SessionsOf(user, BalanceProgram).Any(s => s.Session.Exercises.Count > 0))
+                {
+                    machine["States"].First(s => (string)s["ThisState"] == "BalanceAssessment")["Transitions"]["NextState"] = "IntroToBranelin";
+                }
+
+                return Json(machine);
+            });
 
             Me(app, "GET", "Me/FeatureHighlights/New", (context, user) =>
             {

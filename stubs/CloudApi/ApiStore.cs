@@ -16,6 +16,12 @@ namespace RenneDex.CloudApi
         public ApiStore(Seed seed)
         {
             Seed = seed;
+            // Members who already made an account on another phone.
+            Users.AddRange(seed.Members.Where(m => m.Password != null).Select(m => new UserRecord
+            {
+                Id = Guid.NewGuid(), Email = m.Email, Password = m.Password, FirstName = m.FirstName, LastName = m.LastName, Gender = m.Gender,
+                DateOfBirth = m.DateOfBirth, CompanyName = m.CompanyName, PhoneNumber = m.PhoneNumber, TandCAccepted = m.TermsAccepted, ContactConfirmed = true
+            }));
         }
 
         public Seed Seed { get; }

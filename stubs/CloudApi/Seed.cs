@@ -69,6 +69,9 @@ namespace RenneDex.CloudApi
         public string Code { get; set; }
         public List<string> ZipCodes { get; set; } = new();
         public List<string> ReferralSources { get; set; } = new();
+        /// <summary>Members younger than this are refused, with <see cref="AgeRefusal"/> as the error the app shows.</summary>
+        public int? MinimumAge { get; set; }
+        public JObject AgeRefusal { get; set; }
     }
 
     public class SeedMember
@@ -79,6 +82,12 @@ namespace RenneDex.CloudApi
         public DateTime DateOfBirth { get; set; }
         public string CompanyName { get; set; }
         public string PhoneNumber { get; set; }
+        /// <summary>Matched to the plan's list by e-mail only: the date of birth is still to be confirmed.</summary>
+        public bool Preliminary { get; set; }
+        /// <summary>Set for a member who already made an account (with this password and gender).</summary>
+        public string Password { get; set; }
+        public int? Gender { get; set; }
+        public bool TermsAccepted { get; set; }
     }
 
     public class SeedBladder

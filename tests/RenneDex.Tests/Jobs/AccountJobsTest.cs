@@ -7,15 +7,18 @@ using RenneDex.CloudApi;
 using RenneDex.StateMachine;
 using RenneDex.Tests.Droid;
 using RenneDex.Views;
+using RenneDex.Views.Login;
 using RenneDex.Views.Menu;
+using RenneDex.Views.Registration;
 using RenneDex.Views.Training.Onboarding;
 using Xamarin.Forms;
 using Xunit;
 
 namespace RenneDex.Tests.Jobs
 {
-    // Issue 11's jobs run on the app's own screens against the API stand-in: sign-up (pre-registered member and
-    // company paths), sign-in with a wrong then the right password, forgot password, account deletion.
+    // Issue 11's jobs run on the app's own screens against the API stand-in: sign-up (pre-registered member, company
+    // and New Zealand paths; a preliminary member refused), sign-in with a wrong then the right password, forgot
+    // password, account deletion.
     [Collection(PhoneCollection.Name)]
     public class AccountJobsTest
     {
@@ -37,8 +40,11 @@ namespace RenneDex.Tests.Jobs
             return user;
         }
 
+        // The language step (App.MultiLanguageEnabled is on), then the general info.
         private static void FinishRegistration(PhoneSession phone)
         {
+            Assert.IsType<LanguageView>(ScreenReader.FrontPage());
+            phone.Tap("Login");
             phone.Pick("Registration gender*", "Female");
             phone.Pick("Registration referral*", "My doctor");
             phone.Tap("Registration continue");
@@ -54,7 +60,6 @@ namespace RenneDex.Tests.Jobs
 
             phone.Type("Branelin username", "pat.member@example.com");
             phone.Tap("Login");
-            Assert.IsType<RenneDex.Views.Registration.GeneralInfoView>(ScreenReader.FrontPage());
             FinishRegistration(phone);
 
             Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
@@ -84,20 +89,75 @@ namespace RenneDex.Tests.Jobs
             Assert.Equal("northwind-health", Phone.Api.Store.FindByEmail("sam.new@example.com").CompanyName);
         }
 
+        // A member from another phone (seeded with a password) whose latest terms are not yet accepted is asked for them.
         [Fact]
-        public void WrongPasswordIsRefusedThenTheRightOneSignsIn()
+        public void WrongPasswordIsRefusedThenTheRightOneSignsInAndTheNewTermsAreAccepted()
         {
-            Account("lee.signin@example.com", "Secret123!");
             var phone = NewPhone();
 
-            Phone.SignIn(phone, "lee.signin@example.com", "wrong-one");
+            Phone.SignIn(phone, "robin.returning@example.com", "wrong-one");
             Assert.Contains("We could not authenticate", phone.Screen());
 
             phone.Tap("Cancel");
             phone.Tap("Login");
-            phone.Type("Password", "Secret123!");
+            phone.Type("Password", "Steady-2024");
+            Assert.IsType<TandCView>(ScreenReader.FrontPage());
+            phone.Tap("I Agree...");
 
             Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+            Assert.True(Phone.Api.Store.FindByEmail("robin.returning@example.com").TandCAccepted);
+        }
+
+        // A member matched by e-mail only confirms the date of birth; another one leads to the long form, where the
+        // company serving the zip code refuses someone below its minimum age.
+        [Fact]
+        public void PreliminaryMemberGivingAnotherBirthDateIsSentToTheLongFormAndRefusedThere()
+        {
+            var phone = NewPhone();
+            phone.Type("Branelin username", "casey.early@example.com");
+            phone.Tap("Login");
+            Assert.IsType<QuickRegDOBView>(ScreenReader.FrontPage());
+            phone.Type("MM", "09");
+            phone.Type("DD", "30");
+            phone.Type("YYYY", "1949");
+
+            Assert.IsType<RegistrationLongFormView>(ScreenReader.FrontPage());
+            phone.Type("First name 2*", "Casey");
+            phone.Type("Last name 2*", "Early");
+            phone.Type("Zip code 2*", "98101");
+            phone.Pick("Date of birth*", "1990-05-05");
+            phone.Tap("Registration continue");
+
+            Assert.IsType<NotEligibleView>(ScreenReader.FrontPage());
+            Assert.Contains("aged 60 or over", phone.Screen());
+        }
+
+        // In New Zealand the long form names ACC, whose members review its privacy policy and agree to the terms.
+        [Fact]
+        public void NewZealanderSignsUpWithAccThroughItsPrivacyPolicy()
+        {
+            var phone = NewPhone();
+            phone.Pick("Where are you located?", "New Zealand");
+            phone.Type("Branelin username", "kiri.new@example.com");
+            phone.Tap("Login");
+            phone.Tap("Confirm email next");
+            phone.Type("First name 2*", "Kiri");
+            phone.Type("Last name 2*", "New");
+            phone.Pick("Date of birth*", "1955-02-03");
+            phone.Tap("Registration continue");
+            phone.Tap("Login");
+            phone.Pick("Registration gender*", "Female");
+            phone.Pick("Ethnicity 2*", "Prefer not to say");
+            phone.Pick("Registration referral*", "My physiotherapist");
+            phone.Tap("Registration continue");
+            Assert.IsType<PrivacyPolicyView>(ScreenReader.FrontPage());
+            phone.Tap("Registration continue");
+            Assert.IsType<AgreementLinksView>(ScreenReader.FrontPage());
+            phone.Tap("I Agree...");
+
+            Assert.IsType<FinalCongratsView>(ScreenReader.FrontPage());
+            var user = Phone.Api.Store.FindByEmail("kiri.new@example.com");
+            Assert.Equal(("ACC", true), (user.CompanyName, user.TandCAccepted));
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using RenneDex.DataAccess.Enums;
 using RenneDex.Tests.Droid;
 using RenneDex.Views;
 using RenneDex.Views.DualTaskViews;
+using RenneDex.Views.Onboarding;
 using RenneDex.Views.STEADIPlus;
 using RenneDex.Views.Training;
 using RenneDex.Views.Training.Checkins.SitToStand;
@@ -16,10 +17,11 @@ using Xunit;
 
 namespace RenneDex.Tests.Jobs
 {
-    // Balance training from the phone: a new member takes the balance assessment, commits to a plan and does the first
-    // day's session, a check-in, two games picked by category (a quiz, the digit memory game), a single-screen exercise
-    // and a survey, each posted to the server; the feedback after it closes the session, and the home then shows the
-    // day done and the check-in's record. The exercises run on their own timers, as on a phone.
+    // Balance training from the phone: a new member takes the balance assessment, reads how it works in the intro and
+    // does the first day's session as its practice round: a check-in, two games picked by category (a quiz, the digit
+    // memory game), a single-screen exercise and a survey, each posted to the server; the feedback after it closes the
+    // session, a commitment is made, and the home then shows the day done and the check-in's record. The exercises run
+    // on their own timers, as on a phone.
     [Collection(PhoneCollection.Name)]
     public class TrainingSessionTest
     {
@@ -42,11 +44,12 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Q 13 a 1");
             phone.Tap("Continue");
             phone.Tap("Next");            // the plan: level 1
-            phone.Tap("Continue");
-            phone.Tap("Save");            // the recommended commitment
-            Assert.IsType<Branelin9HomeScreenView>(ScreenReader.FrontPage());
-
-            phone.Tap("Try a full session");
+            Assert.IsType<IntroToBranelinView>(ScreenReader.FrontPage());
+            phone.Tap("Start");           // how it works, its three pages, then the practice round
+            foreach (var page in new[] { "Page 1", "Page 2", "Page 3", "Start" })
+            {
+                phone.Tap(page);
+            }
             phone.Tap("Next");            // let's begin
             phone.Tap("Ok");              // the sit-to-stand check-in, for its 30 s
             phone.Tap("Next");
@@ -62,7 +65,10 @@ namespace RenneDex.Tests.Jobs
             // category, game, its preview, and the digit game's tutorial
             foreach (var taps in new[] { new[] { "Trivia", "Quick math", "Next" }, new[] { "Memory", "Digits", "Next", "Game start" } })
             {
-                foreach (var tap in taps)
+                phone.Tap(taps[0]);
+                // game scarcity: games not played yet read New; Simon stays locked until a session is completed
+                Assert.Contains(taps[0] == "Memory" ? "Locked" : "Game picker new", phone.Screen());
+                foreach (var tap in taps.Skip(1))
                 {
                     phone.Tap(tap);
                 }
@@ -86,7 +92,7 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Just Right");
             phone.Tap("None");
             phone.Tap("Next");
-            phone.Tap("Continue");
+            phone.Tap("Continue");        // the recommended commitment
             Assert.IsType<Branelin9HomeScreenView>(ScreenReader.FrontPage());
             Assert.Contains("Done for today", phone.Screen());
             phone.Tap("Progress");
