@@ -451,7 +451,8 @@ namespace RenneDex.CloudApi
             {
                 var sent = (await Body<JArray>(context) ?? new JArray()).OfType<JObject>().ToList();
                 string Id(JToken group) => ((string)((JObject)group).GetValue("Id", StringComparison.OrdinalIgnoreCase))?.ToLowerInvariant();
-                user.SubscriptionGroups = new JArray((user.SubscriptionGroups ?? Seed.SubscriptionGroups).Where(g => sent.All(s => Id(s) != Id(g))).Concat(sent));
+                var held = (user.SubscriptionGroups ?? Seed.SubscriptionGroups).ToList();
+                user.SubscriptionGroups = new JArray(held.Select(g => sent.FirstOrDefault(s => Id(s) == Id(g)) ?? g).Concat(sent.Where(s => held.All(g => Id(g) != Id(s)))));
                 return Results.Ok();
             });
 
