@@ -53,6 +53,18 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Save");
         }
 
+        private static void LongForm(PhoneSession phone, string firstName, string lastName, string zipCode, string dateOfBirth)
+        {
+            phone.Type("First name 2*", firstName);
+            phone.Type("Last name 2*", lastName);
+            if (zipCode != null)
+            {
+                phone.Type("Zip code 2*", zipCode);
+            }
+            phone.Pick("Date of birth*", dateOfBirth);
+            phone.Tap("Registration continue");
+        }
+
         [Fact]
         public void PreRegisteredMemberSignsUpAndIsSignedIn()
         {
@@ -76,11 +88,7 @@ namespace RenneDex.Tests.Jobs
             phone.Type("Branelin username", "sam.new@example.com");
             phone.Tap("Login");
             phone.Tap("Confirm email next");
-            phone.Type("First name 2*", "Sam");
-            phone.Type("Last name 2*", "New");
-            phone.Type("Zip code 2*", "10001");
-            phone.Pick("Date of birth*", "1960-03-02");
-            phone.Tap("Registration continue");
+            LongForm(phone, "Sam", "New", "10001", "1960-03-02");
             phone.Tap("Northwind Health");
             phone.Tap("Registration continue");
             FinishRegistration(phone);
@@ -122,11 +130,7 @@ namespace RenneDex.Tests.Jobs
             phone.Type("YYYY", "1949");
 
             Assert.IsType<RegistrationLongFormView>(ScreenReader.FrontPage());
-            phone.Type("First name 2*", "Casey");
-            phone.Type("Last name 2*", "Early");
-            phone.Type("Zip code 2*", "98101");
-            phone.Pick("Date of birth*", "1990-05-05");
-            phone.Tap("Registration continue");
+            LongForm(phone, "Casey", "Early", "98101", "1990-05-05");
 
             Assert.IsType<NotEligibleView>(ScreenReader.FrontPage());
             Assert.Contains("aged 60 or over", phone.Screen());
@@ -141,10 +145,7 @@ namespace RenneDex.Tests.Jobs
             phone.Type("Branelin username", "kiri.new@example.com");
             phone.Tap("Login");
             phone.Tap("Confirm email next");
-            phone.Type("First name 2*", "Kiri");
-            phone.Type("Last name 2*", "New");
-            phone.Pick("Date of birth*", "1955-02-03");
-            phone.Tap("Registration continue");
+            LongForm(phone, "Kiri", "New", null, "1955-02-03");   // no zip code in New Zealand
             phone.Tap("Login");
             phone.Pick("Registration gender*", "Female");
             phone.Pick("Ethnicity 2*", "Prefer not to say");
