@@ -58,11 +58,7 @@ namespace RenneDex.CloudApi
         /// <summary>Each answer counts its place among the question's answers (the first means no symptom).</summary>
         private static int AssessmentScore(BladderAssessmentModel model, UserBladderAssessment answers)
         {
-            var responses = new[]
-            {
-                answers.Response01, answers.Response02, answers.Response03, answers.Response04, answers.Response05, answers.Response06,
-                answers.Response07, answers.Response08, answers.Response09, answers.Response10, answers.Response11, answers.Response12
-            };
+            var responses = Responses(answers);
             var score = 0;
             for (var i = 0; i < responses.Length && i < (model?.BladderAssessmentQuestions?.Count ?? 0); i++)
             {
@@ -81,6 +77,12 @@ namespace RenneDex.CloudApi
 
             return score;
         }
+
+        private static string[] Responses(UserBladderAssessment answers) => new[]
+        {
+            answers.Response01, answers.Response02, answers.Response03, answers.Response04, answers.Response05, answers.Response06,
+            answers.Response07, answers.Response08, answers.Response09, answers.Response10, answers.Response11, answers.Response12
+        };
 
         private void MapBladder(WebApplication app)
         {
@@ -126,6 +128,12 @@ namespace RenneDex.CloudApi
                 var score = AssessmentScore(model, answers);
                 int? previous = initial ? null : user.BladderAssessments.Last().Score;
                 user.BladderAssessments.Add((user.Now, answers, score, initial));
+                // The anatomy answer (Initial.Female, Initial.Male) is the member's anatomical preference from now on.
+                var anatomy = model.BladderAssessmentQuestions.ToList().FindIndex(q => q.Code?.EndsWith("AnatomicalPreference", StringComparison.Ordinal) == true);
+                if (anatomy >= 0 && Enum.TryParse<GenderApplicability>(Responses(answers).ElementAtOrDefault(anatomy)?.Split('.').Last(), out var preference))
+                {
+                    user.Settings["BladderAnatomicalPreference"] = (int)preference;
+                }
                 return Json(new UserBladderAssessmentResponse { Assessment = answers, AssessmentScore = score, PreviousAssessmentScore = previous });
             });
 

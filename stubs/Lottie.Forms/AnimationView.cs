@@ -1,6 +1,7 @@
 // Stand-in for Lottie.Forms.AnimationView: plays a Lottie animation. With no screen here nothing is drawn; the
 // view reads the animation's length from its JSON (frames and frame rate), and a played animation that does not
-// repeat forever finishes after that length (at its speed, times its repeat count) and raises OnFinishedAnimation.
+// repeat forever finishes after that length (at its speed, forwards or in reverse, times its repeat count) and
+// raises OnFinishedAnimation.
 using System;
 using System.IO;
 using System.Reflection;
@@ -125,7 +126,7 @@ namespace Lottie.Forms
             {
                 if (current != run)
                     return false;
-                Progress += TimeSpan.FromTicks((long)(tick.Ticks * Math.Max(0f, Speed)));
+                Progress += TimeSpan.FromTicks((long)(tick.Ticks * Math.Abs(Speed)));
                 if (Progress < total)
                     return true;
                 IsAnimating = false;
@@ -137,8 +138,12 @@ namespace Lottie.Forms
         void OnAnimationChanged()
         {
             Duration = ReadDuration();
-            if (AutoPlay && Animation != null)
-                PlayAnimation();
+            // Autoplay is decided once the properties set with the animation (XAML's later AutoPlay) are in.
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                if (AutoPlay && Animation != null)
+                    PlayAnimation();
+            });
         }
 
         TimeSpan? ReadDuration()

@@ -1,8 +1,8 @@
 /*
  * A lesson card: Title, Subheader and a progress bar at ProgressPercent (0 to 100) drawn
  * ProgressThickness high in ProgressForegroundColor over ProgressBackgroundColor. When IsActive
- * the card shows ActionHeader as its call to action and a tap runs TappedCommand with
- * TappedCommandParameter; an inactive card is dimmed and ignores taps.
+ * the card shows ActionHeader as its call to action; an inactive card is dimmed. Any tap runs
+ * TappedCommand with TappedCommandParameter.
  */
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -37,7 +37,7 @@ namespace RenneDex.Controls
             {
                 Command = new Command(() =>
                 {
-                    if (IsActive && TappedCommand?.CanExecute(TappedCommandParameter) == true)
+                    if (TappedCommand?.CanExecute(TappedCommandParameter) == true)
                         TappedCommand.Execute(TappedCommandParameter);
                 })
             });

@@ -98,8 +98,8 @@ namespace RenneDex.DataAccess.Enums
     {
         TalkToDoctor = 1,
         TalkToDoctorFeatured = 2,
-        PhysicianLetter = 3,
-        DrKhannDiary = 4,
+        PhysicianLetter = TalkToDoctor,
+        DrKhannDiary = TalkToDoctorFeatured,
     }
 
     public enum BranelinProgram
