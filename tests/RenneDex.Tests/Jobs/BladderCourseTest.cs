@@ -9,8 +9,9 @@ namespace RenneDex.Tests.Jobs
 {
     // The bladder program from the phone: the link to it opens the initial assessment for a new member; its answers
     // go to the server, which scores them; the bladder home then offers the first course, whose lessons and quiz the
-    // member works through, and the home shows the progress they made; the course's challenge and its check-in two days
-    // later complete it; the first pelvic floor session comes after the first-time instructions.
+    // member works through (one lesson of custom steps), retaking the quiz from the course hub, and the home shows the
+    // progress they made; the course's challenge and its check-in two days later complete it; the first-time instructions
+    // for the anatomy chosen come before a whole pelvic floor session, its practice feedback and the bladder commitment.
     [Collection(PhoneCollection.Name)]
     public class BladderCourseTest
     {
@@ -28,6 +29,7 @@ namespace RenneDex.Tests.Jobs
             Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
             Assert.Contains("Hydration", phone.Screen());
             Assert.Contains("0% complete", phone.Screen());
+            Assert.Contains("Resources talk to doctor", phone.Screen());
 
             phone.Tap("Education explore tips");
             Assert.Contains("Keep a bottle handy", phone.Screen());
@@ -43,12 +45,16 @@ namespace RenneDex.Tests.Jobs
             Assert.Contains("9/10", phone.Screen());
             phone.Tap("Done");
             Assert.IsType<EducationCourseHubView>(ScreenReader.FrontPage());
+            phone.Tap("Activity quiz");       // done: a tap retakes it
+            Assert.IsType<QuizRetakePrimerView>(ScreenReader.FrontPage());
+            phone.Tap("Try again");
+            Assert.Contains("Step 1 of 10", phone.Screen());
 
-            // The member opens the program again: two lessons and the quiz are three of the course's four parts.
+            // The member opens the program again: three lessons and the quiz are four of the course's five parts.
             Phone.Fresh(Environment.GetEnvironmentVariable(Android.App.Application.DataFolderSetting));
             phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
             Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
-            Assert.Contains("75% complete", phone.Screen());
+            Assert.Contains("80% complete", phone.Screen());
         }
 
         [Fact]
@@ -84,14 +90,16 @@ namespace RenneDex.Tests.Jobs
         }
 
         [Fact]
-        public void FirstTimeInstructionsComeBeforeTheFirstPelvicFloorSession()
+        public void FirstTimeInstructionsForTheAnatomyChosenComeBeforeAWholePelvicFloorSession()
         {
-            var (phone, _) = SignInToBladder();
-            TakeInitialAssessment(phone);
+            var (phone, email) = SignInToBladder();
+            TakeInitialAssessment(phone, "Male");
             phone.Tap("Training");
             phone.Tap("Training tab start");
             Assert.IsType<FirstTrainingInstructionsView>(ScreenReader.FrontPage());
-            for (var step = 0; step < 5; step++)
+            phone.Tap("Continue");
+            Assert.Contains("First time instructions step 1 male", phone.Screen());
+            for (var step = 1; step < 5; step++)
             {
                 phone.Tap("Continue");
             }
@@ -102,6 +110,25 @@ namespace RenneDex.Tests.Jobs
 
             phone.Tap("Training tab start");
             Assert.IsType<PelvicTrainingPrimerView>(ScreenReader.FrontPage());
+
+            // Ten squeezes: each animation up and down runs on the phone's clock, the holds between them on real time.
+            phone.Tap("Continue");
+            phone.Tap("Begin");
+            for (var wait = 0; wait < 120 && ScreenReader.FrontPage() is PelvicTrainingView; wait++)
+            {
+                phone.Wait(TimeSpan.FromSeconds(1));
+            }
+            Assert.IsType<RenneDex.Views.Onboarding.PracticeFeedbackView>(ScreenReader.FrontPage());
+            phone.Tap("Continue");            // just right
+            phone.Tap("Continue");            // got it
+            Assert.IsType<BladderCommitmentView>(ScreenReader.FrontPage());
+            phone.Tap("Continue");            // the recommended commitment
+            Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
+            Assert.Contains("My commitments", phone.Screen());
+
+            var user = Phone.Api.Store.FindByEmail(email);
+            Assert.Single(Assert.Single(user.Sessions, s => s.Program == "Bladder").Feedback);
+            Assert.NotNull(user.SettingInt("BladderTrainingCommitment"));
         }
 
         // A member with an account (gender given, terms accepted) signs in on a fresh phone through the link to the
@@ -116,11 +143,11 @@ namespace RenneDex.Tests.Jobs
             return (phone, email);
         }
 
-        private static void TakeInitialAssessment(PhoneSession phone)
+        private static void TakeInitialAssessment(PhoneSession phone, string anatomy = "Female")
         {
             Assert.IsType<BladderAssessmentView>(ScreenReader.FrontPage());
             phone.Tap("Continue");
-            foreach (var answer in new[] { "Female", "Sometimes", "Often", "Never" })
+            foreach (var answer in new[] { anatomy, "Sometimes", "Often", "Never" })
             {
                 phone.Tap(answer);
                 phone.Tap("Continue");
@@ -130,7 +157,7 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Continue");            // and its outro leads to the bladder home
         }
 
-        // The course on the home: its two lessons, step by step, then its quiz, with one answer wrong.
+        // The course on the home: its three lessons, step by step (the last of custom steps), then its quiz, with one answer wrong.
         private static void TakeLessonsAndQuiz(PhoneSession phone)
         {
             phone.Tap("Hydration");
@@ -140,6 +167,17 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Done");
             phone.Tap("Timing your drinks");
             phone.Tap("Continue");
+            phone.Tap("Done");
+            phone.Tap("Check yourself");
+            Assert.Contains("Urine check", phone.Screen());
+            phone.Tap("Continue");
+            phone.Tap("Coffee");              // irritants: not all of them
+            phone.Tap("Submit");
+            Assert.Contains("Not quite", phone.Screen());
+            phone.Tap("Continue");
+            phone.Tap("Improve sleep check option 2");
+            phone.Tap("Done");
+            Assert.Contains("Improve sleep great", phone.Screen());
             phone.Tap("Done");
             phone.Tap("Activity quiz");
             phone.Tap("Continue");
