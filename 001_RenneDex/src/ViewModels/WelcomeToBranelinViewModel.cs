@@ -431,22 +431,17 @@ namespace RenneDex.ViewModels
                     });
                     await _popupService.HideActivityPopup();
 
-                    LaunchpadStateMachine launchStateMachine = AutoFacResolver.Resolve<LaunchpadStateMachine>();
                     switch (deepLink)
                     {
                         case "LaunchBalance":
-                            _dataCache.CurrentProgram = BranelinProgram.Balance;
-                            await launchStateMachine.StartMachineAsync(LaunchpadStateMachine.LaunchpadStateEvents.Balance);
-                            deeplinkFollowed = true;
+                            FollowOnLaunchpad(launchpad => launchpad.LaunchBalanceCommand);
                             break;
                         case "LaunchBladder":
                             if(!FeatureFlagsStore.IsBladderEnabled)
                             {
                                 break;
                             }
-                            _dataCache.CurrentProgram = BranelinProgram.Bladder;
-                            await launchStateMachine.StartMachineAsync(LaunchpadStateMachine.LaunchpadStateEvents.Bladder);
-                            deeplinkFollowed = true;
+                            FollowOnLaunchpad(launchpad => launchpad.LaunchBladderCommand);
                             break;
                         case "LaunchReminders":
                             RemindersStateMachine remindersStateMachine = AutoFacResolver.Resolve<RemindersStateMachine>();
@@ -518,6 +513,21 @@ namespace RenneDex.ViewModels
                 _eventService.SetCurrentUser(_dataCache.Me.Id);
             }
             DependencyService.Get<INotificationPermissionService>().ClearBadgeCount();
+        }
+
+        // A program's link is followed as that program's tile on the launchpad, once the rest of the sign-in has brought the app there.
+        static void FollowOnLaunchpad(Func<LaunchpadViewModel, ICommand> tile)
+        {
+            EventHandler<Page> onAppearing = null;
+            onAppearing = (sender, page) =>
+            {
+                if (page is LaunchpadView launchpad)
+                {
+                    Application.Current.PageAppearing -= onAppearing;
+                    tile(launchpad.ViewModel).Execute(null);
+                }
+            };
+            Application.Current.PageAppearing += onAppearing;
         }
 
         async void StateMachine_OnDualTasks(object sender, EventArgs e)
