@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using RenneDex.AndroidHost;
 using RenneDex.Tests.Droid;
+using RenneDex.Views;
 using RenneDex.Views.Bladder;
 using Xunit;
 
@@ -31,6 +32,11 @@ namespace RenneDex.Tests.Jobs
 
             phone.Tap("Education explore tips");
             Assert.Contains("Keep a bottle handy", phone.Screen());
+
+            // The back arrows: the tips to the bladder home, the home to the launchpad, as after the program's own tile.
+            phone.Tap("#1");
+            phone.Tap("#1");
+            Assert.IsType<LaunchpadView>(ScreenReader.FrontPage());
         }
 
         [Fact]
@@ -45,8 +51,7 @@ namespace RenneDex.Tests.Jobs
             Assert.IsType<EducationCourseHubView>(ScreenReader.FrontPage());
 
             // The member opens the program again: two lessons and the quiz are three of the course's four parts.
-            Phone.Fresh(Environment.GetEnvironmentVariable(Android.App.Application.DataFolderSetting));
-            phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
+            phone = ReopenBladder();
             Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
             Assert.Contains("75% complete", phone.Screen());
         }
@@ -66,8 +71,7 @@ namespace RenneDex.Tests.Jobs
 
             // Two days on (the challenge began 49 hours ago), the member opens the program again and checks in.
             Phone.Api.Store.FindByEmail(email).Courses.Values.Single().CheckIn.StartedAt -= TimeSpan.FromHours(49);
-            Phone.Fresh(Environment.GetEnvironmentVariable(Android.App.Application.DataFolderSetting));
-            phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
+            phone = ReopenBladder();
             phone.Tap("Hydration");
             phone.Tap("Activity challenge post");
             phone.Tap("Continue");
@@ -113,7 +117,26 @@ namespace RenneDex.Tests.Jobs
             Phone.Fresh();
             var phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
             Phone.SignIn(phone, email, "Secret-123");
+            TapThrough(phone, "Next", "Next", "Done", "Next");   // the intro, the highlights and the welcome come first
             return (phone, email);
+        }
+
+        // The member opens the program again by its link on the same phone, signed in from before.
+        private static PhoneSession ReopenBladder()
+        {
+            Phone.Fresh(Environment.GetEnvironmentVariable(Android.App.Application.DataFolderSetting));
+            var phone = PhoneSession.Start(port: 0, deepLink: BladderLink);
+            TapThrough(phone, "Next", "Next", "Next");           // the intro and the welcome again; the highlights were seen
+            return phone;
+        }
+
+        // The link is followed once the rest of the sign-in has brought the app to the launchpad.
+        private static void TapThrough(PhoneSession phone, params string[] steps)
+        {
+            foreach (var step in steps)
+            {
+                phone.Tap(step);
+            }
         }
 
         private static void TakeInitialAssessment(PhoneSession phone)

@@ -29,9 +29,10 @@ namespace RenneDex.Tests.Jobs
             var email = $"tr.{Guid.NewGuid():N}@example.com";
             Phone.Register(email, "Secret-123", onboarded: true);
             Phone.Fresh();
-            var phone = PhoneSession.Start(port: 0);
+            // The member comes through the link to the balance program, which opens it as its tile on the launchpad would.
+            var phone = PhoneSession.Start(port: 0, deepLink: "https://my.balanceapp.example/InApp/deeplink?id=LaunchBalance");
             Phone.SignIn(phone, email, "Secret-123");
-            foreach (var step in new[] { "Next", "Next", "Done", "Next", "Get started", "Continue" })
+            foreach (var step in new[] { "Next", "Next", "Done", "Next", "Continue" })
             {
                 phone.Tap(step);
             }
