@@ -44,6 +44,7 @@ namespace RenneDex.Droid
         protected override void OnNewIntent(Intent intent)
         {
             base.OnNewIntent(intent);
+            Intent = intent;
 
             //// Auth Deeplink Source 2 comes here
             if (intent.Data != null)

@@ -30,6 +30,7 @@ namespace RenneDex.Droid.Services
             var launchIntent = context.PackageManager.GetLaunchIntentForPackage(context.PackageName);
             if (launchIntent != null)
             {
+                launchIntent.PutExtra(App.LaunchFromNotification, true);
                 builder.SetContentIntent(PendingIntent.GetActivity(context, id, launchIntent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent));
             }
 

@@ -1,13 +1,15 @@
 using System;
 using System.Linq;
 using RenneDex.AndroidHost;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace RenneDex.Tests.Droid
 {
     // The reminders the app sets at sign-in (from the user's settings on the server) are alarms the OS forgets on a
     // reboot: the boot receiver schedules the reschedule job, which sets them again from the app's database and the
-    // server's reminder texts, and the alarm receiver posts the reminder when it is due.
+    // server's reminder texts, and the alarm receiver posts the reminder when it is due. A tapped reminder opens the
+    // app, running or closed, as launched from a notification.
     [Collection(PhoneCollection.Name)]
     public class RebootTest
     {
@@ -24,6 +26,12 @@ namespace RenneDex.Tests.Droid
             phone.Type("Password", "Secret-123");   // the keyboard's done key signs in
             var set = Assert.Single(device.AlarmManager.Pending);
 
+            // The reminder is posted while the app is open, and tapped: the app is told it was opened from a reminder.
+            device.AlarmManager.DeliverDue(set.When);
+            phone.TapNotification();
+            Assert.True(Preferences.Get(App.LaunchFromNotification, false));
+            Preferences.Set(App.LaunchFromNotification, false);   // as the balance home does once it has recorded it
+
             phone.Reboot();
 
             var again = Assert.Single(device.AlarmManager.Pending);
@@ -35,6 +43,10 @@ namespace RenneDex.Tests.Droid
             var posted = Assert.Single(device.NotificationManager.Posted);
             Assert.Equal((1001, "Branelin"), (posted.Id, posted.ChannelId));
             Assert.Contains(posted.Text, Phone.Api.Store.Seed.DailyReminders.Select(r => (string)r["text"]));
+
+            // Tapped with the app closed, it starts the app, which is told the same.
+            phone.TapNotification();
+            Assert.True(Preferences.Get(App.LaunchFromNotification, false));
         }
     }
 }
