@@ -232,6 +232,12 @@ namespace RenneDex.Droid
                 authCode = this.Intent.Data.GetQueryParameter("id");
             }
 
+            //// Auth Deeplink of the other site comes here from SplashScreenActivity
+            if (this.Intent?.Extras?.ContainsKey("authCode") == true)
+            {
+                authCode = this.Intent.GetStringExtra("authCode");
+            }
+
             _app.SetAuthCode(authCode);
 
             //// Deep link to Ballistic test from Branelin notification while app running

@@ -121,6 +121,13 @@ namespace RenneDex.Tests.Jobs
 
             Assert.Equal("NewSecret9!", user.Password);
             Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+
+            // A code mailed as a link to the other site opens the new-password screen on a phone where no one is signed in.
+            phone = NewPhone();
+            new System.Net.Http.HttpClient().GetAsync($"{Phone.Api.BaseAddress}Auth/PasswordResetRequest?email={user.Email}").Wait();
+            code = Phone.Api.Store.SignInCodes.Single(c => c.Value == user.Id).Key;
+            phone.OpenLink($"https://mail.appsite.example/InApp/authcode?id={code}");
+            Assert.IsType<ResetPasswordView>(ScreenReader.FrontPage());
         }
 
         [Fact]
