@@ -42,6 +42,7 @@ namespace RenneDex.Tests.Jobs
             phone.Pick("Registration gender*", "Female");
             phone.Pick("Registration referral*", "My doctor");
             phone.Tap("Registration continue");
+            Assert.DoesNotContain("{0}", phone.Screen());
             phone.Tap("Registration begin");
             phone.Tap("Yes");
             phone.Tap("Save");
