@@ -217,6 +217,8 @@ namespace RenneDex
             dataCache.Token = null;
             dataCache.LoggedOut = true;
             dataCache.HaveNewStateMachine = false;
+            SecureStorage.Remove("password");
+            SecureStorage.Remove("token");
             await AutoFacResolver.Resolve<BranelinStateMachine>().Branelin.Fire(NTAStateEnums.StateEvent.ReLogin).ConfigureAwait(true);
         }
 

@@ -365,8 +365,6 @@ namespace RenneDex.CloudApi
                     {
                         return Json(new { message = "The passwords do not match.", HttpStatusCode = 400 }, 400);
                     }
-
-                    user.Password = password;
                 }
 
                 var email = Query(context, "updateUserAccountRequest.email");
@@ -380,6 +378,7 @@ namespace RenneDex.CloudApi
                     user.Email = email.Trim();
                 }
 
+                user.Password = password ?? user.Password;
                 user.PhoneNumber = Query(context, "updateUserAccountRequest.phoneNumber") ?? user.PhoneNumber;
 
                 var body = await Body<JObject>(context) ?? new JObject();

@@ -16,6 +16,8 @@ namespace Xamarin.Essentials
             return Task.CompletedTask;
         }
 
+        public static void Remove(string key) => Store.Remove(key);
+
         public static void RemoveAll() => Store.Clear();
     }
 }

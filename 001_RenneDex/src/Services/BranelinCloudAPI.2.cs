@@ -316,7 +316,8 @@ namespace RenneDex.Services
 
         public void Logout()
         {
-            _cache.Remove(GetMeCacheKey);
+            _cache.Dispose();
+            _cache = new MemoryCache(new MemoryCacheOptions());
         }
 
         #region My Me/Profile
@@ -328,7 +329,7 @@ namespace RenneDex.Services
                 return null;
             }
 
-            var cachedMe = _cache.Get<MeObject>(GetMeCacheKey);
+            var cachedMe = _cache.Get<MeObject>(GetMeCacheKey + token);
 
             if (cachedMe != null)
             {
@@ -364,7 +365,7 @@ namespace RenneDex.Services
 
                     cachedMe = me;
 
-                    _cache.Set(GetMeCacheKey, cachedMe, _cacheDuration);
+                    _cache.Set(GetMeCacheKey + token, cachedMe, _cacheDuration);
 
                 }, new Context() { { "EventService", _debugService },
                     { "DataCache", _dataCache } });

@@ -234,7 +234,7 @@ namespace RenneDex.Services
 
             Dictionary<String, Boolean>? response;
 
-            response = _cache.Get<Dictionary<String, Boolean>>("getFeatureFlagsCacheKey");
+            response = _cache.Get<Dictionary<String, Boolean>>("getFeatureFlagsCacheKey" + token);
 
             if (response != null)
             {
@@ -258,7 +258,7 @@ namespace RenneDex.Services
                     response = webResponse;
 
                     // cache the response
-                    _cache.Set("getFeatureFlagsCacheKey", response, _cacheDuration);
+                    _cache.Set("getFeatureFlagsCacheKey" + token, response, _cacheDuration);
                 }, context);
             }
             catch (FlurlHttpException e)

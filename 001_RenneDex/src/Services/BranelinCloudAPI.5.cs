@@ -332,7 +332,7 @@ namespace RenneDex.Services
         public async Task<UserTrainingSetupModel> GetUserTrainingSetupAsync(string token)
         {
             // Get from cache
-            var cachedResult = _cache.Get<UserTrainingSetupModel>("getTrainingSetupCacheKey");
+            var cachedResult = _cache.Get<UserTrainingSetupModel>("getTrainingSetupCacheKey" + token);
 
             if (cachedResult != null)
             {
@@ -357,7 +357,7 @@ namespace RenneDex.Services
                                        .GetJsonAsync<UserTrainingSetupModel>();
 
                     // Update cache
-                    _cache.Set("getTrainingSetupCacheKey", result, _cacheDuration);
+                    _cache.Set("getTrainingSetupCacheKey" + token, result, _cacheDuration);
 
                     return result;
                 }
@@ -392,7 +392,7 @@ namespace RenneDex.Services
                 return null;
             }
 
-            var getDualTaskCacheKey = $"getDualTask{updatedSince}";
+            var getDualTaskCacheKey = $"getDualTask{updatedSince}{token}";
 
             // Get from cache
             var cachedResult = _cache.Get<DualTasks>(getDualTaskCacheKey);

@@ -54,6 +54,7 @@ namespace RenneDex.Services
                 if (value)
                 {
                     AutoFacResolver.Resolve<BranelinCloudAPI>().Logout();
+                    TandCAgreed = false;
                 }   
                 _loggedOut = value;
             }

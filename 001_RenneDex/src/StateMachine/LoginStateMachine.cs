@@ -180,6 +180,9 @@ namespace RenneDex.StateMachine
                                       xamarin.BeginInvokeOnMainThread(PreviousStateMachine);  // Finish off the parent transition
                                   })
 
+                                  .On(LoginStateEvent.QuickRegister)        // A corrected email is a Service User
+                                  .Goto(LoginState.UserRegisteredExternally)
+
                                   .On(NTAStateEnums.StateEvent.NextState)
                                   .Goto(LoginState.Password);               // Done registering, go login
 

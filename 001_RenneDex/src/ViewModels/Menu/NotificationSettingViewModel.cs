@@ -202,7 +202,7 @@ namespace RenneDex.ViewModels.Menu
 				{
 					_permissionGranted = await _notificationPermissionService.RequestNotificationPermission();
 					status = await _notificationPermissionService.CheckPermissionStatus();
-					if (status.Reason != DeviceInterface.INotificationPermissionService.ResultReason.NotPrompted)
+					if (status.Reason == DeviceInterface.INotificationPermissionService.ResultReason.Denied)
 					{
 						ShowToolTip = true;
 						if (showPopup)

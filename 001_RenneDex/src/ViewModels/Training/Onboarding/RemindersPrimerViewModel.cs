@@ -131,6 +131,7 @@ namespace RenneDex.ViewModels.Training.Onboarding
             switch (_dataCache.CurrentProgram)
             {
                 case BranelinProgram.Trainer:
+                default:
                     await _remindersStateMachine.SubMachineStates.Fire(RemindersStateMachine.RemindersStateEvent.Done);
                     break;
                 case BranelinProgram.OAB:
