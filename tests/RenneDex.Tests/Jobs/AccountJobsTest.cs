@@ -4,6 +4,7 @@ using System.Threading;
 using RenneDex.AndroidHost;
 using RenneDex.BranelinShared;
 using RenneDex.CloudApi;
+using RenneDex.DataAccess.Services;
 using RenneDex.StateMachine;
 using RenneDex.Tests.Droid;
 using RenneDex.Views;
@@ -15,7 +16,8 @@ using Xunit;
 namespace RenneDex.Tests.Jobs
 {
     // Issue 11's jobs run on the app's own screens against the API stand-in: sign-up (pre-registered member and
-    // company paths), sign-in with a wrong then the right password, forgot password, account deletion.
+    // company paths), sign-in with a wrong then the right password, then log out and another account, forgot password,
+    // account deletion.
     [Collection(PhoneCollection.Name)]
     public class AccountJobsTest
     {
@@ -37,14 +39,17 @@ namespace RenneDex.Tests.Jobs
             return user;
         }
 
-        private static void FinishRegistration(PhoneSession phone)
+        private static void FinishRegistration(PhoneSession phone, bool reminders = true)
         {
             phone.Pick("Registration gender*", "Female");
             phone.Pick("Registration referral*", "My doctor");
             phone.Tap("Registration continue");
             phone.Tap("Registration begin");
-            phone.Tap("Yes");
-            phone.Tap("Save");
+            phone.Tap(reminders ? "Yes" : "No");
+            if (reminders)
+            {
+                phone.Tap("Save");
+            }
         }
 
         [Fact]
@@ -52,12 +57,16 @@ namespace RenneDex.Tests.Jobs
         {
             var phone = NewPhone();
 
-            phone.Type("Branelin username", "pat.member@example.com");
+            // A slip in the address, corrected on the confirm screen; then no reminders.
+            phone.Type("Branelin username", "pat.membr@example.com");
             phone.Tap("Login");
+            phone.Type("Confirm email email", "pat.member@example.com");
+            phone.Tap("Confirm email next");
             Assert.IsType<RenneDex.Views.Registration.GeneralInfoView>(ScreenReader.FrontPage());
-            FinishRegistration(phone);
+            FinishRegistration(phone, reminders: false);
 
             Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+            Assert.Null(Phone.Api.Store.FindByEmail("pat.membr@example.com"));
             var user = Phone.Api.Store.FindByEmail("pat.member@example.com");
             Assert.True(user.TandCAccepted);
             Assert.Equal(1, user.Gender);
@@ -87,7 +96,9 @@ namespace RenneDex.Tests.Jobs
         [Fact]
         public void WrongPasswordIsRefusedThenTheRightOneSignsIn()
         {
-            Account("lee.signin@example.com", "Secret123!");
+            Account("lee.signin@example.com", "Secret123!").TandCAccepted = false;
+            var cal = Account("cal.signin@example.com", "Secret123!");
+            cal.TandCAccepted = false;
             var phone = NewPhone();
 
             Phone.SignIn(phone, "lee.signin@example.com", "wrong-one");
@@ -96,8 +107,20 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Cancel");
             phone.Tap("Login");
             phone.Type("Password", "Secret123!");
+            phone.Tap("I Agree...");
 
             Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+
+            // Log out from the launchpad's menu: Login asks for the password again, and the next account gets its own terms.
+            foreach (var text in new[] { "Next", "Next", "Done", "Next", "#1", "Logout", "Login" })
+            {
+                phone.Tap(text);
+            }
+            Assert.Contains("Forgot password", phone.Screen());
+            phone.Tap("#1");   // the back arrow, to the username
+            Phone.SignIn(phone, cal.Email, "Secret123!");
+            Assert.IsType<TandCView>(ScreenReader.FrontPage());
+            Assert.Equal(cal.Email, AutoFacResolver.Resolve<IDataCache>().Me.Account.Email);
         }
 
         [Fact]
@@ -128,6 +151,7 @@ namespace RenneDex.Tests.Jobs
         {
             var user = Account("lee.delete@example.com", "Secret123!");
             var phone = NewPhone();
+            Android.App.Application.Instance.GrantedPermissions.Clear();
             Phone.SignIn(phone, user.Email, "Secret123!");
             phone.Tap("Next");
             phone.Tap("Next");
@@ -138,6 +162,16 @@ namespace RenneDex.Tests.Jobs
             // What the launchpad's gear icon does (the host can't tap an icon yet).
             Looper(AutoFacResolver.Resolve<BranelinStateMachine>().Branelin.Fire(NTAStateEnums.StateEvent.LaunchpadSettings));
             phone.Settle();
+
+            // The first visit to the notifications asks for the permission; allowed, General turns on (the host can't
+            // toggle an unlabelled switch yet).
+            phone.Tap("Notifications bar");
+            Assert.DoesNotContain("Settings required", phone.Screen());
+            ScreenReader.Read().Select(i => i.Element).OfType<Switch>().Single().IsToggled = true;
+            phone.Settle();
+            Assert.Contains("Subscribed", user.SubscriptionGroups.ToString());
+            phone.Tap("#1");   // the title's back arrow
+
             phone.Tap("Settings account");
             phone.Tap("Settings account");
             phone.Type("DELETE", "DELETE");
