@@ -44,6 +44,7 @@ namespace RenneDex.Droid
         protected override void OnNewIntent(Intent intent)
         {
             base.OnNewIntent(intent);
+            Intent = intent;
 
             //// Auth Deeplink Source 2 comes here
             if (intent.Data != null)
@@ -229,6 +230,12 @@ namespace RenneDex.Droid
             {
                 
                 authCode = this.Intent.Data.GetQueryParameter("id");
+            }
+
+            //// Auth Deeplink of the other site comes here from SplashScreenActivity
+            if (this.Intent?.Extras?.ContainsKey("authCode") == true)
+            {
+                authCode = this.Intent.GetStringExtra("authCode");
             }
 
             _app.SetAuthCode(authCode);
