@@ -4,6 +4,7 @@ using System.Threading;
 using RenneDex.AndroidHost;
 using RenneDex.BranelinShared;
 using RenneDex.CloudApi;
+using RenneDex.DataAccess.Services;
 using RenneDex.StateMachine;
 using RenneDex.Tests.Droid;
 using RenneDex.Views;
@@ -17,8 +18,8 @@ using Xunit;
 namespace RenneDex.Tests.Jobs
 {
     // Issue 11's jobs run on the app's own screens against the API stand-in: sign-up (pre-registered member, company
-    // and New Zealand paths; a preliminary member refused), sign-in with a wrong then the right password, forgot
-    // password, account deletion.
+    // and New Zealand paths; a preliminary member refused), sign-in with a wrong then the right password and new terms,
+    // then log out and another account, forgot password, account deletion.
     [Collection(PhoneCollection.Name)]
     public class AccountJobsTest
     {
@@ -41,16 +42,20 @@ namespace RenneDex.Tests.Jobs
         }
 
         // The language step (App.MultiLanguageEnabled is on), then the general info.
-        private static void FinishRegistration(PhoneSession phone)
+        private static void FinishRegistration(PhoneSession phone, bool reminders = true)
         {
             Assert.IsType<LanguageView>(ScreenReader.FrontPage());
             phone.Tap("Login");
             phone.Pick("Registration gender*", "Female");
             phone.Pick("Registration referral*", "My doctor");
             phone.Tap("Registration continue");
+            Assert.DoesNotContain("{0}", phone.Screen());
             phone.Tap("Registration begin");
-            phone.Tap("Yes");
-            phone.Tap("Save");
+            phone.Tap(reminders ? "Yes" : "No");
+            if (reminders)
+            {
+                phone.Tap("Save");
+            }
         }
 
         private static void LongForm(PhoneSession phone, string firstName, string lastName, string zipCode, string dateOfBirth)
@@ -70,11 +75,15 @@ namespace RenneDex.Tests.Jobs
         {
             var phone = NewPhone();
 
-            phone.Type("Branelin username", "pat.member@example.com");
+            // A slip in the address, corrected on the confirm screen; then no reminders.
+            phone.Type("Branelin username", "pat.membr@example.com");
             phone.Tap("Login");
-            FinishRegistration(phone);
+            phone.Type("Confirm email email", "pat.member@example.com");
+            phone.Tap("Confirm email next");
+            FinishRegistration(phone, reminders: false);
 
             Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+            Assert.Null(Phone.Api.Store.FindByEmail("pat.membr@example.com"));
             var user = Phone.Api.Store.FindByEmail("pat.member@example.com");
             Assert.True(user.TandCAccepted);
             Assert.Equal(1, user.Gender);
@@ -99,8 +108,10 @@ namespace RenneDex.Tests.Jobs
 
         // A member from another phone (seeded with a password) whose latest terms are not yet accepted is asked for them.
         [Fact]
-        public void WrongPasswordIsRefusedThenTheRightOneSignsInAndTheNewTermsAreAccepted()
+        public void WrongPasswordIsRefusedThenTheRightOneSignsIn()
         {
+            var cal = Account("cal.signin@example.com", "Secret123!");
+            cal.TandCAccepted = false;
             var phone = NewPhone();
 
             Phone.SignIn(phone, "robin.returning@example.com", "wrong-one");
@@ -114,6 +125,17 @@ namespace RenneDex.Tests.Jobs
 
             Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
             Assert.True(Phone.Api.Store.FindByEmail("robin.returning@example.com").TandCAccepted);
+
+            // Log out from the launchpad's menu: Login asks for the password again, and the next account gets its own terms.
+            foreach (var text in new[] { "Next", "Next", "Done", "Next", "#1", "Logout", "Login" })
+            {
+                phone.Tap(text);
+            }
+            Assert.Contains("Forgot password", phone.Screen());
+            phone.Tap("#1");   // the back arrow, to the username
+            Phone.SignIn(phone, cal.Email, "Secret123!");
+            Assert.IsType<TandCView>(ScreenReader.FrontPage());
+            Assert.Equal(cal.Email, AutoFacResolver.Resolve<IDataCache>().Me.Account.Email);
         }
 
         // A member matched by e-mail only confirms the date of birth; another one leads to the long form, where the
@@ -182,6 +204,13 @@ namespace RenneDex.Tests.Jobs
 
             Assert.Equal("NewSecret9!", user.Password);
             Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+
+            // A code mailed as a link to the other site opens the new-password screen on a phone where no one is signed in.
+            phone = NewPhone();
+            new System.Net.Http.HttpClient().GetAsync($"{Phone.Api.BaseAddress}Auth/PasswordResetRequest?email={user.Email}").Wait();
+            code = Phone.Api.Store.SignInCodes.Single(c => c.Value == user.Id).Key;
+            phone.OpenLink($"https://mail.appsite.example/InApp/authcode?id={code}");
+            Assert.IsType<ResetPasswordView>(ScreenReader.FrontPage());
         }
 
         [Fact]
@@ -189,6 +218,7 @@ namespace RenneDex.Tests.Jobs
         {
             var user = Account("lee.delete@example.com", "Secret123!");
             var phone = NewPhone();
+            Android.App.Application.Instance.GrantedPermissions.Clear();
             Phone.SignIn(phone, user.Email, "Secret123!");
             phone.Tap("Next");
             phone.Tap("Next");
@@ -199,6 +229,18 @@ namespace RenneDex.Tests.Jobs
             // What the launchpad's gear icon does (the host can't tap an icon yet).
             Looper(AutoFacResolver.Resolve<BranelinStateMachine>().Branelin.Fire(NTAStateEnums.StateEvent.LaunchpadSettings));
             phone.Settle();
+
+            // The first visit to the notifications asks for the permission; allowed, General shows the server's general
+            // push group (on), and turning it off updates that group alone (the host can't toggle an unlabelled switch yet).
+            phone.Tap("Notifications bar");
+            Assert.DoesNotContain("Settings required", phone.Screen());
+            var general = ScreenReader.Read().Select(i => i.Element).OfType<Switch>().Single();
+            Assert.True(general.IsToggled);
+            general.IsToggled = false;
+            phone.Settle();
+            Assert.Equal(new[] { "Unsubscribed", "Subscribed", "Unsubscribed" }, user.SubscriptionGroups.Select(g => (string)g["Status"]));
+            phone.Tap("#1");   // the title's back arrow
+
             phone.Tap("Settings account");
             phone.Tap("Settings account");
             phone.Type("DELETE", "DELETE");
