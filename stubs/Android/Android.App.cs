@@ -1,7 +1,8 @@
 // Stand-in for Android.App of Mono.Android (no Android here): activities and their lifecycle, the application
 // process, and the OS services the head uses, each keeping what the OS would keep (channels, posted notifications,
 // alarms by request code, scheduled jobs, permission answers, started activities) where a host and tests can see and
-// drive it: Activity.Launch, Application.SendBroadcast/Reboot, AlarmManager.DeliverDue, JobScheduler.RunJobsAsync.
+// drive it: Activity.Launch, Application.SendBroadcast/Reboot/GoHome/EndProcessInBackground/TapAppIcon,
+// AlarmManager.DeliverDue, JobScheduler.RunJobsAsync.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +25,9 @@ namespace Android.App
         public Window Window { get; } = new Window();
         public bool IsFinishing { get; private set; }
         public bool IsResumed { get; private set; }
+        public bool IsStopped { get; private set; }
+        /// <summary>What the activity saved when it last stopped; Android makes it again with this after ending the process.</summary>
+        public Bundle SavedState { get; private set; }
 
         public void RegisterActivityLifecycleCallbacks(Application.IActivityLifecycleCallbacks callback) => lifecycleCallbacks.Add(callback);
 
@@ -33,6 +37,8 @@ namespace Android.App
         protected virtual void OnCreate(Bundle savedInstanceState) => Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
         protected virtual void OnNewIntent(Intent intent) { }
         protected virtual void OnStart() { }
+        protected virtual void OnRestart() { }
+        protected virtual void OnStop() { }
         protected virtual void OnResume() => Dispatch(c => c.OnActivityResumed(this));
         protected virtual void OnPause() => Dispatch(c => c.OnActivityPaused(this));
         protected virtual void OnSaveInstanceState(Bundle outState) { }
@@ -73,12 +79,32 @@ namespace Android.App
 
         public void Resume() { Application.Instance.CurrentActivity = this; OnResume(); IsResumed = true; }
         public void Pause() { OnPause(); IsResumed = false; }
+        public void Stop() { OnStop(); IsStopped = true; SavedState = SaveState(); }
 
         /// <summary>A new intent for a single-top activity that is already running.</summary>
         public void DeliverNewIntent(Intent intent)
         {
-            Pause();
-            OnNewIntent(intent);
+            if (IsResumed)
+            {
+                Pause();
+            }
+            Restart(intent);
+        }
+
+        /// <summary>The activity comes in front again: a stopped one restarts (OnRestart, OnStart), then a new intent if
+        /// there is one, then OnResume.</summary>
+        public void Restart(Intent newIntent = null)
+        {
+            if (IsStopped)
+            {
+                IsStopped = false;
+                OnRestart();
+                OnStart();
+            }
+            if (newIntent != null)
+            {
+                OnNewIntent(newIntent);
+            }
             Resume();
         }
 
@@ -104,6 +130,7 @@ namespace Android.App
     public class Application : ContextWrapper
     {
         private static Application instance;
+        private (Type Type, Intent Intent, Bundle State)? endedTask;
 
         public interface IActivityLifecycleCallbacks
         {
@@ -126,6 +153,7 @@ namespace Android.App
             {
                 Environment.SetEnvironmentVariable(DataFolderSetting, dataFolder);
             }
+            instance?.EndProcess();
             Xamarin.Essentials.VersionTracking.Restart();
             instance = new Application();
             return instance;
@@ -233,14 +261,66 @@ namespace Android.App
             return receivers.Length;
         }
 
-        /// <summary>Restarts the phone: alarms, notifications and jobs are gone, then BOOT_COMPLETED goes out.</summary>
+        /// <summary>Restarts the phone: the app's process ends, alarms, notifications and jobs are gone, then
+        /// BOOT_COMPLETED goes out.</summary>
         public void Reboot()
         {
+            EndProcess();
             AlarmManager.Clear();
             NotificationManager.Posted.Clear();
             JobScheduler.Pending.Clear();
-            CurrentActivity = null;
             SendBroadcast(new Intent(Intent.ActionBootCompleted));
+        }
+
+        /// <summary>The app's process ends: the work on its main loop, the callbacks it registered, its activity, its
+        /// Forms app and open alerts go, and its next start is a new process (Essentials' version tracking).</summary>
+        internal void EndProcess()
+        {
+            Looper.MainLooper.Clear();
+            LifecycleCallbacks.Clear();
+            CurrentActivity = null;
+            endedTask = null;
+            Xamarin.Forms.Application.Current = null;
+            Xamarin.Forms.Platform.Android.Platform.Alerts.Clear();
+            Xamarin.Forms.Platform.Android.Platform.ActionSheets.Clear();
+            Xamarin.Forms.Platform.Android.Platform.Prompts.Clear();
+            Xamarin.Essentials.VersionTracking.Restart();
+        }
+
+        /// <summary>The user goes to the home screen: the activity in front pauses and stops.</summary>
+        public void GoHome()
+        {
+            if (CurrentActivity is { IsResumed: true } activity)
+            {
+                activity.Pause();
+                activity.Stop();
+            }
+        }
+
+        /// <summary>Android ends the app's process in the background, keeping the activity's saved state.</summary>
+        public void EndProcessInBackground()
+        {
+            GoHome();
+            var activity = CurrentActivity;
+            EndProcess();
+            endedTask = activity == null ? null : (activity.GetType(), activity.Intent, activity.SavedState);
+        }
+
+        /// <summary>The user taps the app's icon: a stopped activity comes back; one whose process Android ended is
+        /// made again in a new process with its saved state; else the app starts.</summary>
+        public void TapAppIcon()
+        {
+            if (CurrentActivity != null)
+            {
+                if (!CurrentActivity.IsResumed)
+                {
+                    CurrentActivity.Restart();
+                }
+                return;
+            }
+            var launcher = PackageManager.GetLaunchIntentForPackage(Package);
+            Activity.Launch(endedTask?.Type ?? launcher.Component, endedTask?.Intent ?? launcher, endedTask?.State);
+            endedTask = null;
         }
 
         private IEnumerable<Type> ReceiverTypes()

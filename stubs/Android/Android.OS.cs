@@ -102,6 +102,15 @@ namespace Android.OS
             }
         }
 
+        /// <summary>The process that ran the loop ends: its messages go unrun.</summary>
+        internal void Clear()
+        {
+            lock (queue)
+            {
+                queue.Clear();
+            }
+        }
+
         /// <summary>Runs every message that is due, including those posted meanwhile; returns how many ran.</summary>
         public int Pump()
         {

@@ -18,6 +18,10 @@ namespace Com.Braze
         public Activity SessionActivity { get; internal set; }
 
         public void ChangeUser(string userId) => CurrentUserId = userId;
+
+        /// <summary>The user opens a push message with a link: the SDK hands the link to the deep link handler.</summary>
+        public static void OpenPushLink(Context context, string uri)
+            => UI.BrazeDeeplinkHandler.Instance.GotoUri(context, new UI.Actions.UriAction(Android.Net.Uri.Parse(uri)));
     }
 
     public class BrazeActivityLifecycleCallbackListener : Java.Lang.Object, Android.App.Application.IActivityLifecycleCallbacks

@@ -79,8 +79,9 @@ namespace Xamarin.Forms.Platform.Android
     public class FormsAppCompatActivity : global::AndroidX.AppCompat.App.AppCompatActivity
     {
         private Xamarin.Forms.Application application;
-        private bool started;
-        private bool paused;
+        // Android's lifecycle steps as Forms follows them: OnStart after OnCreate starts the app, after OnRestart
+        // resumes it; OnStop after OnPause puts it to sleep.
+        private string previousStep, step;
 
         public static int TabLayoutResource { get; set; }
         public static int ToolbarResource { get; set; }
@@ -92,31 +93,22 @@ namespace Xamarin.Forms.Platform.Android
             Platform.Show(application);
         }
 
-        protected override void OnStart()
-        {
-            base.OnStart();
-            if (!started && application != null)
-            {
-                started = true;
-                application.SendStart();
-            }
-        }
+        protected override void OnCreate(Bundle savedInstanceState) { base.OnCreate(savedInstanceState); Step(nameof(OnCreate)); }
+        protected override void OnStart() { base.OnStart(); Step(nameof(OnStart)); }
+        protected override void OnRestart() { base.OnRestart(); Step(nameof(OnRestart)); }
+        protected override void OnResume() { base.OnResume(); Step(nameof(OnResume)); }
+        protected override void OnPause() { base.OnPause(); Step(nameof(OnPause)); }
+        protected override void OnStop() { base.OnStop(); Step(nameof(OnStop)); }
 
-        protected override void OnResume()
+        private void Step(string next)
         {
-            base.OnResume();
-            if (paused)
+            (previousStep, step) = (step, next);
+            switch ((previousStep, step))
             {
-                paused = false;
-                application?.SendResume();
+                case (nameof(OnCreate), nameof(OnStart)): application?.SendStart(); break;
+                case (nameof(OnRestart), nameof(OnStart)): application?.SendResume(); break;
+                case (nameof(OnPause), nameof(OnStop)): application?.SendSleep(); break;
             }
-        }
-
-        protected override void OnPause()
-        {
-            paused = true;
-            application?.SendSleep();
-            base.OnPause();
         }
 
         public override void OnBackPressed()

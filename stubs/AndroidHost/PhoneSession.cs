@@ -37,10 +37,7 @@ namespace RenneDex.AndroidHost
         {
             StartServer(port ?? CloudApiServer.PortFromSetting());
             // A new start of the app's process: nothing of an earlier one is left open.
-            if (PopupNavigation.Instance.PopupStack.Count > 0)
-            {
-                Looper.MainLooper.RunUntil(PopupNavigation.Instance.PopAllAsync(false));
-            }
+            ClosePopups();
             FormsPlatform.Alerts.Clear();
             FormsPlatform.ActionSheets.Clear();
             FormsPlatform.Prompts.Clear();
@@ -51,13 +48,14 @@ namespace RenneDex.AndroidHost
             return session;
         }
 
-        /// <summary>Starts the API stand-in once per process (port 0: a free one) and points Flurl at it.</summary>
+        /// <summary>Starts the API stand-in once per process (port 0: a free one), points Flurl at it and its clock at the phone's.</summary>
         public static CloudApiServer StartServer(int port)
         {
             if (server == null)
             {
                 server = Task.Run(() => CloudApiServer.StartAsync(port)).GetAwaiter().GetResult();
                 FlurlLoopback.Redirect(server.Port);
+                ApiStore.Clock = () => SystemClock.Now;
             }
             return server;
         }
@@ -263,15 +261,16 @@ namespace RenneDex.AndroidHost
             Settle();
         }
 
-        /// <summary>Restarts the phone (boot broadcast) and runs the jobs it schedules.</summary>
+        /// <summary>Restarts the phone (the app's process ends, boot broadcast) and runs the jobs it schedules.</summary>
         public void Reboot()
         {
+            ClosePopups();
             Phone.Reboot();
             Looper.MainLooper.RunUntil(Phone.JobScheduler.RunJobsAsync());
             Settle();
         }
 
-        /// <summary>Lets time pass on the phone's clock: timers run, due jobs run, due alarms fire.</summary>
+        /// <summary>Lets time pass on the phone's clock (the API stand-in's too): timers run, due jobs run, due alarms fire.</summary>
         public void Wait(TimeSpan time)
         {
             Looper.MainLooper.Advance(time);

@@ -15,7 +15,13 @@ namespace RenneDex.AndroidHost
   back                         the back button (closes the keyboard first)
   open <uri>                   follow a link to the app (deep link)
   wait <minutes>               let time pass: timers, jobs and due alarms run
-  reboot                       restart the phone (boot broadcast)
+  reboot                       restart the phone (a new process of the app, boot broadcast)
+  home                         go to the home screen: the app goes to the background
+  launch                       tap the app's icon: it comes back, is restored after kill, or starts
+  kill                         Android ends the app's process in the background (launch restores it)
+  network on|off               turn the phone's network on or off
+  display <scale> [high-contrast]  the phone's font scale and text contrast, for the app's next start
+  push <uri>                   open a push message with that link (as Braze does)
   notification [id]            tap a posted notification
   screen                       print the screen again
   quit                         end (so does the end of input)";
@@ -52,6 +58,12 @@ namespace RenneDex.AndroidHost
                         case "open": session.OpenLink(rest); break;
                         case "wait": session.Wait(TimeSpan.FromMinutes(double.Parse(rest, CultureInfo.InvariantCulture))); break;
                         case "reboot": session.Reboot(); break;
+                        case "home": session.Home(); break;
+                        case "launch": session.TapAppIcon(); break;
+                        case "kill": session.EndProcess(); break;
+                        case "network": session.Network(rest); break;
+                        case "display": session.Display(rest); break;
+                        case "push": session.PushLink(rest); break;
                         case "notification": session.TapNotification(rest.Length == 0 ? (int?)null : int.Parse(rest)); break;
                         case "screen": break;
                         case "quit": return 0;

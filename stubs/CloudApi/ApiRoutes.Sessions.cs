@@ -115,6 +115,7 @@ namespace RenneDex.CloudApi
                 }
 
                 exercise.BranelinSessionId = record.Session.SessionId;
+                exercise.ActivityAt = ApiStore.FromApp(exercise.ActivityAt);
 
                 var best = user.Sessions.SelectMany(s => s.Session.Exercises).Where(e => e.CognitiveCode != null && e.CognitiveCode == exercise.CognitiveCode)
                                .Select(e => e.GameScore ?? 0).DefaultIfEmpty(-1).Max();
@@ -156,6 +157,7 @@ namespace RenneDex.CloudApi
                 }
 
                 var previous = user.CheckIns.LastOrDefault(c => c.CheckInCode == checkIn.CheckInCode && !c.IsSkipped && c.ActualReps != null);
+                checkIn.ActivityAt = ApiStore.FromApp(checkIn.ActivityAt);
                 user.CheckIns.Add(checkIn);
                 var blurb = checkIn.IsSkipped || checkIn.ActualReps == null ? null
                     : previous == null ? Seed.Blurb("checkin_first", checkIn.ActualReps)
@@ -184,6 +186,7 @@ namespace RenneDex.CloudApi
                 }
 
                 survey.UserId = user.Id;
+                survey.ActivityAt = ApiStore.FromApp(survey.ActivityAt);
                 user.Surveys.Add(survey);
                 return Json(PartResponse(survey.IsSkipped ? null : Seed.Blurb("survey_thanks"), record == null ? null : SessionDoneBlurb(user, record)));
             });

@@ -327,7 +327,7 @@ namespace RenneDex.CloudApi
                 var active = Seed.DualTasks.Where(d => (bool?)d["isEnabled"] != false && (include3qt || !((string)d["code"]).StartsWith("3qt"))).ToList();
                 return Json(new
                 {
-                    timeStamp = DateTimeOffset.UtcNow,
+                    timeStamp = ApiStore.Clock(),
                     activeDualTasks = active.Select(d => (string)d["code"]),
                     dualTasksWithContent = active.Where(d => (DateTimeOffset?)d["dateLastUpdated"] > since)
                 });

@@ -550,7 +550,7 @@ namespace RenneDex.CloudApi
                 NeedsSteadiAssessment = user.SteadiAssessments.Count == 0,
                 IsContactConfirmed = user.ContactConfirmed,
                 TrainingDaysCount = balance.Select(s => s.Session.CreatedAt.Date).Distinct().Count(),
-                LatestTraining = balance.SelectMany(s => s.Session.Exercises).Select(e => (DateTimeOffset?)e.ActivityAt).Max(),
+                LatestTraining = balance.SelectMany(s => s.Session.Exercises).Select(e => (DateTimeOffset?)ApiStore.ToApp(e.ActivityAt)).Max(),
                 DeviceDetails = user.DeviceDetails,
                 DailyReminderTime = null,
                 Ethnicity = user.Ethnicity

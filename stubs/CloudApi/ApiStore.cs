@@ -20,12 +20,25 @@ namespace RenneDex.CloudApi
 
         public Seed Seed { get; }
 
+        /// <summary>The server's clock: the machine's, unless a host points it at another (the phone's, which the host
+        /// lets time pass on).</summary>
+        public static Func<DateTimeOffset> Clock { get; set; } = () => DateTimeOffset.UtcNow;
+
+        /// <summary>A time the app sent, read on the machine's clock (the host can't move the app's own), on the server's.</summary>
+        public static DateTimeOffset FromApp(DateTimeOffset sent) => sent + (Clock() - DateTimeOffset.UtcNow);
+
+        /// <summary>A time on the server's clock as the app's own clock reads it.</summary>
+        public static DateTimeOffset ToApp(DateTimeOffset time) => time - (Clock() - DateTimeOffset.UtcNow);
+
+        /// <summary>How long an access token lasts (the client is told in expires_in).</summary>
+        public static readonly TimeSpan TokenLifetime = TimeSpan.FromDays(30);
+
         /// <summary>This server's own address; every location of AnonymousDefaults points here.</summary>
         public string BaseAddress { get; set; }
 
         public List<UserRecord> Users { get; } = new();
 
-        public Dictionary<string, Guid> AccessTokens { get; } = new();
+        public Dictionary<string, (Guid User, DateTimeOffset Expires)> AccessTokens { get; } = new();
 
         public Dictionary<string, Guid> RefreshTokens { get; } = new();
 
@@ -51,20 +64,20 @@ namespace RenneDex.CloudApi
                 return null;
             }
 
-            return AccessTokens.TryGetValue(header.Substring(7).Trim(), out var id) ? FindById(id) : null;
+            return AccessTokens.TryGetValue(header.Substring(7).Trim(), out var token) && Clock() < token.Expires ? FindById(token.User) : null;
         }
 
         public object IssueToken(UserRecord user)
         {
             var access = NewSecret();
             var refresh = NewSecret();
-            AccessTokens[access] = user.Id;
+            AccessTokens[access] = (user.Id, Clock() + TokenLifetime);
             RefreshTokens[refresh] = user.Id;
             return new
             {
                 access_token = access,
                 token_type = "bearer",
-                expires_in = 30 * 24 * 3600,
+                expires_in = (int)TokenLifetime.TotalSeconds,
                 refresh_token = refresh,
                 statusCode = 200
             };
@@ -72,7 +85,7 @@ namespace RenneDex.CloudApi
 
         public void Revoke(UserRecord user)
         {
-            foreach (var key in AccessTokens.Where(t => t.Value == user.Id).Select(t => t.Key).ToList())
+            foreach (var key in AccessTokens.Where(t => t.Value.User == user.Id).Select(t => t.Key).ToList())
             {
                 AccessTokens.Remove(key);
             }
@@ -130,7 +143,7 @@ namespace RenneDex.CloudApi
         public bool IsActive { get; set; } = true;
         public bool TandCAccepted { get; set; }
         public bool ContactConfirmed { get; set; }
-        public DateTimeOffset CreatedAt { get; set; } = DateTimeOffset.UtcNow;
+        public DateTimeOffset CreatedAt { get; set; } = ApiStore.Clock();
         public int UtcOffsetHours { get; set; }
 
         public JObject Settings { get; set; } = new();
@@ -156,7 +169,7 @@ namespace RenneDex.CloudApi
         public Dictionary<Guid, UserEducationCourse> Courses { get; } = new();
 
         /// <summary>Now, in the user's own time zone (the utcOffset the app last sent).</summary>
-        public DateTimeOffset Now => DateTimeOffset.UtcNow.ToOffset(TimeSpan.FromHours(UtcOffsetHours));
+        public DateTimeOffset Now => ApiStore.Clock().ToOffset(TimeSpan.FromHours(UtcOffsetHours));
 
         public int? SettingInt(string name) => Settings.GetValue(name, StringComparison.OrdinalIgnoreCase)?.Type == JTokenType.Integer
             ? Settings.GetValue(name, StringComparison.OrdinalIgnoreCase).Value<int>()

@@ -1,6 +1,7 @@
 // Stand-in for the phone's network route to the cloud API: every request the app sends through Flurl.Http
 // goes to the CloudApi stand-in on 127.0.0.1:<port>, whatever scheme and host the code names (so no run
-// calls an address the code names). Compiled into the phone host and the tests, which hold Flurl.Http
+// calls an address the code names); while the phone's network is off (Essentials' Connectivity) each request fails
+// as on a phone with no network. Compiled into the phone host and the tests, which hold Flurl.Http
 // through the app; not into the server itself. Link it with
 //   <Compile Include="../../stubs/CloudApi/Loopback/FlurlLoopback.cs" Link="FlurlLoopback.cs" />
 using System;
@@ -40,6 +41,10 @@ namespace RenneDex.CloudApi
         {
             protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
+                if (Xamarin.Essentials.Connectivity.NetworkAccess != Xamarin.Essentials.NetworkAccess.Internet)
+                {
+                    throw new HttpRequestException("Network is unreachable", new System.Net.Sockets.SocketException((int)System.Net.Sockets.SocketError.NetworkUnreachable));
+                }
                 request.RequestUri = new UriBuilder(request.RequestUri) { Scheme = Uri.UriSchemeHttp, Host = "127.0.0.1", Port = Port }.Uri;
                 Interlocked.Increment(ref _inFlight);
                 try

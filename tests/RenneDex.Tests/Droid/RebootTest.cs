@@ -1,13 +1,16 @@
 using System;
 using System.Linq;
 using RenneDex.AndroidHost;
+using RenneDex.DataAccess.Services;
+using RenneDex.Views;
 using Xunit;
 
 namespace RenneDex.Tests.Droid
 {
     // The reminders the app sets at sign-in (from the user's settings on the server) are alarms the OS forgets on a
     // reboot: the boot receiver schedules the reschedule job, which sets them again from the app's database and the
-    // server's reminder texts, and the alarm receiver posts the reminder when it is due.
+    // server's reminder texts, and the alarm receiver posts the reminder when it is due. A reboot is a new process of
+    // the app, so the reminder tapped after it starts the app again signed in (no first launch ever to wipe the sign-in).
     [Collection(PhoneCollection.Name)]
     public class RebootTest
     {
@@ -35,6 +38,10 @@ namespace RenneDex.Tests.Droid
             var posted = Assert.Single(device.NotificationManager.Posted);
             Assert.Equal((1001, "Branelin"), (posted.Id, posted.ChannelId));
             Assert.Contains(posted.Text, Phone.Api.Store.Seed.DailyReminders.Select(r => (string)r["text"]));
+
+            phone.TapNotification();
+            Assert.NotEqual(typeof(WelcomeToBranelinView), ScreenReader.FrontPage().GetType());
+            Assert.Equal(email, AutoFacResolver.Resolve<IDataCache>().Me?.Account.Username);
         }
     }
 }
