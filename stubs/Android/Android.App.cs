@@ -229,7 +229,10 @@ namespace Android.App
             }
             if (current != null)
             {
-                current.Pause();
+                if (current.IsResumed)
+                {
+                    current.Pause();
+                }
                 if (current.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true)
                 {
                     current.Finish();

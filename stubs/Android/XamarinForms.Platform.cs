@@ -453,7 +453,7 @@ namespace Xamarin.Forms.Platform.Android
                 case Editor editor: text = string.IsNullOrEmpty(editor.Text) ? editor.Placeholder : editor.Text; fontSize = editor.FontSize; padding = 12; break;
                 case Picker picker: text = picker.SelectedItem?.ToString() ?? picker.Title; fontSize = picker.FontSize; padding = 12; break;
                 case DatePicker datePicker: text = datePicker.Date.ToString(datePicker.Format); fontSize = datePicker.FontSize; padding = 12; break;
-                case TimePicker timePicker: text = DateTime.Today.Add(timePicker.Time).ToString(timePicker.Format); fontSize = timePicker.FontSize; padding = 12; break;
+                case TimePicker timePicker: text = SystemClock.Now.Date.Add(timePicker.Time).ToString(timePicker.Format); fontSize = timePicker.FontSize; padding = 12; break;
                 case Switch _: return new SizeRequest(new Size(51, 31));
                 default: return new SizeRequest(new Size(40, 40));
             }

@@ -32,9 +32,10 @@ namespace RenneDex.AndroidHost
         public void EndProcess()
         {
             Phone.GoHome();
+            var saved = Phone.CurrentActivity?.SavedState?.KeySet() ?? Array.Empty<string>();
             ClosePopups();
             Phone.EndProcessInBackground();
-            osLog.Add("Android ended the app's process");
+            osLog.Add($"Android ended the app's process, keeping its saved state: {string.Join(", ", saved)}");
             Settle();
         }
 
