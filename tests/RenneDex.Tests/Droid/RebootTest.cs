@@ -3,14 +3,16 @@ using System.Linq;
 using RenneDex.AndroidHost;
 using RenneDex.DataAccess.Services;
 using RenneDex.Views;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace RenneDex.Tests.Droid
 {
     // The reminders the app sets at sign-in (from the user's settings on the server) are alarms the OS forgets on a
     // reboot: the boot receiver schedules the reschedule job, which sets them again from the app's database and the
-    // server's reminder texts, and the alarm receiver posts the reminder when it is due. A reboot is a new process of
-    // the app, so the reminder tapped after it starts the app again signed in (no first launch ever to wipe the sign-in).
+    // server's reminder texts, and the alarm receiver posts the reminder when it is due. A tapped reminder opens the
+    // app, running or closed, as launched from a notification. A reboot is a new process of the app, so the reminder
+    // tapped after it starts the app again signed in (no first launch ever to wipe the sign-in).
     [Collection(PhoneCollection.Name)]
     public class RebootTest
     {
@@ -27,6 +29,12 @@ namespace RenneDex.Tests.Droid
             phone.Type("Password", "Secret-123");   // the keyboard's done key signs in
             var set = Assert.Single(device.AlarmManager.Pending);
 
+            // The reminder is posted while the app is open, and tapped: the app is told it was opened from a reminder.
+            device.AlarmManager.DeliverDue(set.When);
+            phone.TapNotification();
+            Assert.True(Preferences.Get(App.LaunchFromNotification, false));
+            Preferences.Set(App.LaunchFromNotification, false);   // as the balance home does once it has recorded it
+
             phone.Reboot();
 
             var again = Assert.Single(device.AlarmManager.Pending);
@@ -39,7 +47,9 @@ namespace RenneDex.Tests.Droid
             Assert.Equal((1001, "Branelin"), (posted.Id, posted.ChannelId));
             Assert.Contains(posted.Text, Phone.Api.Store.Seed.DailyReminders.Select(r => (string)r["text"]));
 
+            // Tapped with the app closed, it starts the app, which is told the same and signs in by itself.
             phone.TapNotification();
+            Assert.True(Preferences.Get(App.LaunchFromNotification, false));
             Assert.NotEqual(typeof(WelcomeToBranelinView), ScreenReader.FrontPage().GetType());
             Assert.Equal(email, AutoFacResolver.Resolve<IDataCache>().Me?.Account.Username);
         }
