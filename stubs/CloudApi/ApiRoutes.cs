@@ -323,7 +323,7 @@ namespace RenneDex.CloudApi
             var zip = Query(context, "zipCode");
             var byZip = Seed.Companies.Where(c => zip != null && c.ZipCodes.Contains(zip)).ToList();
             var serving = company ?? (byZip.Count == 1 ? byZip[0] : null);
-            if (serving?.MinimumAge > AgeOn(dob, DateTime.UtcNow.Date))
+            if (serving?.MinimumAge > AgeOn(dob, ApiStore.Clock().Date))
             {
                 return Json(new { userId = (Guid?)null, isEligible = false, matchType = (int)UserEligibilityMatch.None, error = serving.AgeRefusal }, 403);
             }
@@ -579,7 +579,7 @@ namespace RenneDex.CloudApi
                 NeedsSteadiAssessment = user.SteadiAssessments.Count == 0,
                 IsContactConfirmed = user.ContactConfirmed,
                 TrainingDaysCount = balance.Select(s => s.Session.CreatedAt.Date).Distinct().Count(),
-                LatestTraining = balance.SelectMany(s => s.Session.Exercises).Select(e => (DateTimeOffset?)e.ActivityAt).Max(),
+                LatestTraining = balance.SelectMany(s => s.Session.Exercises).Select(e => (DateTimeOffset?)ApiStore.ToApp(e.ActivityAt)).Max(),
                 DeviceDetails = user.DeviceDetails,
                 DailyReminderTime = null,
                 Ethnicity = user.Ethnicity

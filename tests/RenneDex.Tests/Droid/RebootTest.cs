@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using RenneDex.AndroidHost;
+using RenneDex.DataAccess.Services;
+using RenneDex.Views;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -9,7 +11,8 @@ namespace RenneDex.Tests.Droid
     // The reminders the app sets at sign-in (from the user's settings on the server) are alarms the OS forgets on a
     // reboot: the boot receiver schedules the reschedule job, which sets them again from the app's database and the
     // server's reminder texts, and the alarm receiver posts the reminder when it is due. A tapped reminder opens the
-    // app, running or closed, as launched from a notification.
+    // app, running or closed, as launched from a notification. A reboot is a new process of the app, so the reminder
+    // tapped after it starts the app again signed in (no first launch ever to wipe the sign-in).
     [Collection(PhoneCollection.Name)]
     public class RebootTest
     {
@@ -44,9 +47,11 @@ namespace RenneDex.Tests.Droid
             Assert.Equal((1001, "Branelin"), (posted.Id, posted.ChannelId));
             Assert.Contains(posted.Text, Phone.Api.Store.Seed.DailyReminders.Select(r => (string)r["text"]));
 
-            // Tapped with the app closed, it starts the app, which is told the same.
+            // Tapped with the app closed, it starts the app, which is told the same and signs in by itself.
             phone.TapNotification();
             Assert.True(Preferences.Get(App.LaunchFromNotification, false));
+            Assert.NotEqual(typeof(WelcomeToBranelinView), ScreenReader.FrontPage().GetType());
+            Assert.Equal(email, AutoFacResolver.Resolve<IDataCache>().Me?.Account.Username);
         }
     }
 }
