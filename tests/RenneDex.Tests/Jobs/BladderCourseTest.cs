@@ -19,7 +19,7 @@ namespace RenneDex.Tests.Jobs
         private const string BladderLink = "https://my.balanceapp.example/InApp/deeplink?id=LaunchBladder";
 
         [Fact]
-        public void InitialAssessmentIsScoredFromTheAnswersAndOpensTheBladderHome()
+        public void AssessedMemberWorksThroughACourseAndItsChallengeCompletesIt()
         {
             var (phone, email) = SignInToBladder();
 
@@ -31,21 +31,9 @@ namespace RenneDex.Tests.Jobs
             Assert.Contains("Hydration", phone.Screen());
             Assert.Contains("0% complete", phone.Screen());
             Assert.Contains("Resources talk to doctor", phone.Screen());
-
             phone.Tap("Education explore tips");
             Assert.Contains("Keep a bottle handy", phone.Screen());
-
-            // The back arrows: the tips to the bladder home, the home to the launchpad, as after the program's own tile.
             phone.Tap("#1");
-            phone.Tap("#1");
-            Assert.IsType<LaunchpadView>(ScreenReader.FrontPage());
-        }
-
-        [Fact]
-        public void LessonsAndQuizOfACourseShowAsProgressOnTheBladderHome()
-        {
-            var (phone, email) = SignInToBladder();
-            TakeInitialAssessment(phone);
 
             TakeLessonsAndQuiz(phone);
             Assert.Contains("9/10", phone.Screen());
@@ -60,15 +48,7 @@ namespace RenneDex.Tests.Jobs
             phone = ReopenBladder();
             Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
             Assert.Contains("80% complete", phone.Screen());
-        }
-
-        [Fact]
-        public void ChallengeAndItsCheckInTwoDaysLaterCompleteTheCourse()
-        {
-            var (phone, email) = SignInToBladder();
-            TakeInitialAssessment(phone);
-            TakeLessonsAndQuiz(phone);
-            phone.Tap("Done");
+            phone.Tap("Hydration");
             phone.Tap("Activity challenge");
             phone.Tap("Yes");
             phone.Tap("Continue");
@@ -91,6 +71,12 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Education view completed");
             Assert.IsType<CompletedCoursesView>(ScreenReader.FrontPage());
             Assert.Contains("Hydration", phone.Screen());
+
+
+            // The back arrows: the completed courses to the bladder home, the home to the launchpad, as after the program's own tile.
+            phone.Tap("#1");
+            phone.Tap("#1");
+            Assert.IsType<LaunchpadView>(ScreenReader.FrontPage());
         }
 
         [Fact]
