@@ -126,8 +126,20 @@ namespace RenneDex.Tests.Jobs
             Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
             Assert.True(Phone.Api.Store.FindByEmail("robin.returning@example.com").TandCAccepted);
 
+            // Spanish from the menu: the app signs in again and speaks Spanish, until English is chosen again.
+            foreach (var text in new[] { "Next", "Next", "Done", "Next", "#1", "Change language", "Spanish", "Guardar", "Aceptar", "Next" })
+            {
+                phone.Tap(text);
+            }
+            Assert.Contains("Bienvenido: Robin", phone.Screen());
+            foreach (var text in new[] { "#1", "Cambiar idioma", "English", "Save", "Ok", "Next" })
+            {
+                phone.Tap(text);
+            }
+            Assert.Contains("Welcome: Robin", phone.Screen());
+
             // Log out from the launchpad's menu: Login asks for the password again, and the next account gets its own terms.
-            foreach (var text in new[] { "Next", "Next", "Done", "Next", "#1", "Logout", "Login" })
+            foreach (var text in new[] { "#1", "Logout", "Login" })
             {
                 phone.Tap(text);
             }

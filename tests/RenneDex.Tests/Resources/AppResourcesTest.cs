@@ -49,12 +49,15 @@ namespace RenneDex.Tests.Resources
         [Fact]
         public void FormattedTextsCarryThePlaceholdersTheirCallsFill()
         {
-            for (var count = 0; count < Formatted.Length; count++)
+            foreach (var culture in new[] { CultureInfo.InvariantCulture, new CultureInfo("es-US"), new CultureInfo("sw") })
             {
-                foreach (var key in Formatted[count])
+                for (var count = 0; count < Formatted.Length; count++)
                 {
-                    var text = AppResources.ResourceManager.GetString(key, CultureInfo.InvariantCulture);
-                    Assert.True(Placeholders(text) == string.Join(",", Enumerable.Range(0, count)), $"{key}: {text}");
+                    foreach (var key in Formatted[count])
+                    {
+                        var text = AppResources.ResourceManager.GetString(key, culture);
+                        Assert.True(Placeholders(text) == string.Join(",", Enumerable.Range(0, count)), $"{culture.Name} {key}: {text}");
+                    }
                 }
             }
         }
