@@ -310,11 +310,13 @@ namespace RenneDex.StateMachine
                    .Goto(PDEFState.Done);
 
             /// (Done, Event.InitialState, InitialState)
+            /// (Done, Event.NextState, -) NextStateMachine, fired once OnDoneState has closed the session
             builder.In(PDEFState.Done)
                    .ExecuteOnEntry(() => xamarin.BeginInvokeOnMainThread(() => OnDoneState?.Invoke(this, null)))
-                   .ExecuteOnEntry(() => NextStateMachine())
                    .On(NTAStateEnums.StateEvent.InitialState)
-                   .Goto(NTAStateEnums.State.InitialState);
+                   .Goto(NTAStateEnums.State.InitialState)
+                   .On(NTAStateEnums.StateEvent.NextState)
+                   .Execute(() => NextStateMachine());
 
             builder.WithInitialState(NTAStateEnums.State.InitialState);
 
