@@ -159,6 +159,8 @@ namespace RenneDex.Services
             Url url = new Url(ApiServerUrl).AppendPathSegments("Me", "Commitments")
                                            .SetQueryParam("programName", program, NullValueHandling.NameOnly)
                                            .SetQueryParam("commitment", commitment, NullValueHandling.NameOnly);
+            _cache.Remove($"{HomeSummaryCacheKey}{CurrentProgramId()}");
+            _cache.Remove(UserSettingsCacheKey);
 
             try
             {
