@@ -24,14 +24,17 @@ namespace RenneDex.Views.BodyPain
             InitializeComponent();
         }
 
-        // the body map as a list of pain points: each area, its parts indented below it
+        // the body map as a list of pain points: each area, its parts indented below it and shown while it is ticked
         private void InitializeComponent()
         {
+            var areas = new CheckEdit[3];
             CheckEdit Point(string label, EventHandler changed, int level)
             {
                 var point = new CheckEdit { Label = label, Margin = new Thickness(20 * level, 0, 0, 0) };
                 point.CheckedChanged += changed;
-                return point;
+                if (level > 0)
+                    point.SetBinding(IsVisibleProperty, new Binding(nameof(CheckEdit.IsChecked), source: areas[level - 1]));
+                return areas[level] = point;
             }
 
             BranelinScrollView = new BranelinScrollView();
