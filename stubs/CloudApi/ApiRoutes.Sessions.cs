@@ -105,7 +105,9 @@ namespace RenneDex.CloudApi
                     SessionsPerformedToday = today,
                     MaxSessionsAllowedToday = Seed.MaxSessionsPerDay,
                     BlurbModels = blurb == null ? new List<BlurbModel>() : new List<BlurbModel> { blurb },
-                    SkipLearnMore = SessionsOf(user, BalanceProgram).Count(s => s.Session.Exercises.Count > 0) > 1
+                    // the second session needs no explaining once the member has trained twice in a day
+                    SkipLearnMore = SessionsOf(user, BalanceProgram).Where(s => s.Session.Exercises.Count > 0)
+                                                                    .GroupBy(s => s.Session.CreatedAt.Date).Any(d => d.Count() > 1)
                 });
             });
 

@@ -578,7 +578,8 @@ namespace RenneDex.CloudApi
                 IsLatestTandCAccepted = user.TandCAccepted,
                 NeedsSteadiAssessment = user.SteadiAssessments.Count == 0,
                 IsContactConfirmed = user.ContactConfirmed,
-                TrainingDaysCount = balance.Select(s => s.Session.CreatedAt.Date).Distinct().Count(),
+                // today's training-day number (days trained before today, and today), 0 before any training
+                TrainingDaysCount = balance.Select(s => s.Session.CreatedAt.Date).Distinct().Count(d => d < user.Now.Date) + (balance.Count > 0 ? 1 : 0),
                 LatestTraining = balance.SelectMany(s => s.Session.Exercises).Select(e => (DateTimeOffset?)ApiStore.ToApp(e.ActivityAt)).Max(),
                 DeviceDetails = user.DeviceDetails,
                 DailyReminderTime = null,
