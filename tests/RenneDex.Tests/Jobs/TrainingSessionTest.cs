@@ -20,8 +20,9 @@ namespace RenneDex.Tests.Jobs
     // Balance training from the phone: a new member takes the balance assessment, reads how it works in the intro and
     // does the first day's session as its practice round: a check-in, two games picked by category (a quiz, the digit
     // memory game), a single-screen exercise and a survey, each posted to the server; the feedback after it closes the
-    // session, a commitment is made, and the home then shows the day done and the check-in's record. The exercises run
-    // on their own timers, as on a phone.
+    // session, a commitment is made, and the home then shows the level the feedback raised, the first day's full session
+    // and the check-in's record. Two weeks on, the commitment's check-up is answered and the home offers training day 2.
+    // The exercises run on their own timers, as on a phone.
     [Collection(PhoneCollection.Name)]
     public class TrainingSessionTest
     {
@@ -90,21 +91,46 @@ namespace RenneDex.Tests.Jobs
             Assert.IsType<Day1CompleteView>(ScreenReader.FrontPage());
 
             phone.Tap("Done for today");
-            phone.Tap("Just Right");
-            phone.Tap("None");
+            // issue 25: the level the feedback offers is accepted; the pain is one knee's, its spots shown once its
+            // area is ticked
+            foreach (var tap in new[] { "Too Easy", "Yes", "Next", "Mild" })
+            {
+                phone.Tap(tap);
+            }
+            Assert.DoesNotContain("Left knee", phone.Screen());
+            foreach (var tap in new[] { "Pain picker legs", "Pain picker knee", "Left knee", "Pain picker ok", "Pain picker ok" })
+            {
+                phone.Tap(tap);
+            }
             phone.Tap("Next");
             phone.Tap("Continue");        // the recommended commitment
             Assert.IsType<Branelin9HomeScreenView>(ScreenReader.FrontPage());
-            Assert.Contains("Done for today", phone.Screen());
+            // issue 25: the home is built once the session is closed: the accepted level, and the first day's full session
+            Assert.Contains("[Level 2]", phone.Screen());
+            Assert.Contains("[Try a full session]", phone.Screen());
             phone.Tap("Progress");
             Assert.Contains("Personal record\n  12", phone.Screen());
 
             var user = Phone.Api.Store.FindByEmail(email);
-            var session = Assert.Single(user.Sessions, s => s.Program == "Balance").Session;
+            var session = Assert.Single(user.Sessions, s => s.Program == "Balance" && s.Session.Exercises.Count > 0).Session;
             Assert.Equal(ClosureDisposition.TrainingComplete, session.ClosureDisposition);
             Assert.Equal(new[] { "mathTrivia_2", "game_digit", "SS_march" }, session.Exercises.Select(e => e.CognitiveCode));
             Assert.Equal("ME_001_X", Assert.Single(user.CheckIns).CheckInCode);
             Assert.Single(user.Surveys);
+            Assert.True(Assert.Single(user.Sessions.Single(s => s.Session == session).Feedback).PainFeedback.PainKneeLeft);
+
+            // issue 25: two weeks on, the weekly check-up names the commitment and the lighter one it proposes; the
+            // answer shows on the home at once, which offers training day 2's Train
+            phone.EndProcess();
+            phone.Wait(TimeSpan.FromDays(14));
+            phone.TapAppIcon();
+            phone.Tap("Next");            // this week's summary
+            Assert.Matches("Keep it steady(.|\n)*Take it easy", phone.Screen());
+            phone.Tap("Yes");
+            Assert.IsType<Branelin9HomeScreenView>(ScreenReader.FrontPage());
+            Assert.Contains("Take it easy", phone.Screen());
+            Assert.DoesNotContain("Keep it steady", phone.Screen());
+            Assert.Contains("[Train]", phone.Screen());
         }
 
         // Lets the exercise run on its timer until the page comes; once the time is up, it answers what the game still
