@@ -440,6 +440,7 @@ namespace RenneDex.ViewModels
                     else if (currentExercise.ExerciseCode.StartsWith("MES",
 	                             StringComparison.InvariantCultureIgnoreCase))
                     {
+	                    await HttpServiceUtils.GetMicroEval();
 	                    // Survey order: check-in survey questions (static or dynamic) go to
 	                    // STEADIPlus, Likert questions go next, and a custom survey is the
 	                    // fallback.

@@ -88,10 +88,7 @@ namespace RenneDex.ViewModels.Onboarding
                 _dataCache.BranelinSessionId = branelinSession.SessionId;
                 _dataCache.BranelinSessionPlanParts = branelinSession.PlanParts;
                 _dataCache.UpcomingBlurbs = branelinSession.PreTrainingBlurbs;
-                if (_dataCache.Me?.RtTrainingLevel?.Exercises?.Any(x => x.ExerciseCode == "MES_005") == true)
-                {
-                    await HttpServiceUtils.GetMicroEval();
-                }
+                await HttpServiceUtils.GetMicroEval();
                 await categoryStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState);
             }
             else
