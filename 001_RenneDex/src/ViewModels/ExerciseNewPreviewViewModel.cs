@@ -200,7 +200,7 @@ namespace RenneDex.ViewModels
 
             var response = await Services.SVGServices.LoadAnimationFromDbAsync(SvgControl, exerciseCode, _branelinRepository, _exercise.SvgVersion ?? 0);
 
-            if (!response.Loaded && response.ReasonCode == SVGServices.ReasonCode.NewerAvailable)
+            if (!response.Loaded && (response.ReasonCode == SVGServices.ReasonCode.NewerAvailable || response.ReasonCode == SVGServices.ReasonCode.NotFound))
             {
                 await _popupService.ShowActivityPopup(false, false);
 
@@ -230,7 +230,7 @@ namespace RenneDex.ViewModels
 
                 await _popupService.HideActivityPopup();
             }
-            else if (!response.Loaded && response.ReasonCode == SVGServices.ReasonCode.NotFound)
+            if (failedToLoad && response.ReasonCode == SVGServices.ReasonCode.NotFound)
             {
                 if (!string.IsNullOrEmpty(_exercise.SvgImage))
                 {
