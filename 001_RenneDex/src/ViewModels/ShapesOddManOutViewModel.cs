@@ -909,23 +909,23 @@ namespace RenneDex.ViewModels
             // Each pick removes the drawn answer, so picks are made from 4, 3, 2 and then 1
             // remaining.
             SVGServices.LoadPath(Shape1, shapesToDisplay[pos], Color.FromHex(color));
-            DetermineAnswers(shapesToDisplay[pos], 0, shapeQuestion, correctAnswerList);
+            DetermineAnswers(shapesToDisplay[pos], 0, shapeQuestion, correctAnswerList, false);
             shapesToDisplay.RemoveAt(pos);
 
             pos = rand.Next(shapesToDisplay.Count);
             SVGServices.LoadPath(Shape2, shapesToDisplay[pos], Color.FromHex(color));
-            DetermineAnswers(shapesToDisplay[pos], 1, shapeQuestion, correctAnswerList);
+            DetermineAnswers(shapesToDisplay[pos], 1, shapeQuestion, correctAnswerList, false);
             shapesToDisplay.RemoveAt(pos);
 
             pos = rand.Next(shapesToDisplay.Count);
             SVGServices.LoadPath(Shape3, shapesToDisplay[pos], Color.FromHex(color));
-            DetermineAnswers(shapesToDisplay[pos], 2, shapeQuestion, correctAnswerList);
+            DetermineAnswers(shapesToDisplay[pos], 2, shapeQuestion, correctAnswerList, false);
             shapesToDisplay.RemoveAt(pos);
 
             // Only one answer remains here, so pos is always 0 and no removal is needed.
             pos = rand.Next(shapesToDisplay.Count);
             SVGServices.LoadPath(Shape4, shapesToDisplay[pos], Color.FromHex(color));
-            DetermineAnswers(shapesToDisplay[pos], 3, shapeQuestion, correctAnswerList);
+            DetermineAnswers(shapesToDisplay[pos], 3, shapeQuestion, correctAnswerList, false);
 
             //
             // Assign the shape variables in a specific random order
