@@ -58,6 +58,7 @@ namespace RenneDex.Views
         protected override void OnDisappearing()
         {
             this.SvgControl?.RemoveOnTappedHandler();
+            this.SvgControl?.StopAnimation();
             base.OnDisappearing();
         }
         private async void SVGControl_OnTappedEvent(object sender, Xamarin.CommunityToolkit.Effects.TouchCompletedEventArgs args)
