@@ -3,8 +3,10 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using RenneDex.AndroidHost;
 using RenneDex.DataAccess.Enums;
+using RenneDex.Repositories;
 using RenneDex.Tests.Droid;
 using RenneDex.Views;
 using RenneDex.Views.DualTaskViews;
@@ -105,6 +107,9 @@ namespace RenneDex.Tests.Jobs
             Assert.Equal(new[] { "mathTrivia_2", "game_digit", "SS_march" }, session.Exercises.Select(e => e.CognitiveCode));
             Assert.Equal("ME_001_X", Assert.Single(user.CheckIns).CheckInCode);
             Assert.Single(user.Surveys);
+            // the previews fetched the exercises' animations the phone lacked and kept them, frames of path data
+            var animation = Task.Run(() => AutoFacResolver.Resolve<BranelinRepository>().GetAnimationAsync("BAL_002")).GetAwaiter().GetResult();
+            Assert.StartsWith("[\"M", animation?.Animation);
         }
 
         // Lets the exercise run on its timer until the page comes; once the time is up, it answers what the game still
