@@ -132,9 +132,9 @@ namespace RenneDex.StateMachine
                         {
                             xamarin.BeginInvokeOnMainThread(async () =>
                             {
-								OnCategoryState?.Invoke(this, null);
                                 if(OnCategoryViewState != null)
                                     await OnCategoryViewState.Invoke(this, null);
+								OnCategoryState?.Invoke(this, null);
                             });
                         })
                         .On(StateEvent.InitialState)
