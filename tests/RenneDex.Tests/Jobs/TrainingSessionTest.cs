@@ -3,8 +3,10 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using RenneDex.AndroidHost;
 using RenneDex.DataAccess.Enums;
+using RenneDex.Repositories;
 using RenneDex.Tests.Droid;
 using RenneDex.Views;
 using RenneDex.Views.DualTaskViews;
@@ -91,7 +93,7 @@ namespace RenneDex.Tests.Jobs
             Assert.IsType<Day1CompleteView>(ScreenReader.FrontPage());
 
             phone.Tap("Done for today");
-            // issue 25: the level the feedback offers is accepted; the pain is one knee's, its spots shown once its
+            // the level the feedback offers is accepted; the pain is one knee's, its spots shown once its
             // area is ticked
             foreach (var tap in new[] { "Too Easy", "Yes", "Next", "Mild" })
             {
@@ -105,7 +107,7 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Next");
             phone.Tap("Continue");        // the recommended commitment
             Assert.IsType<Branelin9HomeScreenView>(ScreenReader.FrontPage());
-            // issue 25: the home is built once the session is closed: the accepted level, and the first day's full session
+            // the home is built once the session is closed: the accepted level, and the first day's full session
             Assert.Contains("[Level 2]", phone.Screen());
             Assert.Contains("[Try a full session]", phone.Screen());
             phone.Tap("Progress");
@@ -118,8 +120,11 @@ namespace RenneDex.Tests.Jobs
             Assert.Equal("ME_001_X", Assert.Single(user.CheckIns).CheckInCode);
             Assert.Single(user.Surveys);
             Assert.True(Assert.Single(user.Sessions.Single(s => s.Session == session).Feedback).PainFeedback.PainKneeLeft);
+            // the previews fetched the exercises' animations the phone lacked and kept them, frames of path data
+            var animation = Task.Run(() => AutoFacResolver.Resolve<BranelinRepository>().GetAnimationAsync("BAL_002")).GetAwaiter().GetResult();
+            Assert.StartsWith("[\"M", animation?.Animation);
 
-            // issue 25: two weeks on, the weekly check-up names the commitment and the lighter one it proposes; the
+            // two weeks on, the weekly check-up names the commitment and the lighter one it proposes; the
             // answer shows on the home at once, which offers training day 2's Train
             phone.EndProcess();
             phone.Wait(TimeSpan.FromDays(14));
