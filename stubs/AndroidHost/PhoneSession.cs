@@ -133,8 +133,8 @@ namespace RenneDex.AndroidHost
 
         private List<ScreenItem> Items() => ScreenReader.Read();
 
-        private ScreenItem Require(string text, Func<ScreenItem, bool> where = null)
-            => WaitFor(() => ScreenReader.Find(Items(), text, where)) ?? throw new InvalidOperationException($"Nothing on the screen reads \"{text}\".");
+        private ScreenItem Require(string text, Func<ScreenItem, bool> where = null, int nth = 1)
+            => WaitFor(() => ScreenReader.Find(Items(), text, where, nth)) ?? throw new InvalidOperationException($"Nothing on the screen reads \"{text}\"" + (nth > 1 ? $" {nth} times." : "."));
 
         /// <summary>A user waits a moment for what is still coming onto the screen.</summary>
         private static T WaitFor<T>(Func<T> look) where T : class
@@ -163,10 +163,13 @@ namespace RenneDex.AndroidHost
                 ?? throw new InvalidOperationException($"No field after \"{field}\".");
         }
 
-        /// <summary>Taps the element that shows the text: a button, a tab, a list item, or whatever a tap gesture sits on.</summary>
+        /// <summary>Taps the element that shows the text: a button, a tab, a list item, or whatever a tap gesture sits on;
+        /// "text #n" taps the n-th of those that read it.</summary>
         public void Tap(string text)
         {
-            var item = Require(text, i => i.TapAction != null || ScreenReader.TapOf(i.Element) != null);
+            var nth = System.Text.RegularExpressions.Regex.Match(text, @"^(?<text>.*\S)\s+#(?<n>\d+)$");
+            var item = Require(nth.Success ? nth.Groups["text"].Value : text, i => i.TapAction != null || ScreenReader.TapOf(i.Element) != null,
+                nth.Success ? int.Parse(nth.Groups["n"].Value) : 1);
             (item.TapAction ?? ScreenReader.TapOf(item.Element))();
             Settle();
         }
@@ -182,12 +185,26 @@ namespace RenneDex.AndroidHost
             Settle();
         }
 
-        /// <summary>Picks an option in the picker with that title or after that label, or a date (yyyy-MM-dd) in a date picker.</summary>
+        /// <summary>Picks an option in the picker with that title or after that label, a date (yyyy-MM-dd) in a date picker,
+        /// a time (HH:mm) in a time picker, or a number on a slider.</summary>
         public void Pick(string field, string option)
         {
-            if (DateTime.TryParseExact(option, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var date))
+            var invariant = System.Globalization.CultureInfo.InvariantCulture;
+            if (DateTime.TryParseExact(option, "yyyy-MM-dd", invariant, System.Globalization.DateTimeStyles.None, out var date))
             {
                 Field<DatePicker>(field).Date = date;
+                Settle();
+                return;
+            }
+            if (DateTime.TryParseExact(option, "HH:mm", invariant, System.Globalization.DateTimeStyles.None, out var time))
+            {
+                Field<TimePicker>(field).Time = time.TimeOfDay;
+                Settle();
+                return;
+            }
+            if (double.TryParse(option, System.Globalization.NumberStyles.Float, invariant, out var value) && Items().Any(i => i.Element is Slider))
+            {
+                Field<Slider>(field).Value = value;
                 Settle();
                 return;
             }

@@ -9,8 +9,11 @@ namespace RenneDex.AndroidHost
     {
         private const string Help = @"commands (one a line):
   tap <text>                   tap the button, tab, list item or tappable text that reads it
+  tap <text> #<n>              tap the n-th of those that read it (two buttons with the same text)
+  tap #<n>                     tap the n-th picture, shape or switch without text (numbered on the screen)
   type <field> = <text>        type into the entry with that placeholder or after that label
-  pick <field> = <option>      choose an option of a picker, or a date (yyyy-MM-dd)
+  pick <field> = <option>      choose an option of a picker, a date (yyyy-MM-dd) or a time (HH:mm)
+  pick <field> = <number>      set a slider after that label to the number
   answer <button>              answer the open alert, action sheet or prompt
   back                         the back button (closes the keyboard first)
   open <uri>                   follow a link to the app (deep link)

@@ -4,6 +4,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using RenneDex.Controls;
+using RenneDex.Controls.ViewModels;
+using RenneDex.Models.DB;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.Effects;
@@ -86,12 +89,11 @@ namespace RenneDex.AndroidHost
             {
                 Walk(page, 1, items);
             }
-            // What a finger can tap but shows no text (pictures, shapes) is found by its number: #1, #2, ...
+            // What a finger can tap but shows no text (pictures, shapes, switches without a label) is found by its number: #1, #2, ...
             var number = 0;
             for (var i = 0; i < items.Count; i++)
             {
-                if (items[i].Text == null && items[i].Element is VisualElement && (items[i].TapAction ?? TapOf(items[i].Element)) is Action tap
-                    && !(items[i].Element is Switch) && !(items[i].Element is CheckBox))
+                if (items[i].Text == null && items[i].Element is VisualElement && (items[i].TapAction ?? TapOf(items[i].Element)) is Action tap)
                 {
                     var name = $"#{++number}";
                     items[i] = new ScreenItem(items[i].Depth, $"[{name}] " + items[i].Line, name, items[i].Element, tap);
@@ -149,15 +151,15 @@ namespace RenneDex.AndroidHost
             {
                 case Label label:
                     var text = label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
-                    return string.IsNullOrWhiteSpace(text) ? null : new ScreenItem(depth, text.Trim(), text.Trim(), label);
+                    return string.IsNullOrWhiteSpace(text) ? null : new ScreenItem(depth, text.Trim() + ColourOf(label, Label.TextColorProperty), text.Trim(), label);
                 case Button button:
-                    return new ScreenItem(depth, $"[{button.Text}]" + (button.IsEnabled ? "" : " (disabled)"), string.IsNullOrEmpty(button.Text) ? null : button.Text, button,
+                    return new ScreenItem(depth, $"[{button.Text}]" + (button.IsEnabled ? "" : " (disabled)") + ColourOf(button, Button.TextColorProperty), string.IsNullOrEmpty(button.Text) ? null : button.Text, button,
                         () => ((IButtonController)button).SendClicked());
                 case ImageButton imageButton:
                     return new ScreenItem(depth, $"[image {imageButton.AutomationId ?? imageButton.StyleId}]", imageButton.AutomationId ?? imageButton.StyleId, imageButton,
                         () => ((IButtonController)imageButton).SendClicked());
                 case Entry entry:
-                    return new ScreenItem(depth, $"<entry {entry.Placeholder}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "****" : entry.Text)}>", entry.Placeholder, entry);
+                    return new ScreenItem(depth, $"<entry {entry.Placeholder}: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "****" : entry.Text)}>" + ColourOf(entry, VisualElement.BackgroundColorProperty), entry.Placeholder, entry);
                 case Editor editor:
                     return new ScreenItem(depth, $"<editor {editor.Placeholder}: {editor.Text}>", editor.Placeholder, editor);
                 case Picker picker:
@@ -170,8 +172,10 @@ namespace RenneDex.AndroidHost
                     return new ScreenItem(depth, $"<switch {(toggle.IsToggled ? "on" : "off")}> {LabelBeside(toggle)}", LabelBeside(toggle), toggle, () => toggle.IsToggled = !toggle.IsToggled);
                 case CheckBox check:
                     return new ScreenItem(depth, $"<check {(check.IsChecked ? "x" : " ")}> {LabelBeside(check)}", LabelBeside(check), check, () => check.IsChecked = !check.IsChecked);
+                case Image image when TapOf(image) == null && PictureName(image) is string name:
+                    return new ScreenItem(depth, $"picture {name} (not tappable)", null, image);
                 case Slider slider:
-                    return new ScreenItem(depth, $"<slider {slider.Value}>", null, slider);
+                    return new ScreenItem(depth, $"<slider {slider.Value:0.##} of {slider.Minimum:0.##}-{slider.Maximum:0.##}>", null, slider);
             }
             // Other controls that show a text and a checked state (radio buttons, check boxes of control libraries).
             var type = element.GetType();
@@ -184,10 +188,67 @@ namespace RenneDex.AndroidHost
             }
             if (element is View view && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || view.Effects.OfType<TouchEffect>().Any()))
             {
-                return string.IsNullOrWhiteSpace(shown) ? new ScreenItem(depth, "picture", null, element) : new ScreenItem(depth, $"[{shown}]", shown, element);
+                return string.IsNullOrWhiteSpace(shown) ? new ScreenItem(depth, "picture" + PictureIn(view), null, element) : new ScreenItem(depth, $"[{shown}]", shown, element);
             }
             return null;
         }
+
+        private static readonly System.Reflection.MethodInfo GetContext = typeof(BindableObject).GetMethod("GetContext",
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+        /// <summary>A colour the app sets from its data (bound: Stroop's words, the sign-in field's server), by name.</summary>
+        private static string ColourOf(BindableObject element, BindableProperty property)
+        {
+            var context = GetContext.Invoke(element, new object[] { property });
+            return context?.GetType().GetField("Binding")?.GetValue(context) == null ? "" : $" ({ColourName((Color)element.GetValue(property))})";
+        }
+
+        private static readonly Dictionary<Color, string> ColourNames = typeof(Color).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+            .Where(f => f.FieldType == typeof(Color)).GroupBy(f => (Color)f.GetValue(null)).ToDictionary(g => g.Key, g => g.First().Name);
+
+        /// <summary>A colour's name in Forms, else its key in the app's resources, else its hex.</summary>
+        public static string ColourName(Color colour)
+            => ColourNames.TryGetValue(colour, out var name) ? name
+                : Application.Current?.Resources.FirstOrDefault(r => r.Value is Color c && c == colour).Key ?? colour.ToHex();
+
+        /// <summary>What a tappable view shows without text: the picture in it or the control it is part of (an image's
+        /// file, an SVG's resource or the shape its path draws, and its colour), and the colour of the frame around it.</summary>
+        private static string PictureIn(View view)
+        {
+            var name = PictureName(view.Parent as SVGControl) ?? PictureName(view)
+                ?? view.LogicalChildren.OfType<VisualElement>().Where(c => c.IsVisible).Select(c => PictureName(c)).FirstOrDefault(n => n != null);
+            var frame = view.Parent?.Parent as Frame ?? view.Parent as Frame;
+            return (name == null ? "" : $" {name}") + (frame == null || frame.BackgroundColor.IsDefault || frame.BackgroundColor == Color.Transparent ? "" : $" on {ColourName(frame.BackgroundColor)}");
+        }
+
+        private static readonly System.Reflection.FieldInfo SvgModel = typeof(SVGControl).GetField("viewModel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        private static Dictionary<string, string> shapes;
+
+        private static string PictureName(Element element)
+        {
+            switch (element)
+            {
+                case Image { Source: FileImageSource file }:
+                    return file.File;
+                case Image { Source: UriImageSource uri }:
+                    return uri.Uri?.ToString();
+                case SVGControl svg when !string.IsNullOrEmpty(svg.SvgImageSource):
+                    return svg.SvgImageSource;
+                case SVGControl svg when SvgModel.GetValue(svg) is SVGControlViewModel model && (SvgDataType)Private(model, "SvgDataType") == SvgDataType.SvgPath
+                                         && (Private(model, "DataPaths") as List<string>)?.FirstOrDefault() is string path:
+                    // The shape a path draws, as the app's shape table names it.
+                    if (shapes == null || shapes.Count == 0)
+                    {
+                        using var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Branelin.db"), SQLite.SQLiteOpenFlags.ReadOnly);
+                        shapes = db.Table<CognitiveSVGs>().ToList().Where(s => s.SVGPath != null).GroupBy(s => s.SVGPath).ToDictionary(g => g.Key, g => g.First().Shape);
+                    }
+                    return (shapes.TryGetValue(path, out var shape) ? shape : "shape") + $" {ColourName((Color)Private(model, "_colorToUse"))}";
+            }
+            return null;
+        }
+
+        private static object Private(SVGControlViewModel model, string field)
+            => typeof(SVGControlViewModel).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(model);
 
         /// <summary>The text of the label next to a switch or check box in its layout (the one before it, else after).</summary>
         private static string LabelBeside(View view)
@@ -211,6 +272,16 @@ namespace RenneDex.AndroidHost
                 {
                     var group = (TemplatedItemsList<ItemsView<Cell>, Cell>)typeof(TemplatedItemsList<ItemsView<Cell>, Cell>)
                         .GetMethod("GetGroup", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(rows, new object[] { g });
+                    // The group's header (a date, a category) stands above its rows; a tap on it selects nothing.
+                    switch (group.HeaderContent)
+                    {
+                        case ViewCell header:
+                            Walk(header.View, depth, items);
+                            break;
+                        case TextCell header:
+                            items.Add(new ScreenItem(depth, header.Text, header.Text, header));
+                            break;
+                    }
                     for (var i = 0; i < group.Count; i++)
                     {
                         var (groupIndex, index, cell) = (g, i, group[i]);
@@ -291,7 +362,7 @@ namespace RenneDex.AndroidHost
         private static readonly System.Reflection.MethodInfo SendTapped = typeof(TapGestureRecognizer).GetMethod("SendTapped",
             System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
-        /// <summary>The tap a user's finger makes on the element: the first touch effect or tap gesture on it or around it.</summary>
+        /// <summary>The tap a user's finger makes on the element: the first touch effect, or the tap gestures, on it or around it.</summary>
         public static Action TapOf(Element element)
         {
             for (var e = element; e != null && !(e is Page); e = e.Parent)
@@ -303,10 +374,11 @@ namespace RenneDex.AndroidHost
                     {
                         return touch.Tap;
                     }
-                    var gesture = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
-                    if (gesture != null)
+                    // Android hands a tap to every tap recognizer of the view, in the order they were added.
+                    var gestures = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+                    if (gestures.Count > 0)
                     {
-                        return () => SendTapped.Invoke(gesture, new object[] { view });
+                        return () => gestures.ForEach(gesture => SendTapped.Invoke(gesture, new object[] { view }));
                     }
                 }
             }
@@ -314,13 +386,16 @@ namespace RenneDex.AndroidHost
         }
 
         /// <summary>Finds what a user means by a text: an exact match first, then one that starts with it, then one
-        /// that holds it (case ignored); of equal matches the first on the screen.</summary>
-        public static ScreenItem Find(IEnumerable<ScreenItem> items, string text, Func<ScreenItem, bool> where = null)
+        /// that holds it (case ignored); of equal matches the first on the screen (or the nth).</summary>
+        public static ScreenItem Find(IEnumerable<ScreenItem> items, string text, Func<ScreenItem, bool> where = null, int nth = 1)
         {
             var candidates = items.Where(i => !string.IsNullOrEmpty(i.Text) && (where == null || where(i))).ToList();
-            return candidates.FirstOrDefault(i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase))
-                ?? candidates.FirstOrDefault(i => i.Text.Trim().StartsWith(text, StringComparison.OrdinalIgnoreCase))
-                ?? candidates.FirstOrDefault(i => i.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
+            return new Func<ScreenItem, bool>[]
+                {
+                    i => string.Equals(i.Text.Trim(), text, StringComparison.OrdinalIgnoreCase),
+                    i => i.Text.Trim().StartsWith(text, StringComparison.OrdinalIgnoreCase),
+                    i => i.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0,
+                }.Select(match => candidates.Where(match).ToList()).FirstOrDefault(found => found.Count > 0)?.ElementAtOrDefault(nth - 1);
         }
 
         public static string Print(IEnumerable<ScreenItem> items)
