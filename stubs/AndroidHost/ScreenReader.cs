@@ -169,9 +169,9 @@ namespace RenneDex.AndroidHost
                 case TimePicker timePicker:
                     return new ScreenItem(depth, $"<time {timePicker.Time:hh\\:mm}>", null, timePicker);
                 case Switch toggle:
-                    return new ScreenItem(depth, $"<switch {(toggle.IsToggled ? "on" : "off")}> {LabelBeside(toggle)}", LabelBeside(toggle), toggle, () => toggle.IsToggled = !toggle.IsToggled);
+                    return new ScreenItem(depth, $"<switch {(toggle.IsToggled ? "on" : "off")}> {LabelBeside(toggle)}".TrimEnd(), LabelBeside(toggle), toggle, () => toggle.IsToggled = !toggle.IsToggled);
                 case CheckBox check:
-                    return new ScreenItem(depth, $"<check {(check.IsChecked ? "x" : " ")}> {LabelBeside(check)}", LabelBeside(check), check, () => check.IsChecked = !check.IsChecked);
+                    return new ScreenItem(depth, $"<check {(check.IsChecked ? "x" : " ")}> {LabelBeside(check)}".TrimEnd(), LabelBeside(check), check, () => check.IsChecked = !check.IsChecked);
                 case Image image when TapOf(image) == null && PictureName(image) is string name:
                     return new ScreenItem(depth, $"picture {name} (not tappable)", null, image);
                 case Slider slider:
@@ -193,14 +193,16 @@ namespace RenneDex.AndroidHost
             return null;
         }
 
-        private static readonly System.Reflection.MethodInfo GetContext = typeof(BindableObject).GetMethod("GetContext",
+        private static readonly System.Reflection.FieldInfo Contexts = typeof(BindableObject).GetField("_properties",
             System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
-        /// <summary>A colour the app sets from its data (bound: Stroop's words, the sign-in field's server), by name.</summary>
+        /// <summary>The colour of an element the app colours from its data (one of its colours is bound: Stroop's words, the
+        /// sign-in field's server), by name.</summary>
         private static string ColourOf(BindableObject element, BindableProperty property)
         {
-            var context = GetContext.Invoke(element, new object[] { property });
-            return context?.GetType().GetField("Binding")?.GetValue(context) == null ? "" : $" ({ColourName((Color)element.GetValue(property))})";
+            var bound = ((IDictionary)Contexts.GetValue(element)).Values.Cast<object>().Any(context => context.GetType().GetField("Binding").GetValue(context) != null
+                && ((BindableProperty)context.GetType().GetField("Property").GetValue(context)).ReturnType == typeof(Color));
+            return bound ? $" ({ColourName((Color)element.GetValue(property))})" : "";
         }
 
         private static readonly Dictionary<Color, string> ColourNames = typeof(Color).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
