@@ -22,7 +22,7 @@ namespace RenneDex.AndroidHost
     public sealed partial class PhoneSession
     {
         private static CloudApiServer server;
-        private readonly List<string> osLog = new List<string>();
+        private readonly List<string> osLog = new List<string>(), flashes = new List<string>();
         private int launcherSeen, emailSeen, shareSeen, urisSeen;
         private readonly HashSet<int> notificationsSeen = new HashSet<int>();
         private readonly HashSet<long> alarmsSeen = new HashSet<long>();
@@ -82,6 +82,8 @@ namespace RenneDex.AndroidHost
                     now = e.Message;
                 }
                 quiet = FlurlLoopback.InFlight == 0 && ran == 0 && now == last ? quiet + 1 : 0;
+                // A picture that lights up in its frame for a moment (Simon's flashes) is noted in the order it lit.
+                flashes.AddRange(now.Split(Environment.NewLine).Select(l => l.Trim()).Where(l => l.Contains("picture") && l.Contains(" on ") && last?.Contains(l) == false));
                 last = now;
                 // A popup in front (a spinner while the app works) is given longer to go.
                 if (quiet >= (PopupNavigation.Instance.PopupStack.Count > 0 ? 25 : 8))
@@ -110,6 +112,8 @@ namespace RenneDex.AndroidHost
                 lines.Add($"!! prompt: {prompt.Title} | {prompt.Message} | [{prompt.Accept}] [{prompt.Cancel}]");
             }
             CollectOsRequests();
+            lines.AddRange(flashes.Where(l => !lines[0].Contains(l)).Select(l => "~ lit for a moment: " + l));
+            flashes.Clear();
             lines.AddRange(osLog.Select(l => "os: " + l));
             osLog.Clear();
             return string.Join(Environment.NewLine, lines);
