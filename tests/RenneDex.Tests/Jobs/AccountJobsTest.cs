@@ -231,13 +231,11 @@ namespace RenneDex.Tests.Jobs
             phone.Settle();
 
             // The first visit to the notifications asks for the permission; allowed, General shows the server's general
-            // push group (on), and turning it off updates that group alone (the host can't toggle an unlabelled switch yet).
+            // push group (on), and turning it off (its unlabelled switch, by number) updates that group alone.
             phone.Tap("Notifications bar");
             Assert.DoesNotContain("Settings required", phone.Screen());
-            var general = ScreenReader.Read().Select(i => i.Element).OfType<Switch>().Single();
-            Assert.True(general.IsToggled);
-            general.IsToggled = false;
-            phone.Settle();
+            Assert.Contains("[#4] <switch on>", phone.Screen());
+            phone.Tap("#4");
             Assert.Equal(new[] { "Unsubscribed", "Subscribed", "Unsubscribed" }, user.SubscriptionGroups.Select(g => (string)g["Status"]));
             phone.Tap("#1");   // the title's back arrow
 

@@ -98,6 +98,11 @@ namespace RenneDex.Tests.Jobs
             Assert.Contains("Done for today", phone.Screen());
             phone.Tap("Progress");
             Assert.Contains("Personal record\n  12", phone.Screen());
+            // The countdown setting from the home's menu: its radio option runs the page's command too.
+            phone.Tap("#1");
+            phone.Tap("Settings countdown");
+            phone.Tap("3");
+            Assert.Contains("Countdown selected: 3", phone.Screen());
 
             var user = Phone.Api.Store.FindByEmail(email);
             var session = Assert.Single(user.Sessions, s => s.Program == "Balance").Session;
