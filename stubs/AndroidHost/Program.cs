@@ -8,7 +8,7 @@ namespace RenneDex.AndroidHost
     public static class Program
     {
         private const string Help = @"commands (one a line):
-  tap <text>                   tap the button, tab, list item or tappable text that reads it
+  tap <text>                   tap the button, tab, list item or tappable text that reads it (all its tap recognizers)
   tap <text> #<n>              tap the n-th of those that read it (two buttons with the same text)
   tap #<n>                     tap the n-th picture, shape or switch without text (numbered on the screen)
   type <field> = <text>        type into the entry with that placeholder or after that label
@@ -27,7 +27,9 @@ namespace RenneDex.AndroidHost
   push <uri>                   open a push message with that link (as Braze does)
   notification [id]            tap a posted notification
   screen                       print the screen again
-  quit                         end (so does the end of input)";
+  quit                         end (so does the end of input)
+the screen: [buttons], <fields>, list group headers, (colours the app sets from its data), picture <file or shape colour>
+  [on <frame colour>] or (not tappable), ""~ lit for a moment:"" pictures that flashed while it settled (Simon's order)";
 
         public static int Main(string[] args)
         {
