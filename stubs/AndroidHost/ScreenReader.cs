@@ -234,6 +234,9 @@ namespace RenneDex.AndroidHost
                     return file.File;
                 case Image { Source: UriImageSource uri }:
                     return uri.Uri?.ToString();
+                case Image { Source: StreamImageSource { Stream: { Target: { } opens } } }:
+                    // An embedded resource's picture: the name its stream is opened by.
+                    return opens.GetType().GetFields().Select(f => f.GetValue(opens)).OfType<string>().FirstOrDefault();
                 case SVGControl svg when !string.IsNullOrEmpty(svg.SvgImageSource):
                     return svg.SvgImageSource;
                 case SVGControl svg when SvgModel.GetValue(svg) is SVGControlViewModel model && (SvgDataType)Private(model, "SvgDataType") == SvgDataType.SvgPath
