@@ -1,8 +1,10 @@
 // Part of the phone host (no phone here): what the phone does around the app's life. The user leaves the app for the
 // home screen and comes back by its icon, Android ends its process in the background, the network goes off and on,
-// the display settings change for the next start, and a push message's link is opened the way Braze opens it.
+// the display settings change for the next start, a push message's link is opened the way Braze opens it, the user
+// answers permission requests, moves the phone (its accelerometer) and taps beside a popup.
 using System;
 using System.Globalization;
+using System.Linq;
 using Android.OS;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
@@ -11,6 +13,8 @@ namespace RenneDex.AndroidHost
 {
     public sealed partial class PhoneSession
     {
+        private bool grantPermissions = true;
+
         /// <summary>The user goes to the home screen: the app goes to the background (OnPause, OnStop; Forms' OnSleep).</summary>
         public void Home()
         {
@@ -45,6 +49,37 @@ namespace RenneDex.AndroidHost
             var on = state == "on" ? true : state == "off" ? false : throw new FormatException("network on|off");
             Connectivity.SetNetworkAccess(on ? NetworkAccess.Internet : NetworkAccess.None);
             osLog.Add($"network {state}");
+            Settle();
+        }
+
+        /// <summary>Sets how the user answers the app's next permission requests (allow or deny).</summary>
+        public void Permissions(string answer)
+        {
+            grantPermissions = answer == "grant" ? true : answer == "deny" ? false : throw new FormatException("permissions deny|grant");
+            osLog.Add($"the user will {answer} the app's permission requests");
+        }
+
+        // The user answers Android's permission dialog.
+        private bool AnswerPermission(string permission)
+        {
+            osLog.Add($"the app asked for the permission {permission}: {(grantPermissions ? "allowed" : "denied")}");
+            return grantPermissions;
+        }
+
+        /// <summary>The phone's accelerometer reads x, y and z (in g), as when the user moves or shakes it.</summary>
+        public void Accelerometer(string reading)
+        {
+            var g = reading.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            Xamarin.Essentials.Accelerometer.SendReading(g[0], g[1], g[2]);
+            osLog.Add($"accelerometer read {reading}" + (Xamarin.Essentials.Accelerometer.IsMonitoring ? "" : " (no app watches it)"));
+            Settle();
+        }
+
+        /// <summary>The user taps beside the popup in front (Rg.Plugins.Popup's background click).</summary>
+        public void TapOutside()
+        {
+            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault() ?? throw new InvalidOperationException("No popup is open.");
+            Looper.MainLooper.RunUntil(popup.SendBackgroundClick());
             Settle();
         }
 

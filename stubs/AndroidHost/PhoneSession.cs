@@ -23,7 +23,7 @@ namespace RenneDex.AndroidHost
     {
         private static CloudApiServer server;
         private readonly List<string> osLog = new List<string>();
-        private int launcherSeen, emailSeen, shareSeen, urisSeen;
+        private int launcherSeen, emailSeen, shareSeen, urisSeen, clipboardSeen, settingsSeen;
         private readonly HashSet<int> notificationsSeen = new HashSet<int>();
         private readonly HashSet<long> alarmsSeen = new HashSet<long>();
 
@@ -42,6 +42,7 @@ namespace RenneDex.AndroidHost
             FormsPlatform.ActionSheets.Clear();
             FormsPlatform.Prompts.Clear();
             var session = new PhoneSession();
+            Phone.UserGrants = session.AnswerPermission;
             var intent = deepLink == null ? new Intent(Intent.ActionMain) : new Intent(Intent.ActionView, Android.Net.Uri.Parse(deepLink));
             Android.App.Activity.Launch<MainActivity>(intent);
             session.Settle();
@@ -67,8 +68,8 @@ namespace RenneDex.AndroidHost
         public void Settle(TimeSpan? limit = null)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            string last = null;
-            var quiet = 0;
+            string last = null, lastShape = null;
+            int quiet = 0, ticking = 0;
             while (clock.Elapsed < (limit ?? TimeSpan.FromSeconds(20)))
             {
                 var ran = Looper.MainLooper.Pump();
@@ -81,10 +82,15 @@ namespace RenneDex.AndroidHost
                 {
                     now = e.Message;
                 }
+                var popup = PopupNavigation.Instance.PopupStack.Count > 0;
                 quiet = FlurlLoopback.InFlight == 0 && ran == 0 && now == last ? quiet + 1 : 0;
-                last = now;
+                // A screen kept busy only by a repeating timer (a game's ticker, a countdown) stays as it is but for its
+                // numbers; it is settled too, so that timed phases don't run out while the host waits.
+                var shape = System.Text.RegularExpressions.Regex.Replace(now, "[0-9]", "");
+                ticking = FlurlLoopback.InFlight == 0 && !popup && shape == lastShape ? ticking + 1 : 0;
+                (last, lastShape) = (now, shape);
                 // A popup in front (a spinner while the app works) is given longer to go.
-                if (quiet >= (PopupNavigation.Instance.PopupStack.Count > 0 ? 25 : 8))
+                if (quiet >= (popup ? 25 : 8) || ticking >= 25)
                 {
                     return;
                 }
@@ -96,7 +102,8 @@ namespace RenneDex.AndroidHost
         /// what the app asked the phone for since the last look.</summary>
         public string Screen()
         {
-            var lines = new List<string> { ScreenReader.Print(ScreenReader.Read()) };
+            // Once the app has quit (its activity finished) or its process ended, the phone shows its home screen.
+            var lines = new List<string> { Phone.CurrentActivity == null ? "== the phone's home screen (the app is closed)" : ScreenReader.Print(ScreenReader.Read()) };
             foreach (var alert in FormsPlatform.Alerts)
             {
                 lines.Add($"!! alert: {alert.Title} | {alert.Message} | [{alert.Accept}]" + (alert.Cancel == null ? "" : $" [{alert.Cancel}]"));
@@ -119,7 +126,9 @@ namespace RenneDex.AndroidHost
         {
             foreach (var uri in Xamarin.Essentials.Launcher.Opened.Skip(launcherSeen)) { osLog.Add($"opened {uri}"); launcherSeen++; }
             foreach (var uri in FormsPlatform.OpenedUris.Skip(urisSeen)) { osLog.Add($"opened {uri}"); urisSeen++; }
-            foreach (var mail in Xamarin.Essentials.Email.Composed.Skip(emailSeen)) { osLog.Add($"e-mail to {string.Join(",", mail.To ?? new List<string>())}: {mail.Subject}"); emailSeen++; }
+            foreach (var mail in Xamarin.Essentials.Email.Composed.Skip(emailSeen)) { osLog.Add($"e-mail to {string.Join(",", mail.To ?? new List<string>())}: {mail.Subject} | {mail.Body}"); emailSeen++; }
+            foreach (var text in Xamarin.Essentials.Clipboard.Copied.Skip(clipboardSeen)) { osLog.Add($"copied to the clipboard: {text}"); clipboardSeen++; }
+            for (; settingsSeen < Xamarin.Essentials.AppInfo.SettingsShown; settingsSeen++) { osLog.Add("the app's settings screen opened"); }
             foreach (var shared in Xamarin.Essentials.Share.Requests.Skip(shareSeen)) { osLog.Add($"shared {shared.Title}: {shared.Text}"); shareSeen++; }
             foreach (var notification in Phone.NotificationManager.Posted.Where(n => notificationsSeen.Add(n.Id)))
             {
@@ -131,7 +140,7 @@ namespace RenneDex.AndroidHost
             }
         }
 
-        private List<ScreenItem> Items() => ScreenReader.Read();
+        private List<ScreenItem> Items() => Phone.CurrentActivity == null ? new List<ScreenItem>() : ScreenReader.Read();
 
         private ScreenItem Require(string text, Func<ScreenItem, bool> where = null)
             => WaitFor(() => ScreenReader.Find(Items(), text, where)) ?? throw new InvalidOperationException($"Nothing on the screen reads \"{text}\".");
@@ -266,6 +275,9 @@ namespace RenneDex.AndroidHost
         {
             ClosePopups();
             Phone.Reboot();
+            osLog.Add("the phone restarted");
+            alarmsSeen.Clear();
+            notificationsSeen.Clear();
             Looper.MainLooper.RunUntil(Phone.JobScheduler.RunJobsAsync());
             Settle();
         }

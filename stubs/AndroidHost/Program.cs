@@ -9,7 +9,8 @@ namespace RenneDex.AndroidHost
     {
         private const string Help = @"commands (one a line):
   tap <text>                   tap the button, tab, list item or tappable text that reads it
-  type <field> = <text>        type into the entry with that placeholder or after that label
+  tap outside                  tap beside the open popup (it closes if it lets the background close it)
+  type <field> = <text>        type into the entry with that placeholder or after that label (blanks kept)
   pick <field> = <option>      choose an option of a picker, or a date (yyyy-MM-dd)
   answer <button>              answer the open alert, action sheet or prompt
   back                         the back button (closes the keyboard first)
@@ -20,10 +21,13 @@ namespace RenneDex.AndroidHost
   launch                       tap the app's icon: it comes back, is restored after kill, or starts
   kill                         Android ends the app's process in the background (launch restores it)
   network on|off               turn the phone's network on or off
+  permissions deny|grant       how the user answers the app's next permission requests (default grant)
+  accelerometer <x> <y> <z>    a reading of the phone's accelerometer, in g
+  shake                        shake the phone (a jolt the accelerometer reads)
   display <scale> [high-contrast]  the phone's font scale and text contrast, for the app's next start
   push <uri>                   open a push message with that link (as Braze does)
   notification [id]            tap a posted notification
-  screen                       print the screen again
+  screen                       let the app run a moment (timers) and print the screen again
   quit                         end (so does the end of input)";
 
         public static int Main(string[] args)
@@ -36,22 +40,25 @@ namespace RenneDex.AndroidHost
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                line = line.Trim();
-                if (line.Length == 0 || line.StartsWith("#"))
+                // Blanks at the end stay: they are part of what is typed.
+                line = line.TrimStart();
+                if (line.Trim().Length == 0 || line.StartsWith("#"))
                 {
                     continue;
                 }
                 Console.WriteLine($"> {line}");
                 var space = line.IndexOf(' ');
                 var command = (space < 0 ? line : line.Substring(0, space)).ToLowerInvariant();
-                var rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+                var typed = space < 0 ? "" : line.Substring(space + 1);
+                var rest = typed.Trim();
                 var (field, value) = Split(rest);
                 try
                 {
                     switch (command)
                     {
+                        case "tap" when rest == "outside": session.TapOutside(); break;
                         case "tap": session.Tap(rest); break;
-                        case "type": session.Type(field, value); break;
+                        case "type": session.Type(field, Typed(typed)); break;
                         case "pick": session.Pick(field, value); break;
                         case "answer": session.Answer(rest); break;
                         case "back": session.Back(); break;
@@ -62,10 +69,13 @@ namespace RenneDex.AndroidHost
                         case "launch": session.TapAppIcon(); break;
                         case "kill": session.EndProcess(); break;
                         case "network": session.Network(rest); break;
+                        case "permissions": session.Permissions(rest); break;
+                        case "accelerometer": session.Accelerometer(rest); break;
+                        case "shake": session.Accelerometer("2.5 2.5 1"); break;
                         case "display": session.Display(rest); break;
                         case "push": session.PushLink(rest); break;
                         case "notification": session.TapNotification(rest.Length == 0 ? (int?)null : int.Parse(rest)); break;
-                        case "screen": break;
+                        case "screen": session.Settle(); break;
                         case "quit": return 0;
                         default: Console.WriteLine(Help); continue;
                     }
@@ -83,6 +93,14 @@ namespace RenneDex.AndroidHost
         {
             var equals = rest.IndexOf('=');
             return equals < 0 ? (rest, "") : (rest.Substring(0, equals).Trim(), rest.Substring(equals + 1).Trim());
+        }
+
+        // What follows "= " as it was typed, blanks included.
+        private static string Typed(string rest)
+        {
+            var equals = rest.IndexOf('=');
+            var text = equals < 0 ? "" : rest.Substring(equals + 1);
+            return text.StartsWith(" ") ? text.Substring(1) : text;
         }
     }
 }

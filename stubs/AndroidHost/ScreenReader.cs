@@ -172,6 +172,8 @@ namespace RenneDex.AndroidHost
                     return new ScreenItem(depth, $"<check {(check.IsChecked ? "x" : " ")}> {LabelBeside(check)}", LabelBeside(check), check, () => check.IsChecked = !check.IsChecked);
                 case Slider slider:
                     return new ScreenItem(depth, $"<slider {slider.Value}>", null, slider);
+                case WebView web:
+                    return new ScreenItem(depth, $"<web page {(web.Source as UrlWebViewSource)?.Url}>", null, web);
             }
             // Other controls that show a text and a checked state (radio buttons, check boxes of control libraries).
             var type = element.GetType();

@@ -86,12 +86,18 @@ namespace Xamarin.Essentials
 
     public static class Clipboard
     {
+        static readonly RequestLog<string> Log = new RequestLog<string>();
+
         // What the app last copied.
         public static string Text { get; private set; }
+
+        // Every text the app copied, oldest first.
+        public static IReadOnlyList<string> Copied => Log.Snapshot();
 
         public static Task SetTextAsync(string text)
         {
             Text = text;
+            Log.Add(text);
             return Task.CompletedTask;
         }
     }
