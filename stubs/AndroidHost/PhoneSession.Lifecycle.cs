@@ -69,9 +69,15 @@ namespace RenneDex.AndroidHost
         /// <summary>The phone's accelerometer reads x, y and z (in g), as when the user moves or shakes it.</summary>
         public void Accelerometer(string reading)
         {
+            // The phone's main thread has run on meanwhile (a sensor the app started while the host waited is on).
+            Looper.MainLooper.Pump();
             var g = reading.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
-            Xamarin.Essentials.Accelerometer.SendReading(g[0], g[1], g[2]);
+            if (g.Length != 3)
+            {
+                throw new FormatException("accelerometer <x> <y> <z>");
+            }
             osLog.Add($"accelerometer read {reading}" + (Xamarin.Essentials.Accelerometer.IsMonitoring ? "" : " (no app watches it)"));
+            Xamarin.Essentials.Accelerometer.SendReading(g[0], g[1], g[2]);
             Settle();
         }
 
