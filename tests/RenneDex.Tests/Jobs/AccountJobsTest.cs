@@ -230,7 +230,14 @@ namespace RenneDex.Tests.Jobs
             Looper(AutoFacResolver.Resolve<BranelinStateMachine>().Branelin.Fire(NTAStateEnums.StateEvent.LaunchpadSettings));
             phone.Settle();
 
-            // The first visit to the notifications asks for the permission; allowed, General shows the server's general
+            // Refused, the notifications say that the phone's settings are needed.
+            phone.Permissions("deny");
+            phone.Tap("Notifications bar");
+            Assert.Contains("Settings required", phone.Screen());
+            phone.Tap("#1");
+            phone.Permissions("grant");
+
+            // The next visit to the notifications asks for the permission again; allowed, General shows the server's general
             // push group (on), and turning it off updates that group alone (the host can't toggle an unlabelled switch yet).
             phone.Tap("Notifications bar");
             Assert.DoesNotContain("Settings required", phone.Screen());
@@ -240,6 +247,11 @@ namespace RenneDex.Tests.Jobs
             phone.Settle();
             Assert.Equal(new[] { "Unsubscribed", "Subscribed", "Unsubscribed" }, user.SubscriptionGroups.Select(g => (string)g["Status"]));
             phone.Tap("#1");   // the title's back arrow
+
+            // The share popup closes with a tap beside it.
+            phone.Tap("Send to a Friend!");
+            phone.TapOutside();
+            Assert.IsType<MainMenuView>(ScreenReader.FrontPage());
 
             phone.Tap("Settings account");
             phone.Tap("Settings account");
