@@ -176,6 +176,8 @@ namespace RenneDex.AndroidHost
                     return new ScreenItem(depth, $"picture {name} (not tappable)", null, image);
                 case Slider slider:
                     return new ScreenItem(depth, $"<slider {slider.Value:0.##} of {slider.Minimum:0.##}-{slider.Maximum:0.##}>", null, slider);
+                case WebView web:
+                    return new ScreenItem(depth, $"<web page {(web.Source as UrlWebViewSource)?.Url}>", null, web);
             }
             // Other controls that show a text and a checked state (radio buttons, check boxes of control libraries).
             var type = element.GetType();

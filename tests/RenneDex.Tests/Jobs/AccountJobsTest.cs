@@ -242,14 +242,26 @@ namespace RenneDex.Tests.Jobs
             Looper(AutoFacResolver.Resolve<BranelinStateMachine>().Branelin.Fire(NTAStateEnums.StateEvent.LaunchpadSettings));
             phone.Settle();
 
-            // The first visit to the notifications asks for the permission; allowed, General shows the server's general
-            // push group (on), and turning it off (its unlabelled switch, by number) updates that group alone.
+            // Refused, the notifications say that the phone's settings are needed.
+            phone.Permissions("deny");
+            phone.Tap("Notifications bar");
+            Assert.Contains("Settings required", phone.Screen());
+            phone.Tap("#1");
+            phone.Permissions("grant");
+
+            // The next visit to the notifications asks for the permission again; allowed, General shows the server's general
+            // push group (on), and turning it off updates that group alone (its unlabelled switch, by number).
             phone.Tap("Notifications bar");
             Assert.DoesNotContain("Settings required", phone.Screen());
             Assert.Contains("[#4] <switch on>", phone.Screen());
             phone.Tap("#4");
             Assert.Equal(new[] { "Unsubscribed", "Subscribed", "Unsubscribed" }, user.SubscriptionGroups.Select(g => (string)g["Status"]));
             phone.Tap("#1");   // the title's back arrow
+
+            // The share popup closes with a tap beside it.
+            phone.Tap("Send to a Friend!");
+            phone.TapOutside();
+            Assert.IsType<MainMenuView>(ScreenReader.FrontPage());
 
             phone.Tap("Settings account");
             phone.Tap("Settings account");
