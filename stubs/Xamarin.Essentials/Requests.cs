@@ -88,15 +88,11 @@ namespace Xamarin.Essentials
     {
         static readonly RequestLog<string> Log = new RequestLog<string>();
 
-        // What the app last copied.
-        public static string Text { get; private set; }
-
         // Every text the app copied, oldest first.
         public static IReadOnlyList<string> Copied => Log.Snapshot();
 
         public static Task SetTextAsync(string text)
         {
-            Text = text;
             Log.Add(text);
             return Task.CompletedTask;
         }
