@@ -27,7 +27,7 @@ namespace RenneDex.StateMachine
                 .On(NTAStateEnums.StateEvent.InitialState).Goto(NTAStateEnums.State.InitialState)
                 .On(RemindersStateEvent.ReminderPrimer).Goto(RemindersState.RemindersPrimer).Execute(() => { _isOnboarding = true; })
                 .On(RemindersStateEvent.DailyReminder).Goto(RemindersState.DailyReminders).Execute(() => { _isOnboarding = false; })
-                .On(RemindersStateEvent.NotificationSetting).Goto(RemindersState.NotificationSetting)
+                .On(RemindersStateEvent.NotificationSetting).Goto(RemindersState.NotificationSetting).Execute(() => { _isOnboarding = false; })
                 .On(NTAStateEnums.StateEvent.NextState).Goto(RemindersState.DailyReminders);
 
             builder.In(RemindersState.RemindersPrimer)

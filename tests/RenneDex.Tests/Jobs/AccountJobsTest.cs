@@ -19,7 +19,7 @@ namespace RenneDex.Tests.Jobs
 {
     // Issue 11's jobs run on the app's own screens against the API stand-in: sign-up (pre-registered member, company
     // and New Zealand paths; a preliminary member refused), sign-in with a wrong then the right password and new terms,
-    // then log out and another account, forgot password, account deletion.
+    // then log out and another account, forgot password, account deletion; the notifications left after a sign-up.
     [Collection(PhoneCollection.Name)]
     public class AccountJobsTest
     {
@@ -104,6 +104,13 @@ namespace RenneDex.Tests.Jobs
 
             Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
             Assert.Equal("northwind-health", Phone.Api.Store.FindByEmail("sam.new@example.com").CompanyName);
+
+            // After the sign-up's reminder step, the notifications from the menu are left by their back arrow.
+            foreach (var text in new[] { "Next", "Next", "Done", "Next", "#1", "Notifications bar", "#1" })
+            {
+                phone.Tap(text);
+            }
+            Assert.IsType<MainMenuView>(ScreenReader.FrontPage());
         }
 
         // A member from another phone (seeded with a password) whose latest terms are not yet accepted is asked for them.
