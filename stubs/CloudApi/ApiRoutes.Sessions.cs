@@ -18,7 +18,8 @@ namespace RenneDex.CloudApi
         /// <summary>The code the app posts its rating question under.</summary>
         private const string NpsSurveyCode = "MES_NPS_01";
 
-        /// <summary>Today's open session of the program, else a new one on the plan due now.</summary>
+        /// <summary>Today's open session of the program, else a new one on the plan due now; past the day's limit of
+        /// balance sessions, today's last, closed.</summary>
         private SessionRecord CurrentSession(UserRecord user, string program)
         {
             var open = OpenSessionToday(user, program);
@@ -30,6 +31,12 @@ namespace RenneDex.CloudApi
 
             // Nothing posted to it yet: it follows the user's level, set since it opened (by the training set-up).
             user.Sessions.Remove(open);
+
+            var today = SessionsToday(user, program);
+            if (program == BalanceProgram && today.Count >= Seed.MaxSessionsPerDay)
+            {
+                return today.Last();
+            }
 
             // A session left open on an earlier day is closed as incomplete.
             foreach (var stale in SessionsOf(user, program).Where(s => s.Session.ClosureDisposition == null))
@@ -64,10 +71,15 @@ namespace RenneDex.CloudApi
             return record;
         }
 
+        /// <summary>Today's sessions of the program that an exercise was posted to, in order.</summary>
+        private static List<SessionRecord> SessionsToday(UserRecord user, string program) =>
+            SessionsOf(user, program).Where(s => s.Session.CreatedAt.Date == user.Now.Date && s.Session.Exercises.Count > 0).ToList();
+
         private BranelinSession SessionView(UserRecord user, SessionRecord record)
         {
             var session = Clone(record.Session);
-            session.TrainingPlan = TrainingPlan(user, record.Program, record);
+            // A closed one (today's last, past the limit) shows the plan of the user's current level.
+            session.TrainingPlan = TrainingPlan(user, record.Program, record.Session.ClosureDisposition == null ? record : null);
             return session;
         }
 
@@ -98,7 +110,7 @@ namespace RenneDex.CloudApi
 
             Me(app, "GET", "Me/BranelinSessions/Status", (context, user) =>
             {
-                var today = SessionsOf(user, BalanceProgram).Count(s => s.Session.CreatedAt.Date == user.Now.Date && s.Session.Exercises.Count > 0);
+                var today = SessionsToday(user, BalanceProgram).Count;
                 var blurb = today >= Seed.MaxSessionsPerDay ? Seed.Blurb("status_done_today", today) : null;
                 return Json(new BranelinSessionStatus
                 {
