@@ -42,6 +42,19 @@ namespace RenneDex.CloudApi
             return course;
         }
 
+        /// <summary>The user's course as the app reads it: the challenge check-in's times on the app's clock.</summary>
+        private static UserEducationCourse ForApp(UserEducationCourse course)
+        {
+            var copy = Clone(course);
+            if (copy?.CheckIn != null)
+            {
+                copy.CheckIn.StartedAt = ApiStore.ToApp(copy.CheckIn.StartedAt);
+                copy.CheckIn.StoppedAt = copy.CheckIn.StoppedAt is { } stopped ? ApiStore.ToApp(stopped) : null;
+            }
+
+            return copy;
+        }
+
         /// <summary>Done parts (lessons, a quiz, the challenge check-in) over all parts of the course.</summary>
         private EducationCourse CourseFor(UserRecord user, EducationCourse seed)
         {
@@ -106,7 +119,7 @@ namespace RenneDex.CloudApi
 
                 var info = (UserBladderLaunchInfoModel)LaunchInfo(user, BladderProgram, new UserBladderLaunchInfoModel { LaunchScreens = screens });
                 info.IsStarted = last.Assessment != null;
-                info.ProgramStartDate = user.BladderAssessments.Count == 0 ? null : user.BladderAssessments[0].At.Date;
+                info.ProgramStartDate = user.BladderAssessments.Count == 0 ? null : ApiStore.ToApp(user.BladderAssessments[0].At).Date;
                 // Courses open one at a time: every course not yet started, but the next, is locked.
                 info.LockedCount = Math.Max(0, Bladder.Courses.Count(c => !user.Courses.ContainsKey(c.Id)) - 1);
                 return Json(info);
@@ -155,7 +168,7 @@ namespace RenneDex.CloudApi
             Me(app, "POST", "Bladder/Me/EducationCourses/{courseId}/Current", (context, user) =>
             {
                 var courseId = RouteGuid(context, "courseId");
-                return Bladder.Courses.Any(c => c.Id == courseId) ? Json(UserCourse(user, courseId, true)) : Results.NotFound();
+                return Bladder.Courses.Any(c => c.Id == courseId) ? Json(ForApp(UserCourse(user, courseId, true))) : Results.NotFound();
             });
 
             Me(app, "GET", "Bladder/Me/EducationCourses/Complete", (context, user) =>
@@ -188,6 +201,8 @@ namespace RenneDex.CloudApi
                 }
 
                 checkIn.UserEducationCourseId = course.Id;
+                checkIn.StartedAt = ApiStore.FromApp(checkIn.StartedAt);
+                checkIn.StoppedAt = checkIn.StoppedAt is { } stopped ? ApiStore.FromApp(stopped) : null;
                 course.CheckIn = checkIn;
                 return Results.Ok();
             });
