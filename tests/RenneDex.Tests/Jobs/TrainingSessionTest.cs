@@ -21,9 +21,10 @@ namespace RenneDex.Tests.Jobs
 {
     // Balance training from the phone: a new member takes the balance assessment, reads how it works in the intro and
     // does the first day's session as its practice round: a check-in, two games picked by category (a quiz, the digit
-    // memory game), a single-screen exercise and a survey, each posted to the server; the feedback after it closes the
-    // session, a commitment is made, and the home then shows the level the feedback raised, the first day's full session
-    // and the check-in's record. Two weeks on, the commitment's check-up is answered and the home offers training day 2.
+    // memory game), a single-screen exercise and a survey, each posted to the server; then the full session (the game
+    // the practice round unlocked offered, name-the-sport played); the feedback after it closes the session, a commitment
+    // is made, and the home then shows the level the feedback raised, the day's sessions done and the check-in's record.
+    // Two weeks on, the commitment's check-up is answered and the home offers training day 2.
     // The exercises run on their own timers, as on a phone.
     [Collection(PhoneCollection.Name)]
     public class TrainingSessionTest
@@ -92,7 +93,28 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Next");            // well done
             Assert.IsType<Day1CompleteView>(ScreenReader.FrontPage());
 
-            phone.Tap("Done for today");
+            // the full session: the practice round, closed as quit, counts as completed, so Simon is unlocked;
+            // name-the-sport is played in its stead
+            phone.Tap("Full session");
+            phone.Tap("Next");            // welcome back
+            foreach (var tap in new[] { "Trivia", "Quick math", "Next" })
+            {
+                phone.Tap(tap);
+            }
+            PlayUntil<ExerciseCompleteView>(phone);
+            phone.Tap("Next exercise");
+            phone.Tap("Memory");
+            Assert.Contains("Simon", phone.Screen());
+            Assert.DoesNotContain("Locked", phone.Screen());
+            foreach (var tap in new[] { "#1", "Images", "Name the sport", "Next" })
+            {
+                phone.Tap(tap);
+            }
+            PlayUntil<ExerciseCompleteView>(phone);
+            phone.Tap("Next exercise");
+            phone.Tap("Next");            // march in place
+            PlayUntil<BlurbPopupView>(phone);
+            phone.Tap("Next");            // well done
             // the level the feedback offers is accepted; the pain is one knee's, its spots shown once its
             // area is ticked
             foreach (var tap in new[] { "Too Easy", "Yes", "Next", "Mild" })
@@ -104,12 +126,14 @@ namespace RenneDex.Tests.Jobs
             {
                 phone.Tap(tap);
             }
-            phone.Tap("Next");
-            phone.Tap("Continue");        // the recommended commitment
+            foreach (var tap in new[] { "Next", "Next", "Continue", "Save" })
+            {
+                phone.Tap(tap);           // thanks, the celebration, then the recommended commitment
+            }
             Assert.IsType<Branelin9HomeScreenView>(ScreenReader.FrontPage());
-            // the home is built once the session is closed: the accepted level, and the first day's full session
+            // the home is built once the session is closed: the accepted level, and the day's two sessions done
             Assert.Contains("[Level 2]", phone.Screen());
-            Assert.Contains("[Try a full session]", phone.Screen());
+            Assert.Contains("Done for today", phone.Screen());
             phone.Tap("Progress");
             Assert.Contains("Personal record\n  12", phone.Screen());
             // The countdown setting from the home's menu: its radio option runs the page's command too.
@@ -119,12 +143,13 @@ namespace RenneDex.Tests.Jobs
             Assert.Contains("Countdown selected: 3", phone.Screen());
 
             var user = Phone.Api.Store.FindByEmail(email);
-            var session = Assert.Single(user.Sessions, s => s.Program == "Balance" && s.Session.Exercises.Count > 0).Session;
-            Assert.Equal(ClosureDisposition.TrainingComplete, session.ClosureDisposition);
-            Assert.Equal(new[] { "mathTrivia_2", "game_digit", "SS_march" }, session.Exercises.Select(e => e.CognitiveCode));
+            var sessions = user.Sessions.Where(s => s.Program == "Balance" && s.Session.Exercises.Count > 0).ToList();
+            Assert.Equal(new ClosureDisposition?[] { ClosureDisposition.Quit, ClosureDisposition.TrainingComplete }, sessions.Select(s => s.Session.ClosureDisposition));
+            Assert.Equal(new[] { "mathTrivia_2", "game_digit", "SS_march", "mathTrivia_2", "image_nameTheSport", "SS_march" },
+                         sessions.SelectMany(s => s.Session.Exercises).Select(e => e.CognitiveCode));
             Assert.Equal("ME_001_X", Assert.Single(user.CheckIns).CheckInCode);
             Assert.Single(user.Surveys);
-            Assert.True(Assert.Single(user.Sessions.Single(s => s.Session == session).Feedback).PainFeedback.PainKneeLeft);
+            Assert.True(Assert.Single(sessions[1].Feedback).PainFeedback.PainKneeLeft);
             // the previews fetched the exercises' animations the phone lacked and kept them, frames of path data
             var animation = Task.Run(() => AutoFacResolver.Resolve<BranelinRepository>().GetAnimationAsync("BAL_002")).GetAwaiter().GetResult();
             Assert.StartsWith("[\"M", animation?.Animation);
