@@ -12,7 +12,8 @@ namespace RenneDex.Tests.Jobs
     // go to the server, which scores them; the bladder home then offers the first course, whose lessons and quiz the
     // member works through (one lesson of custom steps), retaking the quiz from the course hub, and the home shows the
     // progress they made; the course's challenge and its check-in two days later complete it; the first-time instructions
-    // for the anatomy chosen come before a whole pelvic floor session, its practice feedback and the bladder commitment.
+    // for the anatomy chosen come before a whole pelvic floor session, its practice feedback and the bladder commitment;
+    // three days after the assessment, a member yet to train is prompted to.
     [Collection(PhoneCollection.Name)]
     public class BladderCourseTest
     {
@@ -55,8 +56,8 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Done");
             Assert.Contains("Activity challenge post locked", phone.Screen());
 
-            // Two days on (the challenge began 49 hours ago), the member opens the program again and checks in.
-            Phone.Api.Store.FindByEmail(email).Courses.Values.Single().CheckIn.StartedAt -= TimeSpan.FromHours(49);
+            // Two days on (49 hours), the member opens the program again and checks in.
+            phone.Wait(TimeSpan.FromHours(49));
             phone = ReopenBladder();
             phone.Tap("Hydration");
             phone.Tap("Activity challenge post");
@@ -77,6 +78,11 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("#1");
             phone.Tap("#1");
             Assert.IsType<LaunchpadView>(ScreenReader.FrontPage());
+
+            // Three days after the assessment, with no pelvic floor session yet, the program's tile opens a home that prompts to train.
+            phone.Wait(TimeSpan.FromDays(1));
+            phone.Tap("Continue");
+            Assert.Contains("Education training prompt", phone.Screen());
         }
 
         [Fact]
