@@ -46,7 +46,7 @@ namespace RenneDex.CloudApi
         private static UserEducationCourse ForApp(UserEducationCourse course)
         {
             var copy = Clone(course);
-            if (copy?.CheckIn != null)
+            if (copy.CheckIn != null)
             {
                 copy.CheckIn.StartedAt = ApiStore.ToApp(copy.CheckIn.StartedAt);
                 copy.CheckIn.StoppedAt = copy.CheckIn.StoppedAt is { } stopped ? ApiStore.ToApp(stopped) : null;

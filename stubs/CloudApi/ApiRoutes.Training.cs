@@ -157,7 +157,7 @@ namespace RenneDex.CloudApi
                 ? (int?)Seed.DualTasks.FirstOrDefault(d => (string)d["code"] == code)?["unlockAfterSessions"] ?? 0
                 : 0;
 
-        /// <summary>Closed sessions whose plan was completed (every part attempted), however the app closed them.</summary>
+        /// <summary>Sessions closed as complete, or closed in any other way with every part of their plan attempted.</summary>
         private static int SessionsCompleted(UserRecord user) =>
             SessionsOf(user, BalanceProgram).Count(s => s.Session.ClosureDisposition == ClosureDisposition.TrainingComplete
                                                         || s.Session.ClosureDisposition != null && s.Session.PlanParts.All(p => Attempted(user, s, p)));
