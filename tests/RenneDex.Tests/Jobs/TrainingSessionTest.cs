@@ -103,6 +103,10 @@ namespace RenneDex.Tests.Jobs
             }
             PlayUntil<ExerciseCompleteView>(phone);
             phone.Tap("Next exercise");
+            if (ScreenReader.FrontPage() is BlurbPopupView)
+            {
+                phone.Tap("Next");        // a new high score, when the quiz went better than in the practice round
+            }
             phone.Tap("Memory");
             Assert.Contains("Simon", phone.Screen());
             Assert.DoesNotContain("Locked", phone.Screen());
