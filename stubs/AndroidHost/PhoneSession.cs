@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -23,7 +24,8 @@ namespace RenneDex.AndroidHost
     {
         private static CloudApiServer server;
         private readonly List<string> osLog = new List<string>(), flashes = new List<string>();
-        private int launcherSeen, emailSeen, shareSeen, urisSeen, clipboardSeen, settingsSeen;
+        private int launcherSeen, emailSeen, shareSeen, urisSeen, clipboardSeen, settingsSeen, reviewsSeen;
+        private string seen;
         private readonly HashSet<int> notificationsSeen = new HashSet<int>();
         private readonly HashSet<long> alarmsSeen = new HashSet<long>();
 
@@ -73,19 +75,10 @@ namespace RenneDex.AndroidHost
             while (clock.Elapsed < (limit ?? TimeSpan.FromSeconds(20)))
             {
                 var ran = Looper.MainLooper.Pump();
-                string now;
-                try
-                {
-                    now = ScreenReader.Print(ScreenReader.Read());
-                }
-                catch (Exception e)
-                {
-                    now = e.Message;
-                }
+                var now = Look();
                 var popup = PopupNavigation.Instance.PopupStack.Count > 0;
                 quiet = FlurlLoopback.InFlight == 0 && ran == 0 && now == last ? quiet + 1 : 0;
-                // A picture that lights up in its frame for a moment (Simon's flashes) is noted in the order it lit.
-                flashes.AddRange(now.Split(Environment.NewLine).Select(l => l.Trim()).Where(l => l.Contains("picture") && l.Contains(" on ") && last?.Contains(l) == false));
+                NoteFlashes(now, last);
                 // A screen kept busy only by a repeating timer (a game's ticker, a countdown) stays as it is but for its
                 // numbers; it is settled too, so that timed phases don't run out while the host waits.
                 var shape = System.Text.RegularExpressions.Regex.Replace(now, "[0-9]", "");
@@ -100,12 +93,44 @@ namespace RenneDex.AndroidHost
             }
         }
 
+        // A picture that lights up in its frame (Simon's flashes) or shows in a board's cell (a card turned up) is noted in
+        // the order it came, without its number (which moves as others show); those gone again by the time the screen is
+        // printed are printed below it.
+        private void NoteFlashes(string now, string last)
+            => flashes.AddRange(now.Split(Environment.NewLine).Select(l => Regex.Replace(l.Trim(), @"^\[#\d+\] ", ""))
+                .Where(l => (l.StartsWith("picture") && l.Contains(" on ") || Regex.IsMatch(l, "^picture (?!at row ).* at row ")) && last?.Contains(l) == false));
+
+        /// <summary>The main loop runs on while the user looks at the screen, as a phone's never stops; what lights up
+        /// meanwhile is noted.</summary>
+        public void RunOn()
+        {
+            if (Looper.MainLooper.Pump() > 0)
+            {
+                var now = Look();
+                NoteFlashes(now, seen);
+                seen = now;
+            }
+        }
+
+        private static string Look()
+        {
+            try
+            {
+                return ScreenReader.Print(ScreenReader.Read());
+            }
+            catch (Exception e)
+            {
+                return e.Message;
+            }
+        }
+
         /// <summary>The screen as text: the page in front and its visible elements, open alerts and action sheets, and
         /// what the app asked the phone for since the last look.</summary>
         public string Screen()
         {
             // Once the app has quit (its activity finished) or its process ended, the phone shows its home screen.
             var lines = new List<string> { Phone.CurrentActivity == null ? "== the phone's home screen (the app is closed)" : ScreenReader.Print(ScreenReader.Read()) };
+            seen = lines[0];
             foreach (var alert in FormsPlatform.Alerts)
             {
                 lines.Add($"!! alert: {alert.Title} | {alert.Message} | [{alert.Accept}]" + (alert.Cancel == null ? "" : $" [{alert.Cancel}]"));
@@ -134,6 +159,7 @@ namespace RenneDex.AndroidHost
             foreach (var text in Xamarin.Essentials.Clipboard.Copied.Skip(clipboardSeen)) { osLog.Add($"copied to the clipboard: {text}"); clipboardSeen++; }
             for (; settingsSeen < Xamarin.Essentials.AppInfo.SettingsShown; settingsSeen++) { osLog.Add("the app's settings screen opened"); }
             foreach (var shared in Xamarin.Essentials.Share.Requests.Skip(shareSeen)) { osLog.Add($"shared {shared.Title}: {shared.Text}"); shareSeen++; }
+            foreach (var _ in ((Plugin.StoreReview.StoreReviewImplementation)Plugin.StoreReview.CrossStoreReview.Current).Requests.Skip(reviewsSeen)) { osLog.Add("store review requested (the prompt closed with no review)"); reviewsSeen++; }
             foreach (var notification in Phone.NotificationManager.Posted.Where(n => notificationsSeen.Add(n.Id)))
             {
                 osLog.Add($"notification {notification.Id} posted: {notification}");

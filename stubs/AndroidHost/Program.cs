@@ -42,9 +42,24 @@ the screen: [buttons], <fields>, list group headers, (colours the app sets from 
             Console.WriteLine($"API stand-in on {PhoneSession.Server.BaseAddress}; data folder {Environment.GetEnvironmentVariable(Android.App.Application.DataFolderSetting) ?? "(default)"}");
             Console.WriteLine(Help);
             Console.WriteLine(session.Screen());
-            string line;
-            while ((line = Console.ReadLine()) != null)
+            // Standard input is read on its own thread: the main loop runs on while the user makes up the next command.
+            var input = new System.Collections.Concurrent.BlockingCollection<string>();
+            new System.Threading.Thread(() =>
             {
+                string typed;
+                while ((typed = Console.ReadLine()) != null)
+                {
+                    input.Add(typed);
+                }
+                input.CompleteAdding();
+            }) { IsBackground = true }.Start();
+            while (!input.IsCompleted)
+            {
+                if (!input.TryTake(out var line, 20))
+                {
+                    session.RunOn();
+                    continue;
+                }
                 // Blanks at the end stay: they are part of what is typed.
                 line = line.TrimStart();
                 if (line.Trim().Length == 0 || line.StartsWith("#"))

@@ -139,9 +139,18 @@ namespace RenneDex.AndroidHost
                 case Button _:
                     return;
             }
-            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+            var children = ((IElementController)element).LogicalChildren.ToList();
+            // A grid whose cells are all filled (a game's board) is read as it stands on the screen, row by row, each cell with its place.
+            var cells = element is Grid ? children.Select(c => (Row: Grid.GetRow(c), Column: Grid.GetColumn(c))).Distinct().ToList() : new List<(int Row, int Column)>();
+            var board = cells.Select(c => c.Row).Distinct().Count() is var rows && rows > 1 && cells.Select(c => c.Column).Distinct().Count() is var columns && columns > 1 && cells.Count == rows * columns;
+            foreach (var child in board ? children.OrderBy(Grid.GetRow).ThenBy(Grid.GetColumn).ToList() : children)
             {
+                var start = items.Count;
                 Walk(child, depth + (item == null ? 0 : 1), items);
+                for (var i = start; board && i < items.Count; i++)
+                {
+                    items[i] = new ScreenItem(items[i].Depth, items[i].Line + $" at row {Grid.GetRow(child) + 1}, column {Grid.GetColumn(child) + 1}", items[i].Text, items[i].Element, items[i].TapAction);
+                }
             }
         }
 
@@ -226,7 +235,7 @@ namespace RenneDex.AndroidHost
         }
 
         private static readonly System.Reflection.FieldInfo SvgModel = typeof(SVGControl).GetField("viewModel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        private static Dictionary<string, string> shapes;
+        private static Dictionary<string, CognitiveSVGs> shapes;
 
         private static string PictureName(Element element)
         {
@@ -243,13 +252,22 @@ namespace RenneDex.AndroidHost
                     return svg.SvgImageSource;
                 case SVGControl svg when SvgModel.GetValue(svg) is SVGControlViewModel model && (SvgDataType)Private(model, "SvgDataType") == SvgDataType.SvgPath
                                          && (Private(model, "DataPaths") as List<string>)?.FirstOrDefault() is string path:
-                    // The shape a path draws, as the app's shape table names it.
+                    // The shape a path draws, as the app's shape table names it (and the way it faces, turned when the
+                    // picture is mirrored), else the app's resource file that holds the path.
                     if (shapes == null || shapes.Count == 0)
                     {
                         using var db = new SQLite.SQLiteConnection(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Branelin.db"), SQLite.SQLiteOpenFlags.ReadOnly);
-                        shapes = db.Table<CognitiveSVGs>().ToList().Where(s => s.SVGPath != null).GroupBy(s => s.SVGPath).ToDictionary(g => g.Key, g => g.First().Shape);
+                        shapes = db.Table<CognitiveSVGs>().ToList().Where(s => s.SVGPath != null).GroupBy(s => s.SVGPath).ToDictionary(g => g.Key, g => g.First());
+                        var app = typeof(SVGControl).Assembly;
+                        foreach (var resource in app.GetManifestResourceNames().Where(r => r.StartsWith("RenneDex.Graphics.") && r.EndsWith(".txt")))
+                        {
+                            using var text = new System.IO.StreamReader(app.GetManifestResourceStream(resource));
+                            shapes.TryAdd(text.ReadToEnd(), new CognitiveSVGs { Shape = resource });
+                        }
                     }
-                    return (shapes.TryGetValue(path, out var shape) ? shape : "shape") + $" {ColourName((Color)Private(model, "_colorToUse"))}";
+                    var facing = shapes.TryGetValue(path, out var shape) && !string.IsNullOrEmpty(shape.Direction)
+                        ? $", facing {(svg.ScaleX < 0 ? (shape.Direction == "left" ? "right" : "left") : shape.Direction)}" : "";
+                    return (shape?.Shape ?? "shape") + $" {ColourName((Color)Private(model, "_colorToUse"))}" + facing;
             }
             return null;
         }

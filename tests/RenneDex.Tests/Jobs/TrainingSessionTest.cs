@@ -151,7 +151,7 @@ namespace RenneDex.Tests.Jobs
             while (!(ScreenReader.FrontPage() is TPage) && clock.Elapsed < TimeSpan.FromMinutes(1))
             {
                 var screen = phone.Screen();
-                var answer = Regex.Match(screen, @"^  \[(?<a>#\d+)\] \[\]$|^  \[(?!Stop\])(?<a>[^#\]]+)\]$", RegexOptions.Multiline);
+                var answer = Regex.Match(screen, @"^  \[(?<a>#\d+)\] \[\] at row |^  \[(?!Stop\])(?<a>[^#\]]+)\]$", RegexOptions.Multiline);
                 if (answer.Success && screen.Contains(":0\n"))
                 {
                     phone.Tap(answer.Groups["a"].Value);
