@@ -30,10 +30,11 @@ namespace RenneDex.AndroidHost
   display <scale> [high-contrast]  the phone's font scale and text contrast, for the app's next start
   push <uri>                   open a push message with that link (as Braze does)
   notification [id]            tap a posted notification
-  screen                       let the app run a moment (timers) and print the screen again
+  screen                       let the app settle (it runs on between commands) and print the screen again
   quit                         end (so does the end of input)
 the screen: [buttons], <fields>, list group headers, (colours the app sets from its data), picture <file or shape colour>
-  [on <frame colour>] or (not tappable), ""~ lit for a moment:"" pictures that flashed while it settled (Simon's order)";
+  [, facing left|right] [on <frame colour>] or (not tappable), a board's cells in screen order ""at row <r>, column <c>"",
+  ""~ lit for a moment:"" pictures that flashed or showed in a board's cell while it settled (Simon's order, a card turned up)";
 
         public static int Main(string[] args)
         {
