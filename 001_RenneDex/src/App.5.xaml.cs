@@ -56,7 +56,7 @@ namespace RenneDex
             var homeScreen = AutoFacResolver.Resolve<BladderHomeView>();
             await homeScreen.SetSelectedTabAsync().ConfigureAwait(true);
 
-            if (!TopOfStack(typeof(BladderHomeView), out Page curHomePage))
+            if (!TopOfStack(typeof(BladderHomeView), out Page curHomePage) && !TopOfStack(typeof(CommitmentStatusUpdateView), out _))
             {
                 Current.MainPage = new NavigationPage(homeScreen);
             }

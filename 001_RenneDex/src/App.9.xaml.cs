@@ -27,6 +27,7 @@ namespace RenneDex
                 _dataCache.CurrentEducationCourse = new EducationCourseContainer();
             }
 
+            _dataCache.CurrentEducationCourse.EducationCourse = AutoFacResolver.Resolve<BladderCourseWorkStateMachine>().Course;
             _dataCache.CurrentEducationCourse.UserEducationCourse =
                 await _cloudApi.GetCurrentUserEducationCourseAsync(_dataCache.Token);
 

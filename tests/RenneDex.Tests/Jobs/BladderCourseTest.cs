@@ -11,9 +11,10 @@ namespace RenneDex.Tests.Jobs
     // The bladder program from the phone: the link to it opens the initial assessment for a new member; its answers
     // go to the server, which scores them; the bladder home then offers the first course, whose lessons and quiz the
     // member works through (one lesson of custom steps), retaking the quiz from the course hub, and the home shows the
-    // progress they made; the course's challenge and its check-in two days later complete it; the first-time instructions
-    // for the anatomy chosen come before a whole pelvic floor session, its practice feedback and the bladder commitment;
-    // three days after the assessment, a member yet to train is prompted to.
+    // progress they made; the course's challenge and its check-in two days later complete it, and its quiz is retaken from
+    // the completed courses; the first-time instructions for the anatomy chosen come before a whole pelvic floor session, its
+    // practice feedback and the bladder commitment, whose check-up two weeks later eases it; three days after the
+    // assessment, a member yet to train is prompted to.
     [Collection(PhoneCollection.Name)]
     public class BladderCourseTest
     {
@@ -83,6 +84,14 @@ namespace RenneDex.Tests.Jobs
             phone.Wait(TimeSpan.FromDays(1));
             phone.Tap("Continue");
             Assert.Contains("Education training prompt", phone.Screen());
+
+            // A course redone from the completed ones: its quiz is retaken under the course's own title.
+            foreach (var step in new[] { "Education view completed", "Hydration", "Activities", "Activity quiz", "Try again" })
+            {
+                phone.Tap(step);
+            }
+            Assert.Contains("HydrationEducation quiz", phone.Screen());
+            Assert.Contains("Step 1 of 10", phone.Screen());
         }
 
         [Fact]
@@ -118,13 +127,26 @@ namespace RenneDex.Tests.Jobs
             phone.Tap("Continue");            // just right
             phone.Tap("Continue");            // got it
             Assert.IsType<BladderCommitmentView>(ScreenReader.FrontPage());
-            phone.Tap("Continue");            // the recommended commitment
+            phone.Tap("#3");                  // Fast track
+            phone.Tap("Continue");
             Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
             Assert.Contains("My commitments", phone.Screen());
 
             var user = Phone.Api.Store.FindByEmail(email);
             Assert.Single(Assert.Single(user.Sessions, s => s.Program == "Bladder").Feedback);
-            Assert.NotNull(user.SettingInt("BladderTrainingCommitment"));
+            Assert.Equal(5, user.SettingInt("BladderTrainingCommitment"));
+
+            // Two weeks without training: the program's tile opens the commitment's check-up, whose Yes eases it.
+            phone.Tap("#1");
+            phone.Wait(TimeSpan.FromDays(14));
+            phone.Tap("Continue");
+            Assert.IsType<RenneDex.Views.Training.CommitmentStatusUpdateView>(ScreenReader.FrontPage());
+            phone.Tap("Yes");
+            Assert.IsType<BladderHomeView>(ScreenReader.FrontPage());
+            Assert.Contains("Keep it steady", phone.Screen());
+            Assert.Equal(3, user.SettingInt("BladderTrainingCommitment"));
+            phone.Tap("Edit link");
+            Assert.IsType<BladderCommitmentView>(ScreenReader.FrontPage());
         }
 
         // A member with an account (gender given, terms accepted) signs in on a fresh phone through the link to the
