@@ -438,6 +438,7 @@ public partial class App
 				{ "StackTrace", ex.StackTrace }
 			};
 			_debugService.TrackError(ex, dict);
+			await _popupService.HideActivityPopup();
 			Current.Dispatcher.BeginInvokeOnMainThread(
 				() =>
 				{
