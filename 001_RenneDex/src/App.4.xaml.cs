@@ -467,6 +467,7 @@ namespace RenneDex {
             if (_dataCache.CurrentEducationCourse == null)
             {
                 AutoFacResolver.Resolve<BladderStateMachine>().StartMachine();
+                return;
             }
 
             var educationCourseHub = AutoFacResolver.Resolve<EducationCourseHubView>();
