@@ -131,6 +131,12 @@ namespace RenneDex
                     _dataCache.BladderOnboardingComplete = _dataCache.BladderLaunchInfo.OnboardingComplete;
                 }
 
+                if (_dataCache.BladderLaunchScreens.Count == 0)
+                {
+                    await sm.SubMachineStates.Fire(BladderStateMachine.BladderStateEvents.HomeEducation).ConfigureAwait(true);
+                    return;
+                }
+
                 switch (_dataCache.BladderLaunchScreens.Dequeue())
                 {
                     case BladderLaunchScreen.InitialAssessment:
