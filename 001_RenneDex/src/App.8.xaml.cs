@@ -90,6 +90,9 @@ namespace RenneDex
 			DisableBackButton(pdefView);
 		}
 		
+		private string _adjustTrainingNextLevelCode;
+		private string _adjustTrainingCurrentDay;
+
 		private async Task PdefStateMachine_OnAdjustTrainingLevelPrompt(object sender, EventArgs e)
 		{
 			bool isOnStack = PageOnStack(typeof(AdjustTrainingView), out Page adjustTrainingPageInstance);
@@ -147,6 +150,8 @@ namespace RenneDex
 			}
 
 			string currentTrainingDay = _dataCache.CalculateTrainingDay().ToString();
+			_adjustTrainingNextLevelCode = nextTrainingLevelCode;
+			_adjustTrainingCurrentDay = currentTrainingDay;
 
 			adjustTrainingView.ViewModel.BodyText = _adjustTrainingPromptBlurb.Text;
 			adjustTrainingView.ViewModel.PrimaryButtonText = _adjustTrainingPromptBlurb.NextActionText;
@@ -154,14 +159,16 @@ namespace RenneDex
 			adjustTrainingView.ViewModel.SecondaryButtonVisible = true;
 			adjustTrainingView.ViewModel.HeaderText = _adjustTrainingPromptBlurb.Subheader;
 
+			if (!isOnStack)
+			{
 			adjustTrainingView.ViewModel.OnPrimaryEvent += async (o, args) =>
 			{
 				_debugService.TrackEvent("User accepted training level", new Dictionary<string, string>
 				{
-					{ "Offered Training Level", nextTrainingLevelCode },
-					{ "Training day", currentTrainingDay }
+					{ "Offered Training Level", _adjustTrainingNextLevelCode },
+					{ "Training day", _adjustTrainingCurrentDay }
 				});
-				await _cloudApi.ConfirmTrainingLevelChange(_dataCache.Token, nextTrainingLevelCode, SessionFeedbackData.SessionFeedback.PhysicalSubjective ?? 5);
+				await _cloudApi.ConfirmTrainingLevelChange(_dataCache.Token, _adjustTrainingNextLevelCode, SessionFeedbackData.SessionFeedback.PhysicalSubjective ?? 5);
 
 				await AutoFacResolver.Resolve<PDEFStateMachine>().SubMachineStates.Fire(PDEFStateMachine.PDEFStateEvent.Accept);
 			};
@@ -170,12 +177,13 @@ namespace RenneDex
 			{
 				_debugService.TrackEvent("User rejected training level", new Dictionary<string, string>
 				{
-					{ "Offered Training Level", nextTrainingLevelCode },
-					{ "Training day", currentTrainingDay }
+					{ "Offered Training Level", _adjustTrainingNextLevelCode },
+					{ "Training day", _adjustTrainingCurrentDay }
 				});
 
 				await AutoFacResolver.Resolve<PDEFStateMachine>().SubMachineStates.Fire(PDEFStateMachine.PDEFStateEvent.Reject);
 			};
+			}
 
 			if (_adjustTrainingPromptBlurb.SvgOverride != null)
 			{
@@ -376,6 +384,7 @@ namespace RenneDex
 					AppResources.CreatePassword_MeErrorTitle,
 					AppResources.CreatePassword_MeErrorMessage,
 					AppResources.CreatePassword_MeErrorOK).ConfigureAwait(true);
+				return;
 			}
 			else
 			{
@@ -388,6 +397,7 @@ namespace RenneDex
 					(BranelinCloudAPI.Gender)(_dataCache.Me.Gender ?? 0),
 					_dataCache.Token).ConfigureAwait(true)).Item1)
 				{
+					await _popupService.HideActivityPopup();
 					return;
 				}
 
