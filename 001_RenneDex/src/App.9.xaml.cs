@@ -67,11 +67,11 @@ namespace RenneDex
 
             var course = _dataCache.CurrentEducationCourse.UserEducationCourse;
             BladderCourseWorkStateMachine.BladderCourseWorkEvent courseEvent;
-            if (course.CheckIn?.StoppedAt != null && !redoCourse)
+            if (course?.CheckIn?.StoppedAt != null && !redoCourse)
             {
                 courseEvent = BladderCourseWorkStateMachine.BladderCourseWorkEvent.CourseComplete;
             }
-            else if (course.CompletedAt.HasValue)
+            else if (course?.CompletedAt.HasValue == true)
             {
                 courseEvent = BladderCourseWorkStateMachine.BladderCourseWorkEvent.LessonsOverview;
             }
