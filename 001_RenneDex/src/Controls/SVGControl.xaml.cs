@@ -18,26 +18,22 @@ namespace RenneDex.Controls
         #region Fields
         private readonly SVGControlViewModel viewModel;
         
-        public static readonly BindableProperty SVGImageProperty = BindableProperty.Create(nameof(SVGImage), typeof(string), typeof(SVGControl), null, BindingMode.OneWay);
+        public static readonly BindableProperty SVGImageProperty = BindableProperty.Create(nameof(SVGImage), typeof(string), typeof(SVGControl), null, BindingMode.OneWay, propertyChanged: ImageChanged);
         public string SVGImage
         {
-            get
+            get => GetValue(SVGImageProperty) as string;
+            set => SetValue(SVGImageProperty, value);
+        }
+
+        private static void ImageChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (bindable is SVGControl control && control.viewModel != null && newValue is string res && !string.IsNullOrEmpty(res))
             {
-                if (viewModel != null)
-                {
-                    var res = GetValue(SVGImageProperty) as string;
-
-                    if (!string.IsNullOrEmpty(res))
-                    {
-                        SetSVG(new Tuple<List<string>, string>(null, res), SvgDataType.SvgImage, Color.Black, false);
-                    }
-                }
-
-                return null;
+                control.SetSVG(new Tuple<List<string>, string>(null, res), SvgDataType.SvgImage, Color.Black, false);
             }
         }
 
-        public static readonly BindableProperty SVGImageSourceProperty = BindableProperty.Create(nameof(SVGImage), typeof(string), typeof(SVGControl), null, BindingMode.OneWay, propertyChanged: SourceChanged);
+        public static readonly BindableProperty SVGImageSourceProperty = BindableProperty.Create(nameof(SvgImageSource), typeof(string), typeof(SVGControl), null, BindingMode.OneWay, propertyChanged: SourceChanged);
         public string SvgImageSource
         {
             get => (string)GetValue(SVGImageSourceProperty);
