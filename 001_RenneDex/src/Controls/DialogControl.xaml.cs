@@ -171,10 +171,10 @@ namespace RenneDex.Controls
                 .UseEmphasisExtras(Markdig.Extensions.EmphasisExtras.EmphasisExtraOptions.Default)
                 .Build();
 
-            htmlDoc = Markdown.Parse(message, pipeline);
+            htmlDoc = Markdown.Parse(message ?? string.Empty, pipeline);
 
             // This replaces the raw text assigned above, so the label receives HTML.
-            Message = Markdown.ToHtml(message, pipeline);
+            Message = Markdown.ToHtml(message ?? string.Empty, pipeline);
 
             // With forceEntry both buttons stay disabled until the entry's TextChanged handler
             // sees text.
