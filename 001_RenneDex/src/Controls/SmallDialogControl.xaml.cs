@@ -3,7 +3,7 @@
  * this page's bindable properties. Init fills those properties, hides each button and the title
  * row when their text is empty, keeps the parsed Markdown tree and replaces Message with its HTML
  * rendering, and starts a fresh completion source. OK and Cancel complete that source with true or
- * false, which GetBoolResult awaits; the close icon removes the page from popup navigation. Init
+ * false, which GetBoolResult awaits; the close icon completes it with false, as Cancel does. Init
  * must run before either button is tapped or GetBoolResult is called.
  */
 using System;
@@ -188,16 +188,16 @@ namespace RenneDex.Controls
         }
 
         /// <summary>
-        /// Completes only once OK or Cancel is tapped.
+        /// Completes only once OK, Cancel or the close icon is tapped.
         /// </summary>
         public async Task<bool> GetBoolResult()
         {
             return await taskCompletionBool.Task.ConfigureAwait(true);
         }
 
-        private async void XSvgImage_OnTapped(object sender, EventArgs e)
+        private void XSvgImage_OnTapped(object sender, EventArgs e)
         {
-            await PopupNavigation.Instance.RemovePageAsync(this);
+            taskCompletionBool?.TrySetResult(false);
         }
     }
 }
