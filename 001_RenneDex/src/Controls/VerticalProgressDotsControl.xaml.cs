@@ -17,7 +17,8 @@ namespace RenneDex.Controls
             BindingMode.OneWay, propertyChanged: OnPropertyChanged);
 
         public static readonly BindableProperty ContentTemplateProperty = BindableProperty.Create(
-            nameof(ContentTemplate), typeof(DataTemplate), typeof(VerticalProgressDotsControl<T>));
+            nameof(ContentTemplate), typeof(DataTemplate), typeof(VerticalProgressDotsControl<T>),
+            propertyChanged: OnPropertyChanged);
 
         private static void OnPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
@@ -88,7 +89,8 @@ namespace RenneDex.Controls
                 {
                     ItemTemplate = ContentTemplate, Item = items[i].Item, VerticalOptions = LayoutOptions.Start
                 };
-                foreach (VisualElement child in templateView.Content.LogicalChildren.OfType<VisualElement>())
+                foreach (VisualElement child in templateView.Content?.LogicalChildren.OfType<VisualElement>()
+                    ?? Enumerable.Empty<VisualElement>())
                 {
                     VisualStateManager.GoToState(child, items[i].State.ToString());
                 }
