@@ -240,7 +240,7 @@ namespace RenneDex.Controls.ViewModels
                 return false;
             }
 
-            if (!int.TryParse(numberText, out int number) || number > 12 || number < 0)
+            if (!int.TryParse(numberText, out int number) || number > 12 || number < 1)
             {
                 ErrorMessageText = string.Format(AppResources.Error_LooksWrong, AppResources.Month.ToLower());
                 MonthEntry.Style = EntryErrorStyle;
@@ -274,7 +274,7 @@ namespace RenneDex.Controls.ViewModels
                 return false;
             }
 
-            if (!int.TryParse(numberText, out int number) || number > 31 || number < 0)
+            if (!int.TryParse(numberText, out int number) || number > 31 || number < 1)
             {
                 DayEntry.Style = EntryErrorStyle;
                 ErrorMessageText = string.Format(AppResources.Error_LooksWrong, AppResources.Day.ToLower());
@@ -364,6 +364,12 @@ namespace RenneDex.Controls.ViewModels
                         if (dayValid)
                         {
                             var yearValid = IsYearEntryValid(YearEntry?.Text);
+                            if (yearValid && EnteredDate == null)
+                            {
+                                DayEntry.Style = EntryErrorStyle;
+                                ErrorMessageText = string.Format(AppResources.Error_LooksWrong, AppResources.Day.ToLower());
+                                yearValid = false;
+                            }
                             if (yearValid)
                             {
                                 (ReturnYearCommand as AsyncCommand)?.ChangeCanExecute();
