@@ -35,6 +35,7 @@ namespace RenneDex.Controls.ViewModels
             get => _theCanvas;
             set
             {
+                if (_theCanvas != null) _theCanvas.PaintSurface -= PaintSurface;
                 Set(ref _theCanvas, value);
                 // Hooking PaintSurface here sends every InvalidateSurface call on the assigned
                 // canvas back into this view model for drawing.
@@ -96,8 +97,8 @@ namespace RenneDex.Controls.ViewModels
         }
 
         /// <summary>
-        /// Neither the cursor nor the canvas is touched here, so the new data appears on the next
-        /// paint.
+        /// The canvas is not touched here, and the cursor returns to -1 only when it lies past the
+        /// new data, so the new data appears on the next paint.
         /// </summary>
         // Circles with a label drawn over the picture (the pain points of the body picker), by id.
         private readonly List<Layer> _layers = new List<Layer>();
@@ -124,10 +125,9 @@ namespace RenneDex.Controls.ViewModels
             switch (SvgDataType)
             {
                 case SvgDataType.SvgFile:
-                    // Clear empties whatever list DataPaths currently refers to, which after an
-                    // SvgPath call is the caller's Item1 list itself.
-                    DataPaths.Clear();
-                    DataPaths.Add(tuple.Item2);
+                    // A new one-entry list is made, so a list adopted by an earlier SvgPath call
+                    // is left as it is.
+                    DataPaths = new List<string> { tuple.Item2 };
                     break;
                 case SvgDataType.SvgPath:
                     // The list reference is adopted, not copied, so later changes the caller makes
@@ -135,6 +135,8 @@ namespace RenneDex.Controls.ViewModels
                     DataPaths = tuple.Item1;
                     break;
             }
+
+            if (_imageIndex >= (DataPaths?.Count ?? 0)) _imageIndex = -1;
 
             _colorToUse = colorToUse;
             _adulterated = adulterated;
@@ -483,40 +485,43 @@ namespace RenneDex.Controls.ViewModels
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. The cursor changes there, and only the redraw is sent to
-        /// the main thread. When looping, the wrap to 0 schedules no redraw on that tick, so the
+        /// Runs on a thread-pool thread and sends the cursor change and the redraw to the main
+        /// thread. When looping, the wrap to 0 schedules no redraw on that tick, so the
         /// next redraw shows frame 1.
         /// </summary>
         void OnTimerTick(object state)
         {
-            _imageIndex++;
-
-            if (_imageIndex >= DataPaths.Count)
+            Device.BeginInvokeOnMainThread(() =>
             {
-                if (_loopAnimation)
+                // A tick queued before the timer was stopped or disposed changes nothing.
+                if (_timer == null) return;
+
+                _imageIndex++;
+
+                if (_imageIndex >= DataPaths.Count)
                 {
-                    _imageIndex = 0;
+                    if (_loopAnimation)
+                    {
+                        _imageIndex = 0;
+                    }
+                    else
+                    {
+                        // Without looping, playback ends unselected and the timer stops itself, with
+                        // no final redraw.
+                        _imageIndex = -1;
+
+                        if (_timer != null)
+                        {
+                            _timer.Dispose();
+                            _timer = null;
+                        }
+                    }
                 }
                 else
                 {
-                    // Without looping, playback ends unselected and the timer stops itself, with
-                    // no final redraw.
-                    _imageIndex = -1;
-
-                    if (_timer != null)
-                    {
-                        _timer.Dispose();
-                        _timer = null;
-                    }
-                }
-            }
-            else
-            {
-                Device.BeginInvokeOnMainThread(() =>
-                {
                     TheCanvas.InvalidateSurface();
-                });
-            }
+                }
+            });
         }
 
         private void TheCanvas_Touch(object sender, SKTouchEventArgs e)
@@ -532,7 +537,8 @@ namespace RenneDex.Controls.ViewModels
         }
 
         /// <summary>
-        /// Releases the timer, and the canvas and surface saved from the last paint event.
+        /// Releases the timer, detaches from the canvas view, and drops the references to the
+        /// canvas and surface saved from the last paint event, which the view owns.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -544,15 +550,15 @@ namespace RenneDex.Controls.ViewModels
                     _timer = null;
                 }
 
+                if (_theCanvas != null) _theCanvas.PaintSurface -= PaintSurface;
+
                 if (_canvas != null)
                 {
-                    _canvas.Dispose();
                     _canvas = null;
                 }
 
                 if (_surface != null)
                 {
-                    _surface.Dispose();
                     _surface = null;
                 }
             }
