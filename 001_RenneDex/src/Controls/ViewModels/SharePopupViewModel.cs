@@ -83,6 +83,9 @@ namespace RenneDex.Controls.ViewModels
                 ["purpose"] = "copy link"
             });
 
+            if (ShareContent is null)
+                return;
+
             await Clipboard.SetTextAsync(ShareContent.CopyContent);
         }
 
@@ -94,6 +97,9 @@ namespace RenneDex.Controls.ViewModels
                 ["type"] = "button",
                 ["purpose"] = "share via"
             });
+
+            if (ShareContent is null)
+                return;
 
             await Share.RequestAsync(new ShareTextRequest()
             {
@@ -110,6 +116,8 @@ namespace RenneDex.Controls.ViewModels
                 ["type"] = "button",
                 ["purpose"] = "learn more"
             });
+            if (ShareContent is null)
+                return;
             await _popupService.ShowComponents(ShareContent.BodyPopupTitle, ShareContent.BodyPopupComponents, "#66000000");
         }
     }
