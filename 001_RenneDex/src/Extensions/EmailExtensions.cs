@@ -24,7 +24,7 @@ namespace RenneDex.Extensions
             //we will compare with StartsWith, so that any extra suffixes are ignored, if any. 
             //thus "nymbldemo" value itself can have any number of extensions, or none, and will be a valid email for demo purposes.
             //for example: "nymbldemo", "nymbldemo1", "nymbldemo123456", "nymbldemo123bugfix", "nymbldemoany", is same thing
-            return DemoDomains.Any(dDomain => emailSplit.Last().StartsWith(dDomain));
+            return DemoDomains.Any(dDomain => emailSplit.Last().StartsWith(dDomain, System.StringComparison.OrdinalIgnoreCase));
         }
     }
 }
