@@ -251,7 +251,8 @@ namespace RenneDex.Models.CognitiveChallenges
             triviaItemModel.Question = $"{a * b} ÷ {a} = ?";
             triviaItemModel.AnswerCorrect = b.ToString(CultureInfo.InvariantCulture);
 
-            for (var i = 1; i < 10; i++)
+            var answerStart = b < 10 ? 1 : b - 4;
+            for (var i = answerStart; i < answerStart + 9; i++)
             {
                 answerSet.Add(i);
             }
