@@ -109,6 +109,8 @@ namespace RenneDex.Services
                 if (cancellationSource != null)
                 {
                     cancellationSource.Cancel();
+                    cancellationSource.Dispose();
+                    cancellationSource = new CancellationTokenSource();
                 }
                 if (Accelerometer.IsMonitoring)
                     Accelerometer.Stop();
