@@ -42,7 +42,7 @@ namespace RenneDex.Services
             if (cache.Me?.Id == null)
             {
                 var rudderOptions = new RudderOptions();
-                rudderOptions.SetAnonymousId(Preferences.Get(AnonymousId, Guid.NewGuid().ToString()));
+                rudderOptions.SetAnonymousId(GetServiceId());
                 _rudderStackService.TrackEvent(string.Empty, eventStr, extraData, rudderOptions);
                 return;
             }
