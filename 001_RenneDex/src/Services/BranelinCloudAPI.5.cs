@@ -183,8 +183,8 @@ namespace RenneDex.Services
                     {
                         resp.PlanParts = resp.PlanParts.OrderBy(pp => pp.SortIndex)
                                              .ToList();
-                        resp.TrainingPlan.Exercises = resp.TrainingPlan.Exercises.OrderBy(pp => pp.SortIndex)
-                                                      .ToList();
+                        resp.TrainingPlan.Exercises = resp.TrainingPlan.Exercises?.OrderBy(pp => pp.SortIndex)
+                                                      .ToList() ?? new List<Exercise>();
                     }
 
                     // Figure out which dual tasks are played in this session
