@@ -117,8 +117,9 @@ namespace RenneDex.Services
             {
                 return await PollyConfig.NoInternetPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    var x = await _request
+                    var request = DefaultFlurlRequest();
+                    request.Url = url;
+                    var x = await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .GetStringAsync().ConfigureAwait(true);
@@ -160,8 +161,9 @@ namespace RenneDex.Services
             {
                 return await PollyConfig.NoInternetPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    return await _request
+                    var request = DefaultFlurlRequest();
+                    request.Url = url;
+                    return await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .GetJsonAsync<AnonymousDefaultsModel>()
@@ -336,10 +338,12 @@ namespace RenneDex.Services
             }
             catch (FlurlHttpException e)
             {
+                _debugService.TrackError(e);
                 return null;
             }
             catch (Exception e)
             {
+                _debugService.TrackError(e);
                 return null;
             }
         }
