@@ -117,7 +117,7 @@ namespace RenneDex.Services
         private static byte[] AesEncryptStringToBytes(string plainText, byte[] key, byte[] iv)
         {
             // Check arguments.
-            if (plainText is not { Length: > 0 })
+            if (plainText is null)
             {
                 throw new ArgumentNullException(nameof(plainText));
             }
