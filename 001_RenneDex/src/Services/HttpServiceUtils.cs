@@ -197,8 +197,8 @@ namespace RenneDex.Services
 				if (CurrentApiServer != ApiTarget.Local)
 				{
 					var url = DeviceInfo.Platform == DevicePlatform.Android ? "http://10.0.2.2:5227/" : "http://localhost:5227/";
-					await InitServerAPIs(null, branelinCloudApi, url).ConfigureAwait(true);
 					CurrentApiServer = ApiTarget.Local;
+					await InitServerAPIs(null, branelinCloudApi, url).ConfigureAwait(true);
 				}
 
 				return username.Substring(0, username.LastIndexOf("~local", StringComparison.OrdinalIgnoreCase));
@@ -211,7 +211,7 @@ namespace RenneDex.Services
 		{
 			AccessToken token = null;
 
-			if (pin != null)
+			if (pin != null && pin.Length >= 4)
 			{
 				var phone = pin.Substring(0, 4);
 				var pinPart = pin.Substring(4);
@@ -435,6 +435,7 @@ namespace RenneDex.Services
 				var mes = DataCache.Me.RtTrainingLevel.Exercises.Where(x => x.ExerciseCode.StartsWith("MES", StringComparison.InvariantCultureIgnoreCase)).ToList();
 				DataCache.CheckInSurveyQuestions = null;
 				DataCache.LikertSurveyQuestions = null;
+				DataCache.OtherSurveyQuestions = null;
                 DataCache.DynamicCheckinSurveyQuestions = null;
                 foreach (var me in mes)
 				{
