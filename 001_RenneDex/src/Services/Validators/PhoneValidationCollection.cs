@@ -22,7 +22,7 @@ namespace RenneDex.Services.Validators
             {
                 var r = new Regex(@"^[0-9()\+\-\s]*$");
 
-                if (!r.IsMatch(phone))
+                if (phone != null && !r.IsMatch(phone))
                 {
                     return false;
                 }
