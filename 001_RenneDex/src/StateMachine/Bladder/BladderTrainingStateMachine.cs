@@ -119,6 +119,7 @@ namespace RenneDex.StateMachine.Bladder
                                 {
                                     xamarin.BeginInvokeOnMainThread(() => OnTrainingCompleteState?.Invoke(this, null));
                                 })
+                .On(StateEvent.InitialState).Goto(State.InitialState)
             	.On(StateEvent.NextState).Goto(BladderTrainingState.Done);
 
             stateDefinition.In(BladderTrainingState.Done)
