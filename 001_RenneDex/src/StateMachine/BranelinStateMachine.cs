@@ -84,7 +84,7 @@ namespace RenneDex.StateMachine
                                 SubMachine.StopMachine();
                             })
                             .On(NTAStateEnums.StateEvent.NextState).Goto(NTAStateEnums.State.BalanceAssessment)
-                            .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Refresh);
+                            .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Login);
             //
             // Balance Assessment
             // 
@@ -94,7 +94,7 @@ namespace RenneDex.StateMachine
                                await AutoFacResolver.Resolve<App>().NavigateToBalanceAssessment();
                            })
                            .On(NTAStateEnums.StateEvent.NextState).Goto(NTAStateEnums.State.HomeStandard)
-                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Refresh);
+                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Login);
 
            //
            // HomeStandard
@@ -111,7 +111,7 @@ namespace RenneDex.StateMachine
                               SubMachine.StopMachine();
                           })
                           .On(NTAStateEnums.StateEvent.NextState).Goto(NTAStateEnums.State.Training)
-                          .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Refresh);
+                          .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Login);
 
             //
             // Training
@@ -128,7 +128,7 @@ namespace RenneDex.StateMachine
                                SubMachine.StopMachine();
                            })
                            .On(NTAStateEnums.StateEvent.NextState).Goto(NTAStateEnums.State.EHPDEF)
-                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Refresh);
+                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Login);
 
             //
             // Training Intro
@@ -145,7 +145,7 @@ namespace RenneDex.StateMachine
                                SubMachine.StopMachine();
                            })
                            .On(NTAStateEnums.StateEvent.NextState).Goto(NTAStateEnums.State.EHPDEF)
-                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Refresh);
+                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Login);
             //
             // PDEF
             //
@@ -162,7 +162,7 @@ namespace RenneDex.StateMachine
                                SubMachine.StopMachine();
                            })
                            .On(NTAStateEnums.StateEvent.NextState).Goto(NTAStateEnums.State.HomeStandard)
-                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Refresh);
+                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Login);
             //
             // EHPDEF
             //
@@ -179,7 +179,7 @@ namespace RenneDex.StateMachine
                                SubMachine.StopMachine();
                            })
                            .On(NTAStateEnums.StateEvent.NextState).Goto(NTAStateEnums.State.HomeStandard)
-                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Refresh);
+                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Login);
 
             //
             // SessionFeedbackPainOnly
@@ -197,7 +197,7 @@ namespace RenneDex.StateMachine
                                SubMachine.StopMachine();
                            })
                            .On(NTAStateEnums.StateEvent.NextState).Goto(NTAStateEnums.State.HomeStandard)
-                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Refresh);
+                           .On(NTAStateEnums.StateEvent.ReLogin).Goto(NTAStateEnums.State.Login);
 
 
             //
