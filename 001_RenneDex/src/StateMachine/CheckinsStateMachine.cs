@@ -56,7 +56,7 @@ namespace RenneDex.StateMachine
 
             definitionBuilder
                    .In(StateEnums.State.InitialState)
-                   .ExecuteOnEntry(() => { xamarin.BeginInvokeOnMainThread(() => { OnInitialState?.Invoke(this, null); }); })
+                   .ExecuteOnEntry(() => { checkinResults = 0; xamarin.BeginInvokeOnMainThread(() => { OnInitialState?.Invoke(this, null); }); })
                    .On(StateEnums.StateEvent.NextState)
                         .Goto(CheckinsState.CheckinsState)
                    ;
