@@ -104,7 +104,7 @@ namespace RenneDex.StateMachine.Training.Onboarding
             CurrentState = TrainingIntroState.TrainingState;
             DataService.Me.RtTrainingLevel.Exercises.Clear();
             DataService.Me.RtTrainingLevel.Exercises.Add(exercise);
-            OnTrainingState?.Invoke(this, null);
+            OnTrainingState?.Invoke(this, exercise);
             SubMachine = AutoFacResolver.Resolve<CategoryStateMachine>();
             SubMachine.StartMachine();
           })
