@@ -89,6 +89,7 @@ namespace RenneDex.Utilities
                 // Keep track of when the delay was started so that isn't a never ending delay if paused
                 this._timeDelayStarted = DateTime.Now;
                 await Task.Delay(this._delayTimeSpan, this._cancellationTokenSource.Token).ConfigureAwait(true);
+                this.Initialize();
                 this._delayComplete();
             }
             catch (TaskCanceledException)
