@@ -268,6 +268,7 @@ namespace RenneDex.ViewModels
 			}
 			else
 			{
+				await _popupService.HideActivityPopup();
 				await AutoFacResolver.Resolve<BranelinStateMachine>().Branelin.Fire(NTAStateEnums.StateEvent.ReLogin);
 				Executing = false;
 				return;
@@ -314,6 +315,10 @@ namespace RenneDex.ViewModels
 		{
 			if (_questionHistory.Count > 0)
 			{
+				if (!CurrentQuestion.HasMultiAnswers)
+				{
+					CurrentQuestion.RecordedAnswer = null;
+				}
 				CurrentQuestion = _questionHistory.Pop();
 				UpdateAssessmentProgress();
 			}
