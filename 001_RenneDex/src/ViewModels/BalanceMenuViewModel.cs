@@ -27,6 +27,9 @@ namespace RenneDex.ViewModels
         private readonly IDataCache _dataCache;
         private bool _isExecuting;
         private ICommand _logoutCommand;
+        private ICommand _sendFeedbackCommand;
+        private ICommand _countdownTimeCommand;
+        private ICommand _gameDifficultyCommand;
         private string _softwareVersion;
 
         /// <summary>
@@ -45,9 +48,9 @@ namespace RenneDex.ViewModels
             }
         }
 
-        public ICommand SendFeedbackCommand => new AsyncCommand(BranelinUtils.OnSendFeedbackItem, canExecute: _ => !IsExecuting);
+        public ICommand SendFeedbackCommand => _sendFeedbackCommand ?? (_sendFeedbackCommand = new AsyncCommand(BranelinUtils.OnSendFeedbackItem, canExecute: _ => !IsExecuting));
 
-        public ICommand CountdownTimeCommand => new Command(ExecuteCountdownTimeCommand, () => !IsExecuting);
+        public ICommand CountdownTimeCommand => _countdownTimeCommand ?? (_countdownTimeCommand = new Command(ExecuteCountdownTimeCommand, () => !IsExecuting));
 
         /// <summary>
         /// StartMachine is called synchronously, so the flag is true only for the length of that
@@ -60,7 +63,7 @@ namespace RenneDex.ViewModels
             IsExecuting = false;
         }
 
-        public ICommand GameDifficultyCommand => new Command(ExecuteGameDifficultyCommand, () => !IsExecuting);
+        public ICommand GameDifficultyCommand => _gameDifficultyCommand ?? (_gameDifficultyCommand = new Command(ExecuteGameDifficultyCommand, () => !IsExecuting));
 
         private void ExecuteGameDifficultyCommand()
         {
@@ -72,8 +75,8 @@ namespace RenneDex.ViewModels
         private ICommand MakeLogoutCommand => new AsyncCommand(BranelinUtils.OnLogoutItem);
 
         /// <summary>
-        /// Built on first read and cached, so bindings keep one instance; the other commands are
-        /// created anew on each property read.
+        /// Built on first read and cached, so bindings keep one instance, as are the other
+        /// commands.
         /// </summary>
         public ICommand LogoutCommand => _logoutCommand ?? (_logoutCommand = MakeLogoutCommand);
 
