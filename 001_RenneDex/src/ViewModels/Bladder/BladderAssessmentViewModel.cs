@@ -264,11 +264,14 @@ namespace RenneDex.ViewModels.Bladder
                 CurrentViewPhase = ViewPhase.Assessment;
                 UpdateCloseVisibility?.Invoke(true);
                 UpdateBackVisibility?.Invoke(false, null);
-                _eventService.TrackEvent("app_screen_viewed", new Dictionary<string, object>
+                if (IsInitialAssessment)
                 {
-                    {"name", "bladder initial assessment"},
-                    {"step number", 1 }
-                });
+                    _eventService.TrackEvent("app_screen_viewed", new Dictionary<string, object>
+                    {
+                        {"name", "bladder initial assessment"},
+                        {"step number", 1 }
+                    });
+                }
             }
             else if (CurrentViewPhase == ViewPhase.Assessment)
             {
