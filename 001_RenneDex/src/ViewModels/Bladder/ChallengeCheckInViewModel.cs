@@ -129,7 +129,7 @@ namespace RenneDex.ViewModels.Bladder
                 {"purpose", "advance to next screen"},
                 {"label", IsLastStep ? "done" : "continue"},
                 {"course", EducationCourse.CourseToTitle(_course.Id)},
-                {"step number", ProgressCount + 1}
+                {"step number", IsLastStep ? ProgressCount : ProgressCount - 1}
             });
         }
 
