@@ -152,22 +152,22 @@ namespace RenneDex.ViewModels.Bladder
 		private string GetSelected()
 		{
 			if (CoffeeSelected)
-				return CoffeeSelected.ToString();
+				return "coffee";
 
 			if (TeaSelected)
-				return TeaSelected.ToString();
+				return "tea";
 
 			if (AlcoholSelected)
-				return AlcoholSelected.ToString();
+				return "alcohol";
 
 			if (SodaSelected)
-				return SodaSelected.ToString();
+				return "soda";
 
 			if (CarbonatedBeveragesSelected)
-				return CarbonatedBeveragesSelected.ToString();
+				return "carbonated beverages";
 
 			if (ArtificialSweetenersSelected)
-				return ArtificialSweetenersSelected.ToString();
+				return "artificial sweeteners";
 
 			return null;
 		}
