@@ -64,8 +64,18 @@ namespace RenneDex.ViewModels.Bladder
 
 		private async Task ExecuteContinueCommandAsync()
 		{
-			await AutoFacResolver.Resolve<BladderTrainingStateMachine>().SubMachineStates
-				.Fire(NTAStateEnums.StateEvent.NextState);
+			if (IsExecuting)
+				return;
+			IsExecuting = true;
+			try
+			{
+				await AutoFacResolver.Resolve<BladderTrainingStateMachine>().SubMachineStates
+					.Fire(NTAStateEnums.StateEvent.NextState);
+			}
+			finally
+			{
+				IsExecuting = false;
+			}
 		}
 
 		public override void OnBackClicked(object sender, EventArgs e)
