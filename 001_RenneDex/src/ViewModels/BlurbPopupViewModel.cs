@@ -266,7 +266,7 @@ namespace RenneDex.ViewModels
             }
 
             // A per-message SvgOverride takes precedence over the shared icon.
-            if (!string.IsNullOrEmpty(blurbList[Position].SvgOverride))
+            if (blurbList.Count > 0 && !string.IsNullOrEmpty(blurbList[Position].SvgOverride))
             {
                 _image = blurbList[Position].SvgOverride;
                 ImageHeight = new GridLength(150);
@@ -455,6 +455,7 @@ namespace RenneDex.ViewModels
                                     GenericWebView urlView = AutoFacResolver.Resolve<GenericWebView>();
                                     urlView.ShowWeb(urlData.Site);
                                     var app = AutoFacResolver.Resolve<App>();
+                                    _popupService.PopAllPopup();
                                     await app.MainPage.Navigation.PushAsync(urlView);
                                     // The back button added to the web page pops it and then
                                     // advances this popup's sub machine to its next state.
