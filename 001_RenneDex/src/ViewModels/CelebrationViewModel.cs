@@ -87,7 +87,8 @@ namespace RenneDex.ViewModels
             {
                 // Detaches the handler so the celebration state machine no longer calls into this
                 // view model.
-                _celebrationStateMachine.OnCelebrationState -= StateMachine_OnCelebrationState;
+                if (_celebrationStateMachine != null)
+                    _celebrationStateMachine.OnCelebrationState -= StateMachine_OnCelebrationState;
             }
         }
 
