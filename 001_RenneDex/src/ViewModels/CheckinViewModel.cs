@@ -35,7 +35,7 @@ namespace RenneDex.ViewModels
     public partial class CheckinViewModel
     {
         // ReSharper disable once CognitiveComplexity
-        public ICommand NextCommand => new AsyncCommand(NextClickAsync, () => !executing, allowsMultipleExecutions: false);
+        public ICommand NextCommand => nextCommand ?? (nextCommand = new AsyncCommand(NextClickAsync, () => !executing, allowsMultipleExecutions: false));
 
         /// <summary>
         /// Fires an event for the next screen. On the intro screen, a user with no date of birth in
@@ -66,7 +66,7 @@ namespace RenneDex.ViewModels
         /// Marks the check-in as one the user cannot do. The result reaches the backend as a zero
         /// duration and an EndedByUser termination code.
         /// </summary>
-        public ICommand UnableCommand => new AsyncCommand(UnableClickAsync, () => !executing, allowsMultipleExecutions: false);
+        public ICommand UnableCommand => unableCommand ?? (unableCommand = new AsyncCommand(UnableClickAsync, () => !executing, allowsMultipleExecutions: false));
 
         private async Task UnableClickAsync()
         {
@@ -92,19 +92,19 @@ namespace RenneDex.ViewModels
         /// <summary>
         /// Ends the running exercise early. The elapsed time so far becomes the posted duration.
         /// </summary>
-        public ICommand StopCommand => new AsyncCommand(StopClickAsync, () => !executing, allowsMultipleExecutions: false);
+        public ICommand StopCommand => stopCommand ?? (stopCommand = new AsyncCommand(StopClickAsync, () => !executing, allowsMultipleExecutions: false));
 
         private async Task StopClickAsync()
         {
             executing = true;
             UpdateCommandsCanExecute();
             isUserStopped = true;
-            // The timer is disposed before the state event fires, so the countdown cannot also
-            // reach zero and fire SitToStandNext a second time.
-            if (exerciseTimer != null)
+            // The timer is taken and disposed before the state event fires. Only the path that
+            // takes it fires SitToStandNext, so the event cannot fire a second time.
+            var timer = Interlocked.Exchange(ref exerciseTimer, null);
+            if (timer != null)
             {
-                exerciseTimer.Dispose();
-                exerciseTimer = null;
+                timer.Dispose();
             }
 
             _soundService.PlayGameSound(GameSounds.Stop);
@@ -113,7 +113,10 @@ namespace RenneDex.ViewModels
             {
                 // Same event the timer fires when time runs out, so stopping early and finishing
                 // lead to the same next state.
-                await checkinStateMachine.SubMachineStates.Fire(CheckinsStateMachine.CheckinsStateEvent.SitToStandNext);
+                if (timer != null)
+                {
+                    await checkinStateMachine.SubMachineStates.Fire(CheckinsStateMachine.CheckinsStateEvent.SitToStandNext);
+                }
             }
             else
             {
@@ -293,7 +296,7 @@ namespace RenneDex.ViewModels
         /// precedence.
         /// </summary>
         public ICommand NotTodayCommand =>
-            new AsyncCommand(async () =>
+            notTodayCommand ?? (notTodayCommand = new AsyncCommand(async () =>
             {
                 executing = true;
                 UpdateCommandsCanExecute();
@@ -303,7 +306,7 @@ namespace RenneDex.ViewModels
                 executing = false;
                 UpdateCommandsCanExecute();
             },
-            () => !executing, allowsMultipleExecutions: false);
+            () => !executing, allowsMultipleExecutions: false));
 
         private readonly CheckinsStateMachine checkinStateMachine;
 
@@ -323,6 +326,10 @@ namespace RenneDex.ViewModels
         private bool isUserStopped;
         private bool isUserUnable;
         private bool executing;
+        private ICommand nextCommand;
+        private ICommand unableCommand;
+        private ICommand stopCommand;
+        private ICommand notTodayCommand;
         private bool _showSvg;
         private bool _showPng;
         private SVGControl svgControl;
@@ -478,7 +485,7 @@ namespace RenneDex.ViewModels
                 currentTime = (int)_dataCache.CheckinExercise.AssignedTime;
 
                 // Start the timer
-                exerciseTimer = new Timer(OnExerciseTimer, null, 0, 1000);
+                exerciseTimer = new Timer(OnExerciseTimer, null, 1000, 1000);
             }
 
             // For a non-stand-up check-in no timer starts, and currentTime keeps whatever value it
@@ -581,11 +588,12 @@ namespace RenneDex.ViewModels
                 if (currentTime <= 0)
                 {
                     // We need to stop and restart the State Machine
-                    if (exerciseTimer != null)
+                    var timer = Interlocked.Exchange(ref exerciseTimer, null);
+                    if (timer == null)
                     {
-                        exerciseTimer.Dispose();
-                        exerciseTimer = null;
+                        return;
                     }
+                    timer.Dispose();
 
                     _soundService.PlayGameSound(GameSounds.Ding);
 
