@@ -208,7 +208,7 @@ namespace RenneDex.ViewModels
                 new Task(() =>
                     {
                         System.Threading.Thread.Sleep(_showNewHighScoreTime);
-                        OnHighScoreScreenTapped(null);
+                        Device.BeginInvokeOnMainThread(() => NewHighScoreVisible = false);
                     })
                     .Start();
             }
