@@ -183,6 +183,8 @@ namespace RenneDex.ViewModels.FeatureBlurbs
         public async Task ExecuteSkipCommandAsync()
         {
             Executing = true;
+            try
+            {
             // The event is tracked before SaveViewedStatus(true) marks every entry as viewed. So
             // countViewed reports only the entries actually rendered, while the saved list covers
             // all of them.
@@ -200,12 +202,18 @@ namespace RenneDex.ViewModels.FeatureBlurbs
             // Executing is reset only after the pop completes, so both buttons stay disabled while
             // the modal closes.
             await Application.Current.MainPage.Navigation.PopModalAsync();
-            Executing = false;
+            }
+            finally
+            {
+                Executing = false;
+            }
         }
 
         public async Task ExecuteNextCommandAsync()
         {
             Executing = true;
+            try
+            {
 
             _featureIndex++;
             // Example: with 3 entries, Next on index 2 makes the index 3, which equals Count, so
@@ -229,7 +237,11 @@ namespace RenneDex.ViewModels.FeatureBlurbs
                 await RefreshView();
             }
 
-            Executing = false;
+            }
+            finally
+            {
+                Executing = false;
+            }
         }
 
         public FeatureHighlightsViewModel(IDataCache dataCache, IFeatureFlagService featureFlagService, IPopupService popupService, IEventService eventService)
