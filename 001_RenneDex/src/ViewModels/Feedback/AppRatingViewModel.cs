@@ -116,6 +116,8 @@ namespace RenneDex.ViewModels.Feedback
                                                {
                                                    command.ChangeCanExecute();
                                                }
+                                               try
+                                               {
                                                var branelinSessionSurvey = new BranelinSessionSurvey
                                                {
                                                     ActivityAt = DateTimeOffset.Now,
@@ -146,15 +148,19 @@ namespace RenneDex.ViewModels.Feedback
                                                    await requestReviewStateMachine.SubMachineStates.Fire(
                                                        RequestReviewStateMachine.RequestReviewEvent.ThankForReview).ConfigureAwait(true);
                                                }
-                                               // Re-enables the command only after the routing
-                                               // event has completed.
+                                               }
+                                               finally
+                                               {
+                                               // Re-enables the command once the routing event
+                                               // has completed or any step has failed.
                                                _nextIsExecuting = false;
                                                if (NextCommand is AsyncCommand newCommand)
                                                {
                                                    newCommand.ChangeCanExecute();
                                                }
+                                               }
                                            },
-                                           () => !_nextIsExecuting, null, false, false));
+                                           () => !_nextIsExecuting, ex => System.Diagnostics.Debug.WriteLine(ex), false, false));
 
 
         public AppRatingViewModel(RequestReviewStateMachine stateMachine, BranelinCloudAPI branelinCloudApi, IDataCache dataCache, IEventService eventService)
