@@ -51,7 +51,11 @@ namespace RenneDex.ViewModels.Feedback
         public string? UserFeedback
         {
             get => _userFeedback;
-            set => Set(ref _userFeedback, value);
+            set
+            {
+                Set(ref _userFeedback, value);
+                (_nextCommand as AsyncCommand)?.ChangeCanExecute();
+            }
         }
 
         /// <summary>
@@ -74,15 +78,20 @@ namespace RenneDex.ViewModels.Feedback
 
                     (_nextCommand as AsyncCommand)?.ChangeCanExecute();
 
-                    _cloudApi.PostUserFeedback(UserFeedback, _dataCache.Token);
+                    try
+                    {
+                        _cloudApi.PostUserFeedback(UserFeedback, _dataCache.Token);
 
-                    // ThankForFeedback is a specific event, unlike the generic NextState that
-                    // SkipCommand fires.
-                    await requestReviewStateMachine.SubMachineStates.Fire(RequestReviewStateMachine.RequestReviewEvent.ThankForFeedback);
+                        // ThankForFeedback is a specific event, unlike the generic NextState that
+                        // SkipCommand fires.
+                        await requestReviewStateMachine.SubMachineStates.Fire(RequestReviewStateMachine.RequestReviewEvent.ThankForFeedback);
+                    }
+                    finally
+                    {
+                        _nextIsExecuting = false;
 
-                    _nextIsExecuting = false;
-
-                    (_nextCommand as AsyncCommand)?.ChangeCanExecute();
+                        (_nextCommand as AsyncCommand)?.ChangeCanExecute();
+                    }
                 }, () => !_nextIsExecuting && !string.IsNullOrWhiteSpace(UserFeedback));
             }
         }
