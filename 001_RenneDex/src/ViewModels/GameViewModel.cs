@@ -132,11 +132,11 @@ namespace RenneDex.ViewModels
 
             dualTasks.Sort((a, b) =>
             {
-                if (a.Promoted == true && a.Enabled == true)
+                if (a.Promoted == true && a.Enabled == true && !(b.Promoted == true && b.Enabled == true))
                 {
                     return -1;
                 }
-                else if (b.Promoted == true && b.Enabled == true)
+                else if (b.Promoted == true && b.Enabled == true && !(a.Promoted == true && a.Enabled == true))
                 {
                     return 1;
                 }
@@ -154,6 +154,11 @@ namespace RenneDex.ViewModels
                 }
                 return string.Compare(a.Name, b.Name, StringComparison.CurrentCulture);
             });
+
+            if (reset)
+            {
+                dualTasks = dualTasks.Where(game => DataService.CurrentExercise?.DualTasks.Find(x => x.DualTaskCode == game.DualTaskCode) != null).ToList();
+            }
 
             List<GameInfoStruct> gameList = new List<GameInfoStruct>();
             foreach (DualTask game in dualTasks)
@@ -195,7 +200,7 @@ namespace RenneDex.ViewModels
 
             GameList = gameList;
             CategoryName = Category;
-            if (GameList.Count > 1)
+            if (GameList.Count != 1)
             {
                 HeaderText = string.Format(AppResources.GamesListView_HeaderText, GameList.Count);
             }
