@@ -259,12 +259,12 @@ namespace RenneDex.ViewModels
                               TrackEvent("Viewed Day 1 Lets Get Started");
         }
 
-        private void NextButtonTask()
+        private async void NextButtonTask()
         {
             IsExecuting = true;
             DependencyService.Get<ICleverTapService>().
                               TrackEvent("Clicked Day 1 Lets Get Started Continue");
-            _stateMachine.SubMachineStates.Fire(
+            await _stateMachine.SubMachineStates.Fire(
                 BranelinShared.NTAStateEnums.StateEvent.NextState);
             IsExecuting = false;
         }
