@@ -77,6 +77,7 @@ namespace RenneDex.ViewModels
                 Set(ref _executing, value);
                 (ShowHowItWorksVideo as AsyncCommand)?.ChangeCanExecute();
                 (NextCommand as AsyncCommand)?.ChangeCanExecute();
+                (EditCommand as AsyncCommand)?.ChangeCanExecute();
             }
         }
 
@@ -223,6 +224,8 @@ namespace RenneDex.ViewModels
         private async Task ExecuteNextCommandAsync()
         {
             Executing = true;
+            try
+            {
             switch (_currentSessionStatus)
             {
                 // Resuming the first session only needs the sub-machine advanced to its next
@@ -265,6 +268,8 @@ namespace RenneDex.ViewModels
                     if (_dataCache.Me?.RtTrainingLevel == null || _dataCache.BranelinSessionId == Guid.Empty)
                     {
                         await _popupService.ShowActivityPopup();
+                        try
+                        {
                         // The user profile is refetched with the cached token so the training
                         // level and exercises below are current before the second session starts.
                         await HttpServiceUtils.GetMe(_dataCache.Token);
@@ -277,7 +282,11 @@ namespace RenneDex.ViewModels
                             await HttpServiceUtils.GetMicroEval().ConfigureAwait(true);
                         }
 
-                        await _popupService.HideActivityPopup();
+                        }
+                        finally
+                        {
+                            await _popupService.HideActivityPopup();
+                        }
                     }
 
                     // If exercises remain, the sub-machine continues training; otherwise the
@@ -319,7 +328,11 @@ namespace RenneDex.ViewModels
                     }
                     break;
             }
-            Executing = false;
+            }
+            finally
+            {
+                Executing = false;
+            }
         }
 
 
@@ -533,7 +546,7 @@ namespace RenneDex.ViewModels
                     {
                         // Any attempted exercise turns the button into Resume; otherwise it reads
                         // Train.
-                        NextText = _dataCache.Me?.RtTrainingLevel?.Exercises.Any(x => x.IsAttempted == true) == true
+                        NextText = _dataCache.Me?.RtTrainingLevel?.Exercises?.Any(x => x.IsAttempted == true) == true
                             ? AppResources.HomeStandard_Resume
                             : AppResources.Train;
                     }
