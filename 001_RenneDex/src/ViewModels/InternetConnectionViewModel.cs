@@ -161,6 +161,7 @@ namespace RenneDex.ViewModels
         private float _startingProgress;
         private float _currentProgress;
         private bool _executing;
+        private int _pingSucceeded;
 
         private readonly BranelinCloudAPI _cloudApi;
         
@@ -267,7 +268,7 @@ namespace RenneDex.ViewModels
         /// </summary>
         private async void OnPingTimer(object state)
         {
-            if (await _cloudApi.PingServer())
+            if (await _cloudApi.PingServer() && Interlocked.Exchange(ref _pingSucceeded, 1) == 0)
             {
                 _pingTimer?.Dispose();
                 _pingTimer = null;
