@@ -72,16 +72,23 @@ namespace RenneDex.ViewModels
         {
             IsExecuting = true;
 
-            AppResources.Culture = new CultureInfo(SelectedLanguage.CultureCode);
-
-            // set culture on api
-            await _branelinCloudApi.SetUserSettings(_dataCache.Token, new UserSettings()
+            try
             {
-                CultureCode = SelectedLanguage.CultureCode
-            });
+                AppResources.Culture = new CultureInfo(SelectedLanguage.CultureCode);
 
-            _registrationStateMachine.PreviousState = NewRegistrationStateMachine.NewRegistrationState.LanguageState;
-            await _registrationStateMachine.SubMachineStates.Fire(StateEvent.NextState);
+                // set culture on api
+                await _branelinCloudApi.SetUserSettings(_dataCache.Token, new UserSettings()
+                {
+                    CultureCode = SelectedLanguage.CultureCode
+                });
+
+                _registrationStateMachine.PreviousState = NewRegistrationStateMachine.NewRegistrationState.LanguageState;
+                await _registrationStateMachine.SubMachineStates.Fire(StateEvent.NextState);
+            }
+            finally
+            {
+                IsExecuting = false;
+            }
         }
     }
 }
