@@ -271,11 +271,12 @@ namespace RenneDex.ViewModels
             }
         }
 
+        private ICommand nextCommand;
         public ICommand NextCommand
         {
             get
             {
-                return new AsyncCommand(async () =>
+                return nextCommand ?? (nextCommand = new AsyncCommand(async () =>
                 {
                     IsExecuting = true;
                     // Saved before the increment because the key is built from CurrentQuestion: on
@@ -302,7 +303,7 @@ namespace RenneDex.ViewModels
                 () =>
                 {
                     return !IsExecuting;
-                });
+                }));
             }
         }
 
@@ -493,7 +494,7 @@ namespace RenneDex.ViewModels
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && likertStateMachine != null)
             {
                 likertStateMachine.OnIntroState -= StateMachine_OnIntroState;
                 likertStateMachine.OnLikert -= StateMachine_OnLikertState;
