@@ -41,6 +41,12 @@ namespace RenneDex.ViewModels
         private string _softwareVersion;
 
         private ICommand _whatsNewCommand;
+        private ICommand _accountDeleteCommand;
+        private ICommand _sendFeedbackCommand;
+        private ICommand _notificationSettingCommand;
+        private ICommand _languageCommand;
+        private ICommand _homeCommand;
+        private ICommand _logoutCommand;
         /// <summary>
         /// Feature flags are read on each get, and ShowOther has no flag of its own and simply
         /// follows ShowSharing.
@@ -69,7 +75,7 @@ namespace RenneDex.ViewModels
             }
         }
 
-        public ICommand AccountDeleteCommand => new AsyncCommand(ExecuteAccountDeleteCommandAsync, canExecute: _ => !IsExecuting);
+        public ICommand AccountDeleteCommand => _accountDeleteCommand ?? (_accountDeleteCommand = new AsyncCommand(ExecuteAccountDeleteCommandAsync, canExecute: _ => !IsExecuting));
 
         /// <summary>
         /// The flag stays set for the whole awaited transition, so repeated taps cannot queue a
@@ -82,9 +88,9 @@ namespace RenneDex.ViewModels
             IsExecuting = false;
         }
 
-        public ICommand SendFeedbackCommand => new AsyncCommand(BranelinUtils.OnSendFeedbackItem, canExecute: _ => !IsExecuting);
+        public ICommand SendFeedbackCommand => _sendFeedbackCommand ?? (_sendFeedbackCommand = new AsyncCommand(BranelinUtils.OnSendFeedbackItem, canExecute: _ => !IsExecuting));
 
-        public ICommand NotificationSettingCommand => new AsyncCommand(ExecuteNotificationSettingCommandAsync, canExecute: _ => !IsExecuting);
+        public ICommand NotificationSettingCommand => _notificationSettingCommand ?? (_notificationSettingCommand = new AsyncCommand(ExecuteNotificationSettingCommandAsync, canExecute: _ => !IsExecuting));
 
         private async Task ExecuteNotificationSettingCommandAsync()
         {
@@ -95,7 +101,7 @@ namespace RenneDex.ViewModels
             IsExecuting = false;
         }
 
-        public ICommand LanguageCommand => new AsyncCommand(ExecuteLanguageCommandAsync, canExecute: _ => !IsExecuting);
+        public ICommand LanguageCommand => _languageCommand ?? (_languageCommand = new AsyncCommand(ExecuteLanguageCommandAsync, canExecute: _ => !IsExecuting));
 
         private async Task ExecuteLanguageCommandAsync()
         {
@@ -104,7 +110,7 @@ namespace RenneDex.ViewModels
             IsExecuting = false;
         }
 
-        public ICommand HomeCommand => new AsyncCommand(ExecuteHomeCommand, canExecute: _ => !IsExecuting);
+        public ICommand HomeCommand => _homeCommand ?? (_homeCommand = new AsyncCommand(ExecuteHomeCommand, canExecute: _ => !IsExecuting));
 
         /// <summary>
         /// Returns the user to where they came from by firing the previous-state event on the main
@@ -129,7 +135,7 @@ namespace RenneDex.ViewModels
             IsExecuting = false;
         }
 
-        public ICommand LogoutCommand => new AsyncCommand(BranelinUtils.OnLogoutItem, canExecute: _ => !IsExecuting);
+        public ICommand LogoutCommand => _logoutCommand ?? (_logoutCommand = new AsyncCommand(BranelinUtils.OnLogoutItem, canExecute: _ => !IsExecuting));
 
         /// <summary>
         /// Assigned from outside rather than built here; while it is null, the conditional call in
@@ -253,7 +259,7 @@ namespace RenneDex.ViewModels
         }
 
         /// <summary>
-        /// This is the only gated command that is cached; the others are rebuilt on each read.
+        /// Cached like the other gated commands, so each read returns the same instance.
         /// </summary>
         private ICommand MakeWhatsNewCommand => new AsyncCommand(ExecuteWhatsNewCommand, canExecute: _ => !IsExecuting);
 
