@@ -89,7 +89,7 @@ namespace RenneDex.ViewModels
                            CurrentTriviaStats.TotalTime = (int)_dataCache.CurrentExercise.AssignedTime;
                            _dataCache.CurrentGameTimeCompleted = CurrentTriviaStats.TimeCompleted = (int)(_dataCache.CurrentExercise.AssignedTime - TimerView.SecondsRemaining);
 
-                           CurrentTriviaStats.QuestionsAsked = 0;
+                           CurrentTriviaStats.QuestionsAsked = _currentMaxScore;
                            CurrentTriviaStats.QuestionsCorrect = _currentScore;
                            CurrentTriviaStats.TerminationCode = TerminationCode.Timeout;
 
@@ -531,7 +531,7 @@ namespace RenneDex.ViewModels
             {
                 // Make this card unclickable
                 _shapesCoversListening[index] = false;
-                (_shapesCoversViews[index].Command as Xamarin.Forms.Command)?.ChangeCanExecute();
+                (_shapesCoversViews[index].Command as AsyncCommand)?.ChangeCanExecute();
                 
                 var cardFront = (View) _shapesViews[index];
                 var cardBack = (Button) _shapesCoversViews[index];
