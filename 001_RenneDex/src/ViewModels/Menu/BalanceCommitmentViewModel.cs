@@ -110,6 +110,7 @@ namespace RenneDex.ViewModels.Menu
             if (API.APIServices.IsInternetConnected())
             {
 
+                var previousGoalRatio = UserDetailsHandler.GetUserGoalRatio();
                 if (FastTrackSelected)
                 {
                            UserDetailsHandler.SetUserGoalRatio(Convert.ToInt32(API.Models.BalanceCommitment.FASTTRACK));
@@ -143,6 +144,7 @@ namespace RenneDex.ViewModels.Menu
                 }
                 else
                 {
+                    UserDetailsHandler.SetUserGoalRatio((int)previousGoalRatio);
                     await UserDialogs.ShowErrorAlert("Problem in saving your balance commitment! Please try again later");
                 }
             }
@@ -180,6 +182,7 @@ namespace RenneDex.ViewModels.Menu
                     id = UserDetailsHandler.GetUserGoalID(),
                     balance_commitment = (float)(UserDetailsHandler.GetUserGoalRatio() / 100.0)
                 };
+                _ = API.APIServices.UpdateUserGoals(commitment);
             }
             else
             {
