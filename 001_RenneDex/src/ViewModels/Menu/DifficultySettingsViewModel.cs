@@ -91,15 +91,21 @@ namespace RenneDex.ViewModels.Menu
 				{ "label", setting }
 			});
 
-			await _cloudApi.PutUserTrainingSetupAsync(_dataCache.Token, new UserTrainingSetupModel
+			try
 			{
-				GameStyle = SelectedStyle,
-			});
-			_dataCache.UserTrainingSetupModel.GameStyle = SelectedStyle;
-			_settingsStateMachine.StopMachine();
-			await AutoFacResolver.Resolve<MainMenuStateMachine>().StartMachineAsync(MainMenuStateMachine.MainMenuStateEvent.BalanceTrainingSettings);
-			await _popupServices.HideActivityPopup();
-			Executing = false;
+				await _cloudApi.PutUserTrainingSetupAsync(_dataCache.Token, new UserTrainingSetupModel
+				{
+					GameStyle = SelectedStyle,
+				});
+				_dataCache.UserTrainingSetupModel.GameStyle = SelectedStyle;
+				_settingsStateMachine.StopMachine();
+				await AutoFacResolver.Resolve<MainMenuStateMachine>().StartMachineAsync(MainMenuStateMachine.MainMenuStateEvent.BalanceTrainingSettings);
+			}
+			finally
+			{
+				await _popupServices.HideActivityPopup();
+				Executing = false;
+			}
 		}
 
 		private bool _executing = false;
