@@ -139,7 +139,7 @@ namespace RenneDex.ViewModels.Menu
 						{ "screen", "settings - change language" },
 						{ "type", "button" },
 						{ "purpose", "select language" },
-						{ "label", System.Globalization.CultureInfo.CurrentCulture.EnglishName }
+						{ "label", AppResources.Culture.EnglishName }
 					});
 					
 					await _popupServices.DisplaySmallMessage(AppResources.Settings_Language_Restart, AppResources.Modal_Ok, null, null);
