@@ -28,6 +28,7 @@ namespace RenneDex.ViewModels.Menu
 		private string _countdownSelectedText;
 		private int _originalCountdownValue;
 		private ICommand _doneCommand;
+		private ICommand _countdownSelectedCommand;
 		private bool _isExecuting;
 
 		public string CountdownSelectedText
@@ -44,7 +45,7 @@ namespace RenneDex.ViewModels.Menu
 		{
 			get
 			{
-				return new Command<string>(ExecuteCountdownSelectedCommand, _ => !IsExecuting);
+				return _countdownSelectedCommand ?? (_countdownSelectedCommand = new Command<string>(ExecuteCountdownSelectedCommand, _ => !IsExecuting));
 			}
 		}
 
