@@ -100,6 +100,8 @@ namespace RenneDex.ViewModels.Menu
 		public async Task WhatsNewStateMachine_OnLoadState(object sender, EventArgs args)
 		{
 			await _popupService.ShowActivityPopup(false, false);
+			try
+			{
 
 			var featureHistory = await _featureFlagService.GetNewFeaturesHistory(_dataCache.Token);
 
@@ -142,7 +144,11 @@ namespace RenneDex.ViewModels.Menu
 				NoFeatureDisplayVisible = true;
 			}
 			await _stateMachine.SubMachineStates.Fire(BranelinShared.NTAStateEnums.StateEvent.NextState);
-			await _popupService.HideActivityPopup();
+			}
+			finally
+			{
+				await _popupService.HideActivityPopup();
+			}
 
 			_eventService.TrackEvent("app_section_viewed", new System.Collections.Generic.Dictionary<string, object>
 			{
