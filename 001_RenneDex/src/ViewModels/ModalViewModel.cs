@@ -18,10 +18,12 @@ namespace RenneDex.ViewModels
             set => Set(ref _titleText, value);
         }
 
-        public ICommand OkCommand => new Command(ExecuteOkCommand, () =>
+        Command _okCommand;
+
+        public ICommand OkCommand => _okCommand ?? (_okCommand = new Command(ExecuteOkCommand, () =>
         {
             return !_okIsExecuting;
-        });
+        }));
 
         void ExecuteOkCommand()
         {
