@@ -128,23 +128,32 @@ namespace RenneDex.ViewModels
             DataService.Me.DailyReminder = true;
             DataService.Me.DailyReminderTime = min;
 
-            // save the change to the account object in the cloud
-            await _cloudApi.UpdateMeAsync(DataService.Me, DataService.Token, null, true, min).ConfigureAwait(true);
+            try
+            {
+                // save the change to the account object in the cloud
+                await _cloudApi.UpdateMeAsync(DataService.Me, DataService.Token, null, true, min).ConfigureAwait(true);
 
-            // convert the hourToSend back into int values for the hour and the minute
-            var times = hourToRemind.Split(':').Select(t => Convert.ToInt32(t)).ToArray();
-            // send user settings to target new on the back end using the new Settin Dto
-            var myNewSetting = new DateTime(2000, 01, 01, times[0], times[1], 0);
-            await _cloudApi.SetUserSettings(DataService.Token, ReflectionStuff.SoftwareVersion(), myNewSetting);
+                // convert the hourToSend back into int values for the hour and the minute
+                var times = hourToRemind.Split(':').Select(t => Convert.ToInt32(t)).ToArray();
+                // send user settings to target new on the back end using the new Settin Dto
+                var myNewSetting = new DateTime(2000, 01, 01, times[0], times[1], 0);
+                await _cloudApi.SetUserSettings(DataService.Token, ReflectionStuff.SoftwareVersion(), myNewSetting);
 
-            // Update the reminders from the backend and process the reminders
-            await BranelinUtils.UpdateAndSetRemindersFromBackEndAsync(branelinRepository, CrossLocalNotifications.Current, _cloudApi).ConfigureAwait(true);
+                // Update the reminders from the backend and process the reminders
+                await BranelinUtils.UpdateAndSetRemindersFromBackEndAsync(branelinRepository, CrossLocalNotifications.Current, _cloudApi).ConfigureAwait(true);
 
-            // we should be good to change the machine to the next state now
-            await newInstallStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
-
-            // turn the popup off
-            PopupServices.HideActivityPopup();
+                // we should be good to change the machine to the next state now
+                await newInstallStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex);
+            }
+            finally
+            {
+                // turn the popup off
+                PopupServices.HideActivityPopup();
+            }
         }
         private void StateMachine_OnDoneState(object sender, EventArgs e)
         {
