@@ -49,9 +49,20 @@ namespace RenneDex.ViewModels.Onboarding
 
         private async void OkTask()
         {
-            OnTimeAcceptedEvent?.Invoke(this, TimeSelectView.SelectedTime);
-            
-            await PopupNavigation.Instance.PopAsync();
+            if (IsExecuting)
+                return;
+
+            IsExecuting = true;
+            try
+            {
+                OnTimeAcceptedEvent?.Invoke(this, TimeSelectView.SelectedTime);
+
+                await PopupNavigation.Instance.PopAsync();
+            }
+            finally
+            {
+                IsExecuting = false;
+            }
         }
     }
 }
