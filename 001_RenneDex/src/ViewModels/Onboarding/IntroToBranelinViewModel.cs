@@ -119,21 +119,19 @@ namespace RenneDex.ViewModels.Onboarding
 
         private void UpdateCanExecute() => ((AsyncCommand) NextCommand).ChangeCanExecute();
 
-        private Task NextStep()
+        private async Task NextStep()
         {
             Loading = true;
 
             try
             {
                 if (_howItWorksActive)
-                    return _introToBranelinStateMachine.SubMachineStates
+                    await _introToBranelinStateMachine.SubMachineStates
                         .Fire(IntroToBranelinStateMachine.IntroToBranelinStateEvent.HowItWorksText);
 
-                if (_practiceRoundActive)
-                    return _introToBranelinStateMachine.SubMachineStates.Fire(IntroToBranelinStateMachine.IntroToBranelinStateEvent
+                else if (_practiceRoundActive)
+                    await _introToBranelinStateMachine.SubMachineStates.Fire(IntroToBranelinStateMachine.IntroToBranelinStateEvent
                         .PracticeRound);
-
-                return Task.CompletedTask;
             }
             finally
             {
