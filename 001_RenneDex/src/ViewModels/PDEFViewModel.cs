@@ -449,7 +449,7 @@ namespace RenneDex.ViewModels
 
             // With QuestionCount equal to _maxQuestions, as Init sets it, the offset is zero and
             // pain shows at Position 1.
-            Position = 1-(_maxQuestions - _questionCount);
+            Position = _pdefType == PDEFType.Breathing ? 0 : 1-(_maxQuestions - _questionCount);
             ActiveState = CurrentState.Pain;
             _isInSubStateMachine = false;
             Question = Strings.PDEF_PainQuestion;
@@ -526,7 +526,7 @@ namespace RenneDex.ViewModels
             var date = latestTraining.Value.Date;
             // The localized template gets the weekday, the month name in the current culture and
             // the day of the month.
-            Question = string.Format(CultureInfo.CurrentCulture,Strings.PDEF_FallsQuestion, date.DayOfWeek, CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(date.Month), date.Day);
+            Question = string.Format(CultureInfo.CurrentCulture,Strings.PDEF_FallsQuestion, CultureInfo.CurrentCulture.DateTimeFormat.GetDayName(date.DayOfWeek), CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(date.Month), date.Day);
             QuestionScrollView.ScrollView.ScrollToAsync(0, 0, false);
             QuestionMaxLines = 5;
 
@@ -999,9 +999,9 @@ namespace RenneDex.ViewModels
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && _pdefStateMachine != null)
             {
-                _pdefStateMachine!.OnPhysicalState -= StateMachine_OnPhysicalTooEasy;
+                _pdefStateMachine.OnPhysicalState -= StateMachine_OnPhysicalTooEasy;
                 _pdefStateMachine.OnPainState -= StateMachine_OnPDEFStateP;
                 _pdefStateMachine.OnFallsFreeState -= StateMachine_OnPDEFStateF;
                 _pdefStateMachine.OnClarifyFallState -= StateMachine_OnPDEFClarifyFall;
