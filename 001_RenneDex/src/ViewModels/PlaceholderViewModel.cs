@@ -100,7 +100,7 @@ namespace RenneDex.ViewModels
 
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing == false)
+            if (disposing == false || placeholderStateMachine == null)
                 return;
 
             // This removes the constructor's subscriptions so the machine stops calling into this
