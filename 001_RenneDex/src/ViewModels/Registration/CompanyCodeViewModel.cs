@@ -240,6 +240,7 @@ namespace RenneDex.ViewModels.Registration
 		public void Init()
 		{
 			radioButtons.Clear();
+			selectedButton = null;
 			CompanyStack.Children.Clear();
 
 			CompanyStack.IsVisible = true;
@@ -277,7 +278,7 @@ namespace RenneDex.ViewModels.Registration
 					AutomationId = "None",
 					Title = AppResources.Registration_CompanyCode_None,
 					BorderImageSource = "Branelin9RadioBorder",
-					CheckmarkImageSource = "Branelin9RadioBorder",
+					CheckmarkImageSource = "Branelin9RadioChecked",
 					CheckedChangedCommand = new Command<RadioButton>(CheckedCommand),
 					LabelStyle = labelStyle
 				};
