@@ -85,15 +85,15 @@ namespace RenneDex.ViewModels.Registration
                 return;
             }
 
-            if (_originalEmail == _email)
+            if (_originalEmail == email)
             {
                 // if the email has not changed, no need to go through activation process                
                 _dataCache.Me = new MeObject()
                 {
                     Account = new Account()
                     {
-                        Username = _email,
-                        Email = _email,
+                        Username = email,
+                        Email = email,
                     }
                 };
                 AutoFacResolver.Resolve<NewRegistrationStateMachine>().StartMachine(NewRegistrationStateMachine.NewRegistrationStateEvent.ActivateUserEvent);
@@ -102,7 +102,7 @@ namespace RenneDex.ViewModels.Registration
             else
             {
                 await _popupService.ShowActivityPopup();
-                Completion.TrySetResult(_email);
+                Completion.TrySetResult(email);
             }
 
             Executing = false;
