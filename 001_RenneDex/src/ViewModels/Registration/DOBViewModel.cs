@@ -355,6 +355,7 @@ namespace RenneDex.ViewModels.Registration
                 LastName = _dataCache.Me.LastName;
 
                 await dobStateMachine.SubMachineStates.Fire(BranelinShared.NTAStateEnums.StateEvent.NextState);
+                return;
             }
             else
             {
@@ -374,7 +375,7 @@ namespace RenneDex.ViewModels.Registration
             }
 
             // Focus is deferred 200 ms on the main thread and is not awaited, so the handler
-            // continues before focus happens; this runs on both paths.
+            // continues before focus happens; this runs only on the registration path.
             _ = Device.InvokeOnMainThreadAsync(async () =>
             {
                 await Task.Delay(TimeSpan.FromMilliseconds(200));
