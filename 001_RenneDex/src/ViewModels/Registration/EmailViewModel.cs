@@ -271,7 +271,7 @@ namespace RenneDex.ViewModels.Registration
 
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && newRegStateMachine != null)
             {
                 newRegStateMachine.OnNewUserEmailState -= StateMachine_OnNewUserEmailState;
             }
