@@ -51,6 +51,7 @@ namespace RenneDex.ViewModels.Registration
 
             PopupServices.HideActivityPopup();
 
+            executeNext = true;
             (NextButtonCommand as Command).ChangeCanExecute();
         }
 
