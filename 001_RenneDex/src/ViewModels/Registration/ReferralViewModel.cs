@@ -103,6 +103,7 @@ namespace RenneDex.ViewModels.Registration
 				await newRegistrationStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState);
 				return;
 			}
+			ReferralChoices.Clear();
 			ReferralChoices.Add(Strings.AppResources.Registration_PickerScroll_Placeholder);
 			foreach(var choice in choices.ReferralSources)
 				ReferralChoices.Add(choice);
@@ -138,7 +139,7 @@ namespace RenneDex.ViewModels.Registration
 
 		protected virtual void Dispose(bool disposing)
 		{
-			if(disposing)
+			if(disposing && newRegistrationStateMachine != null)
 			{
 				newRegistrationStateMachine.OnNewUserReferralState -= StateMachine_OnNewUserReferralState;
 			}
