@@ -216,6 +216,7 @@ namespace RenneDex.ViewModels.Registration
                 {
                     await _newRegStateMachine.SubMachineStates.Fire(NewRegistrationStateMachine.NewRegistrationStateEvent.NotEligibleWithReasonEvent, eligibleCheckResponse.Error).ConfigureAwait(true);
                     await _popupService.HideActivityPopup();
+                    ExecutingCommand = false;
                     return;
                 }
 
@@ -236,6 +237,7 @@ namespace RenneDex.ViewModels.Registration
                     {
                         await _newRegStateMachine.SubMachineStates.Fire(NewRegistrationStateMachine.NewRegistrationStateEvent.NoCompaniesFoundEvent).ConfigureAwait(true);
                         await _popupService.HideActivityPopup();
+                        ExecutingCommand = false;
                         return;
                     }
 
@@ -268,6 +270,7 @@ namespace RenneDex.ViewModels.Registration
                     }
                     await _popupService.HideActivityPopup();
                     await _newRegStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
+                    ExecutingCommand = false;
                     return;
                 }
 
@@ -286,6 +289,7 @@ namespace RenneDex.ViewModels.Registration
             }
 
             await _popupService.HideActivityPopup();
+            ExecutingCommand = false;
         }
 
         bool CanExecuteContinueCommand()
