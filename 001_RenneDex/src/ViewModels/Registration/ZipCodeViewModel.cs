@@ -104,6 +104,10 @@ namespace RenneDex.ViewModels.Registration
 							PopupServices.HideActivityPopup();
 							return;
 						}
+
+						await newRegStateMachine.SubMachineStates.Fire(NewRegistrationStateMachine.NewRegistrationStateEvent.ZipNotFoundEvent);
+						PopupServices.HideActivityPopup();
+						return;
 					}
 
 
