@@ -162,7 +162,10 @@ namespace RenneDex.ViewModels
             {
                 // Removes the handler added in the constructor so the state machine no longer
                 // references this view model.
-                resetPassStateMachine.OnDoneState -= StateMachine_OnDoneState;
+                if (resetPassStateMachine != null)
+                {
+                    resetPassStateMachine.OnDoneState -= StateMachine_OnDoneState;
+                }
             }
         }
         #endregion
