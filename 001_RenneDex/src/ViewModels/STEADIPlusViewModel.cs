@@ -250,7 +250,8 @@ namespace RenneDex.ViewModels
         /// CanExecute reads the executing flag, which PerformNotToday holds true while it fires the
         /// Skip event.
         /// </summary>
-        public ICommand NotTodayCommand => new Command(PerformNotToday, () => !executing);
+        private Command notTodayCommand;
+        public ICommand NotTodayCommand => notTodayCommand ?? (notTodayCommand = new Command(PerformNotToday, () => !executing));
         public ICommand NextCommand => new AsyncCommand(ExecuteNextCommandAsync);
         
         /// <summary>
@@ -448,17 +449,17 @@ namespace RenneDex.ViewModels
         /// <summary>
         /// Not Today Command
         /// </summary>
-        private void PerformNotToday()
+        private async void PerformNotToday()
         {
             // Blocks the Not Today command from running again while the Skip event is being fired.
             executing = true;
-            (NextCommand as AsyncCommand)?.ChangeCanExecute();
+            notTodayCommand?.ChangeCanExecute();
             // Set before firing Skip so that the post-results handler, when the machine reaches
             // it, reports the survey as skipped.
             userSkippedCheckin = true;
-            steadiPlusStateMachine.SubMachineStates.Fire(STEADIPlusStateMachine.STEADIPlusStateEvent.Skip);
+            await steadiPlusStateMachine.SubMachineStates.Fire(STEADIPlusStateMachine.STEADIPlusStateEvent.Skip);
             executing = false;
-            (NextCommand as AsyncCommand)?.ChangeCanExecute();
+            notTodayCommand?.ChangeCanExecute();
         }
 
         #endregion
@@ -792,7 +793,7 @@ namespace RenneDex.ViewModels
         {
             // Unsubscribing stops the state machine's events from calling into this instance, and
             // stops the machine's event lists from keeping it reachable.
-            if (disposing)
+            if (disposing && steadiPlusStateMachine != null)
             {
                 // free managed resources
                 steadiPlusStateMachine.OnIntroState -= StateMachine_OnIntroState;
