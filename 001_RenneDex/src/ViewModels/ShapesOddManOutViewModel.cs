@@ -62,6 +62,7 @@ namespace RenneDex.ViewModels
         /// entries must be hex colour strings.
         /// </summary>
         private readonly List<string> colors;
+        private static readonly Random shapeRandom = new Random();
 
         /// <summary>
         /// Seconds left in the current question or answer phase, counted down by OnTimerTick in
@@ -550,9 +551,9 @@ namespace RenneDex.ViewModels
         /// </summary>
         private async void StateMachine_OnQuestionState(object sender, EventArgs e)
         {
-            // Questions continue only while the exercise pointer is below the last index of
-            // exercises, unused questions remain, and overall time is left.
-            if (currentExercise < exercises.Count - 1 && currentQuestion < totalQuestions && CurrentSecondsLeft > 0)
+            // Questions continue only while the exercise pointer is within the exercise list,
+            // unused questions remain, and overall time is left.
+            if (currentExercise < exercises.Count && currentQuestion < totalQuestions && CurrentSecondsLeft > 0)
             {
                 QuestionText = questionsAndAnswers[currentQuestion].Question;
                 PlaceShapes(questionsAndAnswers[currentQuestion]);
@@ -780,17 +781,22 @@ namespace RenneDex.ViewModels
                     }
                     break;
                 case TimeoutType.Answer:
-                    questionTime -= QuestionTickInterval;
-
-                    ProgressWidth -= progressDelta;
-
-                    if (questionTime <= 0)
+                    Device.BeginInvokeOnMainThread(async () =>
                     {
-                        // Timeout counts as a miss: the correct shape is shown, no score is added,
-                        // and the next question follows.
-                        await RevealAnswer();
-                        this.NextQuestion();
-                    }
+                        if (gameStopped || questionTimer == null || timeoutType != TimeoutType.Answer) return;
+
+                        questionTime -= QuestionTickInterval;
+
+                        ProgressWidth -= progressDelta;
+
+                        if (questionTime <= 0)
+                        {
+                            // Timeout counts as a miss: the correct shape is shown, no score is added,
+                            // and the next question follows.
+                            await RevealAnswer();
+                            this.NextQuestion();
+                        }
+                    });
                     break;
             }
         }
@@ -888,7 +894,7 @@ namespace RenneDex.ViewModels
         /// </summary>
         private void PlaceShapes(CognitiveTriviaItemModel shapeQuestion)
         {
-            Random rand = new Random(DateTime.Now.Second);
+            Random rand = shapeRandom;
 
             List<string> shapesToDisplay = new List<string>
             {
