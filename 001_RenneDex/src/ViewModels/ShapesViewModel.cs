@@ -683,11 +683,11 @@ namespace RenneDex.ViewModels
 
     private async void StateMachine_OnQuestionState(object sender, EventArgs e)
     {
-      // The round continues only while currentExercise is below exercises.Count - 1, unused
+      // The round continues only while currentExercise is below exercises.Count, unused
       // questions remain and time is left. currentExercise is set to 0 on load, so the list must
-      // hold at least two exercises. Otherwise timers stop and Done is fired with a Completed
+      // hold at least one exercise. Otherwise timers stop and Done is fired with a Completed
       // code.
-      if ((currentExercise < exercises.Count - 1) && (currentQuestion < totalQuestions) && (CurrentSecondsLeft > 0))
+      if ((currentExercise < exercises.Count) && (currentQuestion < totalQuestions) && (CurrentSecondsLeft > 0))
       {
         {
           var dualTask = _dataCache.CurrentDualTask;
