@@ -512,9 +512,9 @@ namespace RenneDex.ViewModels
                         }
                     }
 
-                    // The flag name is inverted: once any matrix row was read, the defaults below
-                    // are skipped, even when neither lookup matched.
-                    isMatrixAvailable = false;
+                    // The flag name is inverted: once a matrix row was applied, the defaults below
+                    // are skipped; when neither lookup matched, they still apply.
+                    isMatrixAvailable = entry.Level == 0;
                 }
             }
 
@@ -822,6 +822,7 @@ namespace RenneDex.ViewModels
                                 AppResources.Tutorial_Simon_Step4, AppResources.Tutorial_Simon_Ok, "");
                             await AutoFacResolver.Resolve<CategoryStateMachine>().SubMachineStates
                                 .Fire(NTAStateEnums.StateEvent.PreviousState);
+                            StopAllTimers();
                             await simonStateMachine.SubMachineStates.Fire(TriviaStateMachine
                                 .TriviaStateEvent.Restart);
                         }
