@@ -65,6 +65,13 @@ namespace RenneDex.ViewModels
                 TotalTimer = null;
             }
 
+            if (accelerometerTracking != null)
+            {
+                accelerometerTracking.Stop();
+                accelerometerTracking.Dispose();
+                accelerometerTracking = null;
+            }
+
             CurrentTriviaStats.TotalTime = (int) _dataCache.CurrentExercise.AssignedTime;
 
             // Time used is assigned time minus seconds left: for example, 60 assigned with 45 left
