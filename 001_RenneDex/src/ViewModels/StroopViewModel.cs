@@ -520,9 +520,9 @@ namespace RenneDex.ViewModels
 
         async void StateMachine_OnQuestionState(object sender, EventArgs e)
         {
-            // Shows a question only while another exercise remains, items remain and overall time
+            // Shows a question only while an exercise remains, items remain and overall time
             // is left; otherwise the game is complete.
-            if (currentExercise < exercises.Count - 1 &&
+            if (currentExercise < exercises.Count &&
                 currentQuestion < totalQuestions &&
                 CurrentSecondsLeft > 0)
             {
@@ -982,12 +982,15 @@ namespace RenneDex.ViewModels
                     TotalTimer = null;
                 }
 
-                stroopStateMachine.OnLoadState -= StateMachine_OnLoadState;
-                stroopStateMachine.OnQuestionState -= StateMachine_OnQuestionState;
-                stroopStateMachine.OnAnswerState -= StateMachine_OnAnswerState;
-                stroopStateMachine.OnPostResultsState -= StateMachine_OnPostResultsState;
-                stroopStateMachine.OnPostResultsAndExitState -= StateMachine_OnPostResultsAndExitState;
-                stroopStateMachine.OnDoneState -= StateMachine_OnDoneState;
+                if (null != stroopStateMachine)
+                {
+                    stroopStateMachine.OnLoadState -= StateMachine_OnLoadState;
+                    stroopStateMachine.OnQuestionState -= StateMachine_OnQuestionState;
+                    stroopStateMachine.OnAnswerState -= StateMachine_OnAnswerState;
+                    stroopStateMachine.OnPostResultsState -= StateMachine_OnPostResultsState;
+                    stroopStateMachine.OnPostResultsAndExitState -= StateMachine_OnPostResultsAndExitState;
+                    stroopStateMachine.OnDoneState -= StateMachine_OnDoneState;
+                }
 
                 StopGame -= OnStopGame;
                 OverallTimerExpired -= TimerExpiredHandler;
