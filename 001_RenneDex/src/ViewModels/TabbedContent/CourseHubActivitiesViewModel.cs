@@ -167,7 +167,7 @@ namespace RenneDex.ViewModels.TabbedContent
                     }
                 }
 
-                QuizDescription = string.Format(CultureInfo.InvariantCulture, AppResources.Bladder_Activity_Quiz_Description, QuizActive ? 0 : _dataCache.CurrentEducationCourse.QuizQuestions.Count, _dataCache.CurrentEducationCourse.QuizQuestions.Count);
+                QuizDescription = string.Format(CultureInfo.InvariantCulture, AppResources.Bladder_Activity_Quiz_Description, QuizPercent == 100 ? _dataCache.CurrentEducationCourse.QuizQuestions.Count : 0, _dataCache.CurrentEducationCourse.QuizQuestions.Count);
             }
             finally
             {
