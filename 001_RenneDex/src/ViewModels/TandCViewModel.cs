@@ -345,7 +345,10 @@ namespace RenneDex.ViewModels
             if (disposing)
             {
                 // Drops the subscription made in the constructor.
-                tandCStateMachine.OnTandCState -= StateMachine_OnTandCState;
+                if (tandCStateMachine != null)
+                {
+                    tandCStateMachine.OnTandCState -= StateMachine_OnTandCState;
+                }
             }
         }
         #endregion
