@@ -122,12 +122,24 @@ namespace RenneDex.ViewModels.Training
         private bool Executing
         {
             get => _executing;
-            set => Set(ref _executing, value);
+            set
+            {
+                Set(ref _executing, value);
+                (YesCommand as Command)?.ChangeCanExecute();
+                (NoCommand as Command)?.ChangeCanExecute();
+            }
         }
 
         private async void ExecuteYesTaskAsync()
         {
-            await PutUpdate(true);
+            try
+            {
+                await PutUpdate(true);
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             switch (_dataCache.CurrentProgram)
             {
@@ -143,7 +155,14 @@ namespace RenneDex.ViewModels.Training
 
         private async void ExecuteNoTaskAsync()
         {
-            await PutUpdate(false);
+            try
+            {
+                await PutUpdate(false);
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             switch (_dataCache.CurrentProgram)
             {
@@ -162,33 +181,43 @@ namespace RenneDex.ViewModels.Training
         {
             Executing = true;
 
-            await _popupService.ShowActivityPopup();
-
-            var level = 0;
-            string key = null;
-
-            switch (_dataCache.CurrentProgram)
+            try
             {
-                case DataAccess.Enums.BranelinProgram.Balance:
-                    level = _settings.BalanceTrainingCommitment ?? 0;
-                    key = "Balance";
-                    break;
+                await _popupService.ShowActivityPopup();
 
-                case DataAccess.Enums.BranelinProgram.Bladder:
-                    level = _settings.BladderTrainingCommitment ?? 0;
-                    key = "Bladder";
-                    break;
+                try
+                {
+                    var level = 0;
+                    string key = null;
+
+                    switch (_dataCache.CurrentProgram)
+                    {
+                        case DataAccess.Enums.BranelinProgram.Balance:
+                            level = _settings?.BalanceTrainingCommitment ?? 0;
+                            key = "Balance";
+                            break;
+
+                        case DataAccess.Enums.BranelinProgram.Bladder:
+                            level = _settings?.BladderTrainingCommitment ?? 0;
+                            key = "Bladder";
+                            break;
+                    }
+
+                    var newCommitment = update ? _nextLevel : level;
+
+                    await _cloudApi.PutCommitmentUpdateAsync(_dataCache.Token, key, newCommitment);
+                }
+                finally
+                {
+                    await _popupService.HideActivityPopup();
+                }
+
+                await Xamarin.Forms.Application.Current.MainPage.Navigation.PopAsync();
             }
-
-            var newCommitment = update ? _nextLevel : level;
-
-            await _cloudApi.PutCommitmentUpdateAsync(_dataCache.Token, key, newCommitment);
-
-            await _popupService.HideActivityPopup();
-
-            await Xamarin.Forms.Application.Current.MainPage.Navigation.PopAsync();
-
-            Executing = false;
+            finally
+            {
+                Executing = false;
+            }
         }
 
         #endregion
