@@ -257,20 +257,22 @@ namespace RenneDex.ViewModels.Training
         /// </summary>
         bool executing = false;
 
+        private Command _notTodayCommand;
+
         /// <summary>
         /// Marks the survey as skipped before firing Skip, so the later post reports IsSkipped =
         /// true even though no answers were saved.
         /// </summary>
-        public ICommand NotTodayCommand => new Command(() =>
+        public ICommand NotTodayCommand => _notTodayCommand ??= new Command(async () =>
         {
             executing = true;
-            (NextCommand as AsyncCommand)?.ChangeCanExecute();
+            _notTodayCommand.ChangeCanExecute();
 
             _userSkipped = true;
-            _customSurveyStateMachine.SubMachineStates.Fire(CustomSurveyStateMachine.CustomSurveyStateEvent.Skip);
+            await _customSurveyStateMachine.SubMachineStates.Fire(CustomSurveyStateMachine.CustomSurveyStateEvent.Skip);
 
             executing = false;
-            (NextCommand as AsyncCommand)?.ChangeCanExecute();
+            _notTodayCommand.ChangeCanExecute();
         }, () => !executing);
 
         /// <summary>
