@@ -588,6 +588,9 @@ namespace RenneDex.ViewModels.Training
                 _stateMachine.OnRestartState -= StateMachine_Restart;
                 _stateMachine.OnDoneState -= StateMachine_Done;
             }
+
+            _currentPhaseTimer?.Dispose();
+            _currentPhaseTimer = null;
         }
 
         private enum GameLoopPhase
