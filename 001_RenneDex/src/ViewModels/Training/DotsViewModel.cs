@@ -89,6 +89,8 @@ namespace RenneDex.ViewModels.Training
 
                 if (_dataCache.UserTrainingSetupModel.GameStyle is TrainingSetupGameStyle.FourQuadrant)
                 {
+                    _currentPhaseTimer?.Dispose();
+                    _currentPhaseTimer = null;
                     _ = _stateMachine.SubMachineStates.Fire(DotsStateMachine.DotsStateEvent.End);
                 }
             });
@@ -584,7 +586,14 @@ namespace RenneDex.ViewModels.Training
 
             if (_remainingTimerTimeMs <= 0)
             {
-                NextCommand?.Execute(null);
+                var phase = _currentPhase;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    if (!_gameOver && phase == _currentPhase && NextCommand.CanExecute(null))
+                    {
+                        NextCommand.Execute(null);
+                    }
+                });
             }
         }
 
