@@ -54,13 +54,13 @@ namespace RenneDex.ViewModels.Training
 
         private ICommand MakeTimerExpiredCommand()
         {
-            return new Command(() =>
+            return new Command(async () =>
             {
                 _gameOver = true;
 
                 if (_dataCache.UserTrainingSetupModel.GameStyle == TrainingSetupGameStyle.TD)
                 {
-                    _stateMachine.SubMachineStates.Fire(DotsStateMachine.DotsStateEvent.End);
+                    await _stateMachine.SubMachineStates.Fire(FocusPointStateMachine.FocusPointStateEvent.End);
                 }
             });
         }
