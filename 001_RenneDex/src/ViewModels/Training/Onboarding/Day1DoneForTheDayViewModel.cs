@@ -35,6 +35,8 @@ namespace RenneDex.ViewModels.Training.Onboarding
 
         private bool executing = false;
 
+        private Command _continueCommand;
+
         public string ContinueText
         {
             get
@@ -47,7 +49,7 @@ namespace RenneDex.ViewModels.Training.Onboarding
         {
             get 
             {
-                return new Command(() => 
+                return _continueCommand ?? (_continueCommand = new Command(() => 
                 {
                     executing = true;
                     (ContinueCommand as Command).ChangeCanExecute();
@@ -56,7 +58,7 @@ namespace RenneDex.ViewModels.Training.Onboarding
 
                     executing = false;
                     (ContinueCommand as Command).ChangeCanExecute();
-                }, () => !executing);
+                }, () => !executing));
             }
         }
 
