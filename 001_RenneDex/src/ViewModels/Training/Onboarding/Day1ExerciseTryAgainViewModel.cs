@@ -75,17 +75,22 @@ namespace RenneDex.ViewModels.Training.Onboarding
             (ContinueCommand as Command)?.ChangeCanExecute();
         }
 
-        private void TryAgain()
+        private async void TryAgain()
         {
             executing = true;
             (TryAgainCommand as Command)?.ChangeCanExecute();
 
-            AutoFacResolver.Resolve<TrainingIntroStateMachine>()
-                .SubMachineStates.Fire(NTAStateEnums.StateEvent.PreviousState);
-            DependencyService.Get<ICleverTapService>().TrackEvent("Day1 Post Exercise: Try Again pressed");
-
-            executing = false;
-            (TryAgainCommand as Command)?.ChangeCanExecute();
+            try
+            {
+                await AutoFacResolver.Resolve<TrainingIntroStateMachine>()
+                    .SubMachineStates.Fire(NTAStateEnums.StateEvent.PreviousState).ConfigureAwait(true);
+                DependencyService.Get<ICleverTapService>().TrackEvent("Day1 Post Exercise: Try Again pressed");
+            }
+            finally
+            {
+                executing = false;
+                (TryAgainCommand as Command)?.ChangeCanExecute();
+            }
         }
 
         #region IDisposable Support
