@@ -141,6 +141,7 @@ namespace RenneDex.ViewModels.Training
                 Set(ref _isExecuting, value);
 
                 NotifyPropertyChanged(nameof(AnswerCommand));
+                (_answerCommand as Command)?.ChangeCanExecute();
             }
         }
 
