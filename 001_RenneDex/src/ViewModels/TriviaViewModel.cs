@@ -126,6 +126,7 @@ namespace RenneDex.ViewModels
         /// </summary>
         private double elapsedTime;
         private System.Threading.Timer questionTimer;
+        private readonly object timerLock = new object();
         private double progressStart; // this is the width of the bar when the time starts
         private double progressDelta; // this is the amount the bar is reduced every QuestionTickInterval
 
@@ -303,6 +304,7 @@ namespace RenneDex.ViewModels
         async Task CheckAnswer(int buttonNo)
         {
             // Stop question timer, if any
+            lock (timerLock)
             if (questionTimer != null)
             {
                 // Stopping the timer first freezes elapsedTime, which UpdateScore reads as the
@@ -1148,6 +1150,7 @@ namespace RenneDex.ViewModels
                     // The answer phase disposes the timer on every tick and starts a new one with
                     // a 250 ms delay, so the next tick starts only after this one's removal is
                     // done. If a tap has already disposed the timer, this tick only counts down.
+                    lock (timerLock)
                     if (questionTimer != null)
                     {
                         // Stop current timer
@@ -1375,12 +1378,14 @@ namespace RenneDex.ViewModels
             // Get the game state for this game for this user if it exists
             if (gameType == GameType.FourQt || gameType == GameType.ThreeQt)
             {
-                // Takes the first cached state for this code that has a completion date.
+                // Takes the most recently completed cached state for this code.
                 var gameState = _dataCache
                     .Me
                     .RtTrainingLevel
                     .TriviaGameStates?
-                    .FirstOrDefault<TriviaGameState>(x => x.Code == dualTaskCode && x.DateCompleted.HasValue);
+                    .Where(x => x.Code == dualTaskCode && x.DateCompleted.HasValue)
+                    .OrderBy(x => x.DateCompleted)
+                    .LastOrDefault();
 
                 if (gameState != null)
                 {
