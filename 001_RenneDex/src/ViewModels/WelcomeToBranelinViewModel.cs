@@ -774,6 +774,7 @@ namespace RenneDex.ViewModels
 				if (!string.IsNullOrEmpty(_dataCache.ReturningUsername))
 				{
 					EmailText = _dataCache.ReturningUsername;
+					_dataCache.ReturningUsername = null;
 					await CheckUserCredentialsAsync(null);
 					return;
 				}
@@ -858,8 +859,10 @@ namespace RenneDex.ViewModels
                     { "screen", "onboarding - select location" }
                 });
             }
-			catch (Exception)
+			catch (Exception ex)
 			{
+                _debugService.TrackError(ex);
+                await _popupService.HideActivityPopup();
                 Locations.Clear();
                 Locations.Add(new ApiLocationData { DisplayName = AppResources.LoginView_Location_US, ServerName = "United States", CountryCode = "US" });
                 Locations.Add(new ApiLocationData { DisplayName = AppResources.LoginView_Location_NZ, ServerName = "New Zealand", CountryCode = "NZ" });
@@ -1090,7 +1093,7 @@ namespace RenneDex.ViewModels
 
                     await loginStateMachine.SubMachineStates.Fire(LoginStateMachine.LoginStateEvent.SuccessfulLogin);
                 }
-                else if (getMeAttempts <= MaxGetMeAttempts)
+                else if (getMeAttempts < MaxGetMeAttempts)
                 {
                     getMeAttempts++;
                     await loginStateMachine.SubMachineStates.Fire(LoginStateMachine.LoginStateEvent.ReAttemptLogin);
