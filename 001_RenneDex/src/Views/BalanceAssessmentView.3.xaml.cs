@@ -46,11 +46,11 @@ namespace RenneDex.Views
 
             var yesButton = new Button { Text = "Yes" };
             yesButton.SetBinding(Button.CommandProperty, nameof(BalanceAssessmentViewModel.AnswerCommand));
-            yesButton.SetBinding(Button.CommandParameterProperty, nameof(BalanceAssessmentViewModel.CurrentQuestion));
+            yesButton.CommandParameter = true;
 
             var noButton = new Button { Text = "No" };
             noButton.SetBinding(Button.CommandProperty, nameof(BalanceAssessmentViewModel.AnswerCommand));
-            noButton.SetBinding(Button.CommandParameterProperty, nameof(BalanceAssessmentViewModel.CurrentQuestion));
+            noButton.CommandParameter = false;
 
             var singleAnswerPanel = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { yesButton, noButton } };
             singleAnswerPanel.SetBinding(VisualElement.IsVisibleProperty,
