@@ -77,7 +77,7 @@ namespace RenneDex.Views.Bladder
         private void InitComplete()
         {
             _app.SetPageTitle(this, ViewModel.Title, null, SvgDataType.SvgImage, "BoldFont");
-            // Step view models of any other type map to null and the Where drops them.
+            // Step view models of any other type map to null and keep their slot, so indices match.
             _stepViews = ViewModel.StepViewModels.Select<BaseStepViewModel, BaseStepView>(vm =>
                     vm switch
                     {
@@ -86,7 +86,6 @@ namespace RenneDex.Views.Bladder
                         CustomIrritantChallengeViewModel challengeViewModel => new CustomIrritantChallengeView(challengeViewModel),
                         _ => null
                     })
-                .Where(v => v is not null)
                 .ToArray();
 
             UpdateTemplateView();
@@ -99,7 +98,7 @@ namespace RenneDex.Views.Bladder
             var currentView = _stepViews[ViewModel.CurrentStepIndex];
             // Each swap returns the already built view instance, so revisiting a step reuses it
             // rather than making a new one.
-            CurrentTemplatedView.ControlTemplate = new ControlTemplate(() => currentView);
+            CurrentTemplatedView.ControlTemplate = currentView is null ? null : new ControlTemplate(() => currentView);
         }
     }
 }
