@@ -33,6 +33,8 @@ namespace RenneDex.Views.Registration
                 viewModel = AutoFacResolver.Resolve<DOBViewModel>();
                 BindingContext = viewModel;
                 viewModel.DatePickerControl = DOBPicker;
+                viewModel.FirstNameEntry = FirstName;
+                viewModel.LastNameEntry = LastName;
                 DOBPicker.ViewModel.ReturnYearCommand = viewModel.NextCommand;
             }
 
