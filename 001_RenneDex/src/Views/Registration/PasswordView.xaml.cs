@@ -8,6 +8,7 @@ namespace RenneDex.Views.Registration
     public partial class PasswordView : ContentPage
     {
         readonly PasswordViewModel viewModel;
+        bool showHideTapAdded;
         public PasswordView(PasswordViewModel vm)
         {
             InitializeComponent();
@@ -28,7 +29,11 @@ namespace RenneDex.Views.Registration
             Show.SetBinding(Label.FormattedTextProperty, new Binding("ShowHideText"));
             TapGestureRecognizer showHideTapGestureRecognizer = new TapGestureRecognizer();
             showHideTapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("ShowCommand"));
-            Show.GestureRecognizers.Add(showHideTapGestureRecognizer);
+            if (!showHideTapAdded)
+            {
+                Show.GestureRecognizers.Add(showHideTapGestureRecognizer);
+                showHideTapAdded = true;
+            }
 
             if (viewModel != null)
             {
