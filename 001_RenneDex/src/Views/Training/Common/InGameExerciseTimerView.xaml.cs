@@ -154,6 +154,11 @@ namespace RenneDex.Views.Training.Common
 
         private void OnTimerElapsed(Object sender, EventArgs args)
         {
+            Device.BeginInvokeOnMainThread(OnTimerTick);
+        }
+
+        private void OnTimerTick()
+        {
             --SecondsRemaining;
 
             // Expiry work runs only while a timer is held, so a tick after StopTimer or after
@@ -177,10 +182,14 @@ namespace RenneDex.Views.Training.Common
         }
 
         /// <summary>
-        /// Holds no cleanup of its own; subclasses may override it.
+        /// Releases any running timer; subclasses may override it.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                StopTimer();
+            }
         }
     }
 }
