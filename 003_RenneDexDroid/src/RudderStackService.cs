@@ -29,7 +29,7 @@ namespace RenneDex.Droid
                 {
                     foreach (var prop in properties)
                     {
-                        dict.Add(prop.Key, prop.Value.ToString());
+                        dict.Add(prop.Key, prop.Value?.ToString());
                     }
                 }
 
@@ -53,7 +53,7 @@ namespace RenneDex.Droid
             {
                 var writeKey = isTest ? App.RudderStackTestWriteKey : App.RudderStackProdWriteKey;
 
-                if (RudderAnalytics.Client.WriteKey != writeKey)
+                if (RudderAnalytics.Client?.WriteKey != writeKey)
                 {
                     if (RudderAnalytics.Client != null)
                     {
