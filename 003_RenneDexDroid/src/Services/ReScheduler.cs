@@ -70,7 +70,7 @@ namespace RenneDex.Droid.Services
                     }
 
                     DateTime reminderTime;
-                    if (!String.IsNullOrEmpty(preferences.DailyReminder) && DateTime.TryParse(preferences.DailyReminder, out reminderTime))
+                    if (reminderList.Any() && !String.IsNullOrEmpty(preferences.DailyReminder) && DateTime.TryParse(preferences.DailyReminder, out reminderTime))
                     {
                         var random = new Random();
                         var remainingReminders = new List<DailyReminders>(reminderList);
