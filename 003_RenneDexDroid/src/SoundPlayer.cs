@@ -41,7 +41,7 @@ namespace RenneDex.Droid
 
                 string assetFolder = "Sounds";
                 var fileName = Path.Combine(assetFolder, soundFileName);
-                var afd = Application.Context.Assets?.OpenFd(fileName);
+                using var afd = Application.Context.Assets?.OpenFd(fileName);
                 if (afd == null) return;
 
                 player.SetDataSource(afd.FileDescriptor, afd.StartOffset, afd.Length);
