@@ -431,7 +431,7 @@ namespace RenneDex.ViewModels
             shapes[1] = "animal";
             shapes[2] = "olympics";
 
-            random = new Random(DateTime.Now.Second);
+            random = new Random();
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace RenneDex.Models.CognitiveChallenges
 			// otherwise, create a seeded random one
 			else if (random == null)
 			{
-				random = new Random(DateTime.Now.Second);
+				random = new Random();
 			}
 			
 			return random.Next(maxButtons);
