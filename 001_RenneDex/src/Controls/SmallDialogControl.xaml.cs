@@ -135,11 +135,11 @@ namespace RenneDex.Controls
             // One flag hides the title label, its divider and the close icon together, so a dialog
             // without a title has no close icon.
             Title.IsVisible = TitleLine.IsVisible = XSvgControl.IsVisible = !string.IsNullOrEmpty(title);
-            htmlDoc = Markdown.Parse(message, BranelinUtils.MarkdownPipelineInstance);
+            htmlDoc = Markdown.Parse(message ?? string.Empty, BranelinUtils.MarkdownPipelineInstance);
 
             // Overwrites the raw text set a few lines above, so the label receives HTML while
             // htmlDoc keeps the source structure.
-            Message = Markdown.ToHtml(message, BranelinUtils.MarkdownPipelineInstance);
+            Message = Markdown.ToHtml(message ?? string.Empty, BranelinUtils.MarkdownPipelineInstance);
             // A new source on every Init lets a reused dialog return a fresh answer.
             taskCompletionBool = new TaskCompletionSource<bool>();
         }

@@ -159,8 +159,8 @@ namespace RenneDex.Controls
             SVGServices.LoadImageFromFile(PopupImage, SvgPath, (Color)Application.Current.Resources["branelin_green"]);
             // Both the parse and the HTML conversion read the message argument rather than the
             // Message property, which is overwritten just below.
-            htmlDoc = Markdown.Parse(message, BranelinUtils.MarkdownPipelineInstance);
-            Message = Markdown.ToHtml(message, BranelinUtils.MarkdownPipelineInstance);
+            htmlDoc = Markdown.Parse(message ?? string.Empty, BranelinUtils.MarkdownPipelineInstance);
+            Message = Markdown.ToHtml(message ?? string.Empty, BranelinUtils.MarkdownPipelineInstance);
             // A fresh source per Init means a reused dialog waits for a new answer, while an
             // earlier awaiter keeps the old task.
             taskCompletionBool = new TaskCompletionSource<bool>();
