@@ -621,7 +621,7 @@ namespace RenneDex.ViewModels
         /// </summary>
         protected virtual void Dispose(bool isDisposing)
         {
-            if (isDisposing)
+            if (isDisposing && checkinStateMachine != null)
             {
                 if (exerciseTimer != null)
                 {

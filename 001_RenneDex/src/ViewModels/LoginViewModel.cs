@@ -972,7 +972,7 @@ namespace RenneDex.ViewModels
 
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && loginStateMachine != null)
             {
                 loginStateMachine.OnBranchStateMachine -= StateMachine_OnBranchStateMachine;
                 loginStateMachine.OnEmail -= StateMachine_OnEmail;
