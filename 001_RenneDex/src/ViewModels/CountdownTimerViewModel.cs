@@ -99,7 +99,7 @@ namespace RenneDex.ViewModels
         }
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && countdownTimerStateMachine != null)
             {
                 countdownTimerStateMachine.OnCountdownTimerState -= StateMachine_OnCountdownTimerState;
                 countdownTimerStateMachine.OnDoneState -= StateMachine_OnDoneState;

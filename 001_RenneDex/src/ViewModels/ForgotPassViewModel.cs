@@ -208,7 +208,7 @@ namespace RenneDex.ViewModels
         }
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && forgotPassStateMachine != null)
             {
                 //IMPORTANT
                 //If you don't unbind events then the viewmodel is never destroyed and there is a memory leak

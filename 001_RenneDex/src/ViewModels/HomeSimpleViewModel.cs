@@ -138,7 +138,7 @@ namespace RenneDex.ViewModels
 
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && homeSimpleStateMachine != null)
             {
                 homeSimpleStateMachine.OnHomeSimpleState -= StateMachine_OnHomeSimpleState;
             }

@@ -169,7 +169,7 @@ namespace RenneDex.ViewModels
         }
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && newInstallStateMachine != null)
             {
                 newInstallStateMachine.OnTestSound -= StateMachine_OnTestSound;
                 newInstallStateMachine.OnDailyReminders -= StateMachine_OnDailyReminders;

@@ -160,7 +160,7 @@ namespace RenneDex.ViewModels
         /// <param name="disposing"></param>
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && refreshStateMachine != null)
             {
                 // Detaching the handler stops the refresh state machine from calling into this
                 // view model after disposal.

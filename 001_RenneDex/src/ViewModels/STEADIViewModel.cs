@@ -759,7 +759,7 @@ namespace RenneDex.ViewModels
 
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && steadiStateMachine != null)
             {
                 steadiStateMachine.OnQ1State -= StateMachine_OnQ1State;
                 steadiStateMachine.OnQ1bState -= StateMachine_OnQ1bState;

@@ -527,7 +527,7 @@ namespace RenneDex.ViewModels
 
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && trainingStateMachine != null)
             {
                 trainingStateMachine.OnTrainingState -= StateMachine_OnTrainingState;
                 trainingStateMachine.OnTaskSelectedState -= StateMachine_OnTaskSelectedState;

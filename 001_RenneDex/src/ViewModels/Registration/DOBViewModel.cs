@@ -583,7 +583,7 @@ namespace RenneDex.ViewModels.Registration
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && dobStateMachine != null)
             {
                 dobStateMachine.OnNameState -= StateMachine_OnNameState;
                 dobStateMachine.OnDOBState -= StateMachine_OnDOBState;

@@ -276,7 +276,7 @@ namespace RenneDex.ViewModels.Registration
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && newRegStateMachine != null)
             {
                 newRegStateMachine.OnNotEligibleState -= StateMachine_OnNotEligibleState;
             }

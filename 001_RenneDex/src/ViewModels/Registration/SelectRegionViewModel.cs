@@ -154,7 +154,7 @@ namespace RenneDex.ViewModels.Registration
 
 		protected virtual void Dispose(bool disposing)
 		{
-			if(disposing)
+			if(disposing && newRegStateMachine != null)
 			{
 				newRegStateMachine.OnNewUserLocationState -= NewRegStateMachine_OnNewUserLocationState;
 			}

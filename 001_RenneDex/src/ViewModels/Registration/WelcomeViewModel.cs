@@ -301,7 +301,7 @@ namespace RenneDex.ViewModels.Registration
         /// </summary>
         protected virtual void Dispose(bool dispose)
         {
-            if (dispose)
+            if (dispose && this._newRegStateMachine != null)
             {
                 this._newRegStateMachine.OnCheckCompatState -= this.StateMachine_OnCheckCompatState;
                 this._newRegStateMachine.OnWelcomeState -= this.StateMachine_OnWelcomeState;
