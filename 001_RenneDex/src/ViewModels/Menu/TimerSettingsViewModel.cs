@@ -253,17 +253,22 @@ namespace RenneDex.ViewModels.Menu
 
 			await _popupService.ShowActivityPopup(false, false);
 
-			await SaveChangedSettings();
+			try
+			{
+				await SaveChangedSettings();
 
-			_settingsStateMachine.StopMachine();
+				_settingsStateMachine.StopMachine();
 
-			await AutoFacResolver.Resolve<MainMenuStateMachine>().StartMachineAsync(
-				MainMenuStateMachine.MainMenuStateEvent.BalanceTrainingSettings
-			);
-			
-			await _popupService.HideActivityPopup();
+				await AutoFacResolver.Resolve<MainMenuStateMachine>().StartMachineAsync(
+					MainMenuStateMachine.MainMenuStateEvent.BalanceTrainingSettings
+				);
+			}
+			finally
+			{
+				await _popupService.HideActivityPopup();
 
-			IsExecuting = false;
+				IsExecuting = false;
+			}
 		}
 
 		private void ExecuteCountdownSelectedCommand(string value)
