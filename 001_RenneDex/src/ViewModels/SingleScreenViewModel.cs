@@ -221,6 +221,13 @@ namespace RenneDex.ViewModels
                 // the main thread.
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    if (accelerometerTracking != null)
+                    {
+                        accelerometerTracking.Stop();
+                        accelerometerTracking.Dispose();
+                        accelerometerTracking = null;
+                    }
+
                     singleScreenStateMachine.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState);
                 });
             }
