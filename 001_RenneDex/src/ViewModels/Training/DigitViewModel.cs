@@ -80,6 +80,8 @@ namespace RenneDex.ViewModels.Training
 
                 if (_dataCache.UserTrainingSetupModel.GameStyle == TrainingSetupGameStyle.Digit4)
                 {
+                    _currentPhaseTimer?.Dispose();
+                    _currentPhaseTimer = null;
                     _stateMachine.SubMachineStates.Fire(DigitStateMachine.DigitStateEvent.End);
                 }
             });
@@ -574,7 +576,14 @@ namespace RenneDex.ViewModels.Training
 
             if (_remainingTimerTimeMs <= 0)
             {
-                NextCommand?.Execute(null);
+                var phase = _currentPhase;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    if (!_gameOver && phase == _currentPhase && NextCommand.CanExecute(null))
+                    {
+                        NextCommand.Execute(null);
+                    }
+                });
             }
         }
 
