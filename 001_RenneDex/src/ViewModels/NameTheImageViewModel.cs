@@ -55,7 +55,7 @@ namespace RenneDex.ViewModels
         PickerListItem selectedGame;
         /// <summary>
         /// Reset to 0 on load; the question state only builds a question while this is below
-        /// exercises.Count - 1.
+        /// exercises.Count.
         /// </summary>
         int currentExercise;
 
@@ -524,9 +524,9 @@ namespace RenneDex.ViewModels
 
         private async void StateMachine_OnQuestionState(object sender, EventArgs e)
         {
-            // A new question is built only while currentExercise is below exercises.Count - 1 and
+            // A new question is built only while currentExercise is below exercises.Count and
             // overall time remains; otherwise the round ends as complete.
-            if ((currentExercise < exercises.Count - 1) &&
+            if ((currentExercise < exercises.Count) &&
                 (CurrentSecondsLeft > 0))
             {
                 // Create the question
