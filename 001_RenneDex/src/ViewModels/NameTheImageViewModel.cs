@@ -770,16 +770,21 @@ namespace RenneDex.ViewModels
             }
             // With 15 seconds, the first tick at time 0 leaves 14.5 and the thirtieth tick, at
             // 14.5 seconds, reaches 0.
-            questionTime -= QuestionTickInterval;
-            ProgressWidth -= progressDelta;
-
-            // Timeout is handled like a wrong answer: reveal, then move to the next question.
-            if (questionTime <= 0)
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                // timed out!!!
-                await Reveal3QtAnswer();
-                NextQuestion();
-            }
+                if (gameStopped || questionTimer == null) return;
+
+                questionTime -= QuestionTickInterval;
+                ProgressWidth -= progressDelta;
+
+                // Timeout is handled like a wrong answer: reveal, then move to the next question.
+                if (questionTime <= 0)
+                {
+                    // timed out!!!
+                    await Reveal3QtAnswer();
+                    NextQuestion();
+                }
+            });
         }
 
         /// <summary>

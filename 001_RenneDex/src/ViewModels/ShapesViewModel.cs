@@ -965,15 +965,20 @@ namespace RenneDex.ViewModels
           }
           break;
         case TimeoutType.Answer:
-          questionTime -= QuestionTickInterval;
-          ProgressWidth -= progressDelta;
-
-          if (questionTime <= 0.0)
+          Device.BeginInvokeOnMainThread(async () =>
           {
-            await RevealAnswer().ConfigureAwait(true);
+            if (gameStopped || questionTimer == null || timeoutType != TimeoutType.Answer) return;
 
-            NextQuestion();
-          }
+            questionTime -= QuestionTickInterval;
+            ProgressWidth -= progressDelta;
+
+            if (questionTime <= 0.0)
+            {
+              await RevealAnswer().ConfigureAwait(true);
+
+              NextQuestion();
+            }
+          });
           break;
       }
     }

@@ -808,16 +808,21 @@ namespace RenneDex.ViewModels
                 return;
             }
 
-            questionTime -= QuestionTickInterval;
-            ProgressWidth -= progressDelta;
-
-            // Timeout is treated like a wrong answer: reveal the correct button, then go to the
-            // next question.
-            if (questionTime <= 0)
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                await Reveal3QtAnswer();
-                NextQuestion();
-            }
+                if (gameStopped || null == questionTimer) return;
+
+                questionTime -= QuestionTickInterval;
+                ProgressWidth -= progressDelta;
+
+                // Timeout is treated like a wrong answer: reveal the correct button, then go to the
+                // next question.
+                if (questionTime <= 0)
+                {
+                    await Reveal3QtAnswer();
+                    NextQuestion();
+                }
+            });
         }
 
         /// <summary>
