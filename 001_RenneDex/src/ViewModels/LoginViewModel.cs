@@ -883,7 +883,7 @@ namespace RenneDex.ViewModels
                 }
                 else
                 {
-                    if (getMeAttempts <= MaxAttempts)
+                    if (getMeAttempts < MaxAttempts)
                     {
                         getMeAttempts++;
                         await loginStateMachine.SubMachineStates.Fire(LoginStateMachine.LoginStateEvent.ReAttemptLogin).ConfigureAwait(true);
