@@ -198,6 +198,9 @@ namespace RenneDex.Tests.Jobs
         private static void TakeLessonsAndQuiz(PhoneSession phone)
         {
             phone.Tap("Hydration");
+            phone.Tap("Activities");          // the quiz stays locked until the lessons are done: none of it answered
+            Assert.Contains("Activity quiz description: 0 10", phone.Screen());
+            phone.Tap("Lessons");
             phone.Tap("Why water matters");
             Assert.Contains("Step 1 of 2", phone.Screen());
             phone.Tap("Continue");
