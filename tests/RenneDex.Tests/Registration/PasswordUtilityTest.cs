@@ -5,7 +5,7 @@ using Xunit;
 
 namespace RenneDex.Tests.Registration
 {
-    // Registration gives a new member a generated password (App.7, App.8).
+    // Registration gives a new member a generated password (App.MainMenuAndRegistration, App.PdefAndExternalRegistration).
     public class PasswordUtilityTest
     {
         [Fact]
