@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Rebuilds the "NotYet" list of a project file: builds it again and again, listing each file that has
 errors (with its XAML or code-behind) as Compile/EmbeddedResource Remove, until it builds.
-Usage: python3 .ci/notyet.py 001_RenneDex/src/RenneDex.csproj [--reset]"""
+Usage: python3 .ci/notyet.py RenneDex/RenneDex.csproj [--reset]"""
 import re, subprocess, sys, os
 proj = os.path.abspath(sys.argv[1]); d = os.path.dirname(proj)
 BEGIN = '  <!-- Not compiling yet: each later issue shrinks this list. -->\n  <ItemGroup Label="NotYet">\n'

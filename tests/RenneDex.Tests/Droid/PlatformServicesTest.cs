@@ -10,7 +10,7 @@ using Xunit;
 
 namespace RenneDex.Tests.Droid
 {
-    // The platform services 001 asks for through DependencyService and the renderer it relies on, as the head
+    // The platform services RenneDex asks for through DependencyService and the renderer it relies on, as the head
     // registers and implements them.
     [Collection(PhoneCollection.Name)]
     public class PlatformServicesTest

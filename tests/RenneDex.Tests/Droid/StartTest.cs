@@ -8,7 +8,7 @@ using Xunit;
 namespace RenneDex.Tests.Droid
 {
     // The OS starts the launcher activity: MainActivity builds the container, starts Forms and loads the app, whose
-    // start-up flow checks the app's version with the API and lands on the sign-in screen. Each service 001 fetches
+    // start-up flow checks the app's version with the API and lands on the sign-in screen. Each service RenneDex fetches
     // through DependencyService then has the head's implementation.
     [Collection(PhoneCollection.Name)]
     public class StartTest

@@ -1,3 +1,3 @@
-// Platform services 001 fetches through DependencyService whose implementations live in 001 and 002.
+// Platform services RenneDex fetches through DependencyService whose implementations live in RenneDex and RenneDex.AppTracking.
 [assembly: Xamarin.Forms.Dependency(typeof(RenneDex.Services.SoundService))]
 [assembly: Xamarin.Forms.Dependency(typeof(RenneDex.AppTracking.AppCenter.DebugService))]
