@@ -4,7 +4,7 @@ errors (with its XAML or code-behind) as Compile/EmbeddedResource Remove, until 
 Usage: python3 .ci/notyet.py RenneDex/RenneDex.csproj [--reset]"""
 import re, subprocess, sys, os
 proj = os.path.abspath(sys.argv[1]); d = os.path.dirname(proj)
-BEGIN = '  <!-- Not compiling yet: each later issue shrinks this list. -->\n  <ItemGroup Label="NotYet">\n'
+BEGIN = '  <!-- Not compiling yet: each file listed here is left out until it builds. -->\n  <ItemGroup Label="NotYet">\n'
 END = '  </ItemGroup>\n'
 def read():
     s = open(proj).read()

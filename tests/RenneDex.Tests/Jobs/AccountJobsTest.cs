@@ -17,7 +17,7 @@ using Xunit;
 
 namespace RenneDex.Tests.Jobs
 {
-    // Issue 11's jobs run on the app's own screens against the API stand-in: sign-up (pre-registered member, company
+    // These jobs run on the app's own screens against the API stand-in: sign-up (pre-registered member, company
     // and New Zealand paths; a preliminary member refused), sign-in with a wrong then the right password and new terms,
     // then log out and another account, forgot password, account deletion; the notifications left after a sign-up.
     [Collection(PhoneCollection.Name)]
