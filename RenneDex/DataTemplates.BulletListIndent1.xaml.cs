@@ -5,7 +5,7 @@ using Xamarin.Forms;
 
 namespace RenneDex {
     public partial class DataTemplatesResourceDictionary : ResourceDictionary {
-        private sealed partial class iq {
+        private sealed partial class BulletListIndent1Template {
             internal object LoadDataTemplate() {
                 var contentView = new ContentView {
                     Style = (Style)BulletItemTemplate.FindResource(root, "BulletIndentedComponentStyle")
@@ -56,7 +56,7 @@ namespace RenneDex {
             }
         }
 
-        private sealed partial class iq {
+        private sealed partial class BulletListIndent1Template {
             internal object[] parentValues;
             internal DataTemplatesResourceDictionary root;
         }

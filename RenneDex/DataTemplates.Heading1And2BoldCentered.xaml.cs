@@ -31,7 +31,7 @@ namespace RenneDex
             throw new KeyNotFoundException(key);
         }
 
-        private sealed partial class jg
+        private sealed partial class Heading1BoldCenteredTemplate
         {
             internal object LoadDataTemplate()
             {
@@ -49,13 +49,13 @@ namespace RenneDex
             }
         }
 
-        private sealed class jh
+        private sealed class Heading2BoldCenteredTemplate
         {
             internal object[] parentValues;
 
             internal DataTemplatesResourceDictionary root;
 
-            public jh()
+            public Heading2BoldCenteredTemplate()
             {
             }
 
@@ -75,13 +75,13 @@ namespace RenneDex
             }
         }
 
-        private sealed partial class jg
+        private sealed partial class Heading1BoldCenteredTemplate
         {
             internal object[] parentValues;
 
             internal DataTemplatesResourceDictionary root;
 
-            public jg()
+            public Heading1BoldCenteredTemplate()
             {
             }
         }

@@ -9,7 +9,7 @@ namespace RenneDex
 {
 	public partial class DataTemplatesResourceDictionary : global::Xamarin.Forms.ResourceDictionary
 	{
-		private sealed partial class DataTemplatesResourceDictionaryTypedMaker0
+		private sealed partial class Heading3Template
 		{
 			internal object LoadDataTemplate()
 			{
@@ -25,12 +25,12 @@ namespace RenneDex
 			}
 		}
 
-		private sealed class DataTemplatesResourceDictionaryTypedMaker1
+		private sealed class Heading4Template
 		{
 			internal object[] parentValues;
 			internal DataTemplatesResourceDictionary root;
 
-			public DataTemplatesResourceDictionaryTypedMaker1()
+			public Heading4Template()
 			{
 			}
 
@@ -48,12 +48,12 @@ namespace RenneDex
 			}
 		}
 
-		private sealed partial class DataTemplatesResourceDictionaryTypedMaker0
+		private sealed partial class Heading3Template
 		{
 			internal object[] parentValues;
 			internal DataTemplatesResourceDictionary root;
 
-			public DataTemplatesResourceDictionaryTypedMaker0()
+			public Heading3Template()
 			{
 			}
 		}

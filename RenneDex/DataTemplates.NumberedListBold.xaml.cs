@@ -19,7 +19,7 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace RenneDex {
 	public partial class DataTemplatesResourceDictionary : global::Xamarin.Forms.ResourceDictionary {
-		private sealed partial class jo {
+		private sealed partial class NumberedListBoldTemplate {
 			/// <summary>
 			/// Returns a new view on each call, so every use of the template gets its own layout
 			/// and bindings.
@@ -182,7 +182,7 @@ namespace RenneDex {
 			}
 		}
 
-		private sealed partial class jo {
+		private sealed partial class NumberedListBoldTemplate {
 			/// <summary>
 			/// The same two fields the template loaders carry: the ancestor chain for resource
 			/// lookups and the owning dictionary.
@@ -190,7 +190,7 @@ namespace RenneDex {
 			internal object[] parentValues;
 			internal DataTemplatesResourceDictionary root;
 
-			public jo() {
+			public NumberedListBoldTemplate() {
 			}
 		}
 	}

@@ -180,7 +180,7 @@ namespace RenneDex.Views.TabbedContent
             resourceList.Spacing = 20d;
 
             var resourceTemplate = new DataTemplate();
-            var resourceTemplateLoader = new kp
+            var resourceTemplateLoader = new ResourceTemplateLoader
             {
                 parentValues = new object[] { resourceTemplate, resourceList, resourcesSection, contentStack, scrollView, this },
                 root = this
@@ -216,7 +216,7 @@ namespace RenneDex.Views.TabbedContent
         }
 
         // Loads the resource card template (the loader XAML compilation makes for a DataTemplate).
-        class kp
+        class ResourceTemplateLoader
         {
             public object[] parentValues;
             public BladderEducationTabView root;
