@@ -165,12 +165,12 @@ namespace RenneDex.Droid
                 RenneDex.Services.LoggingData.HighContrastDetectFailed = false;
                 try
                 {
-                    Java.Lang.Object? object1;
-                    object1 = this.GetSystemService("accessibility");
-                    Java.Lang.Class? objectClass = object1?.Class;
+                    Java.Lang.Object? accessibilityService;
+                    accessibilityService = this.GetSystemService("accessibility");
+                    Java.Lang.Class? objectClass = accessibilityService?.Class;
                     Java.Lang.Reflect.Method? method = objectClass?.GetMethod("isHighTextContrastEnabled", null);
 
-                    var result = method?.Invoke(object1);
+                    var result = method?.Invoke(accessibilityService);
                     if (result == null)
                     {
                         RenneDex.Services.LoggingData.HighContrastDetectFailed = true;

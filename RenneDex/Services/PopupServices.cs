@@ -129,8 +129,8 @@ namespace RenneDex.Services
 
             await Application.Current.MainPage.Navigation.PopAsync();
 
-            var anyExists = Application.Current.MainPage.Navigation.NavigationStack.All(x => x.Id != _rootPopupView.Id);
-            if (anyExists)
+            var rootPopupClosed = Application.Current.MainPage.Navigation.NavigationStack.All(x => x.Id != _rootPopupView.Id);
+            if (rootPopupClosed)
             {
                 _rootPopupView = null;
             }

@@ -236,13 +236,13 @@ namespace RenneDex.ViewModels.Training
 
             if (textAndColors.Count == 4)
             {
-                var temp1 = randomizedOptions[3].Split(new char[] { ',' });
+                var textAndColor1 = randomizedOptions[3].Split(new char[] { ',' });
 
-                buttonTextArray[0] = temp1[0];
+                buttonTextArray[0] = textAndColor1[0];
 
-                if (temp1.Length > 1)
+                if (textAndColor1.Length > 1)
                 {
-                    buttonColors[0] = Color.FromHex(temp1[1]);
+                    buttonColors[0] = Color.FromHex(textAndColor1[1]);
                 }
             }
             else
@@ -250,31 +250,31 @@ namespace RenneDex.ViewModels.Training
                 buttonTextArray[0] = null;
             }
 
-            var temp2 = randomizedOptions[0].Split(new char[] { ',' });
+            var textAndColor2 = randomizedOptions[0].Split(new char[] { ',' });
 
-            buttonTextArray[1] = temp2[0];
+            buttonTextArray[1] = textAndColor2[0];
 
-            if (temp2.Length > 1)
+            if (textAndColor2.Length > 1)
             {
-                buttonColors[1] = Color.FromHex(temp2[1]);
+                buttonColors[1] = Color.FromHex(textAndColor2[1]);
             }
 
-            var temp3 = randomizedOptions[1].Split(new char[] { ',' });
+            var textAndColor3 = randomizedOptions[1].Split(new char[] { ',' });
 
-            buttonTextArray[2] = temp3[0];
+            buttonTextArray[2] = textAndColor3[0];
 
-            if (temp3.Length > 1)
+            if (textAndColor3.Length > 1)
             {
-                buttonColors[2] = Color.FromHex(temp3[1]);
+                buttonColors[2] = Color.FromHex(textAndColor3[1]);
             }
 
-            var temp4 = randomizedOptions[2].Split(new char[] { ',' });
+            var textAndColor4 = randomizedOptions[2].Split(new char[] { ',' });
 
-            buttonTextArray[3] = temp4[0];
+            buttonTextArray[3] = textAndColor4[0];
 
-            if (temp4.Length > 1)
+            if (textAndColor4.Length > 1)
             {
-                buttonColors[3] = Color.FromHex(temp4[1]);
+                buttonColors[3] = Color.FromHex(textAndColor4[1]);
             }
         }
 
