@@ -92,7 +92,7 @@ namespace RenneDex.Droid
             FileAccessHelper.CopyDatabaseIfNotExists();
 
             //// For API 26-32
-            if ((int)Build.VERSION.SdkInt >= 26 && (int)Build.VERSION.SdkInt <= 32)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O && Build.VERSION.SdkInt <= BuildVersionCodes.SV2)
             {
                 var channel = new NotificationChannel("Branelin", "Branelin Training", NotificationImportance.High)
                 {
@@ -108,12 +108,12 @@ namespace RenneDex.Droid
             RudderAnalytics.Initialize(App.RudderStackProdWriteKey, new RudderConfig(dataPlaneUrl: App.RudderStackDataPlaneUrl));
 
             //// For OnBackPressed Deprecation after Api 33
-            if ((int)Build.VERSION.SdkInt >= 33)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
             {
                 OnBackPressedDispatcher.AddCallback(new CustomOnBackPressed(true));
             }
 
-            if ((int)Build.VERSION.SdkInt >= 29)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
             {
                 RegisterActivityLifecycleCallbacks(new BrazeActivityLifecycleCallbackListener());
             }
@@ -134,7 +134,7 @@ namespace RenneDex.Droid
 
             _app = AutoFacResolver.Resolve<App>();
             LoadApplication(_app);
-            if ((int)Build.VERSION.SdkInt < 29)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Q)
             {
                 Application?.RegisterActivityLifecycleCallbacks(new BrazeActivityLifecycleCallbackListener());
             }

@@ -18,7 +18,7 @@ namespace RenneDex.Droid
         public Task<bool> RequestNotificationPermission()
         {
             // Only need to ask on Android 13 (Android 12 & below isn't allowed to ask)
-            if ((int)Build.VERSION.SdkInt <= 31) // Android 12 is 31
+            if (Build.VERSION.SdkInt <= BuildVersionCodes.S) // Android 12 is 31
             {
                 return Task.FromResult(true);
             }
@@ -29,7 +29,7 @@ namespace RenneDex.Droid
             ActivityCompat.RequestPermissions(
                 MainActivity.ActivityContext,
                 new string[] { Android.Manifest.Permission.PostNotifications },
-                55
+                MainActivity.RequestNotificationsCode
             );
 
             return activity.PermissionsResponded.Task;
@@ -37,7 +37,7 @@ namespace RenneDex.Droid
 
         public Task<NotificationResult.StatusResult> CheckPermissionStatus()
         {
-            if ((int)Build.VERSION.SdkInt <= 31) // Android 12 is 31
+            if (Build.VERSION.SdkInt <= BuildVersionCodes.S) // Android 12 is 31
             {
                 return Task.FromResult(new NotificationResult.StatusResult { 
                     Granted = true, 

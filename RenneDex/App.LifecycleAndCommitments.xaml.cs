@@ -326,11 +326,11 @@ namespace RenneDex {
                 return Resolution.Small;
             }
 
-            if (width < 800 || height < 1280) {
+            if (width < SmallWidthResolution || height < SmallHeightResolution) {
                 return Resolution.Small;
             }
 
-            if (width <= 1080 || height <= 1920) {
+            if (width <= HDWidthResolution || height <= HDHeightResolution) {
                 return Resolution.HD;
             }
 

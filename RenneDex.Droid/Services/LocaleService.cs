@@ -14,7 +14,7 @@ namespace RenneDex.Droid.Services
     {
         public string GetLocale()
         {
-            if ((int)Build.VERSION.SdkInt >= 24) // 24 is Nougat
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.N) // 24 is Nougat
             {
                 return Locale.GetDefault(Locale.Category.Display).Country;
             }

@@ -501,28 +501,28 @@ namespace RenneDex.ViewModels
                         NextText = AppResources.Train;
                         // TrainingSessionNumber is recorded for the session that the button will
                         // start or resume: 1 for the first, 2 for the second.
-                        _dataCache.TrainingSessionNumber = 1;
+                        _dataCache.TrainingSessionNumber = SessionNumber.First;
                         break;
 
                     case SessionStatus.FirstTrainingInProgress:
                         NextText = AppResources.HomeStandard_Resume;
-                        _dataCache.TrainingSessionNumber = 1;
+                        _dataCache.TrainingSessionNumber = SessionNumber.First;
                         break;
 
                     case SessionStatus.FirstTrainingCompleted:
                         MessageText = _blurbs?.FirstOrDefault()?.Text ?? AppResources.HomeScreen_SecondSessionDefault;
                         NextText = AppResources.LearnMore;
-                        _dataCache.TrainingSessionNumber = 2;
+                        _dataCache.TrainingSessionNumber = SessionNumber.Second;
                         break;
 
                     case SessionStatus.FirstTrainingCompletedSkipLearnMore:
                         NextText = AppResources.HomeScreen_SecondSessionDirect;
-                        _dataCache.TrainingSessionNumber = 2;
+                        _dataCache.TrainingSessionNumber = SessionNumber.Second;
                         break;
 
                     case SessionStatus.SecondTrainingInProgress:
                         NextText = AppResources.HomeScreen_ResumeSession2;
-                        _dataCache.TrainingSessionNumber = 2;
+                        _dataCache.TrainingSessionNumber = SessionNumber.Second;
                         break;
 
                     case SessionStatus.AllTrainingCompleted:
