@@ -2,9 +2,8 @@ using System.Threading.Tasks;
 using Android.OS;
 using RenneDex.DeviceInterface;
 using Xamarin.Essentials;
-using AppCompat = AndroidX.Core.Content.ContextCompat;
+using AndroidX.Core.Content;
 using ActivityCompat = AndroidX.Core.App.ActivityCompat;
-using NotificationResult = RenneDex.DeviceInterface.INotificationPermissionService;
 using Android.Graphics.Drawables;
 using Android.App;
 
@@ -35,21 +34,21 @@ namespace RenneDex.Droid
             return activity.PermissionsResponded.Task;
         }
 
-        public Task<NotificationResult.StatusResult> CheckPermissionStatus()
+        public Task<INotificationPermissionService.StatusResult> CheckPermissionStatus()
         {
             if (Build.VERSION.SdkInt <= BuildVersionCodes.S) // Android 12 is 31
             {
-                return Task.FromResult(new NotificationResult.StatusResult { 
+                return Task.FromResult(new INotificationPermissionService.StatusResult { 
                     Granted = true, 
-                    Reason = NotificationResult.ResultReason.Granted 
+                    Reason = INotificationPermissionService.ResultReason.Granted 
                 });
             }
 
-            var reason = NotificationResult.ResultReason.Denied;
-            var status = AppCompat.CheckSelfPermission(MainActivity.ActivityContext, Android.Manifest.Permission.PostNotifications);
+            var reason = INotificationPermissionService.ResultReason.Denied;
+            var status = ContextCompat.CheckSelfPermission(MainActivity.ActivityContext, Android.Manifest.Permission.PostNotifications);
             if ((int)status == (int)Android.Content.PM.Permission.Granted)
-                reason = NotificationResult.ResultReason.Granted;
-            return Task.FromResult(new NotificationResult.StatusResult { Granted = (int)status == (int)Android.Content.PM.Permission.Granted, Reason = reason });
+                reason = INotificationPermissionService.ResultReason.Granted;
+            return Task.FromResult(new INotificationPermissionService.StatusResult { Granted = (int)status == (int)Android.Content.PM.Permission.Granted, Reason = reason });
         }
 
         public void ClearBadgeCount()

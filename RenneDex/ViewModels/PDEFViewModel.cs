@@ -29,7 +29,6 @@ using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using static RenneDex.StateMachine.PDEFStateMachine;
-using DataCacheModel = RenneDex.DataAccess.Models.BranelinSession.BranelinSessionPainFeedback;
 using BranelinPainLevel = RenneDex.Models.BranelinAPI.PainLevel;
 using SessionFeedbackModel = RenneDex.DataAccess.Models.BranelinSession.BranelinSessionFeedback;
 using RenneDex.Controls;

@@ -27,7 +27,6 @@ using RenneDex.Views.Registration;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using IObjectResolver = Autofac.IComponentContext;
 
 namespace RenneDex.ViewModels.Registration
 {
