@@ -78,8 +78,7 @@ namespace RenneDex.Droid
             base.OnCreate(savedInstanceState);
 
             //// Explicity initiate StateMachine in Droid Project
-            var Boostrap = new AutoFacBootstrap();
-            Boostrap.Init();
+            new AutoFacBootstrap().Init();
 
             Rg.Plugins.Popup.Popup.Init(this);
             Xamarin.Forms.Forms.SetFlags("IndicatorView_Experimental");

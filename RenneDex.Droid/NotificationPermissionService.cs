@@ -46,9 +46,9 @@ namespace RenneDex.Droid
 
             var reason = INotificationPermissionService.ResultReason.Denied;
             var status = ContextCompat.CheckSelfPermission(MainActivity.ActivityContext, Android.Manifest.Permission.PostNotifications);
-            if ((int)status == (int)Android.Content.PM.Permission.Granted)
+            if (status == Android.Content.PM.Permission.Granted)
                 reason = INotificationPermissionService.ResultReason.Granted;
-            return Task.FromResult(new INotificationPermissionService.StatusResult { Granted = (int)status == (int)Android.Content.PM.Permission.Granted, Reason = reason });
+            return Task.FromResult(new INotificationPermissionService.StatusResult { Granted = status == Android.Content.PM.Permission.Granted, Reason = reason });
         }
 
         public void ClearBadgeCount()

@@ -162,11 +162,10 @@ namespace RenneDex.ViewModels
 
             // populate text
             ExerciseTitle = _exercise.DisplayName;
-            var ei = _exercise.ExerciseHints
+            InstructionComponents = _exercise.ExerciseHints
                 .Where(hint => !string.IsNullOrEmpty(hint))
                 .Select(hint => new LocalizedTextComponent { Text = hint, Style = ParagraphStyle.Tip })
                 .ToList();
-            InstructionComponents = ei;
             if (!string.IsNullOrEmpty(_exercise.BalanceRationale))
             {
                 BalanceRationale = _exercise.BalanceRationale;

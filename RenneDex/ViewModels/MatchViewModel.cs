@@ -211,9 +211,7 @@ namespace RenneDex.ViewModels
             _dataCache.CurrentGameScore = _currentScore;
             _dataCache.CurrentGameQuestionsAsked = _currentMaxScore;
             
-            var nts = CreateSessionExercisePostData(CurrentSecondsLeft, selectedGame.DualTaskCode, CurrentTriviaStats.TerminationCode);
-            
-            await PostExerciseData(nts);
+            await PostExerciseData(CreateSessionExercisePostData(CurrentSecondsLeft, selectedGame.DualTaskCode, CurrentTriviaStats.TerminationCode));
 
             await _stateMachine.SubMachineStates.Fire(StateEvent.NextState);
         }

@@ -78,8 +78,7 @@ namespace RenneDex.ViewModels.SessionFeedback
 
         private async void StateMachine_OnDoneState(object sender, EventArgs args)
         {
-            var parentblahblah = AutoFacResolver.Resolve<PDEFStateMachine>();
-            await parentblahblah.SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
+            await AutoFacResolver.Resolve<PDEFStateMachine>().SubMachineStates.Fire(NTAStateEnums.StateEvent.NextState).ConfigureAwait(true);
         }
 
         public ExerciseFeedbackViewModel(TrainingFeedbackStateMachine feedbackStateMachine, BranelinCloudAPI branelinCloudApi) : base(branelinCloudApi)
