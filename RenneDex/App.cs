@@ -121,7 +121,7 @@ namespace RenneDex
                 settingsGameView = AutoFacResolver.Resolve<DifficultySettingsView>();
             }
 
-            _settingsDifficultyViewModel = (DifficultySettingsViewModel) settingsGameView.ViewModel;
+            _settingsDifficultyViewModel = settingsGameView.ViewModel;
 
             var gameStyle = _dataCache.UserTrainingSetupModel?.GameStyle ?? TrainingSetupGameStyle.None;
 
@@ -234,7 +234,7 @@ namespace RenneDex
             {
                 // Move to the previous question
                 this.steadiPlusViewModel.CurrentQuestion -= 1;
-                ( ( STEADIPlusViewModel ) steadiPlusViewModel ).RightToLeft = false;
+                steadiPlusViewModel.RightToLeft = false;
 
                 await stateMachine.SubMachineStates.Fire (STEADIPlusStateMachine.STEADIPlusStateEvent.NextQuestion).ConfigureAwait (true);
             }

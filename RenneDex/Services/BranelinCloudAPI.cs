@@ -85,7 +85,7 @@ namespace RenneDex.Services
                         {
                             Timeout = TimeSpan.FromSeconds(2),
                         },
-                        Url = (Url)new Url(ApiServerUrl).AppendPathSegment("Ping")
+                        Url = new Url(ApiServerUrl).AppendPathSegment("Ping")
                     };
 
                 var result = await pingRequest.GetAsync().ConfigureAwait(false);

@@ -30,7 +30,7 @@ namespace RenneDex.Utilities
 
                 for (int i = 0; i < length; i++)
                 {
-                    var selector = (int)randomBytes[i] % 62;
+                    var selector = randomBytes[i] % 62;
                     if (selector < 10) 
                     {
                         result[i] = ((char)('0' + selector));

@@ -531,8 +531,8 @@ namespace RenneDex.ViewModels
                 _shapesCoversListening[index] = false;
                 (_shapesCoversViews[index].Command as AsyncCommand)?.ChangeCanExecute();
                 
-                var cardFront = (View) _shapesViews[index];
-                var cardBack = (Button) _shapesCoversViews[index];
+                var cardFront = _shapesViews[index];
+                var cardBack = _shapesCoversViews[index];
                 
                 await cardBack.ScaleXTo(0, (uint) FlipAnimationTime.Milliseconds / 2, Easing.SinIn);
                 
@@ -552,8 +552,8 @@ namespace RenneDex.ViewModels
                 _shapesCoversListening[index] = true;
                 (_shapesCoversViews[index].Command as Xamarin.Forms.Command)?.ChangeCanExecute();
                 
-                var cardFront = (View) _shapesViews[index];
-                var cardBack = (Button) _shapesCoversViews[index];
+                var cardFront = _shapesViews[index];
+                var cardBack = _shapesCoversViews[index];
                 
                 await cardFront.ScaleXTo(0, (uint) FlipAnimationTime.Milliseconds / 2, Easing.SinIn);
                 

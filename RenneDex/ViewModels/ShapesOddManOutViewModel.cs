@@ -155,7 +155,7 @@ namespace RenneDex.ViewModels
                     }
                     // A Right slot scores and plays the correct sound. Any other slot reveals the
                     // answer before moving on, so the player sees which shape was correct.
-                    if ((int)correctAnswerList[0] == (int)AnswerType.Right)
+                    if (correctAnswerList[0] == AnswerType.Right)
                     {
                         ++score;
                         PlayCorrectAnswerSound();
@@ -185,7 +185,7 @@ namespace RenneDex.ViewModels
                         questionTimer.Dispose();
                         questionTimer = null;
                     }
-                    if ((int)correctAnswerList[1] == (int)AnswerType.Right)
+                    if (correctAnswerList[1] == AnswerType.Right)
                     {
                         ++score;
                         PlayCorrectAnswerSound();
@@ -213,7 +213,7 @@ namespace RenneDex.ViewModels
                         questionTimer.Dispose();
                         questionTimer = null;
                     }
-                    if ((int)correctAnswerList[2] == (int)AnswerType.Right)
+                    if (correctAnswerList[2] == AnswerType.Right)
                     {
                         ++score;
                         PlayCorrectAnswerSound();
@@ -242,7 +242,7 @@ namespace RenneDex.ViewModels
                         questionTimer.Dispose();
                         questionTimer = null;
                     }
-                    if ((int)correctAnswerList[3] == (int)AnswerType.Right)
+                    if (correctAnswerList[3] == AnswerType.Right)
                     {
                         ++score;
                         PlayCorrectAnswerSound();
@@ -735,19 +735,19 @@ namespace RenneDex.ViewModels
 
             // Hides every slot not marked Right; with one Right slot per question, exactly one
             // shape remains visible.
-            if ((int)correctAnswerList[0] != (int)AnswerType.Right)
+            if (correctAnswerList[0] != AnswerType.Right)
             {
                 Shape1Visible = false;
             }
-            if ((int)correctAnswerList[1] != (int)AnswerType.Right)
+            if (correctAnswerList[1] != AnswerType.Right)
             {
                 Shape2Visible = false;
             }
-            if ((int)correctAnswerList[2] != (int)AnswerType.Right)
+            if (correctAnswerList[2] != AnswerType.Right)
             {
                 Shape3Visible = false;
             }
-            if ((int)correctAnswerList[3] != (int)AnswerType.Right)
+            if (correctAnswerList[3] != AnswerType.Right)
             {
                 Shape4Visible = false;
             }

@@ -24,8 +24,8 @@ namespace RenneDex.Views
 
         private void BalanceGradientSkCanvasView_OnPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
-            var width = (int)args.Info.Width;
-            var height = (int)args.Info.Height;
+            var width = args.Info.Width;
+            var height = args.Info.Height;
             args.Surface.Canvas.Clear();
     
             using (var paint = new SkiaSharp.SKPaint())
@@ -59,8 +59,8 @@ namespace RenneDex.Views
    
         private void BladderGradientSkCanvasView_OnPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
-            var width = (int)args.Info.Width;
-            var height = (int)args.Info.Height;
+            var width = args.Info.Width;
+            var height = args.Info.Height;
             args.Surface.Canvas.Clear();
     
             using (var paint = new SkiaSharp.SKPaint())

@@ -89,7 +89,7 @@ namespace RenneDex.StateMachine.Registration
                 .On(BranelinShared.NTAStateEnums.StateEvent.PreviousState).Goto(NewRegistrationState.WelcomeState)
                 .Execute(() =>
                 {
-                    AutoFacResolver.Resolve<IDataCache>().Me = (MeObject)null;
+                    AutoFacResolver.Resolve<IDataCache>().Me = null;
                 })
                 .On(NewRegistrationStateEvent.NotEligibleWithReasonEvent).Goto(NewRegistrationState.UserNotEligibleState)
                 .On(NewRegistrationStateEvent.MultipleEligibleCompaniesFoundEvent).Goto(NewRegistrationState.CompanyCodeState)

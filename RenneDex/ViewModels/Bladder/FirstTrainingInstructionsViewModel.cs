@@ -95,7 +95,7 @@ namespace RenneDex.ViewModels.Bladder
                 CurrentProgressStep = 1;
             
             Func<Task> method = StepChanged;
-            Task task = method != null ? method() : (Task) null;
+            Task task = method != null ? method() : null;
             if (task != null)
                 await task;
         }
@@ -258,7 +258,7 @@ namespace RenneDex.ViewModels.Bladder
             Set(ref _currentStep, value, nameof(CurrentStep));
             
             Func<Task> method = StepChanged;
-            Task task = method != null ? method() : (Task) null;
+            Task task = method != null ? method() : null;
             if (task != null)
                 await task;
         }

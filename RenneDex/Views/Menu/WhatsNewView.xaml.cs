@@ -14,7 +14,7 @@ namespace RenneDex.Views.Menu
       InitializeComponent();
       if (vm == null)
         return;
-      this.BindingContext = (object) (this.ViewModel = vm);
+      this.BindingContext = this.ViewModel = vm;
       vm.FeaturesListView = this.WhatsNewFeaturesListView;
     }
   }
