@@ -510,11 +510,8 @@ namespace RenneDex.Controls.ViewModels
                         // no final redraw.
                         _imageIndex = -1;
 
-                        if (_timer != null)
-                        {
-                            _timer.Dispose();
-                            _timer = null;
-                        }
+                        _timer.Dispose();
+                        _timer = null;
                     }
                 }
                 else
