@@ -63,9 +63,9 @@ namespace RenneDex.Services
                                 url.SetQueryParam("updateUserAccountRequest.phoneNumber", phone, NullValueHandling.Ignore);
                             }
 
-                            _request.Url = url;
+                            var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                            IFlurlResponse response = await _request.WithHeader("Content-Type", "application/json")
+                            IFlurlResponse response = await request.WithHeader("Content-Type", "application/json")
                                    .WithHeader("Accept", "application/json")
                                    .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                    .WithOAuthBearerToken(token)
@@ -146,9 +146,9 @@ namespace RenneDex.Services
                                 DailyReminderTime = dailyReminderTime
                             };
 
-                            _request.Url = url;
+                            var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                            IFlurlResponse response = await _request.WithHeader("Content-Type", "application/json")
+                            IFlurlResponse response = await request.WithHeader("Content-Type", "application/json")
                                                                     .WithHeader("Accept", "application/json")
                                                                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                                     .WithOAuthBearerToken(token)
@@ -212,9 +212,9 @@ namespace RenneDex.Services
                     .NoInternetOrUnauthorizedPolicy
                     .ExecuteAsync(async (context) => 
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        IFlurlResponse response = await _request.WithHeader("Content-Type", "application/json")
+                        IFlurlResponse response = await request.WithHeader("Content-Type", "application/json")
                                                                 .WithHeader("Accept", "application/json")
                                                                 .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                                 .WithOAuthBearerToken(token)
@@ -283,9 +283,9 @@ namespace RenneDex.Services
                             ethnicity = ethnicity
                         };
 
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        IFlurlResponse response = await _request.WithHeader("Content-Type", "application/json")
+                        IFlurlResponse response = await request.WithHeader("Content-Type", "application/json")
                                                                 .WithHeader("Accept", "application/json")
                                                                 .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                                 .WithOAuthBearerToken(token)
@@ -336,9 +336,9 @@ namespace RenneDex.Services
                     .NoInternetOrUnauthorizedPolicy
                     .ExecuteAsync(async (context) => 
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        _ = await _request.WithHeader("Content-Type", "application/json")
+                        _ = await request.WithHeader("Content-Type", "application/json")
                                           .WithHeader("Accept", "application/json")
                                           .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                           .WithOAuthBearerToken(token)
@@ -391,9 +391,9 @@ namespace RenneDex.Services
                 .NoInternetOrUnauthorizedPolicy
                 .ExecuteAsync(async (context) => 
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    _ = await _request.WithHeader("Content-Type", "application/json")
+                    _ = await request.WithHeader("Content-Type", "application/json")
                                       .WithHeader("Accept", "application/json")
                                       .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                       .WithOAuthBearerToken(token)
@@ -433,9 +433,9 @@ namespace RenneDex.Services
                 .NoInternetOrUnauthorizedPolicy
                 .ExecuteAsync(async (context) => 
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    _ = await _request.WithHeader("Content-Type", "application/json")
+                    _ = await request.WithHeader("Content-Type", "application/json")
                                       .WithHeader("Accept", "application/json")
                                       .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                       .WithOAuthBearerToken(token)

@@ -35,8 +35,8 @@ namespace RenneDex.Services
                 var context = new Context { { "EventService", _debugService } };
                 await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async _ =>
                 {
-                    _request.Url = url;
-                    var webResponse = await _request.WithHeader("Content-Type", "application/json")
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    var webResponse = await request.WithHeader("Content-Type", "application/json")
                                                     .WithHeader("Accept", "application/json")
                                                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                     .WithOAuthBearerToken(token)
@@ -67,8 +67,8 @@ namespace RenneDex.Services
                 var context = new Context { { "EventService", _debugService } };
                 await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async _ =>
                 {
-                    _request.Url = url;
-                    await _request.WithHeader("Content-Type", "application/json")
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    await request.WithHeader("Content-Type", "application/json")
                                   .WithHeader("Accept", "application/json")
                                   .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                   .WithOAuthBearerToken(token)
@@ -97,8 +97,8 @@ namespace RenneDex.Services
                 var context = new Context { { "EventService", _debugService } };
                 await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async (Context context) =>
                 {
-                    _request.Url = url;
-                    var webResponse = await _request.WithHeader("Content-Type", "application/json")
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    var webResponse = await request.WithHeader("Content-Type", "application/json")
                                                     .WithHeader("Accept", "application/json")
                                                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                     .WithOAuthBearerToken(token)
@@ -132,8 +132,8 @@ namespace RenneDex.Services
                 var context = new Context { { "EventService", _debugService } };
                 await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async (Context context) =>
                 {
-                    _request.Url = url;
-                    var webResponse = await _request.WithHeader("Content-Type", "application/json")
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    var webResponse = await request.WithHeader("Content-Type", "application/json")
                                                     .WithHeader("Accept", "application/json")
                                                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                     .WithOAuthBearerToken(token)
@@ -167,8 +167,8 @@ namespace RenneDex.Services
                 var context = new Context { { "EventService", _debugService } };
                 await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async (Context context) =>
                 {
-                    _request.Url = url;
-                    await _request.WithHeader("Content-Type", "application/json")
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    await request.WithHeader("Content-Type", "application/json")
                                    .WithHeader("Accept", "application/json")
                                    .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                    .WithOAuthBearerToken(token)
@@ -200,8 +200,8 @@ namespace RenneDex.Services
                 var context = new Context { { "EventService", _debugService }, { "DataCache", _dataCache } };
                 await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    var webResponse = await _request.WithHeader("Accept", "application/json")
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    var webResponse = await request.WithHeader("Accept", "application/json")
                                                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                     .WithOAuthBearerToken(token)
                                                     .SetQueryParam("evaluationCode", checkinCode, NullValueHandling.NameOnly)
@@ -250,8 +250,8 @@ namespace RenneDex.Services
                 var context = new Context { { "EventService", _debugService }, { "DataCache", _dataCache } };
                 await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    var webResponse = await _request.WithHeader("Accept", "application/json")
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    var webResponse = await request.WithHeader("Accept", "application/json")
                                                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                     .WithOAuthBearerToken(token)
                                                     .GetJsonAsync<Dictionary<string, bool>>()
@@ -305,9 +305,9 @@ namespace RenneDex.Services
                 var context = new Context { { "EventService", _debugService }, { "DataCache", _dataCache } };
                 response = await PollyConfig.NoInternetPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    var webResponse = await _request.WithHeader("Accept", "application/json")
+                    var webResponse = await request.WithHeader("Accept", "application/json")
                                                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                     .GetJsonAsync<Dictionary<string, bool>>()
                                                     .ConfigureAwait(true);
@@ -353,8 +353,8 @@ namespace RenneDex.Services
                 var context = new Context { { "EventService", _debugService }, { "DataCache", _dataCache } };
                 response = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    return await _request.WithHeader("Accept", "application/json")
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    return await request.WithHeader("Accept", "application/json")
                                          .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                          .WithOAuthBearerToken(token)
                                          .SetQueryParam("offsetHoursFromGmt", timeZoneOffset, NullValueHandling.NameOnly)
@@ -392,8 +392,8 @@ namespace RenneDex.Services
                     var context = new Context { { "EventService", _debugService }, { "DataCache", _dataCache } };
                     return await PollyConfig.NoInternetPolicy.ExecuteAsync(async context =>
                     {
-                        _request.Url = url;
-                        var webResponse = await _request.WithHeader("Accept", "application/json")
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
+                        var webResponse = await request.WithHeader("Accept", "application/json")
                                                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                         .WithOAuthBearerToken(token)
                                                         .GetAsync()
@@ -433,9 +433,9 @@ namespace RenneDex.Services
                     var context = new Context { { "EventService", _debugService }, { "DataCache", _dataCache } };
                     return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        var webResponse = await _request.WithHeader("Content-Type", "application/json")
+                        var webResponse = await request.WithHeader("Content-Type", "application/json")
                                                         .WithHeader("Accept", "application/json")
                                                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                                         .WithOAuthBearerToken(token)

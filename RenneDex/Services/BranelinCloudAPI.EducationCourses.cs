@@ -43,8 +43,8 @@ namespace RenneDex.Services
 				var descriptions = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async context =>
 					{
-						_request.Url = currentBladderCourseUrl;
-						return await _request.WithHeader("Content-Type", "application/json")
+						var request = new FlurlRequest(currentBladderCourseUrl) { Settings = _request.Settings };
+						return await request.WithHeader("Content-Type", "application/json")
 												.WithHeader("Accept", "application/json")
 												.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 												.SetQueryParam("utcOffset", timeZoneOffset)
@@ -93,8 +93,8 @@ namespace RenneDex.Services
 				var svgcode = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async context =>
 					{
-						_request.Url = bladderEducationImageUrl;
-						return await _request.WithHeader("Accept", "image/svg+xml")
+						var request = new FlurlRequest(bladderEducationImageUrl) { Settings = _request.Settings };
+						return await request.WithHeader("Accept", "image/svg+xml")
 												.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 												.WithOAuthBearerToken(token)
 												.GetStringAsync();
@@ -130,8 +130,8 @@ namespace RenneDex.Services
 				var lesssons = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async context =>
 					{
-						_request.Url = lessonnsForSelectedCourseUrl;
-						return await _request.WithHeader("Accept", "application/json")
+						var request = new FlurlRequest(lessonnsForSelectedCourseUrl) { Settings = _request.Settings };
+						return await request.WithHeader("Accept", "application/json")
 												.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 												.WithOAuthBearerToken(token)
 												.GetJsonAsync<IReadOnlyList<UserLesson>>();
@@ -170,8 +170,8 @@ namespace RenneDex.Services
 				var quizzQuestions = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async context =>
 					{
-						_request.Url = quizzQuestionsForSelectedCourseUrl;
-						return await _request.WithHeader("Accept", "application/json")
+						var request = new FlurlRequest(quizzQuestionsForSelectedCourseUrl) { Settings = _request.Settings };
+						return await request.WithHeader("Accept", "application/json")
 												.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 												.WithOAuthBearerToken(token)
 												.GetJsonAsync<IReadOnlyList<CourseQuizQuestion>>();
@@ -206,8 +206,8 @@ namespace RenneDex.Services
 				await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async _ =>
 					{
-						_request.Url = courseQuizUrl;
-						await _request.WithHeader("Accept", "application/json")
+						var request = new FlurlRequest(courseQuizUrl) { Settings = _request.Settings };
+						await request.WithHeader("Accept", "application/json")
 										.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 										.WithOAuthBearerToken(token)
 										.PutJsonAsync(userQuiz);
@@ -240,8 +240,8 @@ namespace RenneDex.Services
 				await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async _ =>
 					{
-						_request.Url = courseCheckInUrl;
-						await _request.WithHeader("Accept", "application/json")
+						var request = new FlurlRequest(courseCheckInUrl) { Settings = _request.Settings };
+						await request.WithHeader("Accept", "application/json")
 										.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 										.WithOAuthBearerToken(token)
 										.PutJsonAsync(userCheckIn);
@@ -274,8 +274,8 @@ namespace RenneDex.Services
 				await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async _ =>
 					{
-						_request.Url = closeCourseUrl;
-						await _request.WithHeader("Accept", "application/json")
+						var request = new FlurlRequest(closeCourseUrl) { Settings = _request.Settings };
+						await request.WithHeader("Accept", "application/json")
 										.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 										.SetQueryParam("utcOffset", timeZoneOffset)
 										.WithOAuthBearerToken(token)
@@ -310,8 +310,8 @@ namespace RenneDex.Services
 				var bladderTips = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async context =>
 					{
-						_request.Url = allBladderTipsUrl;
-						return await _request.WithHeader("Accept", "application/json")
+						var request = new FlurlRequest(allBladderTipsUrl) { Settings = _request.Settings };
+						return await request.WithHeader("Accept", "application/json")
 												.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 												.WithOAuthBearerToken(token)
 												.GetJsonAsync<IReadOnlyList<BladderTipModel>>();
@@ -355,8 +355,8 @@ namespace RenneDex.Services
 				var homeSummary = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async context =>
 					{
-						_request.Url = getHomeSummaryUrl;
-						var result = await _request.WithHeader("Content-Type", "application/json")
+						var request = new FlurlRequest(getHomeSummaryUrl) { Settings = _request.Settings };
+						var result = await request.WithHeader("Content-Type", "application/json")
 												.WithHeader("Accept", "application/json")
 												.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 												.SetQueryParam("utcOffset", timeZoneOffset)
@@ -401,8 +401,8 @@ namespace RenneDex.Services
 				var userAssessmentResponse = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async context =>
 					{
-						_request.Url = saveUserBladderAssessmentUrl;
-						return await _request.WithHeader("Accept", "application/json")
+						var request = new FlurlRequest(saveUserBladderAssessmentUrl) { Settings = _request.Settings };
+						return await request.WithHeader("Accept", "application/json")
 												.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 												.WithOAuthBearerToken(token)
 												.SetQueryParam("utcOffset", timeZoneOffset)
@@ -446,8 +446,8 @@ namespace RenneDex.Services
 				var lesson = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
 					async context =>
 					{
-						_request.Url = lessonUrl;
-						return await _request.WithHeader("Content-Type", "application/json")
+						var request = new FlurlRequest(lessonUrl) { Settings = _request.Settings };
+						return await request.WithHeader("Content-Type", "application/json")
 												.WithHeader("Accept", "application/json")
 												.WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
 												.WithOAuthBearerToken(token)

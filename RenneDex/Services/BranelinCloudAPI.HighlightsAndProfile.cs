@@ -35,8 +35,8 @@ namespace RenneDex.Services
                     pushOther = true
                 };
 
-                _request.Url = url;
-                await _request
+                var flurlRequest = new FlurlRequest(url) { Settings = _request.Settings };
+                await flurlRequest
                     .WithHeader("Accept", "application/json")
                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                     .PutJsonAsync(request)
@@ -66,8 +66,8 @@ namespace RenneDex.Services
                         note = note ?? string.Empty
                     };
 
-                    _request.Url = url;
-                    await _request
+                    var flurlRequest = new FlurlRequest(url) { Settings = _request.Settings };
+                    await flurlRequest
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .PostJsonAsync(request)
@@ -110,8 +110,8 @@ namespace RenneDex.Services
                         note = note ?? string.Empty
                     };
 
-                    _request.Url = url;
-                    await _request
+                    var flurlRequest = new FlurlRequest(url) { Settings = _request.Settings };
+                    await flurlRequest
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .PostJsonAsync(request)
@@ -144,8 +144,8 @@ namespace RenneDex.Services
                 var policy = PollyConfig.NoInternetOrUnauthorizedPolicy;
                 var response = await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    return await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    return await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .WithOAuthBearerToken(token)
@@ -198,8 +198,8 @@ namespace RenneDex.Services
                 
                 await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .WithOAuthBearerToken(token)
@@ -248,8 +248,8 @@ namespace RenneDex.Services
                 
                 var response = await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    return await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    return await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .WithOAuthBearerToken(token)
@@ -290,8 +290,8 @@ namespace RenneDex.Services
                 
                 var response = await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    return await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    return await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .WithOAuthBearerToken(token)
@@ -411,8 +411,8 @@ namespace RenneDex.Services
             List<DailyReminders> apiResponse = null;
             try
             {
-                _request.Url = url;
-                apiResponse = await _request
+                var request = new FlurlRequest(url) { Settings = _request.Settings };
+                apiResponse = await request
                                     .WithHeader("Accept", "application/json")
                                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                     .GetJsonAsync<List<DailyReminders>>().ConfigureAwait(true);
@@ -455,8 +455,8 @@ namespace RenneDex.Services
                 var policy = PollyConfig.NoInternetOrUnauthorizedPolicy;
                 var response = await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    return await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    return await request
                                 .WithHeader("Accept", "application/json")
                                 .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                                 .WithOAuthBearerToken(token)
@@ -509,8 +509,8 @@ namespace RenneDex.Services
                 var policy = PollyConfig.NoInternetOrUnauthorizedPolicy;
                 await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    await request
                         .WithHeader("Content-Type", "application/json")
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -555,8 +555,8 @@ namespace RenneDex.Services
                 await policy.ExecuteAsync(
                     async _ =>
                     {
-                        _request.Url = url;
-                        response = await _request
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
+                        response = await request
                                 .WithHeader("Content-Type", "application/json")
                                 .WithHeader("Accept", "application/json")
                                 .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")

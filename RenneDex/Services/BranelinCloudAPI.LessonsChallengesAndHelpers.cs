@@ -54,9 +54,9 @@ namespace RenneDex.Services
             {
                 var result = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    return await _request
+                    return await request
                         .WithHeader("Accept", "image/svg+xml")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .WithOAuthBearerToken(token)
@@ -96,9 +96,9 @@ namespace RenneDex.Services
 
                 await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    await _request
+                    await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .WithOAuthBearerToken(token)
@@ -155,9 +155,9 @@ namespace RenneDex.Services
             {
                 var result = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async _ =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    return await _request
+                    return await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .WithOAuthBearerToken(token)
@@ -200,9 +200,9 @@ namespace RenneDex.Services
             {
                 var result = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    return await _request
+                    return await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .WithOAuthBearerToken(token)
@@ -238,9 +238,9 @@ namespace RenneDex.Services
             {
                 var result = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    return await _request
+                    return await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .WithOAuthBearerToken(token)
@@ -275,8 +275,8 @@ namespace RenneDex.Services
             {
                 var result = await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    return await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    return await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .WithOAuthBearerToken(token)

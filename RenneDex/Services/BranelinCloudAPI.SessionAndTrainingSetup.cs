@@ -33,8 +33,8 @@ namespace RenneDex.Services
 
                 async Task ActionAsync(Context context)
                 {
-                    _request.Url = url;
-                    await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    await request
                           .WithHeader("Content-Type", "application/json")
                           .WithHeader("Accept", "application/json")
                           .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -71,8 +71,8 @@ namespace RenneDex.Services
 
                 async Task<List<BlurbModel>> ActionAsync(Context context)
                 {
-                    _request.Url = url;
-                    return await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    return await request
                                  .WithHeader("Content-Type", "application/json")
                                  .WithHeader("Accept", "application/json")
                                  .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -114,9 +114,9 @@ namespace RenneDex.Services
 
             try
             {
-                _request.Url = url;
+                var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                var req = await _request
+                var req = await request
                                 .WithHeader("Content-Type", "application/json")
                                 .WithHeader("Accept", "application/json")
                                 .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -159,8 +159,8 @@ namespace RenneDex.Services
 
                 async Task<BranelinSession> ActionAsync(Context context)
                 {
-                    _request.Url = url;
-                    var req = await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    var req = await request
                                     .WithHeader("Content-Type", "application/json")
                                     .WithHeader("Accept", "application/json")
                                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -251,8 +251,8 @@ namespace RenneDex.Services
 
                 async Task<BranelinSessionStatus> ActionAsync(Context context)
                 {
-                    _request.Url = url;
-                    var req = await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    var req = await request
                                     .WithHeader("Content-Type", "application/json")
                                     .WithHeader("Accept", "application/json")
                                     .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -299,8 +299,8 @@ namespace RenneDex.Services
 
                 async Task<UserTrainingSetupResponseModel> ActionAsync(Context context)
                 {
-                    _request.Url = url;
-                    return await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    return await request
                                  .WithHeader("Content-Type", "application/json")
                                  .WithHeader("Accept", "application/json")
                                  .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -348,8 +348,8 @@ namespace RenneDex.Services
 
                 async Task<UserTrainingSetupModel> ActionAsync(Context context)
                 {
-                    _request.Url = url;
-                    var result = await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    var result = await request
                                        .WithHeader("Content-Type", "application/json")
                                        .WithHeader("Accept", "application/json")
                                        .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -411,8 +411,8 @@ namespace RenneDex.Services
 
                 async Task<DualTasks> ActionAsync(Context context)
                 {
-                    _request.Url = url;
-                    return await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    return await request
                                  .WithHeader("Content-Type", "application/json")
                                  .WithHeader("Accept", "application/json")
                                  .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -470,8 +470,8 @@ namespace RenneDex.Services
                         url.SetQueryParam("surveyCode", exerciseCode, false, Flurl.NullValueHandling.Ignore);
                     }
 
-                    _request.Url = url;
-                    var data = await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    var data = await request
                                      .WithHeader("Content-Type", "application/json")
                                      .WithHeader("Accept", "application/json")
                                      .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")

@@ -60,9 +60,9 @@ namespace RenneDex.Services
                 var policy = PollyConfig.BranelinSessionPostPolicies;
                 var response = await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    var response = await _request
+                    var response = await request
                         .WithHeader("Content-Type", "application/json")
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -115,9 +115,9 @@ namespace RenneDex.Services
                 var policy = PollyConfig.BranelinSessionPostPolicies;
                 var response = await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    var response = await _request
+                    var response = await request
                         .WithHeader("Content-Type", "application/json")
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -172,9 +172,9 @@ namespace RenneDex.Services
                 var policy = PollyConfig.BranelinSessionPostPolicies;
                 var response = await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    var response = await _request
+                    var response = await request
                         .WithHeader("Content-Type", "application/json")
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -230,9 +230,9 @@ namespace RenneDex.Services
                 var policy = PollyConfig.BranelinSessionPostPolicies;
                 var response = await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    var response = await _request
+                    var response = await request
                         .WithHeader("Content-Type", "application/json")
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -294,9 +294,9 @@ namespace RenneDex.Services
                 var policy = PollyConfig.BranelinSessionPostPolicies;
                 var response = await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    var response = await _request
+                    var response = await request
                         .WithHeader("Content-Type", "application/json")
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -345,8 +345,8 @@ namespace RenneDex.Services
                 var policy = PollyConfig.NoInternetOrUnauthorizedPolicy;
                 await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
-                    await _request
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
+                    await request
                         .WithHeader("Content-Type", "application/json")
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -388,9 +388,9 @@ namespace RenneDex.Services
                 var policy = PollyConfig.NoInternetOrUnauthorizedPolicy;
                 await policy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    response = await _request
+                    response = await request
                         .WithHeader("Content-Type", "application/json")
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")

@@ -32,10 +32,10 @@ namespace RenneDex.Services
                 return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
                         IFlurlResponse response = await
-                            _request.WithHeader("Content-Type", "application/json")
+                            request.WithHeader("Content-Type", "application/json")
                                 .WithHeader("Accept", "application/json")
                                 .WithHeader("Accept-Language",
                                     AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
@@ -95,8 +95,8 @@ namespace RenneDex.Services
                 await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
-                        var response = await _request.WithHeader("Content-Type", "application/json")
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
+                        var response = await request.WithHeader("Content-Type", "application/json")
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .WithOAuthBearerToken(token)
@@ -162,10 +162,10 @@ namespace RenneDex.Services
                 return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
 
-                        return new Tuple<TrainingIntroState, ErrorMessage>(await _request.WithHeader("Content-Type", "application/json")
+                        return new Tuple<TrainingIntroState, ErrorMessage>(await request.WithHeader("Content-Type", "application/json")
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .WithOAuthBearerToken(token)
@@ -215,9 +215,9 @@ namespace RenneDex.Services
                 return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        return await _request.WithHeader("Content-Type", "application/json")
+                        return await request.WithHeader("Content-Type", "application/json")
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .WithOAuthBearerToken(token)
@@ -263,9 +263,9 @@ namespace RenneDex.Services
                 return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        return new Tuple<BladderAssessmentModel, ErrorMessage>(await _request.WithHeader("Content-Type", "application/json")
+                        return new Tuple<BladderAssessmentModel, ErrorMessage>(await request.WithHeader("Content-Type", "application/json")
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .WithOAuthBearerToken(token)
@@ -311,9 +311,9 @@ namespace RenneDex.Services
                 return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        return new Tuple<BladderAssessmentModel, ErrorMessage>(await _request.WithHeader("Content-Type", "application/json")
+                        return new Tuple<BladderAssessmentModel, ErrorMessage>(await request.WithHeader("Content-Type", "application/json")
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .WithOAuthBearerToken(token)
@@ -354,9 +354,9 @@ namespace RenneDex.Services
                 return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        return await _request.WithHeader("Content-Type", "application/json")
+                        return await request.WithHeader("Content-Type", "application/json")
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .WithOAuthBearerToken(token)
@@ -406,9 +406,9 @@ namespace RenneDex.Services
                 return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        return await _request.WithHeader("Accept", "application/json")
+                        return await request.WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .WithOAuthBearerToken(_dataCache.Token)
                             .PostJsonAsync(request)
@@ -443,9 +443,9 @@ namespace RenneDex.Services
                 return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        return await _request.WithHeader("Accept", "application/json")
+                        return await request.WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .WithOAuthBearerToken(token)
                             .GetJsonAsync<LaunchInfoModel>();
@@ -484,9 +484,9 @@ namespace RenneDex.Services
                 return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        return await _request.WithHeader("Accept", "application/json")
+                        return await request.WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .WithOAuthBearerToken(token)
                             .GetJsonAsync<UserBladderLaunchInfoModel>();
@@ -538,9 +538,9 @@ namespace RenneDex.Services
                 return await PollyConfig.NoInternetOrUnauthorizedPolicy.ExecuteAsync(
                     async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        return await _request.WithHeader("Content-Type", "application/json")
+                        return await request.WithHeader("Content-Type", "application/json")
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .WithOAuthBearerToken(token)

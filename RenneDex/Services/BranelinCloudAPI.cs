@@ -191,9 +191,9 @@ namespace RenneDex.Services
             {
                 return await PollyConfig.NoInternetPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    return await _request
+                    return await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .SetQueryParam("companyName", companyName, Flurl.NullValueHandling.Remove)
@@ -229,9 +229,9 @@ namespace RenneDex.Services
             {
                 return await PollyConfig.NoInternetPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                    return await _request
+                    return await request
                         .WithHeader("Accept", "application/json")
                         .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                         .GetJsonAsync<List<string>>()
@@ -272,9 +272,9 @@ namespace RenneDex.Services
                 {
                     return await PollyConfig.NoInternetPolicy.ExecuteAsync(async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        return await _request
+                        return await request
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .AppendPathSegment("token")
@@ -361,10 +361,10 @@ namespace RenneDex.Services
             {
                 return await PollyConfig.NoInternetPolicy.ExecuteAsync(async context =>
                 {
-                    _request.Url = url;
+                    var request = new FlurlRequest(url) { Settings = _request.Settings };
 
                     return
-                        await _request
+                        await request
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .SetQueryParam("phone", phone, Flurl.NullValueHandling.Remove)
@@ -494,9 +494,9 @@ namespace RenneDex.Services
                 {
                     return await PollyConfig.NoInternetPolicy.ExecuteAsync(async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        var response = await _request
+                        var response = await request
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .SetQueryParam("email", email, Flurl.NullValueHandling.Remove)
@@ -567,9 +567,9 @@ namespace RenneDex.Services
                 {
                     return await PollyConfig.NoInternetPolicy.ExecuteAsync(async context =>
                     {
-                        _request.Url = url;
+                        var request = new FlurlRequest(url) { Settings = _request.Settings };
 
-                        var response = await _request
+                        var response = await request
                             .WithHeader("Accept", "application/json")
                             .WithHeader("Accept-Language", AppResources.Culture?.TwoLetterISOLanguageName ?? "en-US")
                             .PostJsonAsync(model).ConfigureAwait(true);
