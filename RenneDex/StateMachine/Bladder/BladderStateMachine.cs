@@ -119,8 +119,8 @@ namespace RenneDex.StateMachine.Bladder
                 .In(BladderState.BladderCommitment)
                 .ExecuteOnEntry(() =>
                 {
-                    SubMachine = AutoFacResolver.Resolve<BalanceCommitmentStateMachine>();
-                    SubMachine.StartMachine(BalanceCommitmentStateMachine.BalanceCommitmentStateEvent.AdjustCommitment, null);
+                    SubMachine = AutoFacResolver.Resolve<BladderCommitmentStateMachine>();
+                    SubMachine.StartMachine(BladderCommitmentStateMachine.BladderCommitmentStateEvent.AdjustCommitment, null);
                 })
                 .ExecuteOnExit(() =>
                 {
