@@ -201,8 +201,8 @@ namespace RenneDex.ViewModels.Bladder
             finally
             {
                 IsExecuting = false;
+                await _popupService.HideActivityPopup();
             }
-            await _popupService.HideActivityPopup();
         }
     }
 }
