@@ -19,7 +19,7 @@ namespace RenneDex.ViewModels.SessionFeedback
     public class PainPickerViewModel :ViewModel,
                                       IDisposable
     {
-        private bool _enableButton;
+        private bool _enableButton = true;
 
         public        string     InstructionsText => Markdown.ToHtml(AppResources.PainPicker_Instructions, new MarkdownPipelineBuilder().UsePreciseSourceLocation().UseEmphasisExtras().Build());
         /// <summary>
