@@ -66,7 +66,7 @@ namespace RenneDex.Views.GenericViews
 
         #region Events
 
-        void NextButton_OnClicked(object sender, EventArgs e)
+        async void NextButton_OnClicked(object sender, EventArgs e)
         {
             // Ignores a click that arrives while an earlier one is still inside this handler.
             if (_executing == true) return;
@@ -76,7 +76,7 @@ namespace RenneDex.Views.GenericViews
             // never completed.
             if (_stateMachine != null)
             {
-                _stateMachine.Fire(_eventToFire);
+                await _stateMachine.Fire(_eventToFire);
             }
             else if (_taskCompletionSource != null)
             {
