@@ -261,7 +261,9 @@ namespace RenneDex.Repositories
                     break;
             }
 
-            await _connection.CloseAsync();
+            if (_connection != null)
+                await _connection.CloseAsync();
+            _connection = null;
             System.IO.File.Delete(databasePath);
         }
 

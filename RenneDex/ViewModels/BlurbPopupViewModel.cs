@@ -368,9 +368,8 @@ namespace RenneDex.ViewModels
         }
 
         /// <summary>
-        /// Depth-first search over the parsed message. It stops at the first anchor or at the first
-        /// node that has children, whichever comes first, and later siblings of that node are not
-        /// searched. Example: "&lt;p&gt;See &lt;a
+        /// Depth-first search over the parsed message. It stops at the first anchor, searching a
+        /// node's children before its later siblings. Example: "&lt;p&gt;See &lt;a
         /// href="DiMaggioSettings"&gt;here&lt;/a&gt;&lt;/p&gt;" gives "DiMaggioSettings". A result
         /// of "" means no link was found.
         /// </summary>
@@ -385,7 +384,11 @@ namespace RenneDex.ViewModels
 
                 if (node.HasChildNodes)
                 {
-                    return GetUrl(node.ChildNodes);
+                    var url = GetUrl(node.ChildNodes);
+                    if (!string.IsNullOrEmpty(url))
+                    {
+                        return url;
+                    }
                 }
             }
             return "";

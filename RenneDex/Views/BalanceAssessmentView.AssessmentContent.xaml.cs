@@ -73,7 +73,7 @@ namespace RenneDex.Views
                 }
             };
             questionSection.SetBinding(VisualElement.IsVisibleProperty,
-                new Binding(nameof(BalanceAssessmentViewModel.CurrentViewPhase), converter: PhaseConverter, converterParameter: "Question"));
+                new Binding(nameof(BalanceAssessmentViewModel.CurrentViewPhase), converter: PhaseConverter, converterParameter: "Assessment"));
 
             return new StackLayout { Children = { introSection, questionSection } };
         }

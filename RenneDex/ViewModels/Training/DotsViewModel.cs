@@ -204,9 +204,8 @@ namespace RenneDex.ViewModels.Training
         /// </summary>
         private int _currentScore;
         /// <summary>
-        /// Backing storage and accumulator for maximum player score attainable across all rounds played - dot items counted as both correctly guessed for being both visible,
-        /// which the player toggled on as well, and (passively) invisible, which the player did not select, or as incorrectly guessed for being visible but not toggled
-        /// or invisible but toggled on.
+        /// Backing storage and accumulator for maximum player score attainable across all rounds played - dot items that were visible, whether the player toggled them
+        /// on or not.
         /// </summary>
         private int _maxScore;
 
@@ -535,10 +534,13 @@ namespace RenneDex.ViewModels.Training
             bool passed = true;
             for (int i = 0; i < guesses.Count; i++)
             {
-                _maxScore++;
-
                 bool guess = guesses[i];
                 bool answer = correctAnswers.Contains(i);
+
+                if (answer)
+                {
+                    _maxScore++;
+                }
 
                 if (guess != answer)
                 {

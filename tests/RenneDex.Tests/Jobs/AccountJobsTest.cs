@@ -73,20 +73,38 @@ namespace RenneDex.Tests.Jobs
         [Fact]
         public void PreRegisteredMemberSignsUpAndIsSignedIn()
         {
-            var phone = NewPhone();
+            // The first home's message links its tips in a second paragraph.
+            var welcome = Phone.Api.Store.Seed.Blurbs["home_first"];
+            var text = welcome.Text;
+            welcome.Text = text + "\n\nRead the [tips](https://www.example.org/tips) first.";
+            try
+            {
+                var phone = NewPhone();
 
-            // A slip in the address, corrected on the confirm screen; then no reminders.
-            phone.Type("Branelin username", "pat.membr@example.com");
-            phone.Tap("Login");
-            phone.Type("Confirm email email", "pat.member@example.com");
-            phone.Tap("Confirm email next");
-            FinishRegistration(phone, reminders: false);
+                // A slip in the address, corrected on the confirm screen; then no reminders.
+                phone.Type("Branelin username", "pat.membr@example.com");
+                phone.Tap("Login");
+                phone.Type("Confirm email email", "pat.member@example.com");
+                phone.Tap("Confirm email next");
+                FinishRegistration(phone, reminders: false);
 
-            Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
-            Assert.Null(Phone.Api.Store.FindByEmail("pat.membr@example.com"));
-            var user = Phone.Api.Store.FindByEmail("pat.member@example.com");
-            Assert.True(user.TandCAccepted);
-            Assert.Equal(1, user.Gender);
+                Assert.IsType<Day1IntroView>(ScreenReader.FrontPage());
+                Assert.Null(Phone.Api.Store.FindByEmail("pat.membr@example.com"));
+                var user = Phone.Api.Store.FindByEmail("pat.member@example.com");
+                Assert.True(user.TandCAccepted);
+                Assert.Equal(1, user.Gender);
+
+                // A tap on the message opens the tips.
+                foreach (var tap in new[] { "Next", "Next", "Done", "tips" })
+                {
+                    phone.Tap(tap);
+                }
+                Assert.Contains("<web page https://www.example.org/tips>", phone.Screen());
+            }
+            finally
+            {
+                welcome.Text = text;
+            }
         }
 
         [Fact]
