@@ -288,7 +288,7 @@ namespace RenneDex.Repositories
         public async Task SaveNewReminderSettingsAsync(string id, IReadOnlyCollection<DayOfWeek> days)
         {
             await CreateConnection();
-            var preferences = await GetPreferencesAsync(id);
+            var preferences = (await GetPreferencesAsync(id)) ?? CreatePreferences(id, "9:00", 7);
             var s = days.Select(d => d.ToString()).Where(d => Enum.IsDefined(typeof(DayOfWeek), d)).ToList();
             preferences.ReminderDays = string.Join(",", s);
             await _connection.InsertOrReplaceAsync(preferences);
@@ -297,7 +297,7 @@ namespace RenneDex.Repositories
         public async Task ClearExistingReminderSettingsAsync(string id)
         {
             await CreateConnection();
-            var preferences = await GetPreferencesAsync(id);
+            var preferences = (await GetPreferencesAsync(id)) ?? CreatePreferences(id, "9:00", 7);
             preferences.ReminderDays = string.Empty;
             await _connection.InsertOrReplaceAsync(preferences);
         }
@@ -305,7 +305,7 @@ namespace RenneDex.Repositories
         public async Task UpdateCountdownTimeAsync(string id, int seconds)
         {
             await CreateConnection();
-            var preferences = await GetPreferencesAsync(id);
+            var preferences = (await GetPreferencesAsync(id)) ?? CreatePreferences(id, "9:00", 7);
             preferences.CountdownTime = seconds;
             await _connection.InsertOrReplaceAsync(preferences);
         }
