@@ -230,8 +230,8 @@ namespace RenneDex.ViewModels.Menu
             finally
             {
                 IsExecuting = false;
+                await _popupService.HideActivityPopup();
             }
-            await _popupService.HideActivityPopup();
         }
     }
 }
