@@ -15,7 +15,6 @@ using Markdig.Syntax;
 
 using RenneDex.Services;
 
-using Rg.Plugins.Popup.Services;
 
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;

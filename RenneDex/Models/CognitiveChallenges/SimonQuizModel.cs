@@ -18,7 +18,7 @@ namespace RenneDex.Models.CognitiveChallenges
 			{
 				random = rand;
 			}
-			// otherwise, create a seeded random one
+			// otherwise, create a new one
 			else if (random == null)
 			{
 				random = new Random();
@@ -39,7 +39,7 @@ namespace RenneDex.Models.CognitiveChallenges
 			{
 				random = rand;
 			}
-			// otherwise, create a seeded random one
+			// otherwise, create a new one
 			else if (random == null)
 			{
 				random = new Random();
